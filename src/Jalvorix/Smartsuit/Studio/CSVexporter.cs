@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    public class CSVexporter : MonoBehaviour
+    {
+    }
+}

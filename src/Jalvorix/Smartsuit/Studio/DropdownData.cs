@@ -1,0 +1,88 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+	[RequireComponent(typeof(StudioDropdown))]
+	public abstract class DropdownData<T> : StudioBehavior
+	{
+		protected StudioDropdown field;
+
+		abstract protected int GetSelectedValue();
+
+		public string defaultValue;
+		public StudioData data;
+		public T setting;
+		public bool onValueChanged = true;
+
+		public bool resetOnDataChange = true;
+
+		public GenericAction[] onChange;
+
+		new protected void Start()
+		{
+			base.Start();
+			field = GetComponent<StudioDropdown>();
+
+			// Options are filled before the index is set, so GetSelectedValue lands in range. The
+			// listener is added last, so this first index does not call ApplySetting.
+			Data_OnDataChange();
+
+			field.value = GetSelectedValue();
+
+			data.OnDataChange += Data_OnDataChange;
+
+			if (onValueChanged)
+			{
+				field.onValueChanged.AddListener(ApplySettingInternal);
+			}
+		}
+
+		void Data_OnDataChange()
+		{
+			field.ClearOptions();
+
+			var items = new List<Dropdown.OptionData>();
+
+			for (var i = 0; i < data.Count; i++)
+			{
+				items.Add(new Dropdown.OptionData(data[i].AsValue()));
+			}
+
+			field.AddOptions(items);
+
+			// Setting field.value fires onValueChanged when the index changes, so ApplySetting can
+			// run from a data change.
+			if (resetOnDataChange)
+			{
+				field.value = 0;
+			}
+			else
+			{
+				//check if value out of range and set new one
+				if (field.value >= items.Count)
+				{
+					// With 5 options and index 4, shrinking to 3 options gives index 2.
+					field.value = items.Count - 1;
+				}
+			}
+		}
+
+		//Gets called when the dropdown value changes.
+		//Call the actual applysetting and invoke onchange
+		void ApplySettingInternal(int index)
+		{
+			ApplySetting(index);
+
+			// Actions run after ApplySetting, in array order.
+			foreach (var changeAction in onChange)
+			{
+				changeAction.Execute();
+			}
+		}
+
+		public abstract void ApplySetting(int index);
+	}
+}

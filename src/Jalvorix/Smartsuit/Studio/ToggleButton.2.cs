@@ -1,0 +1,25 @@
+using System;
+using Jalvorix.Smartsuit.Studio;
+using UnityEngine;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+	[ExecuteInEditMode]
+	public partial class ToggleButton : MonoBehaviour
+	{
+		[Serializable]
+		public partial struct ToggleState
+		{
+			public void Activate()
+			{
+				if (OnActivate != null)
+					OnActivate.Invoke();
+				
+				// Generic actions run after the OnActivate event; onActivateGeneric must not be
+				// null, or the loop throws.
+				foreach (var g in onActivateGeneric)
+					g.Execute();
+			}
+		}
+	}
+}

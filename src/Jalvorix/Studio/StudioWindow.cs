@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Jalvorix.Studio{
+	/// <summary>
+	/// Empty component with no fields or behavior.
+	/// </summary>
+	public class StudioWindow : MonoBehaviour {
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+
+using UnityEngine.UI;
+
+using TMPro;
+
+namespace Jalvorix
+{
+    [System.Serializable]
+    public partial struct TELRIDEX_Attribute
+    {
+        /// <summary>
+        /// The parameter is ignored; it only exists because a struct cannot declare its own
+        /// parameterless constructor.
+        /// </summary>
+        public TELRIDEX_Attribute(bool parameter)
+        {
+            _selector = TELRIDEX_selector.All;
+            _type = TELRIDEX_type.All;
+            _property = TELRIDEX_property.Default;
+            text = string.Empty;
+            image = null;
+            sprite = null;
+            color = Color.white;
+            number = 0;
+            font = null;
+            obj = null;
+        }
+
+    }
+}

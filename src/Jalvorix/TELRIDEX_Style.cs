@@ -1,0 +1,23 @@
+using System;
+using UnityEngine;
+using Jalvorix;
+using UnityEngine.Assertions;
+
+using UnityEngine.UI;
+
+using TMPro;
+namespace Jalvorix
+{
+    [System.Serializable]
+    public partial struct TELRIDEX_Style
+    {
+        /// <summary>
+        /// The parameter is ignored; it gives a constructor that starts with an empty, non-null
+        /// attributes array.
+        /// </summary>
+        public TELRIDEX_Style(bool parameter)
+        {
+            attributes = new TELRIDEX_Attribute[] { };
+        }
+    }
+}

@@ -1,0 +1,4 @@
+using Jalvorix.Studio;
+
+[System.Serializable]
+public class ProjectFileReference : VariableReference<ProjectFile, ProjectFileVariable>{}

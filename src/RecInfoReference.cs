@@ -1,0 +1,2 @@
+[System.Serializable]
+public class RecInfoReference : VariableReference<RecInfo, RecInfoVariable>{}

@@ -1,0 +1,4 @@
+using Jalvorix.Studio;
+
+[System.Serializable]
+public class SolutionReference : VariableReference<Solution, SolutionVariable>{}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using SimpleFileBrowser;
+
+public class TELRIDEXStyles : MonoBehaviour {
+    /// <summary>
+    /// Has no logic of its own.
+    /// </summary>
+    public TELRIDEXStyles()
+    {
+    }
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine.UI;
+using UnityEngine;
+
+/// <summary>
+/// Component with empty Start and Update methods.
+/// </summary>
+public class TreeView : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class UIntReference : VariableReference<uint, UIntVariable>
+{
+
+}
