@@ -1,6 +1,4 @@
-using OSCsharp.Data;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Analytics;
 using System.Collections.Generic;
 using Jalvorix.Studio;

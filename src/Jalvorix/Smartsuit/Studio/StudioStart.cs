@@ -1,0 +1,29 @@
+using UnityEngine;
+using Jalvorix.Smartsuit.Studio.API;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    /// <summary>
+    /// The program's start. It does the scene's part: creates the studio's objects with their components
+    /// and the assets they are given, then plays frames until "quit" is typed or the process is stopped.
+    /// </summary>
+    public static class StudioStart
+    {
+        public static void Main(string[] args)
+        {
+            CreateScene();
+            EngineLoop.Run();
+        }
+
+        public static GameObject CreateScene()
+        {
+            var studio = new GameObject("Studio");
+            studio.AddComponent<StudioEngine>();
+            studio.AddComponent<Dimon>();
+            studio.AddComponent<MainThread>();
+
+            Debug.Log("Studio awake: " + string.Join(", ", System.Array.ConvertAll(studio.GetComponents<MonoBehaviour>(), c => c.GetType().Name)));
+            return studio;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Studio.Tests
+{
+    // The engine is one per process: tests run one at a time, each with its own data folder.
+    public static class Scene
+    {
+        static Scene()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "studio-tests-" + Environment.ProcessId);
+            Environment.SetEnvironmentVariable("STUDIO_DATA_PATH", dir);
+        }
+
+        public static void Frames(int count, int millisecondsApart = 0)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                if (millisecondsApart > 0) System.Threading.Thread.Sleep(millisecondsApart);
+                EngineLoop.Frame();
+            }
+        }
+
+        public static void Until(Func<bool> done, int seconds = 5)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done() && DateTime.UtcNow < until) Frames(1, 5);
+            Assert.True(done(), "timed out");
+        }
+    }
+}
