@@ -107,7 +107,7 @@ namespace UnityEngine
             float a = (float)(radians * (180.0 / Math.PI));
             if (a < 0f) a += 360f;
             if (a >= 360f) a -= 360f;
-            return a;
+            return a + 0f; // no negative zero
         }
 
         // Columns x, y, z of a rotation matrix to a quaternion (Shoemake), as Unity converts them.
@@ -177,7 +177,7 @@ namespace UnityEngine
                 return FromMatrix(cols[0], cols[1], cols[2]);
             }
             Vector3 c = Vector3.Cross(from, to);
-            float h = 1f / (1f + e);
+            float h = (1f - e) / Vector3.Dot(c, c); // = 1 / (1 + e), without the cancellation near 180 degrees
             float hvx = h * c.x, hvz = h * c.z, hvxy = hvx * c.y, hvxz = hvx * c.z, hvyz = hvz * c.y;
             return FromMatrix(
                 new Vector3(e + hvx * c.x, hvxy + c.z, hvxz - c.y),
