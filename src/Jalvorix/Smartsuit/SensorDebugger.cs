@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalvorix.Smartsuit.Networking;
 
 namespace Jalvorix.Smartsuit
 {
@@ -15,6 +16,16 @@ namespace Jalvorix.Smartsuit
         public int mode = 1;
         public float speedscale = 1;
         public float thresh = 1;
+
+        struct jalvorixMCU
+        {
+            public Vector3 UniPosition, MCUposition, worldOffset, positionOffset;
+            public float speed;
+            public bool reliable;
+        }
+        jalvorixMCU[] sensors;
+        Frame LastFrame;
+        Vector3 velocity;
 
         protected override void FixedUpdate()
         {
@@ -105,7 +116,7 @@ namespace Jalvorix.Smartsuit
         private void OnGUI()
         {
             // Drawn only when gui is on and LastFrame is empty.
-            if (!gui || LastFrame.Size > 0) return;
+            if (!gui || LastFrame.Size == 0) return;
             
             if (ip != "")
             {

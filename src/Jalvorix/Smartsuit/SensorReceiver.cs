@@ -42,6 +42,13 @@ namespace Jalvorix.Smartsuit {
 
         internal abstract bool CanSelectSmartsuit(string suitname);
 
+        /// <summary>The last frame this receiver took.</summary>
+        public Frame CurrentState { get; internal set; }
+
+        internal virtual bool AcceptFrame(ref Frame hub) {
+            return true;
+        }
+
         internal virtual void OnSuitFrame(ref Frame hub) {
             if (!AcceptFrame(ref hub)) {
                 return;

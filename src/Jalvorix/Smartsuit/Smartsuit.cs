@@ -14,6 +14,7 @@ namespace Jalvorix.Smartsuit
     {
         public delegate void ActorEvent();
         public delegate void OnCommandSent();
+        public delegate void OnFrameAppliedDel(ref Frame hub);
 
         public event OnCommandSent OnResetCommandSent;
         public event OnFrameAppliedDel OnNewFrame;
@@ -538,6 +539,7 @@ namespace Jalvorix.Smartsuit
 
 
 		protected virtual void BeforeSmartsuitData(ref Frame hub) { }
+        protected virtual void OnSmartsuitData(ref Frame hub) { }
         protected virtual void AfterSmartsuitData(ref Frame hub) { }
 
         /// <summary>

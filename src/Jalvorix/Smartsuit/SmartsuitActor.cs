@@ -37,6 +37,8 @@ namespace Jalvorix.Smartsuit
         [HideInInspector]
         internal Quaternion[] poseOffsets;
 
+        internal BodyPose tpose;
+
         /// <summary>
         /// always update the next incoming timestamp
         /// </summary>

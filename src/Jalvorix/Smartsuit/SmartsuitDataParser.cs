@@ -82,6 +82,7 @@ namespace Jalvorix.Smartsuit {
 		internal float playbackTime;
 		internal int currentFrame;
 		internal BodyModel bodyModel;
-		internal string version;				   
+		internal string version;
+		internal Vector3 hipPos;				   
     }
 }

@@ -761,7 +761,7 @@ namespace Jalvorix.Smartsuit
             // A valid message is exactly 28 bytes: 4 header bytes and 6 floats. Any other length
             // is logged and returns a default transform with a zero quaternion. Note that 28 bytes
             // leaves no room for pZ's full 4 bytes after 7 floats.
-            if (data.Length == 28)
+            if (data.Length == 32)
             {
                 TransformMessage.qW = BitConverter.ToSingle(data, i); i += 4;
                 TransformMessage.qX = BitConverter.ToSingle(data, i); i += 4;

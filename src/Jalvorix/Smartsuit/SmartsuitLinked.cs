@@ -12,6 +12,8 @@ namespace Jalvorix.Smartsuit
         /// </summary>
         protected T actor;
 
+        protected Frame currentState;
+
         /// <summary>
         /// Caches the required suit component; the Awake, OnEnable and OnDisable here are not
         /// virtual and are hidden by same-named methods in subclasses.

@@ -1,9 +1,17 @@
-using Jalvorix.DataSets;
 using UnityEngine;
 using System.Collections.Generic;
 namespace Jalvorix.Smartsuit{
     public partial class hubBranchSort : MonoBehaviour
     {
+        public Frame frame;
+        public Branch[] Branches;
+
+        /// <summary>The sensors on one branch of the hub.</summary>
+        public struct Branch
+        {
+            public MCU[] sensors;
+        }
+
         private void BranchesFromFrame(Frame frame) {
             List<MCU>[] sortedMCU = new List<MCU>[6];
             for (int i = 0; i < sortedMCU.Length; i++) { sortedMCU[i] = new List<MCU>(); }

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Jalvorix.Smartsuit.Commands;
 using Jalvorix.Smartsuit.Networking;
-using Jalvorix.Smartsuit.Settings;
 using UnityEngine;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine.Events;
@@ -14,6 +13,13 @@ using Random = UnityEngine.Random;
 namespace Jalvorix.Smartsuit {
     [Serializable]
 	public partial struct Frame {
+		public string name;
+		public IPAddress ipAddress;
+		public MCU[] sensors;
+		public bool isUnicast, hasProfile, profileToggle, isRunningBodyModel, isUsingFuseData;
+		public float timestamp;
+		internal SuitDataState state;
+
 		/// <summary>
 		/// The constructor sizes sensors to SensorCount but leaves every entry at its default
 		/// value.
@@ -53,6 +59,13 @@ namespace Jalvorix.Smartsuit {
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	[Serializable]
 	public partial struct MCU {
+		public byte addr, isAnotherSensorConnected, behavior, command;
+		public Vector3 acceleration;
+		public Quaternion quaternion;
+		public Vector3 gyro;
+		public Vector3 magnetometer;
+		public uint microseconds;
+
 		/// <summary>
 		/// True when the sensor reports magnetic interference.
 		/// </summary>

@@ -1,4 +1,3 @@
-using Jalvorix.DataSets;
 using UnityEngine;
 
 /*
@@ -13,6 +12,22 @@ namespace Jalvorix.Smartsuit.Extra
     public partial class imuFinger : SmartsuitLinked<Smartsuit>
     {
         Animator animator;
+
+        IMUHand[] hands;
+
+        partial struct IMUHand
+        {
+            public Transform hand;
+            public IMUDigit[] Digits;
+        }
+
+        struct IMUDigit
+        {
+            public Transform[] phalanx;
+            public Vector3 rotationAxis;
+            public Vector3 localUp;
+            public bool thumb;
+        }
 
         /// <summary>
         /// Slot of the hand sensor within its branch. The five finger sensors follow in the next

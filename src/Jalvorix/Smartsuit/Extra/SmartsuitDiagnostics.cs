@@ -19,6 +19,8 @@ namespace Jalvorix.Smartsuit.Extra
         /// </summary>
         public bool gui;
 
+        Vector3[] gyros, mags, accls;
+
         /// <summary>
         /// Shared across all instances: frame marks the last frame the counter was reset, and
         /// number counts the panels drawn so far this frame.
@@ -318,7 +320,7 @@ namespace Jalvorix.Smartsuit.Extra
                 SmartsuitSensorsInfo info = actor.SuitInfo;
 				// Suit info may list fewer sensors than the frame, so "---" is shown for the
 				// missing entries.
-				if (info.details.Length > i)
+				if (info.details != null && info.details.Length > i)
 				{
 					if (currentState.sensors[i].Sensor_liar)
 						GUI.color = Color.yellow;

@@ -52,7 +52,7 @@ namespace Jalvorix.Smartsuit.Networking
 			// Last instance wins; DisallowMultipleComponent prevents only duplicates on one
 			// GameObject.
 			I = this;
-			sendClient = new UdpClient ();
+			sendClient = new UdpClient { EnableBroadcast = true };
 		}
 
 		private void Start ()
@@ -62,8 +62,9 @@ namespace Jalvorix.Smartsuit.Networking
 
 		private void OnDestroy() {
 			base.OnDestroy();
-			if (t != null) t.Abort();
-			if (receiveClient != null) receiveClient.Close();
+			var client = receiveClient;
+			receiveClient = null;
+			if (client != null) client.Close();
 			if (sendClient != null) sendClient.Close();
 		}
 
@@ -115,7 +116,7 @@ namespace Jalvorix.Smartsuit.Networking
 			{
 				// Runs on a background thread until aborted. Receive errors are reported and the
 				// loop continues.
-				while (true) {
+				while (receiveClient != null) {
 
 					IPEndPoint vive = new IPEndPoint (IPAddress.Any, 0);
 					try

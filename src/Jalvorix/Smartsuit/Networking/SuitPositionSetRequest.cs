@@ -4,6 +4,8 @@ using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Networking {
     internal partial class SuitPositionSetRequest : SuitSimpleRequest {
+        private Quaternion quat;
+        private Vector3 pos;
 
         /// <summary>
         /// The command byte passed to the base and the header written in GetBytesToSend are both

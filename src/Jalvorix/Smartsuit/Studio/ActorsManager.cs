@@ -278,7 +278,7 @@ namespace Jalvorix.Smartsuit.Studio {
         }
  
         //input frame
-        private void I_OnSuitFrame(ref Networking.Frame hub) {
+        private void I_OnSuitFrame(ref Frame hub) {
             bool alive;
             if (hub.state.isPlayback == false) {
                 alive = IsLiveAlive(hub.name);

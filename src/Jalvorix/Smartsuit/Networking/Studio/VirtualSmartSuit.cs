@@ -7,6 +7,7 @@ namespace Jalvorix.Smartsuit.Networking.Studio
     {
         [Header("Editor only dummy smart suit")]
         public SmartsuitReceiver receiver;
+        public Frame hub;
         // Start is called before the first frame update
         void Start()
         {
