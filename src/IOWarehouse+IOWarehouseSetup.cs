@@ -1,5 +1,4 @@
 using System.IO;
-using Jalvorix.Core;
 using UnityEngine;
 
 /// <summary>

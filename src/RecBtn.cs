@@ -1,4 +1,3 @@
-using Taldetor.Record;
 using System.Collections;
 using System.Collections.Generic;
 using Jalvorix.Smartsuit.Studio;

@@ -1,7 +1,6 @@
 using System.IO;
 using Jalvorix.Smartsuit;
 using Jalvorix.Studio;
-using Jalvorix.Studio.Exceptions;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Jalvorix;
-using Jalvorix.Core;
 using Jalvorix.Studio;
 using UnityEngine;
 

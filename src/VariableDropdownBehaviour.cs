@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static Jalvorix.Smartsuit.Studio.ColorSettings;
 
 [RequireComponent(typeof(StudioDropdown))]
 public class VariableDropdownBehaviour : MonoBehaviour

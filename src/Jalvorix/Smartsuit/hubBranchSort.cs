@@ -1,4 +1,3 @@
-using Jalvorix.DataSets;
 using UnityEngine;
 using System.Collections.Generic;
 namespace Jalvorix.Smartsuit{

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Jalvorix.Smartsuit.Commands;
 using Jalvorix.Smartsuit.Networking;
-using Jalvorix.Smartsuit.Settings;
 using UnityEngine;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using Jalvorix.Studio;
-using Jalvorix.Studio.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

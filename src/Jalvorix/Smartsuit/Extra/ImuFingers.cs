@@ -1,4 +1,3 @@
-using Jalvorix.DataSets;
 using UnityEngine;
 
 /*

@@ -3,7 +3,6 @@ using System.Net;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Studio;
 using UnityEngine;
-using Jalvorix.Core;
 using System.Text;
 using System;
 using System.Linq.Expressions;

@@ -1,5 +1,3 @@
-using Jalvorix.Core;
-using Jalvorix.Smartsuit.Encoding;
 using Jalvorix.Studio;
 using UnityEngine;
 

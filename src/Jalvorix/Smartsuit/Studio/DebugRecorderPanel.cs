@@ -8,8 +8,8 @@ namespace Jalvorix.Smartsuit.Studio
 {
     public class DebugRecorderPanel : Jalvorix.Studio.StudioPanel
     {
-        public Jalvorix.Studio.RecInfoReference activeRecording;
-        public Jalvorix.Studio.BoolReference isRecording;
+        public RecInfoReference activeRecording;
+        public BoolReference isRecording;
         public static DebugRecorderPanel I;
         ProgressState state;
 

@@ -1,6 +1,5 @@
  using System.Collections.Generic;
  using System.Linq;
- using Jalvorix.Analytics;
  using Jalvorix.Studio;
  using UnityEngine;
 using TMPro;

@@ -1,4 +1,3 @@
-using Jalvorix.Studio.Model;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jalvorix.Studio.DataConverter;
 using Jalvorix.Studio;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Data.UI;

@@ -1,5 +1,3 @@
-using Jalvorix.Smartsuit.Export;
-using Jalvorix.Smartsuit.Filters;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Filters;
 using System;

@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Core;
 using Jalvorix.Smartsuit.Studio.Filters;
 using UnityEngine;
 using UnityEngine.UI;

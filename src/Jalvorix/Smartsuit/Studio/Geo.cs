@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Jalvorix.Smartsuit.Studio.ui;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio {

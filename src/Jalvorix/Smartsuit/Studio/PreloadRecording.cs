@@ -1,6 +1,4 @@
 using UnityEngine;
-using Jalvorix.Data;
-using Jalvorix.Onboarding;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Jalvorix.Core;
 using Jalvorix.Studio;
 using Jalvorix.Studio.UI;
-using Jalvorix.Studio.Create;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using Taldetor.Record;
 using System;
 using System.Diagnostics;
 using UnityEngine;

@@ -1,20 +1,8 @@
 using SimpleJSON;
 using System.Collections;
 using System.IO;
-using Jalvorix.Core;
-using Jalvorix.Core.UI;
-using Jalvorix.Studio.Core.Configuration;
-using Jalvorix.Studio.Core.Input;
-using Jalvorix.Studio.Core.Recording;
-using Jalvorix.Studio.Core.Storage;
-using Jalvorix.Studio.Download;
-using Jalvorix.Utils;
-using Jalvorix.Utils.Download;
-using Jalvorix.Utils.Update;
-using Jalvorix.Utils.Update.Plugin;
 using UnityEngine;
 using UnityEngine.UI;
-using Jalvorix.Utils.Configuration;
 
 namespace Jalvorix.Smartsuit.Studio
 {

@@ -1,4 +1,3 @@
-using Jalvorix.Extensions;
 using Jalvorix.Structs;
 using System;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Core;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

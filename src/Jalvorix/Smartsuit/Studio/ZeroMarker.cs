@@ -1,7 +1,4 @@
-using Jalvorix.Smartsuit.Studio.Hotkeys;
 using Jalvorix.Studio;
-using RootMotion.FinalIK;
-using SmartsuitPosePredictor;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

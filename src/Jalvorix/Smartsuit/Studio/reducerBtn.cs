@@ -1,4 +1,3 @@
-using Taldetor.Record;
 using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,6 @@
 using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
-using Jalvorix.Studio.UI;
 using Jalvorix;
 
 namespace Jalvorix.UI.Effects {

@@ -1,7 +1,4 @@
 using System.Net;
-using Jalvorix.Core;
-using Jalvorix.Smartsuit.Encoding;
-using Jalvorix.Smartsuit.Recording;
 
 namespace Jalvorix.Smartsuit.Networking.Studio
 {

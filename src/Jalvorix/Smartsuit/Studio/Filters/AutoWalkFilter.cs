@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Jalvorix.Core;
 using Jalvorix.Smartsuit;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

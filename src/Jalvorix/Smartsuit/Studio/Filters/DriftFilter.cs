@@ -1,10 +1,6 @@
 using UnityEngine;
 using Jalvorix.Smartsuit.Kinematics;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.BVH;
-using Jalvorix.JsonDataModel;
-using Jalvorix.Smartsuit.Studio.ActorControllers;
-using Jalvorix.Smartsuit.Recording;
 
 
 namespace Jalvorix.Smartsuit.Studio.Filters

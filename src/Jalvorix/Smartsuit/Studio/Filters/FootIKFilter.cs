@@ -1,7 +1,5 @@
 using UnityEngine;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Studio.ActorControllers;
-using Smartsuit.Math.Training;
 
 
 namespace Jalvorix.Smartsuit.Studio.Filters

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Jalvorix.Smartsuit.Recording;
-using Jalvorix.JsonDataModel;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalvorix.Smartsuit.Filters;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {

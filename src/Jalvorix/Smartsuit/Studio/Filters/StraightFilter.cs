@@ -1,7 +1,6 @@
 using UnityEngine;
 using Jalvorix;
 using System;
-using Jalvorix.Smartsuit.Filters;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {

@@ -1,4 +1,3 @@
-using Jalvorix.Smartsuit.Filters;
 using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio.Filters

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Jalvorix;
 using System;
-using Jalvorix.Smartsuit.Filters;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {

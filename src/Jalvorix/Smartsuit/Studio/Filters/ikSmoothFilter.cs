@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Jalvorix.Smartsuit.Studio.ActorControllers;
 
 using Jalvorix.Smartsuit.Kinematics;
 

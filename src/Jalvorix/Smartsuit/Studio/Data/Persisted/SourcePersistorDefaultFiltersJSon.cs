@@ -1,7 +1,6 @@
 using UnityEngine;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Usb;
-using Jalvorix.Smartsuit.Filters;
 using System;
 
 namespace Jalvorix.Smartsuit.Studio.Data.Persisted

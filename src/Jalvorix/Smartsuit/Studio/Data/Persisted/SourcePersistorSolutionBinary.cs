@@ -4,8 +4,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Studio;
-using Jalvorix.Smartsuit.Studio.Security;
-using Jalvorix.Utils.Streams;
 using Jalvorix.Smartsuit.Studio;
 
 namespace Jalvorix.Smartsuit.Studio.Data.Persisted
