@@ -120,7 +120,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f)
         {
-            if (f.IsNotSerialized || f.IsInitOnly) return false;
+            if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) return false;
             if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }

@@ -72,11 +72,14 @@ namespace UnityEngine
         {
             get
             {
-                // Rotation matrix entries of R = Ry * Rx * Rz.
-                double m02 = 2.0 * ((double)x * z + (double)w * y), m22 = 1.0 - 2.0 * ((double)x * x + (double)y * y);
-                double m12 = 2.0 * ((double)y * z - (double)w * x);
-                double m10 = 2.0 * ((double)x * y + (double)w * z), m11 = 1.0 - 2.0 * ((double)x * x + (double)z * z);
-                double m00 = 1.0 - 2.0 * ((double)y * y + (double)z * z), m01 = 2.0 * ((double)x * y - (double)w * z);
+                // Rotation matrix entries of R = Ry * Rx * Rz, from the normalized quaternion.
+                double n = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
+                if (n == 0.0) n = 1.0; // default(Quaternion) reads as no rotation
+                double qx = x / n, qy = y / n, qz = z / n, qw = w / n;
+                double m02 = 2.0 * (qx * qz + qw * qy), m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
+                double m12 = 2.0 * (qy * qz - qw * qx);
+                double m10 = 2.0 * (qx * qy + qw * qz), m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
+                double m00 = 1.0 - 2.0 * (qy * qy + qz * qz), m01 = 2.0 * (qx * qy - qw * qz);
                 double ex, ey, ez;
                 if (m12 < 0.999999 && m12 > -0.999999)
                 {
@@ -187,8 +190,8 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion rotation)
         {
-            float sqrMag = Dot(rotation, rotation);
-            return new Quaternion(-rotation.x / sqrMag, -rotation.y / sqrMag, -rotation.z / sqrMag, rotation.w / sqrMag);
+            // The conjugate, as Unity returns it (exact for unit quaternions).
+            return new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
         }
 
         public static float Angle(Quaternion a, Quaternion b)
