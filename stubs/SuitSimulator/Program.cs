@@ -99,7 +99,7 @@ static class SuitSimulator
         switch (cmd)
         {
             case 0x63: // hub info: unique id, firmware, bootloader, USB/WiFi/BT API, serial, geo
-                payload.AddRange(Uints(0x5157, 0x1D00, 0xBEEF, 0x0001, 0x010203, 0x010000, 1, 2, 1));
+                payload.AddRange(Uints(0x5157, 0x1D00, 0xBEEF, 0x0001, 0x010203, 0x010000, 0x010000, 0x020100, 0x010000));
                 payload.AddRange(Encoding.ASCII.GetBytes("SIM000000001"));
                 payload.AddRange(geo);
                 break;

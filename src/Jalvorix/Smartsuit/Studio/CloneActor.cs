@@ -70,7 +70,7 @@ namespace Jalvorix.Smartsuit.Studio
       clones.Remove(this);
     }
 
-    private void Actor_OnNewFrame(ref Jalvorix.Structs.Frame hub)
+    private void Actor_OnNewFrame(ref Frame hub)
     {
       if (CloneExportOptions._Cloning && !cloning)
       {
