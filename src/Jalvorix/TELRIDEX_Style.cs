@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Jalvorix;
-using UnityEngine.Assertions;
 
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ namespace Jalvorix
     using System;
     using System.Collections.Generic;
     using UnityEngine;
-    using UnityEngine.Serialization;
 
     public partial class TELRIDEX_StyleObject : ScriptableObject
     {

@@ -7,7 +7,6 @@ using UnityEngine;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using System.Net;
 using Random = UnityEngine.Random;
 

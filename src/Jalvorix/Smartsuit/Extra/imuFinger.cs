@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.Profiling;
 
 namespace Jalvorix.Smartsuit.Extra {
 	public partial class imuFinger : SmartsuitLinked<Smartsuit> {

@@ -2,7 +2,6 @@ using System;
 using Jalvorix.Studio;
 using Jalvorix.Smartsuit.Studio.Threads;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace Jalvorix.Smartsuit.Studio.Drawing

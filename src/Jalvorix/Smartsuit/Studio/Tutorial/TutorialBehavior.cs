@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking.PlayerConnection;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 

@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine: UnityEngine.SceneManagement. The program is one scene made by its start, so
+// a load completes at once and adds an empty scene.
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        public static int sceneCount { get; private set; } = 1;
+        public static int sceneCountInBuildSettings { get { return 1; } }
+
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
+        {
+            sceneCount = mode == LoadSceneMode.Additive ? sceneCount + 1 : 1;
+            var op = new AsyncOperation();
+            op.Complete();
+            return op;
+        }
+    }
+}
