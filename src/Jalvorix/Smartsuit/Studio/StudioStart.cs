@@ -1,5 +1,6 @@
 using UnityEngine;
 using Jalvorix.Smartsuit.Studio.API;
+using Jalvorix.Smartsuit.Networking;
 
 namespace Jalvorix.Smartsuit.Studio
 {
@@ -21,6 +22,7 @@ namespace Jalvorix.Smartsuit.Studio
             studio.AddComponent<StudioEngine>();
             studio.AddComponent<Dimon>();
             studio.AddComponent<MainThread>();
+            studio.AddComponent<CommandSender>();
 
             Debug.Log("Studio awake: " + string.Join(", ", System.Array.ConvertAll(studio.GetComponents<MonoBehaviour>(), c => c.GetType().Name)));
             return studio;
