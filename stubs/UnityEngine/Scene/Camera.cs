@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    [Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
 
     public class Camera : Behaviour
     {

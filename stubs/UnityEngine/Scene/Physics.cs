@@ -1,10 +1,7 @@
 // Stand-in for the Unity engine: colliders, rigidbodies and joints hold their shapes and settings; nothing simulates, and a scene raycast hits nothing.
 namespace UnityEngine
 {
-    public class Collider : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Collider : Component { }
 
     public class BoxCollider : Collider
     {
@@ -26,12 +23,11 @@ namespace UnityEngine
             hitInfo = default;
             Vector3 c = WorldCenter, d = ray.direction.normalized, o = ray.origin - c;
             float r = WorldRadius, b = Vector3.Dot(o, d), disc = b * b - (Vector3.Dot(o, o) - r * r);
-            if (!enabled || disc < 0f) return false;
+            if (disc < 0f) return false;
             float root = Mathf.Sqrt(disc), t = -b - root;
             if (t < 0f) t = -b + root;
             if (t < 0f || t > maxDistance) return false;
-            var point = ray.origin + d * t;
-            hitInfo = new RaycastHit { point = point, normal = (point - c).normalized, distance = t, collider = this };
+            hitInfo = new RaycastHit { point = ray.origin + d * t, collider = this };
             return true;
         }
 
@@ -59,8 +55,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform { get { return collider ? collider.transform : null; } }
     }

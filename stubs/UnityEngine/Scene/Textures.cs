@@ -7,7 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point, Bilinear }
 
     public class Texture : Object
     {
@@ -64,7 +64,6 @@ namespace UnityEngine
         public byte[] EncodeToPNG()
         {
             bool alpha = format != TextureFormat.RGB24;
-            int channels = alpha ? 4 : 3;
             var raw = new MemoryStream();
             for (int y = height - 1; y >= 0; y--)
             {
