@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Camera, with Unity's view and projection on a 1920x1080 screen (or its target texture); it renders nothing.
+// Stand-in for the Unity engine: Camera, with Unity's view and projection on the Screen (or its target texture); it renders nothing.
 using System;
 using System.Linq;
 
@@ -8,7 +8,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        const int screenWidth = 1920, screenHeight = 1080;
         Matrix4x4? customProjection;
 
         public static Camera main
@@ -31,7 +30,7 @@ namespace UnityEngine
         {
             get
             {
-                float w = targetTexture ? targetTexture.width : screenWidth, h = targetTexture ? targetTexture.height : screenHeight;
+                float w = targetTexture ? targetTexture.width : Screen.width, h = targetTexture ? targetTexture.height : Screen.height;
                 return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
             }
         }
