@@ -29,7 +29,8 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        Avatar assigned, rig;
+        Avatar assigned;
+        [NonSerialized] Avatar rig;
 
         // Without an assigned avatar, a rig with a bone named Hips under the animator is a humanoid model.
         public Avatar avatar

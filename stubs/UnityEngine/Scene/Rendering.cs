@@ -85,7 +85,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] materials = new Material[0];
-        bool instanced;
+        [NonSerialized] bool instanced;
         readonly ShaderProperties block = new ShaderProperties();
 
         public bool enabled { get; set; } = true;
@@ -171,7 +171,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        Mesh own;
+        [NonSerialized] Mesh own;
         public Mesh sharedMesh { get; set; }
         // The first use makes the filter's own copy of a shared mesh.
         public Mesh mesh
