@@ -96,3 +96,14 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
     }
 }
+
+namespace UnityEngine
+{
+    [System.Serializable]
+    public struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask mask) { return mask.value; }
+        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
+    }
+}

@@ -21,7 +21,7 @@ namespace Jalvorix.Smartsuit.Studio.Widgets
 
 			RaycastHit hit;
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-			if (Physics.Raycast(ray, out hit, 100, (int)hitMask.value))
+			if (UnityEngine.Physics.Raycast(ray, out hit, 100, (int)hitMask.value))
 			{
 				allowX = false;
 				allowY = false;
