@@ -1,15 +1,18 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Commands;
 using Jalvorix.Smartsuit.Networking;
 using UnityEngine;
 using Xunit;
 
 namespace Studio.Tests
 {
-    public partial class LiveSuitTests
+    public class LiveSuitTests
     {
         static int FreePort()
         {
@@ -23,6 +26,40 @@ namespace Studio.Tests
             public float TTL { get { return 2; } }
             public bool SupportsWiFiAPI { get { return true; } }
             public void Calibrate() { }
+        }
+
+        [Fact]
+        public void FramesSentOverUdpReachOnSuitFrame()
+        {
+            var studio = new GameObject("Studio");
+            var receiver = studio.AddComponent<SmartsuitReceiver>();
+            int port = FreePort();
+            receiver.RestartListening(port, port);
+            Frame got = default(Frame);
+            receiver.OnSuitFrame += (ref Frame hub) => got = hub;
+
+            var packet = new MemoryStream();
+            var w = new BinaryWriter(packet);
+            w.Write(new byte[] { (byte)'T', (byte)'S', (byte)'T', 0x18 });
+            foreach (byte addr in new byte[] { 160, 34 })
+            {
+                w.Write(new byte[] { addr, 1, 2, 3 });
+                foreach (var f in new[] { 0f, 0f, -1f, 0.5f, 0.5f, -0.5f, 0.5f, 0.1f, 0.2f, 0.3f, 0f, 0f, -1f }) w.Write(f);
+                w.Write(2500000u);
+            }
+            using (var suit = new UdpClient()) suit.Send(packet.ToArray(), (int)packet.Length, "127.0.0.1", port);
+
+            Scene.Until(() => got.Size == 2);
+            Assert.Equal("TST", got.name);
+            Assert.Equal(IPAddress.Loopback, got.ipAddress);
+            Assert.True(got.isRunningBodyModel && got.isUsingFuseData && !got.isUnicast);
+            Assert.Equal(34, got.sensors[1].addr);
+            Assert.Equal(new Quaternion(0.5f, -0.5f, 0.5f, 0.5f), got.sensors[1].quaternion);
+            Assert.Equal(new Vector3(0.1f, 0.2f, 0.3f), got.sensors[1].gyro);
+            Assert.Equal(2.5f, got.timestamp);
+            Assert.Equal("TST", receiver.LiveSuits.Single().Suitname);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
         }
 
         [Fact]
@@ -79,6 +116,77 @@ namespace Studio.Tests
                 do cry = suit.Receive(ref from); while (cry[4] != 127);   // the loopback network's call
                 Assert.Equal(new byte[] { 0xAE, 0xAE, 0xAE, 0xAE, 127, 0, 0, 1 }, cry);
             }
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        // A blank humanoid rig: bones named after HumanBodyBones under an Animator.
+        static GameObject Rig()
+        {
+            var root = new GameObject("Actor");
+            root.AddComponent<Animator>();
+            string[][] chains = {
+                new[] { "Hips", "Spine", "Chest", "Neck", "Head" },
+                new[] { "Chest", "LeftShoulder", "LeftUpperArm", "LeftLowerArm", "LeftHand" },
+                new[] { "Chest", "RightShoulder", "RightUpperArm", "RightLowerArm", "RightHand" },
+                new[] { "Hips", "LeftUpperLeg", "LeftLowerLeg", "LeftFoot", "LeftToes" },
+                new[] { "Hips", "RightUpperLeg", "RightLowerLeg", "RightFoot", "RightToes" } };
+            Transform hips = new GameObject("Hips").transform;
+            hips.SetParent(root.transform);
+            hips.localPosition = new Vector3(0, 1, 0);
+            foreach (var chain in chains)
+            {
+                Transform parent = root.GetComponentsInChildren<Transform>().First(t => t.name == chain[0]);
+                foreach (var bone in chain.Skip(1))
+                {
+                    var t = new GameObject(bone).transform;
+                    t.SetParent(parent);
+                    t.localPosition = new Vector3(bone.StartsWith("Left") ? -0.1f : bone.StartsWith("Right") ? 0.1f : 0, 0.1f, 0);
+                    parent = t;
+                }
+            }
+            return root;
+        }
+
+        [Fact]
+        public void SuitStandInPosesTheLiveActorAndAnswersARestart()
+        {
+            int port = FreePort(), suitPort = FreePort(), replyPort = FreePort();
+            var studio = new GameObject("Studio");
+            var receiver = studio.AddComponent<SmartsuitReceiver>();
+            var sender = studio.AddComponent<CommandSender>();
+            sender.smartsuitPort = suitPort;
+            sender.commandPort = replyPort;
+            receiver.RestartListening(port, port);
+            var actor = Rig().AddComponent<SmartsuitActor>();
+            Scene.Frames(1);
+            Transform arm = actor.Bone(HumanBodyBones.LeftUpperArm), otherArm = actor.Bone(HumanBodyBones.RightUpperArm);
+            Quaternion rest = arm.rotation, otherRest = otherArm.rotation;
+
+            var simulator = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
+                "127.0.0.1", port, "SIM", suitPort, replyPort)) { RedirectStandardOutput = true });
+            try
+            {
+                Scene.Until(() => actor.HubID == "SIM" && actor.FirmwareVersion == "1.2.3", 10);
+                Func<float> turned = () => Quaternion.Angle(rest, arm.rotation);
+                Scene.Until(() => turned() > 20 && turned() < 160);
+                float before = turned();
+                Scene.Frames(10, 10);
+                Assert.NotEqual(before, turned(), 1);
+                // The arm turns about the forward axis only, the other arm keeps its rest pose.
+                Vector3 forward = arm.rotation * Quaternion.Inverse(rest) * Vector3.forward;
+                Assert.True(Vector3.Angle(forward, Vector3.forward) < 1f);
+                Assert.True(Quaternion.Angle(otherRest, otherArm.rotation) < 1f);
+
+                actor.Restart();
+                Scene.Until(() => sender.OldSuitRequests.Any(r => r.GetCommand() == (byte)SmartsuitCommandMSG.CMD_RESTART && r.Succeeded()));
+            }
+            finally
+            {
+                simulator.Kill();
+                simulator.WaitForExit();
+            }
+            UnityEngine.Object.Destroy(actor.gameObject);
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
         }

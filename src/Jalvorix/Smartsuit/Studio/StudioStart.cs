@@ -23,6 +23,7 @@ namespace Jalvorix.Smartsuit.Studio
             studio.AddComponent<Dimon>();
             studio.AddComponent<MainThread>();
             studio.AddComponent<CommandSender>();
+            studio.AddComponent<Networking.Studio.SmartsuitStudioReceiver>();
 
             Debug.Log("Studio awake: " + string.Join(", ", System.Array.ConvertAll(studio.GetComponents<MonoBehaviour>(), c => c.GetType().Name)));
             return studio;
