@@ -115,7 +115,7 @@ namespace Jalvorix.Smartsuit
 
         private void OnGUI()
         {
-            // Drawn only when gui is on and LastFrame is empty.
+            // Drawn only when gui is on and LastFrame has sensors.
             if (!gui || LastFrame.Size == 0) return;
             
             if (ip != "")

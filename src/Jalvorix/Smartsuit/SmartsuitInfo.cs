@@ -758,9 +758,9 @@ namespace Jalvorix.Smartsuit
         {
             var TransformMessage = new SmartsuitTransform();
             int i = 4;
-            // A valid message is exactly 28 bytes: 4 header bytes and 6 floats. Any other length
-            // is logged and returns a default transform with a zero quaternion. Note that 28 bytes
-            // leaves no room for pZ's full 4 bytes after 7 floats.
+            // A valid message is exactly 32 bytes: 4 header bytes and 7 floats. Any other length
+            // is logged and returns a default transform with a zero quaternion, as ByteArray
+            // writes 32 bytes.
             if (data.Length == 32)
             {
                 TransformMessage.qW = BitConverter.ToSingle(data, i); i += 4;
