@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the UI's assets (Sprite, Font), the legacy TextMesh and TextAnchor; nothing is drawn.
+// Stand-in for the Unity engine: the UI's assets (Sprite, Font) and the legacy TextMesh; nothing is drawn.
 namespace UnityEngine
 {
     public sealed class Sprite : Object
@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public Material material { get; set; }
     }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public sealed class TextMesh : Component
     {
