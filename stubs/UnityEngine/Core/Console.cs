@@ -17,15 +17,16 @@ namespace UnityEngine
         static partial void More(string[] words, string line, ref bool handled)
         {
             var args = Words(line, out var ends);
+            string At(int i) { return i < args.Count ? args[i] : throw new ArgumentException(args[0] + ": an argument is missing"); }
             handled = true;
             switch (args[0])
             {
                 case "ls": if (args.Count > 1) List(Find(args[1]).transform, 0); else foreach (var r in Roots()) List(r.transform, 0); break;
-                case "show": Show(Find(args[1])); break;
-                case "click": Click(Find(args[1])); break;
-                case "type": Type(Find(args[1]), args.Count > 2 ? Unquote(line.Substring(ends[1]).Trim()) : ""); break;
-                case "key": Input.Press(Enum.TryParse<KeyCode>(args[1], true, out var key) ? key.ToString() : args[1]); break;
-                case "call": Call(Find(args[1]), args[2], args[3], args.Skip(4).ToArray()); break;
+                case "show": Show(Find(At(1))); break;
+                case "click": Click(Find(At(1))); break;
+                case "type": Type(Find(At(1)), args.Count > 2 ? Unquote(line.Substring(ends[1]).Trim()) : ""); break;
+                case "key": Input.Press(Enum.TryParse<KeyCode>(At(1), true, out var key) ? key.ToString() : args[1]); break;
+                case "call": Call(Find(At(1)), At(2), At(3), args.Skip(4).ToArray()); break;
                 default: handled = false; break;
             }
         }
@@ -94,11 +95,11 @@ namespace UnityEngine
                 var line = new StringBuilder(c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : "") + ":");
                 foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                     line.Append(" " + f.Name + "=" + Value(f.GetValue(c)));
-                // The stand-in's own components keep their values in properties, as Unity's do.
-                foreach (var p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
-                    if (c.GetType().Assembly == typeof(Object).Assembly && p.CanWrite && p.GetIndexParameters().Length == 0
-                        && (p.DeclaringType == c.GetType() || p.DeclaringType.IsSubclassOf(typeof(MonoBehaviour))))
-                        line.Append(" " + p.Name + "=" + Value(p.GetValue(c)));
+                // The engine's own components keep their values in properties (those below Behaviour).
+                if (c.GetType().Assembly == typeof(Object).Assembly)
+                    foreach (var p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                        if (p.CanWrite && p.GetIndexParameters().Length == 0 && (p.DeclaringType == c.GetType() || p.DeclaringType.IsSubclassOf(typeof(MonoBehaviour))))
+                            line.Append(" " + p.Name + "=" + Value(p.GetValue(c)));
                 Console.WriteLine("  " + line);
             }
         }
@@ -112,7 +113,6 @@ namespace UnityEngine
                 case float f: return f.ToString(CultureInfo.InvariantCulture);
                 case IList l: return "[" + l.Count + "]";
                 case Events.UnityEventBase _: return "(event)";
-                case Dropdown.OptionData o: return Quote(o.text);
                 default: return v.ToString();
             }
         }
@@ -148,14 +148,13 @@ namespace UnityEngine
         {
             var target = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == component)
                 ?? throw new ArgumentException(go.name + " has no " + component);
-            const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var type = target.GetType(); type != null; type = type.BaseType)
                 foreach (var m in type.GetMethods(all).Where(m => m.Name == method && m.GetParameters().Length == args.Length))
                 {
                     object[] values;
                     try { values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray(); }
-                    catch (FormatException) { continue; }
-                    catch (ArgumentException) { continue; }
+                    catch (SystemException) { continue; }
                     object result;
                     try { result = m.Invoke(m.IsStatic ? null : target, values); }
                     catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
