@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using Jalvorix.Smartsuit.Usb;
-using Jalvorix.Smartsuit.Usb.HubConfiguration;
 using UnityEngine;
 using UnityEngine.UI;
 

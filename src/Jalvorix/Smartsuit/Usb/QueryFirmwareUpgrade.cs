@@ -1,0 +1,7 @@
+namespace Jalvorix.Smartsuit.Usb
+{
+    public class QueryFirmwareUpgrade : QueryBase
+    {
+        public string filepath;
+    }
+}

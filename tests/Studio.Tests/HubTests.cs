@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Jalvorix.Smartsuit.Usb;
+using Xunit;
+
+namespace Studio.Tests
+{
+    // The hub jobs through USBQueryQueue and HubConfiguration against the C stand-in, each test with its own hub state file.
+    public class HubTests : IDisposable
+    {
+        const string Port = "/dev/ttyACM0";
+        readonly string state = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".state");
+        readonly USBQueryQueue queue = new USBQueryQueue();
+
+        // The library reads the process environment, which Environment.SetEnvironmentVariable leaves alone.
+        [DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
+        [DllImport("libc")] static extern int unsetenv(string name);
+
+        public HubTests() { setenv("TELRIDEX_HUB_STATE", state, 1); }
+
+        public void Dispose()
+        {
+            unsetenv("TELRIDEX_HUB_ABSENT");
+            File.Delete(state);
+        }
+
+        T Run<T>(USBFunctionBase job, Func<T> result)
+        {
+            queue.Queue(job);
+            Assert.True(SpinWait.SpinUntil(() => job.Done, 10000), "job did not end");
+            return result();
+        }
+
+        HubConfiguration.ComData List()
+        {
+            var coms = default(HubConfiguration.ComData);
+            return Run(new USBFunctionListSuits(new QueryEmpty(), (ok, r) => coms = r, null), () => coms);
+        }
+
+        NetworkConfigurationCombined Read()
+        {
+            var read = default(NetworkConfigurationCombined);
+            return Run(new USBFunctionReadNetwork(new QueryBase { comname = Port }, (ok, r) => read = r, null), () => read);
+        }
+
+        [Fact]
+        public void ListsTheHubAndReadsItsConfiguration()
+        {
+            Assert.Equal(new[] { Port }, List().ComSuits().ToArray());
+            var read = Read();
+            var config = new QueryWriteNetwork();
+            config.Copy(read.network);
+            Assert.Equal(0u, read.network.error);
+            Assert.Equal("HUB", config.suitname.Value);
+            Assert.Equal("127.0.0.1", config.serverIp.Value);
+            Assert.Equal(14041u, config.port.Value);
+            Assert.Equal("1A2B3C4D-5E6F7081-92A3B4C5-D6E7F809", read.uuids.GetSerialHex());
+        }
+
+        [Fact]
+        public void WritesTheNetworkAndTheHubId()
+        {
+            var config = new QueryWriteNetwork();
+            config.comname.Value = Port;
+            config.Copy(Read().network);
+            config.ssid.Value = "Stage";
+            config.psk.Value = "secret99";
+            config.port.Value = 14045;
+            config.suitname.Value = "K7Q";
+            config.rsiBand.Value = (int)HubConfiguration.RsiBand.RSI_BAND_5GHZ;
+            Run(new USBFunctionWriteConfig(config, null, null), () => 0);
+
+            var back = new QueryWriteNetwork();
+            back.Copy(HubConfiguration.GetConfiguration(Port));
+            Assert.Equal(("Stage", "secret99", 14045u, "K7Q", 1), (back.ssid.Value, back.psk.Value, back.port.Value, back.suitname.Value, back.rsiBand.Value));
+            Assert.Contains("ssid=Stage", File.ReadAllLines(state));
+        }
+
+        [Fact]
+        public void WritesTheSerialWithTheHubsKey()
+        {
+            int code = 1;
+            Run(new USBFunctionWriteSerial(new QueryWriteSerial(Port, "", "SS2000000042"), (ok, r) => code = r, null), () => 0);
+            Assert.Equal(0, code);
+            Assert.Equal("SS2000000042", HubConfiguration.GetSuitUUID(Port).GetHubSerialNumberStr());
+            Assert.NotEqual(0, HubConfiguration.WriteSerialNumber(Port, "wrong", "SS2000000043"));
+        }
+
+        [Fact]
+        public void ScansTheNetworksOfABand()
+        {
+            var scan = default(HubConfiguration.WiFi_scan_t);
+            Run(new USBFunctionScan(new QueryScan(Port, (byte)HubConfiguration.RsiBand.RSI_BAND_2_4GHZ), (ok, r) => scan = r, null), () => 0);
+            var names = scan.scan_info.Take(scan._num_networks_found).Select(n => n.AsValue());
+            Assert.Equal(new[] { "StudioNet_2.4G", "Guests_2.4G" }, names);
+        }
+
+        [Fact]
+        public void UpgradesTheHubFromAFileWithProgress()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".sfh");
+            var image = new byte[2000];
+            BitConverter.GetBytes(0x01020304u).CopyTo(image, 8);
+            File.WriteAllBytes(file, image);
+            var status = default(HubConfiguration.UpgradeStatus);
+            var job = new USBFunctionUpgradeHub(new QueryFirmwareUpgrade { comname = Port, filepath = file }, (ok, r) => status = r, null);
+            queue.Queue(job);
+            int seen = 0;
+            while (!job.Done)
+            {
+                var line = File.Exists(state) ? File.ReadAllLines(state).FirstOrDefault(l => l.StartsWith("upgrade_progress=")) : null;
+                if (line != null && line != "upgrade_progress=0" && line != "upgrade_progress=100") seen++;
+                Thread.Sleep(1);
+            }
+            File.Delete(file);
+            Assert.Equal((0u, 8u), (status.error, status.successes));
+            Assert.True(seen > 0, "no progress between start and end");
+            Assert.Contains("upgrade_progress=100", File.ReadAllLines(state));
+            Assert.Equal(0x01020304u, HubConfiguration.GetSuitUUID(Port).firmware);
+        }
+
+        [Fact]
+        public void SaysWhenNoHubIsPlugged()
+        {
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            Assert.Empty(List().ComSuits());
+            Assert.Equal(1u, Read().network.error);
+            Assert.Equal(-1, HubConfiguration.WriteSerialNumber(Port, "", "SS2000000042"));
+        }
+    }
+}
