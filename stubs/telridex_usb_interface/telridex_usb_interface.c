@@ -5,6 +5,7 @@
 #include <string.h>
 #include <unistd.h>
 #include <sys/stat.h>
+#include <pthread.h>
 
 /* Layouts as HubConfiguration.cs declares them (sequential, natural alignment, Ansi strings). */
 typedef struct { uint32_t error, firmware, bootloader, h1, h2, h3, h4, usb_api_version, wifi_api_version, bt_api_version;
@@ -22,10 +23,12 @@ enum { NO_HUB = 1, BAD_FILE = 3, BAD_IMAGE = 4 };
 #define MAX_KEYS 64
 static struct { char key[32]; char value[256]; } state[MAX_KEYS];
 static int count;
+/* Calls come from the studio's job threads; one at a time touches the hub (an upgrade lets go between blocks). */
+static pthread_mutex_t gate = PTHREAD_MUTEX_INITIALIZER;
 
 static const char *defaults =
     "plugged=1\nport=/dev/ttyACM0\nuuid=1A2B3C4D-5E6F7081-92A3B4C5-D6E7F809\nserial=000000000000\nkey=\n"
-    "firmware=0\nbootloader=0\nsensor_firmware=0\nsensors=19\nusb_api=1\nwifi_api=1\nbt_api=0\n"
+    "firmware=65792\nbootloader=65538\nsensor_firmware=0\nsensors=19\nusb_api=1\nwifi_api=1\nbt_api=0\n"
     "suitname=HUB\nssid=\npsk=\nchannel=0\nserver_ip=127.0.0.1\nserver_port=14041\ndevice_ip=127.0.0.1\ngateway=127.0.0.1\n"
     "dhcp=1\nsecurity=2\nband=0\nupgrade_progress=0\n"
     "network=StudioNet,6,2,40\nnetwork=StudioNet,36,2,55\nnetwork=Guests,11,0,70\n";
@@ -135,7 +138,7 @@ static uint32_t pack_address(const char *text)
     return (a & 255) | (b & 255) << 8 | (c & 255) << 16 | (uint32_t)(d & 255) << 24;
 }
 
-void GetSuitComs(ComData *coms)
+static void do_GetSuitComs(ComData *coms)
 {
     load();
     memset(coms, 0, sizeof *coms);
@@ -144,7 +147,7 @@ void GetSuitComs(ComData *coms)
     snprintf(coms->suits[0], sizeof coms->suits[0], "%s", get("port"));
 }
 
-int readNetworkConfiguration(const char *comname, LPRData *data)
+static int do_readNetworkConfiguration(const char *comname, LPRData *data)
 {
     memset(data, 0, sizeof *data);
     if (!hub_on(comname)) { data->error = NO_HUB; return -1; }
@@ -163,7 +166,7 @@ int readNetworkConfiguration(const char *comname, LPRData *data)
     return 0;
 }
 
-int writeNetworkConfiguration(const char *comname, const char *ssid, const char *psk, const char *suitname,
+static int do_writeNetworkConfiguration(const char *comname, const char *ssid, const char *psk, const char *suitname,
     uint32_t channel_no, const char *server_ip, const char *device_ip, const char *gateway,
     uint32_t port, uint32_t dhcp_mode, uint32_t security_type, uint32_t rsi_band)
 {
@@ -185,7 +188,7 @@ int writeNetworkConfiguration(const char *comname, const char *ssid, const char 
     return 0;
 }
 
-void GetUUID(const char *comname, UUIDData *uuid)
+static void do_GetUUID(const char *comname, UUIDData *uuid)
 {
     memset(uuid, 0, sizeof *uuid);
     if (!hub_on(comname)) { uuid->error = NO_HUB; return; }
@@ -198,7 +201,7 @@ void GetUUID(const char *comname, UUIDData *uuid)
     strncpy((char *)uuid->hub_serial_number, get("serial"), 12);
 }
 
-int writeHUBSerialNumber(const char *comname, const char *key, const char *serial_num)
+static int do_writeHUBSerialNumber(const char *comname, const char *key, const char *serial_num)
 {
     if (!hub_on(comname)) return -1;
     if (strcmp(key, get("key"))) return -2;
@@ -208,7 +211,7 @@ int writeHUBSerialNumber(const char *comname, const char *key, const char *seria
     return 0;
 }
 
-int scanAvailableNetworks(const char *comname, uint8_t wifi_band, uint8_t channel, WiFi_scan_t *scan)
+static int do_scanAvailableNetworks(const char *comname, uint8_t wifi_band, uint8_t channel, WiFi_scan_t *scan)
 {
     memset(scan, 0, sizeof *scan);
     if (!hub_on(comname)) return -1;
@@ -230,9 +233,28 @@ int scanAvailableNetworks(const char *comname, uint8_t wifi_band, uint8_t channe
     return 0;
 }
 
+#define LOCKED(call) pthread_mutex_lock(&gate); call; pthread_mutex_unlock(&gate)
+
+void GetSuitComs(ComData *coms) { LOCKED(do_GetSuitComs(coms)); }
+void GetUUID(const char *comname, UUIDData *uuid) { LOCKED(do_GetUUID(comname, uuid)); }
+int readNetworkConfiguration(const char *comname, LPRData *data) { int r; LOCKED(r = do_readNetworkConfiguration(comname, data)); return r; }
+int writeHUBSerialNumber(const char *comname, const char *key, const char *serial_num)
+{ int r; LOCKED(r = do_writeHUBSerialNumber(comname, key, serial_num)); return r; }
+int scanAvailableNetworks(const char *comname, uint8_t wifi_band, uint8_t channel, WiFi_scan_t *scan)
+{ int r; LOCKED(r = do_scanAvailableNetworks(comname, wifi_band, channel, scan)); return r; }
+int writeNetworkConfiguration(const char *comname, const char *ssid, const char *psk, const char *suitname,
+    uint32_t channel_no, const char *server_ip, const char *device_ip, const char *gateway,
+    uint32_t port, uint32_t dhcp_mode, uint32_t security_type, uint32_t rsi_band)
+{
+    int r;
+    LOCKED(r = do_writeNetworkConfiguration(comname, ssid, psk, suitname, channel_no, server_ip, device_ip, gateway,
+                                            port, dhcp_mode, security_type, rsi_band));
+    return r;
+}
+
 /* Sends the file in 256-byte blocks, noting progress in the state file, then installs its version
    (the 32-bit value at byte 8, as HubConfiguration.GetFirmwareVersion reads it) under the key named. */
-static void upgrade(const char *comname, const char *filepath, UpgradeStatus *status, int sensors)
+static void do_upgrade(const char *comname, const char *filepath, UpgradeStatus *status, int sensors)
 {
     memset(status, 0, sizeof *status);
     if (!hub_on(comname)) { status->error = NO_HUB; return; }
@@ -247,7 +269,10 @@ static void upgrade(const char *comname, const char *filepath, UpgradeStatus *st
     long blocks = (size + 255) / 256, done = 0;
     char block[256];
     while (fread(block, 1, sizeof block, f) > 0) {
+        pthread_mutex_unlock(&gate);
         usleep(2000);
+        pthread_mutex_lock(&gate);
+        load();
         done++;
         if (!sensors) status->successes++;
         set_num("upgrade_progress", (uint32_t)(done * 100 / blocks));
@@ -263,6 +288,6 @@ static void upgrade(const char *comname, const char *filepath, UpgradeStatus *st
     save();
 }
 
-void UpgradeHub(const char *comname, const char *filepath, UpgradeStatus *status) { upgrade(comname, filepath, status, 0); }
+void UpgradeHub(const char *comname, const char *filepath, UpgradeStatus *status) { LOCKED(do_upgrade(comname, filepath, status, 0)); }
 
-void UpgradeSensors(const char *comname, const char *filepath, UpgradeStatus *status) { upgrade(comname, filepath, status, 1); }
+void UpgradeSensors(const char *comname, const char *filepath, UpgradeStatus *status) { LOCKED(do_upgrade(comname, filepath, status, 1)); }

@@ -123,6 +123,22 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void StopsTheRunningJobAndTakesTheNext()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".sfh");
+            File.WriteAllBytes(file, new byte[60000]);
+            var upgrade = new USBFunctionUpgradeHub(new QueryFirmwareUpgrade { comname = Port, filepath = file }, null, null);
+            queue.Queue(upgrade);
+            Assert.True(SpinWait.SpinUntil(() => upgrade.Status == "executing command", 5000));
+            queue.StopCurrentTask();
+            Assert.Equal((false, true, "Aborted!"), (queue.ProcessingQuery, upgrade.Done, upgrade.Status));
+            Assert.Equal(new[] { Port }, List().ComSuits().ToArray());
+            // The library call runs to its end in the background: let it finish before the next test.
+            Assert.True(SpinWait.SpinUntil(() => File.ReadAllLines(state).Contains("firmware=0"), 10000));
+            File.Delete(file);
+        }
+
+        [Fact]
         public void SaysWhenNoHubIsPlugged()
         {
             setenv("TELRIDEX_HUB_ABSENT", "1", 1);

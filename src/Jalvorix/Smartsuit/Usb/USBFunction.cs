@@ -96,8 +96,9 @@ namespace Jalvorix.Smartsuit.Usb
             if (processing)
             {
                 Status = "Aborting...";
-                // Aborts the worker mid-call, which can interrupt a native operation in progress.
-                if (thread != null) thread.Abort();
+                // .NET cannot abort a thread: a waiting worker is interrupted, a native call in
+                // progress runs to its end in the background.
+                if (thread != null) thread.Interrupt();
                 processing = false;
                 done = true;
                 Status = "Aborted!";
