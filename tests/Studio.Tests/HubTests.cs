@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
+using UnityEngine;
 using Xunit;
 
 namespace Studio.Tests
@@ -136,6 +138,64 @@ namespace Studio.Tests
             // The library call runs to its end in the background: let it finish before the next test.
             Assert.True(SpinWait.SpinUntil(() => File.ReadAllLines(state).Contains("firmware=0"), 10000));
             File.Delete(file);
+        }
+
+        static T Asset<T>() where T : ScriptableObject { return ScriptableObject.CreateInstance<T>(); }
+
+        // The hub object as the scene holds it, its port name shared with the panels through a variable.
+        static HubInterface Hub(StringVariable suitname = null)
+        {
+            var go = new GameObject("Hub");
+            go.SetActive(false);
+            var hub = go.AddComponent<HubInterface>();
+            hub.networkConfig = Asset<NetworkConfigVariable>();
+            hub.networkConfig.Value = new QueryWriteNetwork();
+            hub.networkConfig.Value.comname = new StringReference { useConstant = false, variable = Asset<StringVariable>() };
+            if (suitname) hub.networkConfig.Value.suitname = new StringReference { useConstant = false, variable = suitname };
+            hub.coms = Asset<StudioStringData>();
+            hub.processingVar = Asset<BoolVariable>(); hub.processingListVar = Asset<BoolVariable>(); hub.wifiScanningVar = Asset<BoolVariable>();
+            hub.connectingVar = Asset<BoolVariable>(); hub.connectedVar = Asset<BoolVariable>(); hub.writingConfig = Asset<BoolVariable>();
+            go.SetActive(true);
+            return hub;
+        }
+
+        static void Connect(HubInterface hub)
+        {
+            Scene.Until(() => hub.coms.Count == 1);
+            hub.networkConfig.Value.comname.Value = hub.coms.Data[0].AsValue();
+            hub.TryGet();
+            Scene.Until(() => hub.connectedVar.Value);
+        }
+
+        [Fact]
+        public void StudioListsReadsAndForgetsTheHub()
+        {
+            var hub = Hub();
+            Connect(hub);
+            Assert.Equal(("HUB", 14041u, "1.1.0", "000000000000"), (hub.networkConfig.Value.suitname.Value, hub.networkConfig.Value.port.Value, hub.FirmwareVersionStr, hub._HUB_SERIAL_NUMBER));
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            Scene.Until(() => hub.coms.Count == 0 && !hub.connectedVar.Value);
+            Assert.Equal("", hub.networkConfig.Value.comname.Value);
+            UnityEngine.Object.Destroy(hub.gameObject);
+        }
+
+        [Fact]
+        public void HubIdPanelWritesANewIdAndReadsItBack()
+        {
+            var suitname = Asset<StringVariable>();
+            var hub = Hub(suitname);
+            Connect(hub);
+            var panel = new GameObject("HubId").AddComponent<UpdateHubIDPanel>();
+            panel.newHubId = Asset<StringVariable>();
+            panel.suitname = suitname;
+            Scene.Frames(1);
+            var id = panel.newHubId.Value;
+            Assert.Matches("^[A-Z0-9]{3}$", id);
+            panel.ApplyID();
+            Scene.Until(() => File.ReadAllLines(state).Contains("suitname=" + id) && !hub.processingVar.Value);
+            Assert.Equal(id, suitname.Value);
+            UnityEngine.Object.Destroy(hub.gameObject);
+            UnityEngine.Object.Destroy(panel.gameObject);
         }
 
         [Fact]

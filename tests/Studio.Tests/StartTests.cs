@@ -15,7 +15,7 @@ namespace Studio.Tests
             int updates = 0;
             StudioEngine.I.UpdateAnyway += () => updates++;
             bool resumed = false;
-            StudioEngine.I.RunCoroutine(Wait(0.05f, () => resumed = true));
+            StudioEngine.I.RunCoroutine(Wait(0.5f, () => resumed = true));
             int loopThread = Thread.CurrentThread.ManagedThreadId, ranOn = 0;
             var queuer = new Thread(() => Dimon.AddDimonTask(() => ranOn = Thread.CurrentThread.ManagedThreadId));
             queuer.Start();
