@@ -29,37 +29,24 @@ namespace Studio.Tests
             File.Delete(state);
         }
 
-        T Run<T>(USBFunctionBase job, Func<T> result)
+        void Run(USBFunctionBase job)
         {
             queue.Queue(job);
             Assert.True(SpinWait.SpinUntil(() => job.Done, 10000), "job did not end");
-            return result();
         }
 
         HubConfiguration.ComData List()
         {
             var coms = default(HubConfiguration.ComData);
-            return Run(new USBFunctionListSuits(new QueryEmpty(), (ok, r) => coms = r, null), () => coms);
+            Run(new USBFunctionListSuits(new QueryEmpty(), (ok, r) => coms = r, null));
+            return coms;
         }
 
         NetworkConfigurationCombined Read()
         {
             var read = default(NetworkConfigurationCombined);
-            return Run(new USBFunctionReadNetwork(new QueryBase { comname = Port }, (ok, r) => read = r, null), () => read);
-        }
-
-        [Fact]
-        public void ListsTheHubAndReadsItsConfiguration()
-        {
-            Assert.Equal(new[] { Port }, List().ComSuits().ToArray());
-            var read = Read();
-            var config = new QueryWriteNetwork();
-            config.Copy(read.network);
-            Assert.Equal(0u, read.network.error);
-            Assert.Equal("HUB", config.suitname.Value);
-            Assert.Equal("127.0.0.1", config.serverIp.Value);
-            Assert.Equal(14041u, config.port.Value);
-            Assert.Equal("1A2B3C4D-5E6F7081-92A3B4C5-D6E7F809", read.uuids.GetSerialHex());
+            Run(new USBFunctionReadNetwork(new QueryBase { comname = Port }, (ok, r) => read = r, null));
+            return read;
         }
 
         [Fact]
@@ -73,7 +60,7 @@ namespace Studio.Tests
             config.port.Value = 14045;
             config.suitname.Value = "K7Q";
             config.rsiBand.Value = (int)HubConfiguration.RsiBand.RSI_BAND_5GHZ;
-            Run(new USBFunctionWriteConfig(config, null, null), () => 0);
+            Run(new USBFunctionWriteConfig(config, null, null));
 
             var back = new QueryWriteNetwork();
             back.Copy(HubConfiguration.GetConfiguration(Port));
@@ -85,7 +72,7 @@ namespace Studio.Tests
         public void WritesTheSerialWithTheHubsKey()
         {
             int code = 1;
-            Run(new USBFunctionWriteSerial(new QueryWriteSerial(Port, "", "SS2000000042"), (ok, r) => code = r, null), () => 0);
+            Run(new USBFunctionWriteSerial(new QueryWriteSerial(Port, "", "SS2000000042"), (ok, r) => code = r, null));
             Assert.Equal(0, code);
             Assert.Equal("SS2000000042", HubConfiguration.GetSuitUUID(Port).GetHubSerialNumberStr());
             Assert.NotEqual(0, HubConfiguration.WriteSerialNumber(Port, "wrong", "SS2000000043"));
@@ -95,7 +82,7 @@ namespace Studio.Tests
         public void ScansTheNetworksOfABand()
         {
             var scan = default(HubConfiguration.WiFi_scan_t);
-            Run(new USBFunctionScan(new QueryScan(Port, (byte)HubConfiguration.RsiBand.RSI_BAND_2_4GHZ), (ok, r) => scan = r, null), () => 0);
+            Run(new USBFunctionScan(new QueryScan(Port, (byte)HubConfiguration.RsiBand.RSI_BAND_2_4GHZ), (ok, r) => scan = r, null));
             var names = scan.scan_info.Take(scan._num_networks_found).Select(n => n.AsValue());
             Assert.Equal(new[] { "StudioNet_2.4G", "Guests_2.4G" }, names);
         }
@@ -172,7 +159,9 @@ namespace Studio.Tests
         {
             var hub = Hub();
             Connect(hub);
-            Assert.Equal(("HUB", 14041u, "1.1.0", "000000000000"), (hub.networkConfig.Value.suitname.Value, hub.networkConfig.Value.port.Value, hub.FirmwareVersionStr, hub._HUB_SERIAL_NUMBER));
+            var config = hub.networkConfig.Value;
+            Assert.Equal(("HUB", "127.0.0.1", 14041u), (config.suitname.Value, config.serverIp.Value, config.port.Value));
+            Assert.Equal(("1.1.0", "1A2B3C4D-5E6F7081-92A3B4C5-D6E7F809", "000000000000"), (hub.FirmwareVersionStr, hub.serialNumber, hub._HUB_SERIAL_NUMBER));
             setenv("TELRIDEX_HUB_ABSENT", "1", 1);
             Scene.Until(() => hub.coms.Count == 0 && !hub.connectedVar.Value);
             Assert.Equal("", hub.networkConfig.Value.comname.Value);
