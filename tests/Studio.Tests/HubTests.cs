@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Usb;
+using UnityEngine;
+using Xunit;
+
+namespace Studio.Tests
+{
+    // The hub jobs through USBQueryQueue and HubConfiguration against the C stand-in, each test with its own hub state file.
+    public class HubTests : IDisposable
+    {
+        const string Port = "/dev/ttyACM0";
+        readonly string state = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".state");
+        readonly USBQueryQueue queue = new USBQueryQueue();
+
+        // The library reads the process environment, which Environment.SetEnvironmentVariable leaves alone.
+        [DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
+        [DllImport("libc")] static extern int unsetenv(string name);
+
+        public HubTests() { setenv("TELRIDEX_HUB_STATE", state, 1); }
+
+        public void Dispose()
+        {
+            unsetenv("TELRIDEX_HUB_ABSENT");
+            File.Delete(state);
+        }
+
+        void Run(USBFunctionBase job)
+        {
+            queue.Queue(job);
+            Assert.True(SpinWait.SpinUntil(() => job.Done, 10000), "job did not end");
+        }
+
+        HubConfiguration.ComData List()
+        {
+            var coms = default(HubConfiguration.ComData);
+            Run(new USBFunctionListSuits(new QueryEmpty(), (ok, r) => coms = r, null));
+            return coms;
+        }
+
+        NetworkConfigurationCombined Read()
+        {
+            var read = default(NetworkConfigurationCombined);
+            Run(new USBFunctionReadNetwork(new QueryBase { comname = Port }, (ok, r) => read = r, null));
+            return read;
+        }
+
+        [Fact]
+        public void WritesTheNetworkAndTheHubId()
+        {
+            var config = new QueryWriteNetwork();
+            config.comname.Value = Port;
+            config.Copy(Read().network);
+            config.ssid.Value = "Stage";
+            config.psk.Value = "secret99";
+            config.port.Value = 14045;
+            config.suitname.Value = "K7Q";
+            config.rsiBand.Value = (int)HubConfiguration.RsiBand.RSI_BAND_5GHZ;
+            Run(new USBFunctionWriteConfig(config, null, null));
+
+            var back = new QueryWriteNetwork();
+            back.Copy(HubConfiguration.GetConfiguration(Port));
+            Assert.Equal(("Stage", "secret99", 14045u, "K7Q", 1), (back.ssid.Value, back.psk.Value, back.port.Value, back.suitname.Value, back.rsiBand.Value));
+            Assert.Contains("ssid=Stage", File.ReadAllLines(state));
+        }
+
+        [Fact]
+        public void WritesTheSerialWithTheHubsKey()
+        {
+            int code = 1;
+            Run(new USBFunctionWriteSerial(new QueryWriteSerial(Port, "", "SS2000000042"), (ok, r) => code = r, null));
+            Assert.Equal(0, code);
+            Assert.Equal("SS2000000042", HubConfiguration.GetSuitUUID(Port).GetHubSerialNumberStr());
+            Assert.NotEqual(0, HubConfiguration.WriteSerialNumber(Port, "wrong", "SS2000000043"));
+        }
+
+        [Fact]
+        public void ScansTheNetworksOfABand()
+        {
+            var scan = default(HubConfiguration.WiFi_scan_t);
+            Run(new USBFunctionScan(new QueryScan(Port, (byte)HubConfiguration.RsiBand.RSI_BAND_2_4GHZ), (ok, r) => scan = r, null));
+            var names = scan.scan_info.Take(scan._num_networks_found).Select(n => n.AsValue());
+            Assert.Equal(new[] { "StudioNet_2.4G", "Guests_2.4G" }, names);
+        }
+
+        [Fact]
+        public void UpgradesTheHubFromAFileWithProgress()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".sfh");
+            var image = new byte[2000];
+            BitConverter.GetBytes(0x01020304u).CopyTo(image, 8);
+            File.WriteAllBytes(file, image);
+            var status = default(HubConfiguration.UpgradeStatus);
+            var job = new USBFunctionUpgradeHub(new QueryFirmwareUpgrade { comname = Port, filepath = file }, (ok, r) => status = r, null);
+            queue.Queue(job);
+            int seen = 0;
+            while (!job.Done)
+            {
+                var line = File.Exists(state) ? File.ReadAllLines(state).FirstOrDefault(l => l.StartsWith("upgrade_progress=")) : null;
+                if (line != null && line != "upgrade_progress=0" && line != "upgrade_progress=100") seen++;
+                Thread.Sleep(1);
+            }
+            File.Delete(file);
+            Assert.Equal((0u, 8u), (status.error, status.successes));
+            Assert.True(seen > 0, "no progress between start and end");
+            Assert.Contains("upgrade_progress=100", File.ReadAllLines(state));
+            Assert.Equal(0x01020304u, HubConfiguration.GetSuitUUID(Port).firmware);
+        }
+
+        [Fact]
+        public void StopsTheRunningJobAndTakesTheNext()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".sfh");
+            File.WriteAllBytes(file, new byte[60000]);
+            var upgrade = new USBFunctionUpgradeHub(new QueryFirmwareUpgrade { comname = Port, filepath = file }, null, null);
+            queue.Queue(upgrade);
+            Assert.True(SpinWait.SpinUntil(() => upgrade.Status == "executing command", 5000));
+            queue.StopCurrentTask();
+            Assert.Equal((false, true, "Aborted!"), (queue.ProcessingQuery, upgrade.Done, upgrade.Status));
+            Assert.Equal(new[] { Port }, List().ComSuits().ToArray());
+            // The library call runs to its end in the background: let it finish before the next test.
+            Assert.True(SpinWait.SpinUntil(() => File.ReadAllLines(state).Contains("firmware=0"), 10000));
+            File.Delete(file);
+        }
+
+        static T Asset<T>() where T : ScriptableObject { return ScriptableObject.CreateInstance<T>(); }
+
+        // The hub object as the scene holds it, its port name shared with the panels through a variable.
+        static HubInterface Hub(StringVariable suitname = null)
+        {
+            var go = new GameObject("Hub");
+            go.SetActive(false);
+            var hub = go.AddComponent<HubInterface>();
+            hub.networkConfig = Asset<NetworkConfigVariable>();
+            hub.networkConfig.Value = new QueryWriteNetwork();
+            hub.networkConfig.Value.comname = new StringReference { useConstant = false, variable = Asset<StringVariable>() };
+            if (suitname) hub.networkConfig.Value.suitname = new StringReference { useConstant = false, variable = suitname };
+            hub.coms = Asset<StudioStringData>();
+            hub.processingVar = Asset<BoolVariable>(); hub.processingListVar = Asset<BoolVariable>(); hub.wifiScanningVar = Asset<BoolVariable>();
+            hub.connectingVar = Asset<BoolVariable>(); hub.connectedVar = Asset<BoolVariable>(); hub.writingConfig = Asset<BoolVariable>();
+            go.SetActive(true);
+            return hub;
+        }
+
+        static void Connect(HubInterface hub)
+        {
+            Scene.Until(() => hub.coms.Count == 1);
+            hub.networkConfig.Value.comname.Value = hub.coms.Data[0].AsValue();
+            hub.TryGet();
+            Scene.Until(() => hub.connectedVar.Value);
+        }
+
+        [Fact]
+        public void StudioListsReadsAndForgetsTheHub()
+        {
+            var hub = Hub();
+            Connect(hub);
+            var config = hub.networkConfig.Value;
+            Assert.Equal(("HUB", "127.0.0.1", 14041u), (config.suitname.Value, config.serverIp.Value, config.port.Value));
+            Assert.Equal(("1.1.0", "1A2B3C4D-5E6F7081-92A3B4C5-D6E7F809", "000000000000"), (hub.FirmwareVersionStr, hub.serialNumber, hub._HUB_SERIAL_NUMBER));
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            Scene.Until(() => hub.coms.Count == 0 && !hub.connectedVar.Value);
+            Assert.Equal("", hub.networkConfig.Value.comname.Value);
+            UnityEngine.Object.Destroy(hub.gameObject);
+        }
+
+        [Fact]
+        public void HubIdPanelWritesANewIdAndReadsItBack()
+        {
+            var suitname = Asset<StringVariable>();
+            var hub = Hub(suitname);
+            Connect(hub);
+            var panel = new GameObject("HubId").AddComponent<UpdateHubIDPanel>();
+            panel.newHubId = Asset<StringVariable>();
+            panel.suitname = suitname;
+            Scene.Frames(1);
+            var id = panel.newHubId.Value;
+            Assert.Matches("^[A-Z0-9]{3}$", id);
+            panel.ApplyID();
+            Scene.Until(() => File.ReadAllLines(state).Contains("suitname=" + id) && !hub.processingVar.Value);
+            Assert.Equal(id, suitname.Value);
+            UnityEngine.Object.Destroy(hub.gameObject);
+            UnityEngine.Object.Destroy(panel.gameObject);
+        }
+
+        [Fact]
+        public void SaysWhenNoHubIsPlugged()
+        {
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            Assert.Empty(List().ComSuits());
+            Assert.Equal(1u, Read().network.error);
+            Assert.Equal(-1, HubConfiguration.WriteSerialNumber(Port, "", "SS2000000042"));
+        }
+    }
+}
