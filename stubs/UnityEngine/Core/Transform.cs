@@ -107,7 +107,7 @@ namespace UnityEngine
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            if (p == this) return;
+            if ((object)p == this) return;
             bool wasActive = gameObject != null && gameObject.activeInHierarchy;
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
             parentTransform?.Children.Remove(this);
