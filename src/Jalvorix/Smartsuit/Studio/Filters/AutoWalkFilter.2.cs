@@ -3,7 +3,6 @@ using System;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
-    [Serializable]
     [FilterClass("Locomotion", true, 0, true, FilterGroup.ROOT_MOTION, FilterSuitBodyModelMode.NONE, FilterSuitDataMode.NONE)]
     public partial class AutoWalkFilter : Filter
     {

@@ -9,6 +9,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
     public class BicycleFilter : Filter
     {
         public Quaternion quat;
+        public Vector3 pos;
         #region fields
 
         [FilterParam(Title = "Joint name")]
@@ -154,6 +155,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
         protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
         {
+            normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
 
             if (target == null)
             {

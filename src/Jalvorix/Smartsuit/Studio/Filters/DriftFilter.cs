@@ -14,6 +14,11 @@ namespace Jalvorix.Smartsuit.Studio.Filters
     {
         [StudioSerializable]
         public bool valuesSet;
+        [FilterParam(Title = "Start", UseWidget = true)]
+        public Vector3 userStartPosition;
+        [FilterParam(Title = "End", UseWidget = true)]
+        public Vector3 userEndPosition;
+        Vector3 startPosition, endPosition;
         Transform hips;
 
         public override Color GetCurveColor(int i)
@@ -168,6 +173,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
        
         protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
         {
+            normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
             // Correction applies only once the cache and map cover this frame; otherwise the frame
             // is recorded during preprocessing.
             if (processed && hipCache != null && driftactionmap != null && hipCache.Length > currentFrame && driftactionmap.Length > currentFrame)

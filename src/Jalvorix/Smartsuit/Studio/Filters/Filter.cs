@@ -31,6 +31,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         bool showingWidgets;
 
         public int order;
+        public List<StudioCurve> curves;
 
 
         public static bool CurrentlyPreprocessing { get; private set; }

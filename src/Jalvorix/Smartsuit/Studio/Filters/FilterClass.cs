@@ -14,16 +14,16 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         /// All values are fixed at construction; the private setters keep them read-only for
         /// consumers.
         /// </summary>
-        public FilterClass(string title, bool displayInStudio, int order, 
-			bool supportsLive,
-			FilterGroup group,
-			FilterSuitBodyModelMode bodyModelRequirement,
-			FilterSuitDataMode dataRequirement
+        public FilterClass(string title, bool displayInStudio = true, int priority = 0, 
+			bool supportsLive = false,
+			FilterGroup group = FilterGroup.NONE,
+			FilterSuitBodyModelMode bodyModelRequirement = FilterSuitBodyModelMode.NONE,
+			FilterSuitDataMode dataRequirement = FilterSuitDataMode.NONE
 			)
         {
             Title = title;
             DisplayInStudio = displayInStudio;
-            Order = order;
+            Order = priority;
             SupportsLive = supportsLive;
             Group = group;
 			RequirementBodyModel = bodyModelRequirement;

@@ -76,15 +76,18 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             if (!walkfilter)
             {
                 walkfilter = GetFilterOfType<WalkFilter>();
-                Debug.LogError("WalkFilter not found");
+                if (!walkfilter) Debug.LogError("WalkFilter not found");
             }
         }
         private WalkFilter walkfilter;
         private bool _leftdown;
         private bool _rightdown;
+        private Vector3 _leftpos;
+        private Vector3 _rightpos;
 
         protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
         {
+            normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
            
 
             // This filter's weight is used only when no walk filter exists; otherwise each foot

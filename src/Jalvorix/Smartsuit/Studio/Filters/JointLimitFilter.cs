@@ -37,6 +37,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         /// </summary>
         float[] headingoffsets = new float[21];
         float blend = 1f;
+        Vector3 debugpos;
         protected override void Start()
         {
             base.Start();

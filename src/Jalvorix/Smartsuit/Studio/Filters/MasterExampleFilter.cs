@@ -69,6 +69,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		//is modified here
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
 		{
+			normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
 			//Avoid doing anything is there is no character assigned as target.
 			if (!FilteredActor)
 				return;

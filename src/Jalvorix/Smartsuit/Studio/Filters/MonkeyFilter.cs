@@ -12,6 +12,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		Monkey monkey;
 		Transform hips;
 		bool baked;
+		Vector3[] hipCache;
 		int lastframegot;
 
 		public MonkeyFilter():base () {}
@@ -86,6 +87,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 
 		// While mimicking this filter
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame) {
+			normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
 
 			float hipweight = Weight(normalizedTime);
 

@@ -13,6 +13,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		float[,] colors;
 
 		bool processed;
+		Frame oldframe;
 
 		[FilterParam(Title = "Multiplier")]	// Multiplier for colour
 		public float multiplier = 1.0f;

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio.Filters
 {
-    [System.Serializable]
     [FilterClass("OpenVR Position", true, 10, true, FilterGroup.NONE, FilterSuitBodyModelMode.NONE, FilterSuitDataMode.NONE)]
     public partial class OpenVRFilter : Filter
     {

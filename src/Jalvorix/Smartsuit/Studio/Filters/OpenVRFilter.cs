@@ -82,7 +82,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 			// The write index moves forward before the write, so the newest sample is always at
 			// latestBufferEntry.
 			latestBufferEntry = (latestBufferEntry + 1) % vrBuffer.Length;
-			vrBuffer[latestBufferEntry].time = Time.time;
+			vrBuffer[latestBufferEntry].time = UnityEngine.Time.time;
 			vrBuffer[latestBufferEntry].left.position = VRControllers.leftControllerPosition;
 			vrBuffer[latestBufferEntry].right.position = VRControllers.rightControllerPosition;
 			vrBuffer[latestBufferEntry].left.rotation = VRControllers.leftControllerRotation;
@@ -98,7 +98,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		/// older sample, then blends toward the next one.
 		/// </summary>
 		Deviceframe GetDeviceframe(int millisecondsoffset) {
-			float now = Time.time;
+			float now = UnityEngine.Time.time;
 			float checkpoint = now - millisecondsoffset / 1000.0f;  
 			// The search runs only after more than 100 samples have been stored. Before that it
 			// returns the newest sample.
@@ -122,7 +122,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		}
 
 		public override void OnLiveActorReset() {
-			Debug.Log(FilteredActor.name + " : Resets Straight Filter");
+			Debug.Log(FilteredActor.name + " : Resets OpenVR Filter");
 			setPose = true;
 		}
 
@@ -254,7 +254,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 
 			// When VerticalMotion is off, only x and z follow the controllers and the body height
 			// is kept.
-			hips.position = VerticalMotion ? averagehips : new Vector3(averagehips.x, hips.position.y, averagehips.z);
+			if (Wrists > 0) hips.position = VerticalMotion ? averagehips : new Vector3(averagehips.x, hips.position.y, averagehips.z);
 
 
 

@@ -139,6 +139,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		//is modified here
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
 		{
+			normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
 			//Avoid Bake the filter it there is no actor
 			if (!FilteredActor)
 				return;

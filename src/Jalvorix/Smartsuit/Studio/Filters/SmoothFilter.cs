@@ -12,6 +12,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		public float threshold = 0.1f;
 
 		bool processed;
+		Vector3[] hipCache;
+		Vector3 prevhip, prevsmooth;
 
 		public SmoothFilter() : base() {}
 
@@ -79,6 +81,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 		}
 
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame) {
+			normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
 
 			bool indexok = (currentFrame >= 0 && currentFrame < hipCache.Length);
 

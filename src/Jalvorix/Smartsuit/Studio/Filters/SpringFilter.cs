@@ -21,6 +21,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		float previousTime;
 		float deltaTime;
+		Vector3 previouship, previousspring;
 
 		public SpringFilter()
 		{
@@ -58,6 +59,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
 		{
+			normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
             // Normalized time is scaled by Duration so the spring steps in real seconds.
             float time = normalizedTime * Duration;
             if (!hips)

@@ -31,6 +31,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		private float blend;
 
 		Quaternion[] previousRotations;
+		Vector3[] axises;
+		Frame lastframe, previousFrame;
 		
 		public StraightFilter() : base()
 		{
@@ -273,7 +275,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 // target.
                 prerotationOffsets[i] = rotationOffsets[i];
                 int boneindex = Smartsuit.boneIndexforAddr(frame.sensors[i].addr);
-                if (Bones[boneindex] != null)
+                if (boneindex < Bones.Length && Bones[boneindex] != null)
 				    rotationOffsets[i] = Quaternion.Inverse(frame.sensors[i].UnityQuaternion) * rotation * Bones[boneindex].rotation;
                 else
                     rotationOffsets[i] = Quaternion.identity;
@@ -291,6 +293,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 			for (int i = 0; i < lastframe.Size; i++)
 			{
 				int boneindex = Smartsuit.boneIndexforAddr(lastframe.sensors[i].addr);
+				if (boneindex >= Bones.Length || !Bones[boneindex]) continue;
 				Transform boneTransform = Bones[boneindex];
 				Vector3 sensorPosition = boneTransform.position;
 				Vector3 sensorMagnetometer = lastframe.sensors[i].magnetometer * .1f;

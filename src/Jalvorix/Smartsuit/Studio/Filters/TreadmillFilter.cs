@@ -26,6 +26,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         public override bool IsPreprocessable { get { return false; } }
 
         Transform target;
+        Vector3 position;
 
         protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
         {

@@ -65,6 +65,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		
 		private Monkey monkey;
 		Transform hips;
+		Vector3 hipPosition, cogPosition, prevCog, velocity, velocitysmooth;
 		private float n;
 		private bool readfirmware;
 		private bool fwfoot;
@@ -153,6 +154,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 		protected override void AfterFrame(float normalizedTime, int currentFrame, Frame frame)
 		{
+			normalizedTime = NormalizedTime; // the frame's time comes in seconds; the curves are keyed over 0..1
 			base.AfterFrame(normalizedTime, currentFrame, frame);
 			n = normalizedTime;
 			if (readfirmware)

@@ -37,6 +37,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
         private bool doSmooth = true;
 
         Kinematics.IKbody _body;
+        PositionBuffer[] position;
 
 
 

@@ -1,0 +1,4 @@
+public interface IPropActivator
+{
+    void SetProp(PropSocket socket, PropType type);
+}

@@ -1,0 +1,5 @@
+public enum PropType
+{
+    NONE = 0,
+    STICK = 1,
+}

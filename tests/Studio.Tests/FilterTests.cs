@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using Jalvorix.Smartsuit.Studio.Filters;
+using UnityEngine;
+using Xunit;
+
+namespace Studio.Tests
+{
+    public class FilterTests
+    {
+        [FilterClass("Joint Limit", priority: -10)]
+        class LimitLike { }
+        class LimitChild : LimitLike { }
+
+        [Fact]
+        public void FilterClassNamedPriorityIsTheOrderAndTheRestDefault()
+        {
+            // A filter reads its setup from the first FilterClass found, its base class's included.
+            var setup = (FilterClass)typeof(LimitChild).GetCustomAttributes(typeof(FilterClass), true)[0];
+            Assert.Equal(("Joint Limit", -10, true, false), (setup.Title, setup.Order, setup.DisplayInStudio, setup.SupportsLive));
+            Assert.Equal((FilterGroup.NONE, FilterSuitBodyModelMode.NONE, FilterSuitDataMode.NONE),
+                (setup.Group, setup.RequirementBodyModel, setup.RequirementData));
+        }
+
+        [Fact]
+        public void WholeKeyCurvesStepAndOthersBlend()
+        {
+            StudioCurve Curve(bool whole)
+            {
+                var curve = new StudioCurve(whole, Color.white);
+                curve.Add(new BezierFrame { time = 1, value = 1 });
+                curve.Add(new BezierFrame { time = 0, value = 1 });
+                curve.Add(new BezierFrame { time = 0.5f, value = 0 });
+                return curve;
+            }
+            var steps = Curve(true);
+            Assert.Equal(new[] { 0f, 0.5f, 1f }, steps.keys.ConvertAll(k => k.time));
+            Assert.Equal(new[] { 1f, 1f, 0f }, new[] { steps.Evaluate(0.25f), steps.Evaluate(0.5f), steps.Evaluate(0.75f) });
+            var smooth = Curve(false);
+            Assert.Equal(0.5f, smooth.Evaluate(0.25f), 4);
+            Assert.Equal(0f, smooth.Evaluate(0.5f), 4);
+        }
+
+        [Fact]
+        public void BodySmoothBufferAveragesAndTellsAStillFootFromAMovingOne()
+        {
+            var buffer = new PositionBuffer(6);
+            float[] xs = { 0, 0, 0, 0, 1, 2 };
+            for (int i = 0; i < xs.Length; i++) buffer.Store(i, new Vector3(xs[i], 0, 0));
+            var ramp = new PositionBuffer(3);
+            for (int i = 0; i < 3; i++) ramp.Store(i, new Vector3(i, 0, 0));
+            Assert.Equal(0.6f, ramp.Sample(0, 2).x, 4); // 0, 0, 0, 1, 2: the ends repeat
+            Assert.Equal(0f, buffer.LockBlend(1, 1, 0.1f));
+            Assert.Equal(2f / 3f, buffer.LockBlend(4, 1, 0.1f), 4);
+        }
+
+        [Fact]
+        public void FootIKPlantsTheFootOnItsTarget()
+        {
+            Transform Bone(string name, Transform parent, Vector3 position)
+            {
+                var t = new GameObject(name).transform;
+                if (parent) t.SetParent(parent);
+                t.position = position;
+                return t;
+            }
+            var hips = Bone("hips", null, new Vector3(0, 1, 0));
+            var thigh = Bone("thigh", hips, new Vector3(0.1f, 1, 0));
+            var shin = Bone("shin", thigh, new Vector3(0.1f, 0.55f, 0.05f));
+            var foot = Bone("foot", shin, new Vector3(0.1f, 0.1f, 0));
+            var leg = new IKLimp(foot);
+            var target = new Vector3(0.1f, 0.3f, 0.2f);
+            leg.Solve(target);
+            Assert.True(Vector3.Distance(foot.position, target) < 0.001f, foot.position.ToString());
+            Object.Destroy(hips.gameObject);
+        }
+
+        [Fact]
+        public void PropTestShowsOnlyThePropOfTheChosenType()
+        {
+            var actor = new GameObject("actor");
+            var hand = new GameObject("hand");
+            hand.transform.SetParent(actor.transform);
+            var stick = new GameObject("stick").AddComponent<Prop>();
+            stick.propType = PropType.STICK;
+            stick.transform.SetParent(hand.transform);
+            var props = actor.AddComponent<Props>();
+            props.leftHand = hand.transform;
+            Scene.Frames(1);
+            IPropActivator activator = actor.GetComponent<IPropActivator>();
+            var seen = new List<bool> { stick.gameObject.activeSelf };
+            activator.SetProp(PropSocket.LEFT_HAND, PropType.STICK);
+            seen.Add(stick.gameObject.activeSelf);
+            activator.SetProp(PropSocket.RIGHT_HAND, PropType.NONE);
+            seen.Add(stick.gameObject.activeSelf);
+            activator.SetProp(PropSocket.LEFT_HAND, PropType.NONE);
+            seen.Add(stick.gameObject.activeSelf);
+            Assert.Equal(new[] { false, true, true, false }, seen);
+            Object.Destroy(actor);
+        }
+    }
+}
