@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public partial class ForceHingeContinuity
+{
+    Vector3 hinge;
+    Vector3 lowerhinge;
+}
