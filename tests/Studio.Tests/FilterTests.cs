@@ -97,5 +97,47 @@ namespace Studio.Tests
             Assert.Equal(new[] { false, true, true, false }, seen);
             Object.Destroy(actor);
         }
+
+        [Fact]
+        public void MonkeyCancelsTheSlideOfThePlantedFoot()
+        {
+            // Locomotion, Walk and Monkey anchor the hips on the lowest foot collider this way.
+            var hips = new GameObject("hips").transform;
+            hips.position = new Vector3(0, 1, 0);
+            SphereCollider Foot(string name, Vector3 position)
+            {
+                var foot = new GameObject(name).AddComponent<SphereCollider>();
+                foot.radius = 0.05f;
+                foot.transform.SetParent(hips);
+                foot.transform.position = position;
+                return foot;
+            }
+            var left = Foot("LeftFoot", new Vector3(-0.1f, 0.05f, 0));
+            Foot("RightFoot", new Vector3(0.1f, 0.15f, 0));
+            var monkey = new Jalvorix.Smartsuit.Monkey(hips);
+            left.transform.localPosition += new Vector3(0.2f, 0, 0);
+            monkey.Update();
+            Assert.True(Vector3.Distance(left.transform.position, new Vector3(-0.1f, 0.05f, 0)) < 1e-4f, left.transform.position.ToString());
+            Assert.True(Vector3.Distance(hips.position, new Vector3(-0.2f, 1, 0)) < 1e-4f, hips.position.ToString());
+            Object.Destroy(hips.gameObject);
+        }
+
+        [Fact]
+        public void JointCorrectionBendsTheElbowInItsHingePlane()
+        {
+            var shoulder = new GameObject("shoulder").transform;
+            var elbow = new GameObject("elbow").transform;
+            elbow.SetParent(shoulder);
+            elbow.position = new Vector3(0, -0.3f, 0);
+            var wrist = new GameObject("wrist").transform;
+            wrist.SetParent(elbow);
+            wrist.position = new Vector3(0.2f, -0.5f, 0);
+            var hinge = new ForceHingeContinuity(shoulder, elbow, wrist, Vector3.forward);
+            elbow.rotation = Quaternion.AngleAxis(50, Vector3.down) * elbow.rotation; // the forearm swings out of the bend plane
+            hinge.ApplyUpdate();
+            Vector3 bend = Vector3.Cross(elbow.position - shoulder.position, wrist.position - elbow.position).normalized;
+            Assert.True(Mathf.Abs(Vector3.Dot(bend, shoulder.rotation * Vector3.forward)) > 0.999f, bend.ToString());
+            Object.Destroy(shoulder.gameObject);
+        }
     }
 }
