@@ -144,6 +144,11 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
     }
 
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
+
     public static class Random
     {
         static System.Random random = new System.Random();
