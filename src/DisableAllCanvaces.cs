@@ -43,3 +43,9 @@ public class DisableAllCanvaces : MonoBehaviour
         }
     }
 }
+
+struct CanvasState
+{
+    public Canvas canvas;
+    public bool wasEnabled;
+}

@@ -99,3 +99,13 @@ public class DrawingColumnsCompute : ScriptableObject
         dataBuffer.Dispose();
     }
 }
+
+/// <summary>
+/// One pixel column as the compute shader reads it: colour, then height (20 bytes).
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+public struct Column
+{
+    public Color color;
+    public float height;
+}

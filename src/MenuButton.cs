@@ -11,6 +11,7 @@ public partial class MenuButton : MonoBehaviour, IPointerEnterHandler, IPointerE
 	bool firstTime;
 	public bool onlyAlpha;
 	public bool debug;
+	List<MenuButtonItem> items;
 
 	/// <summary>
 	/// firstTime makes the first Update apply normal or disabled colours even when interactable
@@ -106,4 +107,13 @@ public partial class MenuButton : MonoBehaviour, IPointerEnterHandler, IPointerE
 
 	public void ApplyColors(){
 	}
+}
+
+/// <summary>
+/// A child graphic of a MenuButton and the colour it started with.
+/// </summary>
+public class MenuButtonItem
+{
+	public MaskableGraphic graphic;
+	public Color baseColor;
 }

@@ -95,6 +95,10 @@ namespace Jalvorix.Smartsuit.Studio
         
         
         bool showframe;
+        Frame lastFrame;
+
+        public Color SensorColorOff = Colors.LightGrey, SensorColorNoTrust = Colors.Yellow, SensorColorMagnetic = Colors.Red, SensorColorActive = Colors.Green;
+        public Color upgradeBtnColorOn = Colors.Orange, upgradeBtnColorOff = Colors.LightGrey;
 
         public Text predictionText;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio
 {
-	[ExecuteInEditMode]
 	public partial class ToggleButton : MonoBehaviour
 	{
 		[Serializable]

@@ -7,6 +7,7 @@ namespace Jalvorix.Smartsuit.Studio{
 		private Tooltip tooltip;
 
 		public BoolVariable variable;
+		public BoolToggleState stateFalse, stateTrue;
 
 		private BoolToggleState CurrentState
         {
@@ -49,5 +50,13 @@ namespace Jalvorix.Smartsuit.Studio{
 				tooltip.tip = tip;
 			}
 		}
+	}
+
+	[System.Serializable]
+	public struct BoolToggleState
+	{
+		public Sprite icon;
+		public Color color;
+		public string tooltip;
 	}
 }

@@ -1,3 +1,4 @@
+using Jalvorix.Studio;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

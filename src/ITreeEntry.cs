@@ -1,0 +1,6 @@
+/// <summary>
+/// An entry that a TreeEntryDisplay shows.
+/// </summary>
+public interface ITreeEntry
+{
+}
