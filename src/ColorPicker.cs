@@ -9,6 +9,8 @@ public partial class ColorPicker : MonoBehaviour
     public int Saturation;
     public float distanceMax;
     public bool attach;
+    public Color color;
+    public Vector3 linkOffset;
     public Colorpalette pallete;
     public Transform m_link;
     public Transform Link

@@ -8,6 +8,8 @@ public partial class ColorSelectedImage : MonoBehaviour, ISelectHandler, IDesele
     /// Color swaps between selected and deselected colors on UI selection.
     /// </summary>
     private Image image;
+    private Color deselectedColor;
+    public Color selectedColor = Jalvorix.Colors.Green;
 
     void Start()
     {

@@ -6,6 +6,7 @@ public partial class ConnectSuitBehaviour : MonoBehaviour
 {
 	public Image bgImg;
 	public Image plusImg;
+	public Color yesSuitsColor = Jalvorix.Colors.Green, noSuitsColor = Jalvorix.Colors.LightGrey;
 	public Text txt;
 
 	public StudioStringData coms;

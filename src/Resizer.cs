@@ -8,6 +8,7 @@ public partial class Resizer : MonoBehaviour, IDragHandler, IBeginDragHandler
 	/// between them.
 	/// </summary>
 	public RectTransform container;
+	Vector3 initialPosition;
 	public RectTransform topScroller;
 	public RectTransform bottomScroller;
 

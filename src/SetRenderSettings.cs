@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class SetRenderSettings : MonoBehaviour {
     public bool fog;
+	Color cameraBackground;
     public Color32 fogColor;
     public FogMode fogMode;
     public float fogDensity;

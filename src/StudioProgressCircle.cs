@@ -7,6 +7,7 @@ using UnityEngine.UI;
  public partial class StudioProgressCircle : MonoBehaviour
  {
      public Image circle;
+    public Color NoFill = Jalvorix.Colors.StudioGrey, Fill = Jalvorix.Colors.Orange, FillComplete = Jalvorix.Colors.Green;
      public Image completesymbol;        // "Completed!" image
      [Range(0, 1)]
      public float progress;             // percentage of progress. the shader is waiting for a normalized 0-1 progress value

@@ -12,6 +12,7 @@ using UnityEngine;
 public class ToggleElement : StudioBehavior
 {
     public bool debug;
+    Vector3 _startpos;
     
     public bool useControl = true;
     public bool useShift = false;

@@ -53,7 +53,7 @@ namespace Jalvorix.Smartsuit.Studio {
             foreach (SmartsuitStudioActor actor in ActorsManager.I.liveActors) {
                 if (actor.isPlayback == false && actor.actorVisible == true && actor.FPS > 0.0f) {
                     markers[actorCount].SetActor(actor, actorCount);
-                    markers[actorCount].CenterActor(lerpTime: 0.0f);
+                    markers[actorCount].CenterActor(delay: 0.0f);
                     actorCount++;
                 }
             }
@@ -115,7 +115,7 @@ namespace Jalvorix.Smartsuit.Studio {
                 if (actor.isPlayback == false && actor.actorVisible == true && isAPose && actor.FPS > 0.0f) {
                     actor.Calibrate();
                     markers[ActorCount].SetActor(actor, ActorCount);
-                    markers[ActorCount].CenterActor(lerpTime: 0.15f);
+                    markers[ActorCount].CenterActor(delay: 0.15f);
                     ActorCount++;
                 }
             }

@@ -9,6 +9,7 @@ namespace Jalvorix.Smartsuit.Studio
     public class DropdownItemColorFromPlayback : DropdownItemExtension
     {
         public Image img;
+        public Color noSuitColor = Colors.LightGrey;
 
         public DropdownItemColorFromPlayback() : base()
         {

@@ -5,6 +5,8 @@ namespace Jalvorix.Smartsuit.Studio
 {
 	public class FilterFieldVector3 : FilterFieldAbstract<Vector3, FilterField>
 	{
+		public UnityEngine.UI.InputField inputX, inputY, inputZ;
+
 		protected override sealed void Filter_OnChange()
 		{
 			Vector3 value = GetValue();

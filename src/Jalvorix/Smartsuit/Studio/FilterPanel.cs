@@ -18,6 +18,7 @@ public partial class FilterPanel : MonoBehaviour
     public FilterFieldString stringField;
     public FilterFieldButton buttonField;
     public FilterFieldDropdown dropdownField;
+    public FilterFieldVector3 vector3Field;
 
     public Transform container;
 

@@ -65,6 +65,8 @@ namespace Jalvorix.Smartsuit.Studio
         public bool useWholeKeys { get; private set; }
 
         Color32[] backgroundColors;
+        public StudioCurve Curve;
+        public Color lineColor = Color.white, backgroundColor = Colors.Transparent;
 
         Vector2 textureResolution = Vector2.one;
 

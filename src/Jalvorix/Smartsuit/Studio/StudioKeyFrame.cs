@@ -16,6 +16,7 @@ namespace Jalvorix.Smartsuit.Studio
 		public GameObject nonWholeKeyHandle;
 		public CanvasGroup group;
 		private bool lockPosition;
+		public Color normalColor = Color.white, selectedColor = Colors.Orange, normalColorWholeKeys = Colors.LightGrey, selectedColorWholeKeys = Colors.Orange;
 
 		public void LockPosition()
 		{

@@ -16,6 +16,7 @@ namespace Jalvorix.Smartsuit.Studio
 
 		bool hovering;
 		bool dragging;
+		public Color normalColor, selectedColor;
 
 		public StudioKeyFrameHorizontalHandle()
 		{

@@ -9,6 +9,13 @@ namespace Jalvorix.Smartsuit.Studio
 		[Serializable]
 		public partial struct ToggleState
 		{
+			public Sprite icon;
+			public Color color;
+			public string tooltip;
+			public CompareState[] silentStateTrigger;
+			public UnityEngine.Events.UnityEvent OnActivate;
+			public GenericAction[] onActivateGeneric;
+
 			public void Activate()
 			{
 				if (OnActivate != null)

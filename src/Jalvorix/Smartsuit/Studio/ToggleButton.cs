@@ -16,6 +16,8 @@ namespace Jalvorix.Smartsuit.Studio
 		[SerializeField]
 		private int currentState;
 
+		public System.Collections.Generic.List<ToggleState> _states = new System.Collections.Generic.List<ToggleState>();
+
 		/// <summary>
 		/// Out-of-range values become 0. With 3 states, setting 3 or -1 gives 0, so Toggle cycles
 		/// 0, 1, 2, 0. The state then applies its icon, color and tooltip, runs Activate, and

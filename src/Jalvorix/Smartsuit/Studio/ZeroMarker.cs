@@ -17,6 +17,9 @@ namespace Jalvorix.Smartsuit.Studio
         public static bool useActorColor;
         float freezeactor = 0;
         Quaternion currentRotation;
+        Vector3 frozenpos, currentPosition;
+        // The marker is see-through; a profile colour keeps this alpha.
+        public Color DefaultColor = new Color(1f, 1f, 1f, 0.5f);
 
         public void CenterActor(float delay) {
             // The freeze lasts twice the delay and is counted down in Update.

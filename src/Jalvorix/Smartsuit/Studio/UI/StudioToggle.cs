@@ -23,6 +23,7 @@ namespace Jalvorix.Smartsuit.Studio.UI{
 
 		public Image foreground;
 		public Image background;
+		public Color foregroundOn = Color.white, foregroundOff = Colors.LightGrey, backgroundOn = Colors.Green, backgroundOff = Colors.StudioGrey;
 
 		public RectTransform slider;
 

@@ -5,6 +5,10 @@ namespace Jalvorix.Smartsuit.Studio.Widgets
 {
 	public class PositionWidget : StudioWidget<Vector3>
 	{
+		public LayerMask hitMask = -1;
+		Vector3 previousValue, screenPoint, offset, offset3d;
+		bool allowX = true, allowY = true, allowZ = true, dragging;
+
 		private void LateUpdate()
 		{
 			base.LateUpdate();
