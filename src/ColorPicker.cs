@@ -204,6 +204,7 @@ public class ColorRigid : Colorpalette
 {
     //quaternion position for smooth lerping 
     Quaternion pickrot;
+    Vector3 pickpos, lastpos, velocity;
     public float snapTime = 0.1f;
     public float velocityScale = 1;
 	
