@@ -25,6 +25,7 @@ public partial class Notification : MonoBehaviour, IPointerClickHandler {
 
 	public Image bgImg;
 	public Image underline;
+	public Color infoColor = Jalvorix.Colors.Green, alertColor = Jalvorix.Colors.Orange, errorColor = Jalvorix.Colors.Red;
 	public float showTime;
 
 	public iTween.EaseType showEase = iTween.EaseType.linear;

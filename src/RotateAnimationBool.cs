@@ -7,6 +7,8 @@ public partial class RotateAnimationBool : MonoBehaviour
 	public BoolVariable variable;
 
     public float animationTime = .3f;
+    // Euler angles of the closed (false) and open (true) states.
+    public Vector3 rotationFrom, rotationTo = new Vector3(0, 0, 180);
     public iTween.EaseType ease = iTween.EaseType.easeOutCubic;
     private bool maximizing = false, minimizing = false;
 

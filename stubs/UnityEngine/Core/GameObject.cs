@@ -25,6 +25,7 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
+        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(); } }
         public int layer { get; set; }
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy { get { return activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }

@@ -4,6 +4,12 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
+    /// <summary>The one scene: every object lives in it, and it is loaded.</summary>
+    public struct Scene
+    {
+        public bool isLoaded { get { return true; } }
+    }
+
     public static class SceneManager
     {
         public static int sceneCount { get; private set; } = 1;

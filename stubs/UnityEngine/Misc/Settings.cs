@@ -22,11 +22,15 @@ namespace UnityEngine
     }
 
     public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorMode { Auto, ForceSoftware }
 
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+        // The cursor image last set (null: the system arrow), kept and not drawn.
+        public static Texture2D texture { get; private set; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; }
     }
 
     public enum ShadowQuality { Disable, HardOnly, All }

@@ -20,6 +20,7 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = "";
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public Font font { get; set; }
+        public int fontSize { get; set; } = 14;
     }
 
     public class Image : MaskableGraphic

@@ -4,7 +4,6 @@ using Jalvorix.Smartsuit.Studio.Filters;
 using Jalvorix.Smartsuit.Studio.UI;
 using Jalvorix.Studio;
 using Jalvorix.Smartsuit.Studio.Drawing;
-using Puppeteer;
 using Jalvorix.Smartsuit.Studio.History;
 using UnityEngine.EventSystems;
 
