@@ -101,7 +101,8 @@ namespace Jalvorix.Smartsuit.Studio
 
     public void StartCloning()
     {
-      if (CloneExportOptions.skeletonTarget == CloneExportOptions.SkeletonTarget.Target)
+      // The default skeleton is the actor's own Personality; the others are its alternative characters.
+      if (CloneExportOptions.skeletonTarget == SkeletonTarget.DEFAULT)
       {
         targetPersonality = GetComponent<Personality>();
       }

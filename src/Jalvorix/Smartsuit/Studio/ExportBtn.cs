@@ -1,4 +1,3 @@
-using Taldetor.Record;
 using System.Diagnostics;
 using System.Collections.Generic;
 using UnityEngine;
@@ -52,7 +51,8 @@ namespace Jalvorix.Smartsuit.Studio
                 }
             }
 
-            ExportPanel.I.ShowPanel(rs, ExportType.IG_navigator);
+            // Placement 2: the panel is pinned beside the toolbar.
+            ExportPanel.I.ShowPanel(rs, 2);
         }
 
     }

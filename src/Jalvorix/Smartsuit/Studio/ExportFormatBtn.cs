@@ -7,6 +7,7 @@ namespace Jalvorix.Smartsuit.Studio
 	{
 		public ExportPanel.ExportFormat format;
 		public Image bgImg;
+		public Color selectedColor, nonSelectedColor;
 
 		/// <summary>
 		/// Default highlight colours for the partial's colour fields: green when this button's

@@ -9,6 +9,7 @@ namespace Jalvorix.Smartsuit.Studio
 	public partial class ExportRecordingDropable : MonoBehaviour, IDropHandler
 	{
         public Image bckgndImage;
+        public Color normalColor = Color.white, dropColor = Colors.Green;
         public void OnDrop(PointerEventData eventData)
 		{
 			// With a multi-selection, every selected row is expanded to its recordings and the

@@ -7,6 +7,7 @@ namespace Jalvorix.Smartsuit.Studio
 	{
 		public CloneExporter.FBXFileFormat format;
 		public Image bgImg;
+		public Color selectedColor, nonSelectedColor;
 
 		public FbxVersionBtn()
 		{
