@@ -296,6 +296,7 @@ public class RecInfo
         if (System.IO.File.Exists(path))
         {
             var rec = Jalvorix.Studio.StudioSerializer.ReadRecording(path);
+            if (rec == null || rec.ssrInfo.Count == 0) return rec;
             Debug.Log("Just got : " + rec.fullpath + ", " + rec.ssrInfo.Count + " , " + rec.ssrInfo[0].suitname);
             return rec;
         }

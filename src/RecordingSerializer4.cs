@@ -180,13 +180,12 @@ public class RecordingSerializer4
     }
 
     /// <summary>
-    /// FileMode.Append adds to the end of an existing file at path, so the target should be a new
-    /// or empty file.
+    /// FileMode.Create replaces an existing file at path.
     /// </summary>
     public void WriteRecording(RecInfo rec, string path)
     {
         Debug.LogError("Writing version 3 recording");
-        using (Stream stream = new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.None))
+        using (Stream stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
         {
             using (BinaryWriter writer = new BinaryWriter(stream))
             {

@@ -2,12 +2,14 @@ using System;
 using System.Runtime.Serialization;
 using UnityEngine;
 
-[System.Serializable]
-[DataContract]
 public partial class SSRInfo
 {
     public partial struct VRTransform:IFloatSearchable
     {
+        public float timestamp;
+        public Vector3 headPosition, leftControllerPosition, rightControllerPosition;
+        public Quaternion headRotation, leftControllerRotation, rightControllerRotation;
+
         /// <summary>
         /// Packs 22 floats of 4 bytes each (22 × 4 = 88) in a fixed order: timestamp, then head,
         /// left and right controller, each as position xyz followed by rotation xyzw.

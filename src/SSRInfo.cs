@@ -41,6 +41,9 @@ public partial class SSRInfo
     [DataMember]
     public List<float> vData;
 
+    public List<Vector3> hipPositions;
+    public List<SSRInfo.VRTransform> vrData;
+
     float[] hipPosVector;
     float[] hipRotQuat;
 
@@ -307,6 +310,7 @@ public partial class SSRInfo
             sData.Add(sData[0] + duration);
             AddRaw(rawData[rawData.Count - 1]);
             AddHipPosition(hipPositions[hipPositions.Count - 1]);
+            if (vrData.Count > 0) AddVRs(vrData[vrData.Count - 1]);
         }
         Debug.Log("Synchronized: " + Duration);
     }

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio
 {
-    [Jalvorix.Studio.StudioGenericComponent]
+    [StudioGenericComponent]
     public partial class RawPlayback : MemoryBehavior
     {
         /// <summary>
@@ -159,7 +159,7 @@ namespace Jalvorix.Smartsuit.Studio
             }
         }
 
-        [Jalvorix.Studio.StudioGenericMethod]
+        [StudioGenericMethod]
         public static void PlayS()
         {
             foreach (var pb in playbacks)
@@ -182,7 +182,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             playing = true;
         }
-        [Jalvorix.Studio.StudioGenericMethod]
+        [StudioGenericMethod]
         public static void PauseS()
         {
             foreach (var pb in playbacks)
@@ -196,7 +196,7 @@ namespace Jalvorix.Smartsuit.Studio
             playing = false;
         }
 
-        [Jalvorix.Studio.StudioGenericMethod]
+        [StudioGenericMethod]
         public static void StopS()
         {
             foreach (var pb in playbacks)
@@ -306,7 +306,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         public static Jalvorix.Studio.RecMetaFile currentMetaFile;
 
-        [Jalvorix.Studio.StudioGenericMethod]
+        [StudioGenericMethod]
         public static void UnloadPlayback()
         {
             foreach (var pb in playbacks)
@@ -361,13 +361,13 @@ namespace Jalvorix.Smartsuit.Studio
             }
         }
 
-        [Jalvorix.Studio.StudioGenericMethod]
+        [StudioGenericMethod]
         public static void EnableLoop()
         {
             LoopS = true;
         }
 
-        [Jalvorix.Studio.StudioGenericMethod]
+        [StudioGenericMethod]
         public static void DisableLoop()
         {
             LoopS = false;
@@ -523,9 +523,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             if (playing)
             {
-                // Assumes currentRecording is non-null here; the null check below comes after this
-                // dereference.
-                if (isRecording.Value && currentRecording.filename == activeRecording.Value.filename)
+                if (isRecording.Value && currentRecording != null && currentRecording.filename == activeRecording.Value.filename)
                 {
                     return;
                 }

@@ -579,7 +579,7 @@ namespace Jalvorix.Smartsuit.Studio
             tip.lockOn = false;
             dragging = false;
             extender.SetActive(false);
-            StoreWarehouse.Get<Jalvorix.Studio.StoreRecMetaFile>().Save(RawPlayback.currentRecording.MetafilePath, RawPlayback.currentMetaFile);
+            StoreWarehouse.Get<StoreRecMetaFile>().Save(RawPlayback.currentRecording.MetafilePath, RawPlayback.currentMetaFile);
         }
     }
 

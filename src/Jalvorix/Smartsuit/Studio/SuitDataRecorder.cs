@@ -98,7 +98,7 @@ namespace Jalvorix.Smartsuit.Studio
             }
         }
 
-        void Destroy()
+        void OnDestroy()
         {
             SmartsuitReceiver.I.OnSuitData -= OnSuitData;
             SmartsuitReceiver.I.OnSuitFrame -= OnSuitFrame;
