@@ -27,6 +27,7 @@ public partial class RecBtn : MonoBehaviour
 
     Button btn;
     public GameObject animatedObject;
+    public Color disabled = Color.gray, colorOff = Color.white, colorOn = Color.red;
 
 
     // Use this for initialization

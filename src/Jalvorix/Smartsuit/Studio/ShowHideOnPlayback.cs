@@ -13,6 +13,7 @@ namespace Jalvorix.Smartsuit.Studio
         public int moveLength;
 
         private float showTime, hideTime;
+        private Vector3 curPos;
 
         /// <summary>
         /// Field defaults are set in the constructor so the inspector starts with them.

@@ -11,6 +11,7 @@ namespace Jalvorix.Smartsuit.Studio
         /// the button is held even when no drag event fires.
         /// </summary>
         bool dragging;
+        Vector3 previousPos;
 
         [System.Serializable]
         public class HandlerDel : UnityEvent<PointerEventData> { }
