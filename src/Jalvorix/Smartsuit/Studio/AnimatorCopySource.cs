@@ -3,25 +3,18 @@ using UnityEngine;
 namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
-    /// Put on an animator that several AnimatorCopyPose components copy from: its rest pose is
-    /// sampled once, on first use, and shared by all of them.
+    /// Put on an animator that AnimatorCopyPose components copy from: its rest pose is sampled once,
+    /// in Awake before any frame moves it, and shared by every copy made later.
     /// </summary>
     public class AnimatorCopySource : MonoBehaviour
     {
         AnimatorCopyPose.aniset originalPose;
-        bool sampled;
 
-        public AnimatorCopyPose.aniset OriginalPose
+        public AnimatorCopyPose.aniset OriginalPose { get { return originalPose; } }
+
+        void Awake()
         {
-            get
-            {
-                if (!sampled)
-                {
-                    originalPose.init(GetComponent<Animator>());
-                    sampled = true;
-                }
-                return originalPose;
-            }
+            originalPose.init(GetComponent<Animator>());
         }
     }
 }
