@@ -523,9 +523,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             if (playing)
             {
-                // Assumes currentRecording is non-null here; the null check below comes after this
-                // dereference.
-                if (isRecording.Value && currentRecording.filename == activeRecording.Value.filename)
+                if (isRecording.Value && currentRecording != null && currentRecording.filename == activeRecording.Value.filename)
                 {
                     return;
                 }

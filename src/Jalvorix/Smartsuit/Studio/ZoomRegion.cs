@@ -2,6 +2,7 @@ using Jalvorix.Studio;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Jalvorix.Studio;
 
 namespace Jalvorix.Smartsuit.Studio
 {
