@@ -4,6 +4,7 @@ using Jalvorix.Smartsuit.Studio;
 public partial class FollowActorsCenter : MonoBehaviour
 {
     public float smooth;
+    public Vector3 offset;
 
     void Start()
     {

@@ -6,7 +6,7 @@ public partial class GlobePick : MonoBehaviour
 {
     public RectTransform _rectTransform;
     public SphereCollider _Sphere; // the collider thats sphere shaped for the hit-test.
-    Vector3 currentLocalPick, gotoPosition;
+    Vector3 currentLocalPick, gotoPosition, rotaionAxis;
     public Camera _camera; // the camera facing the sphere.
     public Text _text;
     [Range(0f, 1f)]

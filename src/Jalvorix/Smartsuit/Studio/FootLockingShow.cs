@@ -10,6 +10,7 @@ namespace Jalvorix.Smartsuit.Studio
     {
         public Jalvorix.Structs.meshGroup mesh;
         public Jalvorix.Structs.meshGroup _VirtualSensor;
+        Vector3 lockplane;
         /// <summary>
         /// The scale of the sensor locking graphic
         /// </summary>

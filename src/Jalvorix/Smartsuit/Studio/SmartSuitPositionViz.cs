@@ -10,6 +10,7 @@ namespace Jalvorix.Smartsuit.Studio
     public class SmartSuitPositionViz : SmartsuitLinked<SmartsuitStudioActor>
     {
         public meshGroup marker;
+        Vector3[] offsets;
         public KeyCode offsetKey = KeyCode.H;
         public SmartSuitPositionViz()
         {

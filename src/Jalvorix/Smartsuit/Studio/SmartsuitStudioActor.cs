@@ -250,6 +250,8 @@ namespace Jalvorix.Smartsuit.Studio
 		[System.NonSerialized]
 		public bool isPlayback;
 
+		Vector3 cogOffset;
+
 		public Vector3 hipPosition
 		{
 			get

@@ -6,6 +6,8 @@ namespace Jalvorix.Smartsuit.Studio
 	public partial class inspectSensorsLinked : SmartsuitLinked<SmartsuitStudioActor>
 	{
 		public Camera myCamera;
+		public Vector3 worldeuler, localOffset;
+		Vector3 avgFw, avgUp;
 
 		/// <summary>
 		/// Deviation in degrees between a sensor and the reference. At or below Min the label stays
