@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class ActorPuppet : MonoPuppet
 {
+    protected Vector3 SpaceRoll, rootPosition;
 	public string SuitID = string.Empty;
     private float _imuPct = 0f;
 	public float Pct

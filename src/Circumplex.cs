@@ -16,6 +16,7 @@ public partial class Circumplex : MonoBehaviour
 	public bool usePosition = true;
 
     Vector2 blendstart;
+    Vector2 blendtarget;
     float blendtransition;
     float blendtime;
 
@@ -64,9 +65,9 @@ public partial class Circumplex : MonoBehaviour
 
         float dY = Vector2.Dot( Vector2.up, normalizedPosition);                                 // How far from the dead center of    UP
         float dX = Vector2.Dot( Vector2.left, normalizedPosition);                             // how far to one side or other of    LEFT
-        // The angle from up is scaled to half turns and signed by the side, so Repeat maps the
-        // left side to 0..0.5 and the right to 0.5..1.
-        float a = Mathf.Acos(dY) * Mathf.Rad2Deg/180 * Mathf.Sign(dX);
+        // The angle from up is scaled to turns and signed by the side, so Repeat maps the
+        // left side to 0..0.5 and the right to 0.5..1, as setPositionFromAngle(dial * 360) does.
+        float a = Mathf.Acos(dY) * Mathf.Rad2Deg/360 * Mathf.Sign(dX);
 
         dial = Mathf.Repeat(a,1);
     }
@@ -95,7 +96,7 @@ public partial class Circumplex : MonoBehaviour
 	public void BlendToAngle(float angle , float time = 1.0f)
 	{
         blendstart = position;
-        blendtarget = position;
+        blendtarget = Quaternion.AngleAxis(angle, Vector3.forward) * Vector2.up;
         blendtransition = time;
         blendtime = time;
 		usePosition = true;

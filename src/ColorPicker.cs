@@ -4,6 +4,8 @@ public partial class ColorPicker : MonoBehaviour
 {
     //default values
     public float threshold = 25;
+    public Color color;
+    public Vector3 linkOffset;
  
     public int Hue;
     public int Saturation;
@@ -40,9 +42,8 @@ public partial class ColorPicker : MonoBehaviour
 
     public static void updatePalleteList()
     {
-        // Frame count plus 15 is always larger than the stored frame once time advances, so the
-        // list is rebuilt on every call after the first.
-        if (lastpalletteupdate < Time.frameCount+15 )
+        // The list is rebuilt when missing or more than 15 frames old.
+        if (pallettes == null || lastpalletteupdate + 15 < Time.frameCount)
         {
             // Scans the whole scene, so this cost recurs each time the list is rebuilt.
             pallettes = GameObject.FindObjectsOfType(typeof(Colorpalette)) as Colorpalette[];
@@ -87,9 +88,14 @@ public partial class ColorPicker : MonoBehaviour
     {
         float h1 = colorTools.hue(color1);
         float h2 = colorTools.hue(color2);
-        // Hue difference is wrapped into 0..1 before converting to degrees, so hues 0.95 and 0.05
-        // give 0.9, that is 324 degrees.
-        return  Mathf.Repeat(Mathf.Abs(h1 - h2), 1) * 360 < thresh;
+        // Hue wraps around, so hues 0.95 and 0.05 are 0.1 (36 degrees) apart.
+        return  hueDistance(h1, h2) * 360 < thresh;
+    }
+
+    static float hueDistance(float h1, float h2)
+    {
+        float d = Mathf.Repeat(Mathf.Abs(h1 - h2), 1);
+        return Mathf.Min(d, 1 - d);
     }
 
     public static bool CompareHueSaturation(Color color1, Color color2, float thresh)
@@ -100,7 +106,7 @@ public partial class ColorPicker : MonoBehaviour
         colorTools.RGB2HSL(color2,out h2,  out s2, out b2);
         // The same threshold serves both hue in degrees and saturation as a raw difference, so
         // saturation passes for any threshold above 1.
-        return Mathf.Repeat(Mathf.Abs(h1 - h2), 1) * 360 < thresh && Mathf.Abs(s1-s2)<thresh ; 
+        return hueDistance(h1, h2) * 360 < thresh && Mathf.Abs(s1-s2)<thresh ; 
     }
 
     public void setColor(Color newColor)
@@ -143,7 +149,7 @@ public partial class ColorPicker : MonoBehaviour
             { 
                 if(pallettes[i].isBanned(this) == false)
                 if(CompareHues(pallettes[i].color, color,threshold) && pallettes[i].attached == false 
-                    && !pallettes[i].transform != transform )
+                    && pallettes[i].transform != transform )
                 {
                     pickups[found] = i;
                     found++;

@@ -13,6 +13,7 @@ public partial class ColorZone : MonoBehaviour
     [Range(0, 5)] public float dettachDistance;
 
     private ColorHand[] pickers;
+    public Color zoneColor;
 
     // Use this for initialization
     private void Start()

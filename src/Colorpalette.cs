@@ -10,6 +10,8 @@ public class Colorpalette : MonoBehaviour
 	public float blend;
 	public bool freeze;
 	public ColorPicker[] bannedPickers;
+	public Color color;
+	protected Vector3 pickpos, velocity, lastpos;
 	public bool isBanned(ColorPicker test)
 	{
 		// A frozen palette rejects every picker.

@@ -28,6 +28,8 @@ public class IKPuppet : MonoPuppet {
 
 
 	private static IKPuppet[] allPuppets;
+	public Vector3 TranslationScale;
+	Vector3 blendPosOffset;
 
 	public IKPuppet()
 	{

@@ -14,6 +14,9 @@ public partial class JalvorixSuit
         /// this is the data that it remembers
         /// </summary>
         Quaternion latestRotation;
+        public struct rotationState { public Quaternion rotation; public float time; public Vector3 acceleration; }
+        public rotationState[] rotations;
+        public Vector3 rawAccel, rawMag, rawGyro, position, velocity;
 
         /// <summary>
         /// Index of the most recent entry in the 15-slot ring.
@@ -49,8 +52,8 @@ public partial class JalvorixSuit
         {
             get
             {
-                // Note lastwrite - 1 here is an absolute index, not an offset from lastwrite.
-                return rotations[slot(lastwrite - 1, rotations.Length)].acceleration;
+                // Add stores the acceleration at lastwrite, the newest slot.
+                return rotations[lastwrite].acceleration;
             }
         }
 
@@ -162,8 +165,8 @@ public partial class JalvorixSuit
             // which LookRotation cannot use.
             for (int i = 0; i < samplecount; i++)
             {
-                // lastwrite - i is treated as an offset from lastwrite, not an index.
-                Quaternion self = rotations[slot(lastwrite - i)].rotation;
+                // slot(-i) is i readings before the newest.
+                Quaternion self = rotations[slot(-i)].rotation;
                 averageFwd += (self * Vector3.forward);
                 averageUp += (self * Vector3.up);
             }
@@ -317,6 +320,10 @@ public partial class JalvorixSuit
     /// Keyed by sensor id; an entry is created on the first setRotation for that id.
     /// </summary>
     public Dictionary<string, rotationBuffer> rotations;
+    public Dictionary<string, cameraBuffer> cameras;
+    public Dictionary<string, colorBuffer> colors;
+    public struct cameraBuffer { public Vector3 Tvec, Rvec; public float time; public bool read; public int frame; }
+    public struct colorBuffer { public Color color; public float time; }
     public JalvorixFace face;
     public string ipAddress;
     public string notes;

@@ -5,6 +5,13 @@ using System.Linq;
 
 public partial class Mocap_ActorSticks : MonoBehaviour
 {
+    public partial struct BoneStick
+    {
+        public float Length;
+        public Vector3 Position, Direction, RollDirection;
+    }
+    BoneStick[] _sticks;
+
     /// <summary>
     /// The stick's Direction becomes the forward axis and its RollDirection the up hint, so a stick
     /// pointing along its RollDirection has no well-defined roll.
@@ -99,43 +106,43 @@ public partial class Mocap_ActorSticks : MonoBehaviour
         float spine3StartHeight = hipsHeight + footHeight;
 
         // hips
-        _sticks[(int)Puppet.Limp.Pelvis] = new BoneStick(height_spine0, Vector3.up * spine3StartHeight, Vector3.up, Vector3.back);
+        _sticks[(int)Puppet.Limp.Hip] = new BoneStick(height_spine0, Vector3.up * spine3StartHeight, Vector3.up, Vector3.back);
         // Each offset is the previous stick's length, so children start at their parent's tip.
-        _sticks[(int)Puppet.Limp.Spine0] = new BoneStick(height_spine2, Vector3.up * height_spine0, Vector3.up, Vector3.back);
-        _sticks[(int)Puppet.Limp.Spine1] = new BoneStick(height_spine1, Vector3.up * height_spine2, Vector3.up, Vector3.back);
+        _sticks[(int)Puppet.Limp.Stomach] = new BoneStick(height_spine2, Vector3.up * height_spine0, Vector3.up, Vector3.back);
+        _sticks[(int)Puppet.Limp.Chest] = new BoneStick(height_spine1, Vector3.up * height_spine2, Vector3.up, Vector3.back);
 
-        _sticks[(int)Puppet.Limp.Foot_l] = new BoneStick(footSize, Vector3.up * height_spine1, Vector3.up, Vector3.back);
-        _sticks[(int)Puppet.Limp.Toe_l] = new BoneStick(toeSize, Vector3.up * footSize, Vector3.up, Vector3.back);
+        _sticks[(int)Puppet.Limp.Neck] = new BoneStick(footSize, Vector3.up * height_spine1, Vector3.up, Vector3.back);
+        _sticks[(int)Puppet.Limp.Head] = new BoneStick(toeSize, Vector3.up * footSize, Vector3.up, Vector3.back);
 
         // right leg index 13, 14, 15, 16
         // leg1
-        _sticks[(int)Puppet.Limp.Abdomen_r] = new BoneStick(halflength_leg, Vector3.left * hipsWidth / 2f, Vector3.down, Vector3.left);//13
-        _sticks[(int)Puppet.Limp.Thigh_r] = new BoneStick(halflength_leg, Vector3.down * halflength_leg, Vector3.down, Vector3.left);//14
+        _sticks[(int)Puppet.Limp.LeftThigh] = new BoneStick(halflength_leg, Vector3.left * hipsWidth / 2f, Vector3.down, Vector3.left);//13
+        _sticks[(int)Puppet.Limp.LeftShin] = new BoneStick(halflength_leg, Vector3.down * halflength_leg, Vector3.down, Vector3.left);//14
         // Shin_r and Shin_l point forward with length headSize.
-        _sticks[(int)Puppet.Limp.Shin_r] = new BoneStick(headSize, Vector3.down * halflength_leg, Vector3.forward, Vector3.up);//15
+        _sticks[(int)Puppet.Limp.LeftFoot] = new BoneStick(headSize, Vector3.down * halflength_leg, Vector3.forward, Vector3.up);//15
         // leg 2
-        _sticks[(int)Puppet.Limp.Ankle_r] = new BoneStick(ankleHeight, Vector3.down * footHeight + Vector3.forward * headSize, Vector3.forward, Vector3.up);//16
+        _sticks[(int)Puppet.Limp.LeftToe] = new BoneStick(ankleHeight, Vector3.down * footHeight + Vector3.forward * headSize, Vector3.forward, Vector3.up);//16
 
         // left leg index 17, 18, 19, 20
         // leg1
-        _sticks[(int)Puppet.Limp.Abdomen_l] = new BoneStick(halflength_leg, Vector3.right * hipsWidth / 2f, Vector3.down, Vector3.right);//17
-        _sticks[(int)Puppet.Limp.Thigh_l] = new BoneStick(halflength_leg, Vector3.down * halflength_leg, Vector3.down, Vector3.right);//18
-        _sticks[(int)Puppet.Limp.Shin_l] = new BoneStick(headSize, Vector3.down * halflength_leg, Vector3.forward, Vector3.up);//19
+        _sticks[(int)Puppet.Limp.RightThigh] = new BoneStick(halflength_leg, Vector3.right * hipsWidth / 2f, Vector3.down, Vector3.right);//17
+        _sticks[(int)Puppet.Limp.RightShin] = new BoneStick(halflength_leg, Vector3.down * halflength_leg, Vector3.down, Vector3.right);//18
+        _sticks[(int)Puppet.Limp.RightFoot] = new BoneStick(headSize, Vector3.down * halflength_leg, Vector3.forward, Vector3.up);//19
         // leg 2
-        _sticks[(int)Puppet.Limp.Ankle_l] = new BoneStick(ankleHeight, Vector3.down * footHeight + Vector3.forward * headSize, Vector3.forward, Vector3.up);//20
+        _sticks[(int)Puppet.Limp.RightToe] = new BoneStick(ankleHeight, Vector3.down * footHeight + Vector3.forward * headSize, Vector3.forward, Vector3.up);//20
 
         //right arm first size sticks
-        _sticks[(int)Puppet.Limp.Spine2] = new BoneStick(chestWidth / 2f, Vector3.up * height_spine1, Vector3.left, Vector3.up);
+        _sticks[(int)Puppet.Limp.LeftShoulder] = new BoneStick(chestWidth / 2f, Vector3.up * height_spine1, Vector3.left, Vector3.up);
         // Arm offsets repeat the preceding segment length, so the chain stays contiguous.
-        _sticks[(int)Puppet.Limp.Shoulders_r] = new BoneStick(height_spine_s / 2f, Vector3.left * chestWidth / 2f, Vector3.left, Vector3.up); 
-        _sticks[(int)Puppet.Limp.Arm_r] = new BoneStick(height_spine_s / 2f, Vector3.left * height_spine_s / 2f, Vector3.left, Vector3.up);//7
-        _sticks[(int)Puppet.Limp.Forearm_r] = new BoneStick(headSize / 2f, Vector3.left * height_spine_s / 2f, Vector3.left, Vector3.up);//8
+        _sticks[(int)Puppet.Limp.LeftUpperArm] = new BoneStick(height_spine_s / 2f, Vector3.left * chestWidth / 2f, Vector3.left, Vector3.up); 
+        _sticks[(int)Puppet.Limp.LeftLowerArm] = new BoneStick(height_spine_s / 2f, Vector3.left * height_spine_s / 2f, Vector3.left, Vector3.up);//7
+        _sticks[(int)Puppet.Limp.LeftHand] = new BoneStick(headSize / 2f, Vector3.left * height_spine_s / 2f, Vector3.left, Vector3.up);//8
 
         //left arm first size sticks
-        _sticks[(int)Puppet.Limp.Clavicle_l] = new BoneStick(chestWidth / 2f, Vector3.up * height_spine1, Vector3.right, Vector3.up);
-        _sticks[(int)Puppet.Limp.Shoulders_l] = new BoneStick(height_spine_s / 2f, Vector3.right * chestWidth / 2f, Vector3.right, Vector3.up);
-        _sticks[(int)Puppet.Limp.Arm_l] = new BoneStick(height_spine_s / 2f, Vector3.right * height_spine_s / 2f, Vector3.right, Vector3.up);
-        _sticks[(int)Puppet.Limp.Forearm_l] = new BoneStick(headSize / 2f, Vector3.right * height_spine_s / 2f, Vector3.right, Vector3.up);
+        _sticks[(int)Puppet.Limp.RightShoulder] = new BoneStick(chestWidth / 2f, Vector3.up * height_spine1, Vector3.right, Vector3.up);
+        _sticks[(int)Puppet.Limp.RightUpperArm] = new BoneStick(height_spine_s / 2f, Vector3.right * chestWidth / 2f, Vector3.right, Vector3.up);
+        _sticks[(int)Puppet.Limp.RightLowerArm] = new BoneStick(height_spine_s / 2f, Vector3.right * height_spine_s / 2f, Vector3.right, Vector3.up);
+        _sticks[(int)Puppet.Limp.RightHand] = new BoneStick(headSize / 2f, Vector3.right * height_spine_s / 2f, Vector3.right, Vector3.up);
 
         return _sticks;
     }
@@ -148,10 +155,10 @@ public partial class Mocap_ActorSticks : MonoBehaviour
 
         // These fixed local rotations override the stick orientations to splay the legs and arms
         // slightly; they run after MakeGameObjects because that call sets world rotations.
-        boneTransforms[(int)Puppet.Limp.Thigh_r].localRotation = Quaternion.Euler(0, -10, 0);
-        boneTransforms[(int)Puppet.Limp.Thigh_l].localRotation = Quaternion.Euler(0, 10, 0);
-        boneTransforms[(int)Puppet.Limp.Arm_l].localRotation = Quaternion.Euler(0, -10, 0);
-        boneTransforms[(int)Puppet.Limp.Arm_r].localRotation = Quaternion.Euler(0, 10, 0);
+        boneTransforms[(int)Puppet.Limp.LeftShin].localRotation = Quaternion.Euler(0, -10, 0);
+        boneTransforms[(int)Puppet.Limp.RightShin].localRotation = Quaternion.Euler(0, 10, 0);
+        boneTransforms[(int)Puppet.Limp.RightLowerArm].localRotation = Quaternion.Euler(0, -10, 0);
+        boneTransforms[(int)Puppet.Limp.LeftLowerArm].localRotation = Quaternion.Euler(0, 10, 0);
 
         return new Puppet(root);
     }

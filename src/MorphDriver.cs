@@ -6,6 +6,11 @@ public partial class MorphDriver : MonoBehaviour
 	[System.Serializable]
 	public partial struct blendshapetarget
 	{
+		public string name;
+		public int index;
+		public float range;
+		public Vector3 position;
+
 		public blendshapetarget (string n, float r)
 		{
 			name = n;

@@ -79,6 +79,9 @@ public partial class NetSkeleton : NetworkBehaviour {
       clr = reader.ReadColor();
    }
 
+   Vector3[] ROT;
+   Color clr;
+
    void UpdateFromROT() {
       // The local player is the sender, so it never applies received poses.
       if (isLocalPlayer)

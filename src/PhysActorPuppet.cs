@@ -52,6 +52,11 @@ public class PhysActorPuppet : ActorPuppet {
     private Vector3 dampedVelocity = Vector3.zero;
     private Vector3 footplanar = Vector3.back;
 
+    public struct CameraUnit { public string cameraID; public int frame; public Transform boneCamera, offsetBone; public Color color; }
+    private CameraUnit[] cameraUnits = new CameraUnit[0];
+    private Vector3 offset_Position, applied_Position_offset;
+    public Vector3 specialLocalRotation, specialRotationAfter, hipRotation, chestRotation, shoulderRotation;
+
     public JalvorixSuit Suit {
         get {
             return suit;

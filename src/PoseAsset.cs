@@ -12,6 +12,7 @@ public partial class PoseAsset : ScriptableObject
 
     [SerializeField]
     public rotatable[] Bones;
+    public Vector3 position;
 
     /// <summary>
     /// Linear scan by exact, case-sensitive name; the first match wins if names repeat, and -1

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class PoseByOrientation : PoseBase
 {
+	public Vector3 eulerOffset;
 	public Transform originSpace;
 	public Transform target;
 

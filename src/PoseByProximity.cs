@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class PoseByProximity : PoseBase
 {
+	public Vector3 originOffset, targetOffset;
 	public Transform origin;
 	public Transform target;
 	[Range(0,2)]

@@ -12,6 +12,9 @@ public partial class Puppet
     public JalvorixFace Face;
     Quaternion[] _defualtRotations;
     Quaternion[] FkLimpRot;
+    Vector3[] _defaultPositions, _targetPositions, _forwardPositions;
+    Vector3 FkHipPos;
+    public Color[] Colors;
     /// <summary>
     /// Maps each Handle index to a Limp index: entry i is the bone driven by handle i. Its order
     /// must match the Handle enum, and its length (11) sets the size of _weights and of the handle

@@ -8,6 +8,7 @@ public class SimplePuppet : MonoPuppet
 	private int monkeypoint;
 	public bool findMonkeys;
 	public bool classicMonkey;
+	Vector3 monkeyPosition, com;
 	public Transform[] MonkeyPoints;
 	public SmoothingSpring comspring;
 

@@ -4,6 +4,8 @@ public partial class SoftBone : MonoBehaviour
 {
     Transform root;
     Quaternion localRotationOrigin;
+    Vector3 localPositionOrigin;
+    public Vector3 rotationAimingAxis = Vector3.up;
 
     public float LimitTranslation = 1;
     public SmoothingSpring translationSpring;

@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class StateBuffer
 {
+	struct State { public double timestamp; public Vector3 pos; public Quaternion rot; }
+	State[] m_BufferedState;
+
 	public StateBuffer()
 	{
 		// Holds 20 states, newest at index 0.

@@ -7,6 +7,7 @@ public class StaticPuppet : MonoPuppet
 {
 
 	Quaternion staticrot;
+	Vector3 staticpos;
 	public float force;
 	public StaticPuppet()
 	{

@@ -24,6 +24,7 @@ public partial class UDPreceiverST2 : MonoBehaviour
 	int fps = 0;
 
 	protected string lastReceivedUDPPacket = "";
+	Vector3 position, rotation;
 
 	public void Start ()
 	{
@@ -71,8 +72,8 @@ public partial class UDPreceiverST2 : MonoBehaviour
 	// receive thread
 	public void ReceiveData () {
 		client = new UdpClient (port);
-		// Receive blocks, so the loop only stops on abort or socket close.
-		while (receiveThread.IsAlive) {
+		// Receive blocks, so the loop only stops when the socket is closed.
+		while (receiveThread != null) {
 		try {
 				fps++;
 				IPEndPoint anyIP = new IPEndPoint (IPAddress.Any, 0);
@@ -133,9 +134,9 @@ public partial class UDPreceiverST2 : MonoBehaviour
     }
     void OnDisable()
 	{
-		// Aborts the thread and closes the socket; the application quit path does the same.
-		if (receiveThread != null)
-			receiveThread.Abort();
+		// Stops the thread's loop and closes the socket, which ends its Receive (.NET has no
+		// Thread.Abort); the application quit path does the same.
+		receiveThread = null;
 
 		if (client != null)
 			client.Close();
@@ -143,7 +144,7 @@ public partial class UDPreceiverST2 : MonoBehaviour
 	
 	void OnApplicationQuit()
 	{
-		if (receiveThread != null) receiveThread.Abort();
+		receiveThread = null;
 		if (client != null) client.Close();
 	}
 

@@ -3,6 +3,9 @@ using UnityEngine;
 public partial class VectorField : MonoBehaviour
 {
     public Bounds bound;
+    public Vector3 Ressolution = new Vector3(10, 10, 10);
+    Vector3[] vectors;
+    Vector3[,,] field;
     private int size_x;
     private int size_y;
     private int size_z;

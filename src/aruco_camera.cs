@@ -7,6 +7,7 @@ public partial class aruco_camera : MonoBehaviour
     public float timestamp;
     public bool flipped;
     float _scale;
+    Vector3 _Rvec, _Tvec;
     public bool forcenew;
 
     public void Rodrigues(Vector3 Rvec, Vector3 Tvec, float scale)

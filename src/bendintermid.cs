@@ -7,6 +7,7 @@ public partial class bendintermid : MonoBehaviour
     public Transform[] chain;
     private Quaternion[] quat;
     private Quaternion[] rotationfrombase;
+    Vector3 spinalaxis;
     // Use this for initialization
     void Start()
     {

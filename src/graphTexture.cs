@@ -5,6 +5,8 @@ public partial class graphTexture {
     int step;
     float min, max;
     public float val;
+    Color[] clearline;
+    Color background;
 
     private float tileX {
         // Step 64 on a 256-wide texture gives 0.25, so the view scrolls with the write column.
@@ -18,8 +20,8 @@ public partial class graphTexture {
         Init();
     }
 
-    public graphTexture(int h, int w, float _min, float _max, Color bg) {
-        Init(h, w, _min, _max, bg);
+    public graphTexture(int w, int h, float _min, float _max, Color bg) {
+        Init(w, h, _min, _max, bg);
     }
 
     public void Init() {
@@ -31,6 +33,7 @@ public partial class graphTexture {
         max = _max;
         _texture = new Texture2D(w, h, TextureFormat.ARGB32, false);
         _texture.filterMode = FilterMode.Point;
+        background = bg;
         clearline = new Color[_texture.height];
         for (int i = 0; i < clearline.Length; i++) {
             clearline[i] = background;

@@ -14,6 +14,8 @@ public partial class read_Arucoboard : MonoBehaviour
     private static char[] markersplitter = { ' ', ']', '[', ',', ':', '{', '}', '\n', '\r' };
     Camera myCamera;
     Transform[] objectMarkers;
+    public ArucoMarker[] Markers;
+    public partial struct ArucoMarker { public int id; public Vector3[] corners; }
     bool skipgui;
     void Awake()
     {

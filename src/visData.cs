@@ -14,6 +14,10 @@ public partial class visData : MonoBehaviour {
 	//Flow control
 	public int t = 1;
 
+	struct sensor { public Quaternion quat; public Vector3 position, velocity; }
+	struct frame { public int index; public sensor[] sensors; }
+	frame currentFrame;
+
 	void Start () {
 
 		//Data

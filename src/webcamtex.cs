@@ -24,6 +24,7 @@ public partial class webcamtex : MonoBehaviour {
 
 	public float Distortion;
 	private bool usingsimplemesh = false;
+	Vector3[] planeVertices;
 
 
 	public float MINGREEN = 0;

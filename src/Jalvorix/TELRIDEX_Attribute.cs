@@ -10,6 +10,17 @@ namespace Jalvorix
     [System.Serializable]
     public partial struct TELRIDEX_Attribute
     {
+        public TELRIDEX_selector _selector;
+        public TELRIDEX_type _type;
+        public TELRIDEX_property _property;
+        public string text;
+        public Texture image;
+        public Sprite sprite;
+        public Color color;
+        public float number;
+        public Font font;
+        public UnityEngine.Object obj;
+
         /// <summary>
         /// The parameter is ignored; it only exists because a struct cannot declare its own
         /// parameterless constructor.

@@ -10,6 +10,8 @@ namespace Jalvorix
     [System.Serializable]
     public partial struct TELRIDEX_Style
     {
+        public TELRIDEX_Attribute[] attributes;
+
         /// <summary>
         /// The parameter is ignored; it gives a constructor that starts with an empty, non-null
         /// attributes array.

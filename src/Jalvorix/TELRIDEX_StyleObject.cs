@@ -7,6 +7,8 @@ namespace Jalvorix
     public partial class TELRIDEX_StyleObject : ScriptableObject
     {
         public TELRIDEX_StyleObject BaseStyle;
+        public List<TELRIDEX_Attribute> attributes;
+        public TELRIDEX_Style style;
 
         public TELRIDEX_StyleObject()
         {

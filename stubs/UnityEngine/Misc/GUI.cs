@@ -27,6 +27,7 @@ namespace UnityEngine
         public static GUISkin skin { get; set; } = new GUISkin();
         public static void Label(Rect position, string text) { }
         public static void Box(Rect position, string text) { }
+        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
         public static bool Button(Rect position, string text) { return false; }
         public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return value; }
     }
