@@ -296,12 +296,12 @@ public class saltocode : MonoBehaviour
             q_rotational_acc_element.w = (magnitude) / Mathf.Sqrt(2.0f * k);
             q_rotational_acc_element.x = 0.0f;
             q_rotational_acc_element.y = 0.0f;
-            q_rotational_acc_element.z = p_y_mag.y / Mathf.Sqrt(2.0f * magnitude);
+            q_rotational_acc_element.z = p_y_mag.y / (Mathf.Sqrt(2.0f) * magnitude);
         }
         else
         {
             magnitude = Mathf.Sqrt(k - p_y_mag.x * Mathf.Sqrt(k));
-            q_rotational_acc_element.w = (p_y_mag.y) / Mathf.Sqrt(2.0f * magnitude);
+            q_rotational_acc_element.w = (p_y_mag.y) / (Mathf.Sqrt(2.0f) * magnitude);
             q_rotational_acc_element.x = 0.0f;
             q_rotational_acc_element.y = 0.0f;
             q_rotational_acc_element.z = magnitude / Mathf.Sqrt(2.0f * k);

@@ -57,9 +57,13 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Live(type).Where(o => o is GameObject g ? g.activeInHierarchy
+            var found = Live(type).Where(o => o is GameObject g ? g.activeInHierarchy
                 : o is Component c ? c.gameObject.activeInHierarchy
                 : true).ToArray();
+            // The array is of the type asked for, as Unity's is (callers cast it with `as T[]`).
+            var typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
         }
 
         internal static List<Object> Live(Type type)
