@@ -61,10 +61,10 @@ public class PoseManager : MonoBehaviour
 	        if(add)
 	        {
 	            posers.Add(pose);
-	            
-	            // OrderBy is stable, so posers with equal order keep their insertion order.
-	            posers = posers.OrderBy(x => x.order).ToList();
 	        }
+	    // Sorted on every call, so a listed poser whose order changed moves too. OrderBy is
+	    // stable, so posers with equal order keep their insertion order.
+	    posers = posers.OrderBy(x => x.order).ToList();
 	    Posers = posers.ToArray();        
 	
 	}

@@ -74,6 +74,7 @@ namespace UnityEngine
                 foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (needed != null && GetComponent(needed) == null && !needed.IsAbstract) AddComponent(needed);
             var c = (Component)Activator.CreateInstance(type, true);
+            Copier.Fill(c);
             Attach(c);
             if (activeInHierarchy) c.Activate();
             return c;

@@ -49,6 +49,7 @@ namespace UnityEngine
         internal static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> fill)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Copier.Fill(so);
             fill?.Invoke(so);
             Call(so, "Awake");
             Call(so, "OnEnable");

@@ -122,6 +122,33 @@ namespace UnityEngine
                     if (Serialized(f)) f.SetValue(to, Copy(f.GetValue(from), map));
         }
 
+        // Fields start as Unity leaves them: null arrays and lists empty, strings "", [Serializable] classes created.
+        public static void Fill(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (var type = target.GetType(); type != null && type.Assembly != typeof(Object).Assembly && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!Serialized(f)) continue;
+                    var t = f.FieldType;
+                    var value = f.GetValue(target);
+                    if (value == null)
+                    {
+                        if (t == typeof(string)) value = "";
+                        else if (t.IsArray && t.GetArrayRank() == 1) value = Array.CreateInstance(t.GetElementType(), 0);
+                        else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+                        else if (t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t)
+                            && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                            Fill(value = Activator.CreateInstance(t, true), depth + 1);
+                        else continue;
+                    }
+                    else if (t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && t.IsDefined(typeof(SerializableAttribute), false))
+                        Fill(value, depth + 1);
+                    else continue;
+                    f.SetValue(target, value);
+                }
+        }
+
         static bool Serialized(FieldInfo f)
         {
             if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) return false;
