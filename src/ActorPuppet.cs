@@ -490,7 +490,7 @@ public partial class ActorPuppet : MonoPuppet
                 // The hips are moved by the planted limb's offset from rootPosition, so that limb
                 // stays still in the frame.
                 Vector3 target = _bones[0].localPosition - correct;
-                _bones[0].position = Vector3.SmoothDamp(_bones[0].position, target, ref hipVelocity, 0.1f);
+                _bones[0].localPosition = Vector3.SmoothDamp(_bones[0].localPosition, target, ref hipVelocity, 0.1f);
                 Debug.DrawLine(target,_bones[0].position, Color.magenta);
             }
 
@@ -498,9 +498,8 @@ public partial class ActorPuppet : MonoPuppet
 		else 
 		{
 
-			// InverseTransformDirection ignores this actor's position, unlike the point transform
-			// used elsewhere.
-			rootPosition = this.transform.InverseTransformDirection(_bones[monkey].position);
+			// In this actor's space, as where the planted limb is measured above.
+			rootPosition = this.transform.InverseTransformPoint(_bones[monkey].position);
 			rootPosition.y = Mathf.Max(0f,rootPosition.y);
 			Debug.DrawRay(rootPosition, Vector3.up*0.5f, Color.cyan);
 		}

@@ -39,7 +39,7 @@ public class NetPuppet : MonoPuppet
 			var position = Vector3.zero;
 			var rotation = Quaternion.identity;
 
-			if (_puppet.Bones[i] != null)
+			if (_puppet.Controllers[i] != null)
 			{
 				position = _puppet.Controllers[i].localPosition;
 				rotation = _puppet.Controllers[i].localRotation;

@@ -462,9 +462,8 @@ public class PhysActorPuppet : ActorPuppet {
     {
         Vector3 target = Bone(Puppet.Limp.Head).forward;
         target.y = 0;
-        // Target has zero y, so the dot with up is zero and Sign returns 1; the angle is always
-        // added as positive.
-        float angle = Vector3.Angle(Vector3.forward, target) * Mathf.Sign(Vector3.Dot(target, Vector3.up));
+        // The side of the turn, left or right of forward, signs the angle.
+        float angle = Vector3.Angle(Vector3.forward, target) * Mathf.Sign(Vector3.Dot(Vector3.Cross(Vector3.forward, target), Vector3.up));
         Heading += angle;
 
     }

@@ -132,10 +132,9 @@ public partial class Puppet
         {
             if (handlemap[i] == (int)limp)
             {
-                // This returns the bone index cast to Handle, not the loop index i. For example,
-                // Limp.RightHand (12) gives (Handle)12, which is outside the Handle range; only
-                // Limp.Hip maps back correctly. Bones with no handle fall through to Hip.
-                return (Handle)handlemap[i];
+                // Entry i of handlemap is the bone of handle i. Bones with no handle fall through to
+                // Hip.
+                return (Handle)i;
             }
         }
 
@@ -283,9 +282,8 @@ public partial class Puppet
             Bones[20] = animator.GetBoneTransform(HumanBodyBones.RightToes);
 
 
-            // Bones.Length - 1 skips index 20 (RightToes), so its rest position and rotation stay
-            // zero when mapped through the Avatar.
-            for (int i = 0; i < Bones.Length - 1; i++)
+            // Every bone, RightToes (20) included, gets its rest position and rotation.
+            for (int i = 0; i < Bones.Length; i++)
             {
                 if (Bones[i] == null) continue;
                 // Rest positions are stored in the rig root's space, so a later move of the whole

@@ -312,7 +312,8 @@ public partial class read_Arucoboard : MonoBehaviour
 
     void writeBoard()
     {
-        outbound = new Bounds(this.transform.position, Vector3.zero);
+        // Bounds in this object's space, as the corners added below; the origin is the board's.
+        outbound = new Bounds(Vector3.zero, Vector3.zero);
         // The header count must be written before any marker, so it is taken in a separate pass.
         int realcount = 0;
         foreach (Transform xform in objectMarkers)
@@ -371,7 +372,7 @@ public partial class read_Arucoboard : MonoBehaviour
         }
         myCamera = GetComponentInChildren<Camera>();
 
-        Vector3 campos = outbound.center;
+        Vector3 campos = this.transform.TransformPoint(outbound.center);
         // The orthographic camera is centred on the board, and its size is half the board height,
         // so the board fills the view vertically.
         campos.z = myCamera.farClipPlane * 0.5f;

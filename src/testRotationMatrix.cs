@@ -57,9 +57,8 @@ public class testRotationMatrix : MonoBehaviour
         {
             if (frags[1] == "0x13")
             {
-                // Loop stops at n.Length, not the field count, so the last two values remain zero;
-                // unparsable fields also stay zero.
-                for (int i = 2; i < n.Length; i++)
+                // Fields 2..16 fill all 15 values; unparsable fields stay zero.
+                for (int i = 2; i < n.Length + 2; i++)
                 {
                     int r;
                     if (int.TryParse(frags[i], out r))

@@ -190,7 +190,9 @@ public partial class webcamtex : MonoBehaviour {
 
 		m.vertices = V;
 		m.RecalculateBounds();
-		m.bounds.Encapsulate(base.transform.position);
+		Bounds bounds = m.bounds;
+		bounds.Encapsulate(base.transform.position);
+		m.bounds = bounds;
 
 
 		m.RecalculateNormals();
@@ -227,9 +229,11 @@ public partial class webcamtex : MonoBehaviour {
 			if (WebCamTexture.devices[camid].name == "Camera 0") {
 				var eulers = transform.localEulerAngles;
 				eulers.Set(180f, 90, -90);
+				transform.localEulerAngles = eulers;
 			} else {
 				var eulers = transform.localEulerAngles;
 				eulers.Set(0, 90, -90);
+				transform.localEulerAngles = eulers;
 			}
 			webbie.Play();
 			togglecamera = false;

@@ -205,7 +205,7 @@ namespace UnityEngine
         public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
         public int vertexCount { get { return verts.Length; } }
         public int blendShapeCount { get; internal set; }
-        public Bounds bounds { get; private set; }
+        public Bounds bounds { get; set; }
 
         public void RecalculateBounds()
         {
