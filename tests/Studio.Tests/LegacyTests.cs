@@ -258,6 +258,26 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void IpScrollerStepsTheAddressTheHostStartsOn()
+        {
+            var go = new GameObject("Net");
+            go.SetActive(false);
+            var manager = go.AddComponent<UnityEngine.Networking.NetworkManager>();
+            var scroll = go.AddComponent<scrollIpAddress>();
+            scroll.text = new GameObject("Label").AddComponent<Text>();
+            scroll.defaultIp = "127.0.0.1";
+            go.SetActive(true);
+            Scene.Frames(1);
+            scroll.IpPlusOne();
+            Assert.Equal(("127.0.0.2", "127.0.0.2"), (scroll.text.text, manager.networkAddress));
+            scroll.StartHost();
+            Assert.True(manager.isNetworkActive);
+            scroll.StartHost();
+            Assert.False(manager.isNetworkActive);
+            UnityEngine.Object.Destroy(go);
+        }
+
+        [Fact]
         public void EmotionDialSetsTheFacesBlendShapes()
         {
             var face = new GameObject("Face");
