@@ -278,6 +278,27 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void LimpComponentReachesItsTarget()
+        {
+            var root = new GameObject("Root").transform;
+            Transform Bone(string name, Transform parent, Vector3 local)
+            {
+                var t = new GameObject(name).transform;
+                t.parent = parent;
+                t.localPosition = local;
+                return t;
+            }
+            var hand = Bone("Hand", Bone("Elbow", Bone("Shoulder", root, new Vector3(0, 1.5f, 0)), new Vector3(0.3f, 0, 0)), new Vector3(0.25f, 0, 0.15f)); // a bent elbow
+            var target = Bone("Target", null, new Vector3(0.2f, 1.2f, 0.3f));
+            var limp = new IKLimp(hand) { Target = target };
+            root.gameObject.AddComponent<MonoBehaviourLimp>().InverseKinematicLimps = new[] { limp };
+            Scene.Frames(2);
+            Assert.True(Vector3.Distance(hand.position, target.position) < 1e-3f);
+            UnityEngine.Object.Destroy(root.gameObject);
+            UnityEngine.Object.Destroy(target.gameObject);
+        }
+
+        [Fact]
         public void EmotionDialSetsTheFacesBlendShapes()
         {
             var face = new GameObject("Face");
