@@ -52,6 +52,11 @@ public class PhysActorPuppet : ActorPuppet {
     private Vector3 dampedVelocity = Vector3.zero;
     private Vector3 footplanar = Vector3.back;
 
+    public struct CameraUnit { public string cameraID; public int frame; public Transform boneCamera, offsetBone; public Color color; }
+    private CameraUnit[] cameraUnits = new CameraUnit[0];
+    private Vector3 offset_Position, applied_Position_offset;
+    public Vector3 specialLocalRotation, specialRotationAfter, hipRotation, chestRotation, shoulderRotation;
+
     public JalvorixSuit Suit {
         get {
             return suit;
@@ -457,9 +462,8 @@ public class PhysActorPuppet : ActorPuppet {
     {
         Vector3 target = Bone(Puppet.Limp.Head).forward;
         target.y = 0;
-        // Target has zero y, so the dot with up is zero and Sign returns 1; the angle is always
-        // added as positive.
-        float angle = Vector3.Angle(Vector3.forward, target) * Mathf.Sign(Vector3.Dot(target, Vector3.up));
+        // The side of the turn, left or right of forward, signs the angle.
+        float angle = Vector3.Angle(Vector3.forward, target) * Mathf.Sign(Vector3.Dot(Vector3.Cross(Vector3.forward, target), Vector3.up));
         Heading += angle;
 
     }

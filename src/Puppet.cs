@@ -12,6 +12,9 @@ public partial class Puppet
     public JalvorixFace Face;
     Quaternion[] _defualtRotations;
     Quaternion[] FkLimpRot;
+    Vector3[] _defaultPositions, _targetPositions, _forwardPositions;
+    Vector3 FkHipPos;
+    public Color[] Colors;
     /// <summary>
     /// Maps each Handle index to a Limp index: entry i is the bone driven by handle i. Its order
     /// must match the Handle enum, and its length (11) sets the size of _weights and of the handle
@@ -129,10 +132,9 @@ public partial class Puppet
         {
             if (handlemap[i] == (int)limp)
             {
-                // This returns the bone index cast to Handle, not the loop index i. For example,
-                // Limp.RightHand (12) gives (Handle)12, which is outside the Handle range; only
-                // Limp.Hip maps back correctly. Bones with no handle fall through to Hip.
-                return (Handle)handlemap[i];
+                // Entry i of handlemap is the bone of handle i. Bones with no handle fall through to
+                // Hip.
+                return (Handle)i;
             }
         }
 
@@ -280,9 +282,8 @@ public partial class Puppet
             Bones[20] = animator.GetBoneTransform(HumanBodyBones.RightToes);
 
 
-            // Bones.Length - 1 skips index 20 (RightToes), so its rest position and rotation stay
-            // zero when mapped through the Avatar.
-            for (int i = 0; i < Bones.Length - 1; i++)
+            // Every bone, RightToes (20) included, gets its rest position and rotation.
+            for (int i = 0; i < Bones.Length; i++)
             {
                 if (Bones[i] == null) continue;
                 // Rest positions are stored in the rig root's space, so a later move of the whole

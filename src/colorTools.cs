@@ -1,24 +1,8 @@
 using UnityEngine;
 
-/// <summary>
-/// Colour-space helpers; hue, saturation and lightness all run 0..1.
-/// </summary>
+// Colour-space helpers of the colour pick-up: hue, saturation and lightness, each 0..1.
 public static class colorTools
 {
-    public static float hue(Color c)
-    {
-        float h, s, l;
-        RGB2HSL(c, out h, out s, out l);
-        return h;
-    }
-
-    public static float saturation(Color c)
-    {
-        float h, s, l;
-        RGB2HSL(c, out h, out s, out l);
-        return s;
-    }
-
     public static void RGB2HSL(Color c, out float h, out float s, out float l)
     {
         float max = Mathf.Max(c.r, Mathf.Max(c.g, c.b)), min = Mathf.Min(c.r, Mathf.Min(c.g, c.b)), d = max - min;
@@ -29,4 +13,7 @@ public static class colorTools
         else if (max == c.g) h = ((c.b - c.r) / d + 2) / 6;
         else h = ((c.r - c.g) / d + 4) / 6;
     }
+
+    public static float hue(Color c) { float h, s, l; RGB2HSL(c, out h, out s, out l); return h; }
+    public static float saturation(Color c) { float h, s, l; RGB2HSL(c, out h, out s, out l); return s; }
 }
