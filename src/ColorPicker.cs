@@ -11,8 +11,6 @@ public partial class ColorPicker : MonoBehaviour
     public int Saturation;
     public float distanceMax;
     public bool attach;
-    public Color color;
-    public Vector3 linkOffset;
     public Colorpalette pallete;
     public Transform m_link;
     public Transform Link
@@ -210,7 +208,6 @@ public class ColorRigid : Colorpalette
 {
     //quaternion position for smooth lerping 
     Quaternion pickrot;
-    Vector3 pickpos, lastpos, velocity;
     public float snapTime = 0.1f;
     public float velocityScale = 1;
 	

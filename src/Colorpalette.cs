@@ -6,7 +6,6 @@ public class Colorpalette : MonoBehaviour
 
 	[HideInInspector] public bool attached;
 	public ColorPicker picker;
-	public Color color;
 	public bool colorObject;
 	public float blend;
 	public bool freeze;
