@@ -10,6 +10,7 @@ public partial class ActorPoser : MonoBehaviour
 	private Transform[] Bones;
 	
 	private Quaternion[] arms;
+	private Jalvorix.Smartsuit.BodyPose tpose;
 
     private void Start()
     {

@@ -9,6 +9,7 @@ public partial class FlatBoneReference
 {
 	public Transform transform;
 	public float m_Turn;
+	public Vector3 m_LengthAxis, m_RollAxis, m_pivot;
 
 
 	/// <summary>

@@ -13,6 +13,7 @@ public partial class GizmoDrawer : MonoBehaviour {
 		public Mesh mesh;
 		public Material material;
 
+		public Vector3 position, scale = Vector3.one;
 		public Quaternion rotation;
 
 		private MaterialPropertyBlock block;

@@ -11,6 +11,7 @@ public partial class StoreTpose : MonoBehaviour
 
     [HideInInspector]
     public Quaternion[] tpose;
+    public Vector3 position;
 
     // Use this for initialization
     void Start()

@@ -7,6 +7,7 @@ public partial class CameraFollow : MonoBehaviour
 	public float maxSpeed = 10;
     public KeyCode toggleKey = KeyCode.T;
     private bool following = false;
+	Vector3 originalPosition, posOffset, velocity;
 
 	/// <summary>
 	/// toFollow must be assigned here, since the offset is captured only once.

@@ -5,6 +5,7 @@ public partial class fogPull : MonoBehaviour
 {
     public float start = 5f;
     public float end = 12f;
+    Vector3 target, smoothtarget, targetvelocity;
 
     void Start()
     {

@@ -4,6 +4,7 @@ using UnityEngine;
 public partial class moveInput : MonoBehaviour
 {
     public float speed = 1;
+    Vector3 start, curstart, posstart;
     public float wavelength = 1;
     public float wavetime = 1;
     public float noisesize = 1;

@@ -9,6 +9,7 @@ namespace UnityEngine
         public float time { get; set; }
         public bool isPlaying { get { return false; } }
         public void PlayOneShot(AudioClip clip) { }
+        public void Stop() { }
     }
 
     public class TextAsset : Object

@@ -5,6 +5,10 @@ namespace Jalvorix.Smartsuit.Studio {
 		[System.Serializable]
 		public partial struct aniset
 		{
+			public Transform[] bones;
+			public Quaternion[] tpose;
+			public Vector3 position;
+
 			/// <summary>
 			/// getBones must run before storeposes, which reads bones and bones[0].
 			/// </summary>

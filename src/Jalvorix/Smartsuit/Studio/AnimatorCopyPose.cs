@@ -8,6 +8,7 @@ namespace Jalvorix.Smartsuit.Studio
         public Animator destination;//Animator to be copy to
 
         Personality personality;
+        protected aniset _orig, _dest;
         public bool move;
 
 
