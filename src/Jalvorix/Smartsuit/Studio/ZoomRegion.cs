@@ -1,4 +1,3 @@
-using Jalvorix.Studio;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
