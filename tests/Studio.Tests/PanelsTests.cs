@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using Jalvorix.Smartsuit.Studio;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Studio.Tests
+{
+    public class PanelsTests
+    {
+        [Fact]
+        public void ToggleButtonBoolShowsTheStateOfItsVariable()
+        {
+            var variable = ScriptableObject.CreateInstance<BoolVariable>();
+            var go = new GameObject("RecordToggle");
+            var toggle = go.AddComponent<ToggleButtonBool>();
+            toggle.variable = variable;
+            toggle.bgImg = go.AddComponent<Image>();
+            toggle.stateFalse = new BoolToggleState { color = Color.red };
+            toggle.stateTrue = new BoolToggleState { color = Color.green };
+            Scene.Frames(1);
+
+            toggle.Toggle();
+            Assert.True(variable.Value);
+            Assert.Equal(Color.green, toggle.bgImg.color);
+            variable.Value = false;
+            Assert.Equal(Color.red, toggle.bgImg.color);
+            Object.Destroy(go);
+        }
+
+        [Fact]
+        public void F12HidesEveryCanvasAndRestoresEachAsItWas()
+        {
+            var shown = new GameObject("Shown", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
+            var hidden = new GameObject("Hidden", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
+            hidden.enabled = false;
+            var hider = new GameObject("Hider").AddComponent<DisableAllCanvaces>();
+            Scene.Frames(1);
+
+            EngineLoop.Command("key F12");
+            Scene.Frames(1);
+            Assert.False(shown.enabled);
+            EngineLoop.Command("key F12");
+            Scene.Frames(1);
+            Assert.True(shown.enabled);
+            Assert.False(hidden.enabled);
+            Object.Destroy(shown.gameObject);
+            Object.Destroy(hidden.gameObject);
+            Object.Destroy(hider.gameObject);
+        }
+
+        [Fact]
+        public void DoubleClickResetsTheSliderAndPressesItsButtonState()
+        {
+            var go = new GameObject("Speed");
+            var slider = go.AddComponent<Slider>();
+            var state = go.AddComponent<ButtonGUIState>();
+            state.graphic = go.AddComponent<Image>();
+            var resetter = go.AddComponent<SliderResetter>();
+            resetter.slider = slider;
+            resetter.state = state;
+            slider.value = 0.3f;
+            var press = new PointerEventData(EventSystem.current);
+
+            resetter.OnPointerDown(press);
+            Assert.Equal(0.3f, slider.value);
+            resetter.OnPointerDown(press);
+            Assert.Equal(1f, slider.value);
+            Assert.Equal(state.pressedColor, state.graphic.color);
+            Object.Destroy(go);
+        }
+
+        [Fact]
+        public void MenuButtonTintsItsGraphicsFromTheirOwnColour()
+        {
+            var go = new GameObject("Menu");
+            var button = go.AddComponent<Button>();
+            var icon = new GameObject("Icon").AddComponent<Image>();
+            icon.transform.SetParent(go.transform);
+            icon.color = new Color(1f, 0.5f, 0.5f, 1f);
+            var menu = go.AddComponent<MenuButton>();
+            Scene.Frames(1);
+
+            menu.OnPointerDown(null);
+            Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f) * button.colors.pressedColor * button.colors.colorMultiplier, icon.color);
+            menu.OnPointerExit(null);
+            Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f) * button.colors.normalColor * button.colors.colorMultiplier, icon.color);
+            Object.Destroy(go);
+        }
+
+        [Fact]
+        public void ObjectsShowWhileTheirSetterHoldsTheVariable()
+        {
+            var tab = ScriptableObject.CreateInstance<IntVariable>();
+            var setter = ScriptableObject.CreateInstance<VariableSetter>();
+            setter.variable = tab;
+            setter.value = 2;
+            var page = new GameObject("SecondPage");
+            var visibility = new GameObject("Tabs").AddComponent<ObjectsVisibilityBySetterState>();
+            visibility.state = setter;
+            visibility.objects = new List<GameObject> { page };
+            Scene.Frames(1);
+            Assert.False(page.activeSelf);
+
+            setter.Set();
+            Scene.Frames(1);
+            Assert.True(page.activeSelf);
+            Object.Destroy(page);
+            Object.Destroy(visibility.gameObject);
+        }
+
+        [Fact]
+        public void BlockScreenCentresItselfAndCoversTheScreen()
+        {
+            var block = new GameObject("Block", typeof(RectTransform)).AddComponent<BlockScreen>();
+            Scene.Frames(1);
+            var rect = (RectTransform)block.transform;
+            Assert.Equal(new Vector2(0.5f, 0.5f), rect.anchorMin);
+            Assert.Equal(new Vector2(0.5f, 0.5f), rect.anchorMax);
+            Assert.Equal(Vector2.one * Mathf.Max(Screen.width, Screen.height) * 5, rect.sizeDelta);
+            Object.Destroy(block.gameObject);
+        }
+    }
+}
