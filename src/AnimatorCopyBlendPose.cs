@@ -139,7 +139,7 @@ public class AnimatorCopyBlendPose : AnimatorCopyPose
                 zero,//HumanBodyBones.RightLittleProximal,           
                 zero,//HumanBodyBones.RightLittleIntermediate,       
                 zero,//HumanBodyBones.RightLittleDistal,             
-                zero,//HumanBodyBones.LastBone
+                liveTorso,//HumanBodyBones.UpperChest
                 
             };
             return array;

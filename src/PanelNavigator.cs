@@ -189,7 +189,7 @@ public class PanelNavigator : MonoBehaviour
 			return;
 		}
 		// find next in forward or backwards from index
-		while (_index > 0 && _index < selectables.Length) {
+		while (_index >= 0 && _index < selectables.Length) {
 			if (selectables [_index].gameObject.activeInHierarchy)
 				break;
 			_index += add;

@@ -221,9 +221,9 @@ public class QualitySettingsPanel : StudioPanel
 
     public void SetBlendWeights()
     {
-        // Doubling is the inverse of the halving in InitEnum; the product must be a defined
-        // BlendWeights value.
-        QualitySettings.blendWeights = (BlendWeights)(blendWeightsInput.index * 2);
+        // Indices 0, 1 and 2 give OneBone, TwoBones and FourBones, the inverse of the halving in
+        // InitEnum.
+        QualitySettings.blendWeights = (BlendWeights)(1 << blendWeightsInput.index);
         StartCoroutine(InitEnum());
     }
 

@@ -106,10 +106,6 @@ public class ToggleElement : StudioBehavior
 
     void Awake()
     {
-        // This reads startOn before the extras and command-line checks below change it, so those
-        // changes do not affect the initial state.
-        _togglestate = startOn && SolutionSettingsManager.HasSpecialSetting(bindSetting);
-
         _startpos = this.transform.localPosition;
         if (debug) Debug.LogError($"StartPosition {this.transform.localPosition}");
 
@@ -132,6 +128,8 @@ public class ToggleElement : StudioBehavior
                 }
             }
         }
+        // Read after the extras and command-line checks, which may turn startOn on.
+        _togglestate = startOn && SolutionSettingsManager.HasSpecialSetting(bindSetting);
     }
 
     void Start()

@@ -33,9 +33,9 @@ namespace Jalvorix.Smartsuit.Studio
 
             if (original == null)
             {
-                // Disabling does not stop Start here, so a missing original still reaches the
-                // GetComponent call below.
+                // Without an original there is nothing to copy.
                 this.enabled = false;
+                return;
             }
 
             _orig = new aniset();

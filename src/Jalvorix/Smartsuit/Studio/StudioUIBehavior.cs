@@ -78,12 +78,11 @@ namespace Jalvorix.Smartsuit.Studio
 
         private bool HasUISizeChanged()
         {
-            // Because && binds tighter than ||, a height change is reported even when the rect is
-            // zero-sized; only the width test is gated by the non-zero checks.
+            // A zero-sized rect never counts as a change; otherwise either side changing does.
             return myRectTransform.rect.width != 0
                    && myRectTransform.rect.height != 0
-                   && currentSize.width != myRectTransform.rect.width
-                   || currentSize.height != myRectTransform.rect.height;
+                   && (currentSize.width != myRectTransform.rect.width
+                   || currentSize.height != myRectTransform.rect.height);
         }
 
         /// <summary>

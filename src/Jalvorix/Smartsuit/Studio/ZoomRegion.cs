@@ -176,10 +176,10 @@ namespace Jalvorix.Smartsuit.Studio
             float offset = eventData.delta.x;
 
             if ((region.localPosition.x + region.rect.width + offset) / regionContainer.rect.width > 1)
-                offset = 1 - zoomEnd;
+                offset = (1 - zoomEnd) * regionContainer.rect.width;
 
             if ((region.localPosition.x + offset) / regionContainer.rect.width < 0)
-                offset = -(region.localPosition.x) / regionContainer.rect.width;
+                offset = -(region.localPosition.x);
 
 
             // Named start but holds the new end: the region's right edge after the drag, capped at
