@@ -15,7 +15,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             // GetMethod returns null when no such method exists, so this line needs the method to
             // be present.
-            return methodInfo.GetBaseDefinition() != methodInfo;
+            return methodInfo.GetBaseDefinition().DeclaringType != methodInfo.DeclaringType;
         }
 
         /// <summary>
