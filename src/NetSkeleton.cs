@@ -1,5 +1,4 @@
 using UnityEngine;
-using OSC.NET;
 using UnityEngine.Networking;
 using Jalvorix;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleFileBrowser;
 
 public class TELRIDEXStyles : MonoBehaviour {
     /// <summary>

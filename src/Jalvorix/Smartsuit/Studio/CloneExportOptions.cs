@@ -16,7 +16,6 @@ using Jalvorix.Utils;
 using Jalvorix.Utils.Configuration;
 using Jalvorix.Utils.Download;
 using Jalvorix.Utils.Update;
-using SimpleJSON;
 using UnityEngine;
 using SRect = UnityEngine.Rect;
 namespace Jalvorix.Smartsuit.Studio

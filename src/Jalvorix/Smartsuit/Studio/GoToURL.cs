@@ -1,4 +1,3 @@
-using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Jalvorix.Smartsuit.Studio.Hotkeys;
 using Jalvorix.Studio;
-using RootMotion.FinalIK;
 using SmartsuitPosePredictor;
 using UnityEngine;
 using UnityEngine.Events;

@@ -3,13 +3,12 @@ using UnityEngine;
 using Nancy;
 using Nancy.TinyIoc;
 using Nancy.Hosting.Self;
-using Nancy.Security;
 using System;
 using System.Runtime.Serialization.Json;
 using System.Net;
 using System.IO;
-using Nancy.Responses;
 using Nancy.Extensions;
+using HttpStatusCode = Nancy.HttpStatusCode;
 
 namespace Jalvorix.Smartsuit.Studio.API {
     /// <summary>
