@@ -2,12 +2,10 @@ using System;
 using System.Runtime.InteropServices;
 using Jalvorix.Smartsuit.Commands;
 using Jalvorix.Smartsuit.Networking;
-using Jalvorix.Smartsuit.Settings;
 using UnityEngine;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using System.Net;
 using Random = UnityEngine.Random;
 

@@ -1,8 +1,7 @@
 using Nancy;
 using Nancy.Extensions;
-using Jalvorix.Core;
-using Jalvorix.Core.UI;
 using Jalvorix.Studio;
+<<<<<<< HEAD
 using Jalvorix.Studio.Core;
 using Jalvorix.Studio.Core.Configuration;
 using Jalvorix.Studio.Core.Input;
@@ -16,6 +15,9 @@ using Jalvorix.Utils;
 using Jalvorix.Utils.Configuration;
 using Jalvorix.Utils.Download;
 using Jalvorix.Utils.Update;
+=======
+using SimpleJSON;
+>>>>>>> main
 using UnityEngine;
 using SRect = UnityEngine.Rect;
 namespace Jalvorix.Smartsuit.Studio

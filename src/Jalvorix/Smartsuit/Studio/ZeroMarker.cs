@@ -1,6 +1,4 @@
-using Jalvorix.Smartsuit.Studio.Hotkeys;
 using Jalvorix.Studio;
-using SmartsuitPosePredictor;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
