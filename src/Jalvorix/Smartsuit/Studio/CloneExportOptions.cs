@@ -1,23 +1,6 @@
 using Nancy;
 using Nancy.Extensions;
 using Jalvorix.Studio;
-<<<<<<< HEAD
-using Jalvorix.Studio.Core;
-using Jalvorix.Studio.Core.Configuration;
-using Jalvorix.Studio.Core.Input;
-using Jalvorix.Studio.Core.Recording;
-using Jalvorix.Studio.Core.Storage;
-using Jalvorix.Studio.Download;
-using Jalvorix.Studio.Solutions;
-using Jalvorix.Studio.UI;
-using Jalvorix.Studio.UI.Util;
-using Jalvorix.Utils;
-using Jalvorix.Utils.Configuration;
-using Jalvorix.Utils.Download;
-using Jalvorix.Utils.Update;
-=======
-using SimpleJSON;
->>>>>>> main
 using UnityEngine;
 using SRect = UnityEngine.Rect;
 namespace Jalvorix.Smartsuit.Studio
