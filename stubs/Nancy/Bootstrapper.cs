@@ -48,6 +48,12 @@ namespace Nancy.Conventions
 
     public static class StaticContentConventionBuilder
     {
+        static readonly Dictionary<string, string> MimeTypes = new Dictionary<string, string>
+        {
+            { ".html", "text/html" }, { ".css", "text/css" }, { ".js", "application/javascript" }, { ".json", "application/json" },
+            { ".png", "image/png" }, { ".jpg", "image/jpeg" }, { ".svg", "image/svg+xml" }, { ".ico", "image/x-icon" }
+        };
+
         // GET /requestedPath/a/b is the file contentPath/a/b under the root path.
         public static Func<NancyContext, string, Response> AddDirectory(string requestedPath, string contentPath)
         {
@@ -58,7 +64,9 @@ namespace Nancy.Conventions
                 var dir = Path.GetFullPath(Path.Combine(root, contentPath));
                 var file = Path.GetFullPath(Path.Combine(dir, Path.Combine(path.Skip(1).ToArray())));
                 if (!file.StartsWith(dir + Path.DirectorySeparatorChar) || !File.Exists(file)) return null;
-                return new Response { ContentType = "application/octet-stream", Contents = s => { using (var f = File.OpenRead(file)) f.CopyTo(s); } };
+                string type;
+                if (!MimeTypes.TryGetValue(Path.GetExtension(file).ToLowerInvariant(), out type)) type = "application/octet-stream";
+                return new Response { ContentType = type, Contents = s => { using (var f = File.OpenRead(file)) f.CopyTo(s); } };
             };
         }
     }

@@ -56,14 +56,13 @@ namespace Nancy
         internal string RootPath;
     }
 
-    // Route parameters: p.name or p["name"] gives the captured segment.
+    // Route parameters: p.name gives the captured segment.
     public class DynamicDictionary : DynamicObject
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
         public object this[string name] { get { object v; return values.TryGetValue(name, out v) ? v : null; } set { values[name] = value; } }
         public override bool TryGetMember(GetMemberBinder binder, out object result) { result = this[binder.Name]; return true; }
-        public override bool TryGetIndex(GetIndexBinder binder, object[] indexes, out object result) { result = this[(string)indexes[0]]; return true; }
     }
 
     public abstract class NancyModule
