@@ -74,6 +74,7 @@ namespace UnityEngine
                 foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (needed != null && GetComponent(needed) == null && !needed.IsAbstract) AddComponent(needed);
             var c = (Component)Activator.CreateInstance(type, true);
+            Copier.Fill(c);
             Attach(c);
             if (activeInHierarchy) c.Activate();
             return c;
@@ -176,6 +177,7 @@ namespace UnityEngine
         public void GetComponents<T>(List<T> results) { owner.GetComponents(results); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>()); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(methodName, value, options); }
