@@ -1,7 +1,6 @@
 using Nancy;
 using Nancy.Extensions;
 using Jalvorix.Studio;
-using SimpleJSON;
 using UnityEngine;
 using SRect = UnityEngine.Rect;
 namespace Jalvorix.Smartsuit.Studio
