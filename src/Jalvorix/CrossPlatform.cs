@@ -17,16 +17,21 @@ namespace Jalvorix
 
 		public static bool DeleteFolder (string path)
 		{
+			// The recycle bin is Windows only; elsewhere the folder is deleted.
+			if (!OperatingSystem.IsWindows ()) { System.IO.Directory.Delete (path, true); return true; }
 			return WindowsExtensions.SendPathToRecycleBin (path);
 		}
 
 		public static bool DeleteFile (string path)
 		{
+			if (!OperatingSystem.IsWindows ()) { System.IO.File.Delete (path); return true; }
 			return WindowsExtensions.SendPathToRecycleBin (path);
 		}
 
 		public static void OpenInExplorer (string path)
 		{
+			// There is no file explorer to show here: the folder is logged.
+			if (!OperatingSystem.IsWindows ()) { UnityEngine.Debug.Log ("Folder: " + path); return; }
 			System.Diagnostics.Process.Start (path);
 		}
 

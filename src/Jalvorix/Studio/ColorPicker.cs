@@ -14,6 +14,7 @@ namespace Jalvorix.Studio
 
         public static ColorPicker I;
         public ColorOption[] colorOptions;
+        public ColorPickerEvent OnColorChange, OnColorSelect;
 
         public bool DebugAvaliable = false;
         public Image rawImg;
@@ -73,10 +74,9 @@ namespace Jalvorix.Studio
 
                 Texture2D tex = rawImg.sprite.texture;
 
-                // Mathf.Clamp takes (value, min, max). Here the first argument is 0, so as written
-                // px is 0 unless the computed position is negative.
-                int px = Mathf.Clamp(0, (int)(((localPos.x - imgRect.rect.x) * tex.width) / imgRect.rect.width), tex.width);
-                int py = Mathf.Clamp(0, (int)(((localPos.y - imgRect.rect.y) * tex.height) / imgRect.rect.height), tex.height);
+                // Mathf.Clamp takes (value, min, max): the sampled pixel stays inside the texture.
+                int px = Mathf.Clamp((int)(((localPos.x - imgRect.rect.x) * tex.width) / imgRect.rect.width), 0, tex.width - 1);
+                int py = Mathf.Clamp((int)(((localPos.y - imgRect.rect.y) * tex.height) / imgRect.rect.height), 0, tex.height - 1);
                 Debug.Log(px + ", " + py);
 
                 Color col = tex.GetPixel(px,py);
@@ -96,11 +96,11 @@ namespace Jalvorix.Studio
         public void SelectColor(int index)
         {
             OnColorChange.Invoke(colorOptions[index].color);
-            HidePanel();
+            HidePanel(true);
         }
 
 
-        public void ShowPanel(RectTransform place, ColorPickerEvent OnChange, ColorPickerEvent OnDone)
+        public void ShowPanel(RectTransform place, ColorPickerEvent OnChange, ColorPickerEvent OnDone = null)
         {
             base.ShowPanel();
             MinifyPanel();
@@ -146,5 +146,14 @@ namespace Jalvorix.Studio
 
 
 
+    }
+
+    public delegate void ColorPickerEvent(Color color);
+
+    [Serializable]
+    public class ColorOption
+    {
+        public Image img;
+        public Color color;
     }
 }

@@ -18,6 +18,8 @@ namespace Jalvorix.Studio
 
 		public PanelRegionManager.PanelHook currentHook;
 
+		public StudioPanelSettings settings = new StudioPanelSettings ();
+
 		/// <summary>
 		/// Shared across all panels; a panel joins only once it has been hidden at least once.
 		/// </summary>
@@ -219,5 +221,18 @@ namespace Jalvorix.Studio
 
 
 
+	}
+
+	/// <summary>
+	/// How a panel blocks: other panels, clicks behind it (on a catcher of the background colour)
+	/// and the canvas order.
+	/// </summary>
+	[System.Serializable]
+	public class StudioPanelSettings
+	{
+		public bool NoBlocking, IgnoreBlocking, outsideClicksHidePanel, blockClicksBehind, DoNotChangeCanvasSorting, ignoreCatcher;
+		// Low opacity, so what is behind the panel stays visible.
+		public Color background = new Color (0f, 0f, 0f, 0.3f);
+		public Image baseFrame;
 	}
 }

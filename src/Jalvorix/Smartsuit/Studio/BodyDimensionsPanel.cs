@@ -7,8 +7,6 @@ using PanelRegionManager;
 
 using Jalvorix.Studio.Model;
 
-using Jalvorix.Studio.Model.Perception;
-
 namespace Jalvorix.Smartsuit.Studio
 {
 
@@ -80,6 +78,7 @@ namespace Jalvorix.Smartsuit.Studio
         public iTween.EaseType showEase;
 
         public ProfileView profileView;
+        public Color DashBoardColor;
 
         public BodyDimensionsPanel()
         {
@@ -288,7 +287,7 @@ namespace Jalvorix.Smartsuit.Studio
             Debug.Log("Save Profile" + bufferProfile.name);
 
 
-            if (ValidateNameExistance(nameField.name, true) == false)
+            if (ValidateNameExistance(bufferProfile.name, true) == false)
             {
                 Debug.LogError("Failed to save... name issues");
                 return;
@@ -383,7 +382,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             if (colordebug)
             {
-                colordebug.text = ColorPicker.HexOfColor(body._Color);
+                colordebug.text = Jalvorix.Studio.ColorPicker.HexOfColor(body._Color);
             }
 
             if (applyToScaleAvatar)

@@ -46,9 +46,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             for (int i = 0; i < input.onEndEdit.GetPersistentEventCount(); i++)
             {
-                // Always index 0, so only the first persistent listener is turned off even when
-                // there are several.
-                input.onEndEdit.SetPersistentListenerState(0, UnityEngine.Events.UnityEventCallState.Off);
+                input.onEndEdit.SetPersistentListenerState(i, UnityEngine.Events.UnityEventCallState.Off);
             }
         }
 

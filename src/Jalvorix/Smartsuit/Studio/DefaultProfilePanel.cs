@@ -1,6 +1,5 @@
  using System.Collections.Generic;
  using System.Linq;
- using Jalvorix.Analytics;
  using Jalvorix.Studio;
  using UnityEngine;
 using TMPro;
@@ -94,7 +93,7 @@ namespace Jalvorix.Smartsuit.Studio {
             heads.Clear();
             foreach(var profileUUID in currentProjectFile.Value.defaultProfileNames)
             {
-                var profile = StoreWarehouse.Get<Jalvorix.Studio.StoreBodyModel>().GetProfileByUUID(profileUUID);
+                var profile = StoreWarehouse.Get<StoreBodyModel>().GetProfileByUUID(profileUUID);
                 if(profile == null) {
                     continue;
                 }

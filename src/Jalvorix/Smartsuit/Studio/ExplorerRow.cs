@@ -49,6 +49,7 @@ namespace Jalvorix.Smartsuit.Studio
         public Text pathTxt;
         public Text infoTxt;
         public Image highlighter;
+        public Color colorNormal = Colors.Transparent, colorSelected = Colors.LightGreyTrans, colorRightClick = Colors.StudioGrey, colorDroppable = Colors.Green, colorLastRecorded = Colors.Red;
       
         public Image openFolderButton;
         private bool _isOpen;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Jalvorix.Core;
 using Jalvorix.Studio;
-using Jalvorix.Studio.UI;
-using Jalvorix.Studio.Create;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
@@ -72,7 +69,7 @@ namespace Jalvorix.Smartsuit.Studio {
         }
 
         public void OnDeleteSolution(Solution solution) {
-            Destroy(this);
+            if (solution.path == this.solution.path) Destroy(gameObject);
         }
 
         void Start() {

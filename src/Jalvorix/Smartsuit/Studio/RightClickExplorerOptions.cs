@@ -1,20 +1,7 @@
-using SimpleJSON;
 using System.Collections;
 using System.IO;
-using Jalvorix.Core;
-using Jalvorix.Core.UI;
-using Jalvorix.Studio.Core.Configuration;
-using Jalvorix.Studio.Core.Input;
-using Jalvorix.Studio.Core.Recording;
-using Jalvorix.Studio.Core.Storage;
-using Jalvorix.Studio.Download;
-using Jalvorix.Utils;
-using Jalvorix.Utils.Download;
-using Jalvorix.Utils.Update;
-using Jalvorix.Utils.Update.Plugin;
 using UnityEngine;
 using UnityEngine.UI;
-using Jalvorix.Utils.Configuration;
 
 namespace Jalvorix.Smartsuit.Studio
 {
@@ -40,6 +27,7 @@ namespace Jalvorix.Smartsuit.Studio
 		public Text newSceneText;
 		public string newScene = "New scene", newGroup = "New group";
 		public Button renameButton, deleteButton, openFolderButton;
+		public Vector3 mouseOffset;
 
 		bool firstTime = true;
 

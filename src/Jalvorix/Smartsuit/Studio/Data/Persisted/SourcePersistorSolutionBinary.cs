@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Studio;
 using Jalvorix.Smartsuit.Studio.Security;
-using Jalvorix.Utils.Streams;
 using Jalvorix.Smartsuit.Studio;
 
 namespace Jalvorix.Smartsuit.Studio.Data.Persisted
