@@ -3,6 +3,10 @@ using UnityEngine;
 namespace Jalvorix.Smartsuit {
 	public partial class ScaleAvatar : MonoBehaviour {
 		private partial struct scalableHeel {
+			Transform _foot, _heel, _toe;
+			Vector3 ankleHeight, heelOffset, toePosition, toeToHeel;
+			float toeAspect;
+
 			/// <summary>
 			/// Offsets are stored in the foot's and heel's local spaces at construction, and
 			/// setSize scales from this captured pose. The ground point is the foot projected onto

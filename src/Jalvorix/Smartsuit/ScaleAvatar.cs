@@ -49,6 +49,15 @@ namespace Jalvorix.Smartsuit {
 
         scalableExtends ModelSetup = new scalableExtends();
 
+        // One entry a HumanBodyBones index: the bone, its end in the bone's space, its bind length.
+        struct scalableBone {
+            public Transform bone;
+            public Vector3 endpoint;
+            public float length;
+        }
+        scalableBone[] Bones;
+        scalableHeel[] feet;
+
         Renderer _renderer;
         Renderer Renderer {
             get {

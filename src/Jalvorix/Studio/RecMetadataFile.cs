@@ -213,6 +213,7 @@ namespace Jalvorix.Studio
     {
         public string suitname;
         public BodyModel bodyModel;
+        public Color color;
     }
 
     /// <summary>
