@@ -8,12 +8,12 @@ namespace Jalvorix.Smartsuit.Studio
     {
         public bool openNewProfile = true;
         /// <summary>
-        /// Opens the body-dimensions panel with null as the profile.
+        /// Opens the body-dimensions panel with null as the profile, that is on a new profile.
         /// </summary>
         public override void OnClick(Button clicker)
         {
             Debug.Log("Body profile button clicked! but guy did not finish this");
-            BodyDimensionsPanel.I.ShowPanel(null);
+            BodyDimensionsPanel.I.ShowPanel(null, null);
         }
     }
 }

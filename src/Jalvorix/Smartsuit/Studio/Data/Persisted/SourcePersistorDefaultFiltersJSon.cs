@@ -37,8 +37,7 @@ namespace Jalvorix.Smartsuit.Studio.Data.Persisted
             }
             catch (Exception EX)
             {
-                // The logged text says wifi presets, though this reads the live filters key.
-                Debug.LogError("Failed to load wifi presets from : " + PlayerPrefs.GetString("defaultLiveFilters", String.Empty) + "\n" + EX.Message + "\n" + EX.StackTrace);
+                Debug.LogError("Failed to load default live filters from : " + PlayerPrefs.GetString("defaultLiveFilters", String.Empty) + "\n" + EX.Message + "\n" + EX.StackTrace);
                 return false;
             }
         }
