@@ -16,7 +16,7 @@ namespace Jalvorix.Studio
 
 		int canvasDepth;
 
-		public PanelRegionManager.PanelHook currentHook;
+		public PanelRegionManager.PanelHook currentHook = new PanelRegionManager.PanelHook ();
 
 		public StudioPanelSettings settings = new StudioPanelSettings ();
 
