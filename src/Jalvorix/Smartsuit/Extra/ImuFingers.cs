@@ -13,6 +13,22 @@ namespace Jalvorix.Smartsuit.Extra
     {
         Animator animator;
 
+        IMUHand[] hands;
+
+        partial struct IMUHand
+        {
+            public Transform hand;
+            public IMUDigit[] Digits;
+        }
+
+        struct IMUDigit
+        {
+            public Transform[] phalanx;
+            public Vector3 rotationAxis;
+            public Vector3 localUp;
+            public bool thumb;
+        }
+
         /// <summary>
         /// Slot of the hand sensor within its branch. The five finger sensors follow in the next
         /// five slots.
