@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using Jalvorix.Smartsuit.Studio.Security;
+using Jalvorix.Smartsuit.Studio.Data.Persisted;
+using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Studio;
 using UnityEngine;
 using Xunit;
@@ -39,14 +40,21 @@ namespace Studio.Tests
         public void WiFiPresetIsKeptEncryptedAndComesBack()
         {
             Scene.Frames(0);
-            var json = "{\"presets\":[{\"ssid\":\"home\",\"psk\":\"hunter22\"}]}";
-            PlayerPrefs.SetString("wifipresets", StudioSecurity.Encrypt(json));
+            var persistor = ScriptableObject.CreateInstance<SourcePersistorWiFiPresetsJSon>();
+            var saved = ScriptableObject.CreateInstance<WifiPresets>();
+            saved.wifiConfigurations.Add(new WifiConfiguration { friendlyName = "Studio", ssid = "home-net", password = "hunter22", serverPort = 14041 });
+            Assert.True(persistor.Save(saved));
 
             var stored = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("STUDIO_DATA_PATH"), "PlayerPrefs.json"));
             Assert.Contains("wifipresets", stored);
             Assert.DoesNotContain("hunter22", stored);
+            Assert.DoesNotContain("home-net", stored);
+
             ReloadPlayerPrefs();
-            Assert.Equal(json, StudioSecurity.Decrypt(PlayerPrefs.GetString("wifipresets")));
+            var loaded = ScriptableObject.CreateInstance<WifiPresets>();
+            persistor.Load(loaded);
+            var preset = Assert.Single(loaded.wifiConfigurations);
+            Assert.Equal(("Studio", "home-net", "hunter22", 14041), (preset.friendlyName, preset.ssid, preset.password, preset.serverPort));
         }
     }
 }
