@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
+using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Studio;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 using Setting = Jalvorix.Studio.SolutionSettingsManager.Setting;
 
@@ -55,6 +57,44 @@ namespace Studio.Tests
             persistor.Load(loaded);
             var preset = Assert.Single(loaded.wifiConfigurations);
             Assert.Equal(("Studio", "home-net", "hunter22", 14041), (preset.friendlyName, preset.ssid, preset.password, preset.serverPort));
+        }
+
+        [Fact]
+        public void ProfileScalesTheActor()
+        {
+            Scene.Frames(0);
+            var rig = new GameObject("Actor");
+            rig.AddComponent<Animator>();
+            new GameObject("Body", typeof(SkinnedMeshRenderer)).transform.SetParent(rig.transform);
+            Transform Bone(string name, Transform parent, float x, float y, float z = 0)
+            {
+                var t = new GameObject(name).transform;
+                t.SetParent(parent);
+                t.localPosition = new Vector3(x, y, z);
+                return t;
+            }
+            var hips = Bone("Hips", rig.transform, 0, 1);
+            var chest = Bone("Chest", Bone("Spine", hips, 0, 0.1f), 0, 0.2f);
+            Bone("Head", Bone("Neck", chest, 0, 0.2f), 0, 0.1f);
+            foreach (var side in new[] { "Left", "Right" })
+            {
+                float x = side == "Left" ? -0.1f : 0.1f;
+                Bone(side + "Hand", Bone(side + "LowerArm", Bone(side + "UpperArm", Bone(side + "Shoulder", chest, x, 0.1f), x * 2, 0), x * 3, 0), x * 2, 0);
+                var foot = Bone(side + "Foot", Bone(side + "LowerLeg", Bone(side + "UpperLeg", hips, x, 0), 0, -0.45f), 0, -0.45f);
+                Bone(side + "Toes", foot, 0, -0.05f, 0.15f);
+                Bone(side + "Heel", foot, 0, -0.08f, -0.05f);
+            }
+            var scale = rig.AddComponent<ScaleAvatar>();
+            Scene.Frames(1);
+
+            var profile = new BodyModel { TotalHeight = 2f, ShoulderHeight = 1.7f, HipHeight = 1.1f, AnkleHeight = 0.1f, ArmSpan = 2f, ShoulderWidth = 0.45f, HipWidth = 0.2f, FootLength = 0.3f, HeelOffset = 0.07f };
+            scale.AvatarBodyModel.body = profile.body;
+            scale.Refresh();
+            Transform upper = hips.Find("LeftUpperLeg"), lower = upper.Find("LeftLowerLeg");
+            Assert.Equal(0.517f, Vector3.Distance(upper.position, lower.position), 3);
+            Assert.Equal(0.483f, Vector3.Distance(lower.position, lower.Find("LeftFoot").position), 3);
+            Object.Destroy(rig);
+            Scene.Frames(1);
         }
     }
 }
