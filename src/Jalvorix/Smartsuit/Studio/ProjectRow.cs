@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Jalvorix.Studio;
-using Jalvorix.Studio.UI;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
@@ -70,7 +69,7 @@ namespace Jalvorix.Smartsuit.Studio {
         }
 
         public void OnDeleteSolution(Solution solution) {
-            Destroy(this);
+            if (solution.path == this.solution.path) Destroy(gameObject);
         }
 
         void Start() {
