@@ -14,7 +14,7 @@ namespace Studio.Tests
         {
             var dir = Path.Combine(Path.GetTempPath(), "studio-rec-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            IOWarehouse.Set<IStudioDirectory>(new FileSystemDirectory());
+            new GameObject("IO").AddComponent<IOWarehouseSetup>();
             var rec = RecInfo.Create(dir, "take-1");
             var suit = new SSRInfo() { suitname = "S01", bodyModel = Jalvorix.Smartsuit.BodyModel.Default() };
             for (int i = 0; i < frames; i++)
