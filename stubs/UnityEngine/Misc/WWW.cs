@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: WWW and WWWForm, doing real HTTP with System.Net.Http. A coroutine that
-// yields a WWW waits until its request is done (texture is left to the rendering stand-in: see README.md).
+// yields a WWW waits until its request is done (its texture is in Scene/Textures.cs).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

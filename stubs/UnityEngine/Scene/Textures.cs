@@ -244,3 +244,21 @@ namespace UnityEngine
         public Color32[] GetPixels32(Color32[] colors) { return colors ?? new Color32[width * height]; }
     }
 }
+
+namespace UnityEngine
+{
+    // A downloaded image is not decoded: its texture is a blank placeholder of the image's size (read from a
+    // PNG's header; 1x1 for anything else).
+    public partial class WWW
+    {
+        public Texture2D texture
+        {
+            get
+            {
+                var d = data;
+                if (d.Length < 24 || d[1] != 'P' || d[2] != 'N' || d[3] != 'G') return new Texture2D(1, 1);
+                return new Texture2D(d[16] << 24 | d[17] << 16 | d[18] << 8 | d[19], d[20] << 24 | d[21] << 16 | d[22] << 8 | d[23]);
+            }
+        }
+    }
+}

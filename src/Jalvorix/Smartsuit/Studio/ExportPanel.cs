@@ -12,7 +12,8 @@ namespace Jalvorix.Smartsuit.Studio
         {
             EF_FBX,
             EF_BVH,
-            EF_CSV
+            EF_CSV,
+            EF_UNKNOWN
         }
 
         public DataSourceActors playbacks;
