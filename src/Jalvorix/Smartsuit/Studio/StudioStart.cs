@@ -26,6 +26,7 @@ namespace Jalvorix.Smartsuit.Studio
             studio.AddComponent<MainThread>();
             studio.AddComponent<CommandSender>();
             studio.AddComponent<Networking.Studio.SmartsuitStudioReceiver>();
+            CreateCore(studio);
             new GameObject("EventSystem", typeof(EventSystem));
 
             Debug.Log("Studio awake: " + string.Join(", ", System.Array.ConvertAll(studio.GetComponents<MonoBehaviour>(), c => c.GetType().Name)));

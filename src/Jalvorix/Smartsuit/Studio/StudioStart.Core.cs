@@ -1,0 +1,229 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UniOSC;
+using Jalvorix.Studio;
+using Jalvorix.Smartsuit.Networking;
+using Jalvorix.Smartsuit.Studio.Data.Persisted;
+using Jalvorix.Smartsuit.Studio.Filters;
+using Jalvorix.Smartsuit.Usb;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    /// <summary>
+    /// The scene's core: stores, projects, actors, recording, playback, filters, camera, hub, REST and
+    /// forwarding. The shared assets are created once here and kept in these fields for every area.
+    /// </summary>
+    public static partial class StudioStart
+    {
+        public static SolutionVariable selectedSolution;
+        public static ProjectFileVariable currentProjectFile;
+        public static StudioSettingsVariable studioSettings;
+        public static StringVariable selectedDirectory, selectedFile;
+        public static BoolVariable isRecording;
+        public static RecInfoVariable activeRecording;
+        public static FloatVariable playbackSpeed;
+        public static StudioEvent recordingStarted, recordingFinished;
+        public static StudioEventRecording onFlush;
+        public static WifiPresets wifiPresets;
+        public static NetworkConfigVariable networkConfig;
+
+        static T Asset<T>(string name) where T : ScriptableObject
+        {
+            var asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            return asset;
+        }
+
+        static R Ref<R, T, V>(V variable) where R : VariableReference<T, V>, new() where V : Variable<T>
+        {
+            return new R { useConstant = false, variable = variable };
+        }
+
+        // A private [SerializeField] field, as the scene fills it.
+        static void Assign(object component, string field, object value)
+        {
+            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
+        }
+
+        // Added to an inactive object, filled, then woken: Awake sees the fields as the scene gives them.
+        static T Add<T>(string name, System.Action<T> fill) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var c = go.AddComponent<T>();
+            fill(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        static void CreateCore(GameObject studio)
+        {
+            selectedSolution = Asset<SolutionVariable>("selectedSolution");
+            currentProjectFile = Asset<ProjectFileVariable>("currentProjectFile");
+            studioSettings = Asset<StudioSettingsVariable>("studioSettings");
+            studioSettings.Value = new StudioSettings();
+            selectedDirectory = Asset<StringVariable>("selectedDirectory");
+            selectedFile = Asset<StringVariable>("selectedFile");
+            isRecording = Asset<BoolVariable>("isRecording");
+            activeRecording = Asset<RecInfoVariable>("activeRecording");
+            playbackSpeed = Asset<FloatVariable>("playbackSpeed");
+            playbackSpeed.Value = 1f;
+            recordingStarted = Asset<StudioEvent>("recordingStarted");
+            recordingFinished = Asset<StudioEvent>("recordingFinished");
+            onFlush = Asset<StudioEventRecording>("OnFlush");
+            wifiPresets = Asset<WifiPresets>("wifiPresets");
+
+            new GameObject("IOWarehouse").AddComponent<IOWarehouseSetup>();
+            CreateStores();
+            CreateProjects();
+            Add<LiveFiltersManager>("LiveFilters", m => m.filterSource = Asset<FilterData>("filters"));
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.position = new Vector3(0, 1.2f, -4f);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<JalvorixEditor.CameraNavigation>();
+            CreateRecorder();
+            CreateActors();
+            CreateHub();
+            studio.AddComponent<RemoteControl>();
+            studio.AddComponent<SmartsuitUDPForward>();
+        }
+
+        static void CreateStores()
+        {
+            var metaFiles = Asset<StoreRecMetaFile>("StoreRecMetaFile");
+            metaFiles.persistor = Asset<SourcePersistorMetaFileBinary>("metaFilePersistor");
+            var bodies = Asset<StoreBodyModel>("StoreBodyModel");
+            bodies.persistor = Asset<SourcePersistorBodyModelBinary>("bodyModelPersistor");
+            bodies.profiles = Asset<DataSourceBodyProfiles>("profiles");
+            bodies.OnStoreProfile = Asset<StudioEventBodyModel>("OnStoreProfile");
+            bodies.OnNewProfile = Asset<StudioEventBodyModel>("OnNewProfile");
+            bodies.OnDeleteProfile = Asset<StudioEventBodyModel>("OnDeleteProfile");
+            var filters = Asset<StoreDefaultLiveFilters>("StoreDefaultLiveFilters");
+            filters.persistor = Asset<SourcePersistorDefaultFiltersJSon>("defaultFiltersPersistor");
+            filters.defaultLiveFilters = Asset<FiltersStaticList>("defaultLiveFilters");
+            var solutions = Asset<StoreSolution>("StoreSolution");
+            var solutionPersistor = Asset<SourcePersistorSolutionBinary>("solutionPersistor");
+            solutionPersistor.metaFileStore = metaFiles;
+            solutions.persistor = solutionPersistor;
+            solutions.settings = studioSettings;
+            solutions.OnSolutionCreated = Asset<StudioEventSolution>("OnSolutionCreated");
+            var projects = Asset<StoreSolutionProject>("StoreSolutionProject");
+            projects.persistor = Asset<SourcePersistorProjectFileBinary>("projectFilePersistor");
+            projects.OnStoreProjectFile = Asset<StudioEventSolutionProject>("OnStoreProjectFile");
+            var wifi = Asset<StoreWiFiPresets>("StoreWiFiPresets");
+            wifi.persistor = Asset<SourcePersistorWiFiPresetsJSon>("wifiPresetsPersistor");
+            Add<StoreWarehouse>("Stores", w => Assign(w, "stores", new SourceStore[] { metaFiles, bodies, filters, solutions, projects, wifi }));
+        }
+
+        static void CreateProjects()
+        {
+            Add<SolutionManager>("Projects", m =>
+            {
+                m.selectedSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
+                Assign(m, "currentProjectFile", Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile));
+                Assign(m, "studioSettings", studioSettings);
+                Assign(m, "wifiPresets", wifiPresets);
+                Assign(m, "selectedDirectory", selectedDirectory);
+                Assign(m, "selectedFile", selectedFile);
+                Assign(m, "OnNewSolution", Asset<StudioEventSolution>("OnNewSolution"));
+                Assign(m, "OnDeleteSolution", Asset<StudioEventSolution>("OnDeleteSolution"));
+                Assign(m, "OnSelectSolution", Asset<StudioEventSolution>("OnSelectSolution"));
+            });
+        }
+
+        static void CreateRecorder()
+        {
+            Add<SuitDataRecorder>("Recorder", r =>
+            {
+                r.selectedDirectory = Ref<StringReference, string, StringVariable>(selectedDirectory);
+                r.isRecording = Ref<BoolReference, bool, BoolVariable>(isRecording);
+                Assign(r, "activeRecording", Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording));
+                r.recordingStartedEvent = recordingStarted;
+                r.recordingFinishedEvent = recordingFinished;
+                r.OnFlush = onFlush;
+                r.recKC = KeyCode.R;
+            });
+        }
+
+        // The actor prefab: a blank humanoid rig of a 1.8 m human with the actor components, kept
+        // under an inactive holder as a prefab asset is; ActorsManager clones it into its pools.
+        static GameObject ActorTemplate()
+        {
+            var holder = new GameObject("Prefabs");
+            holder.SetActive(false);
+            var root = new GameObject("Actor");
+            root.transform.SetParent(holder.transform);
+            root.AddComponent<Animator>();
+            new GameObject("Body", typeof(SkinnedMeshRenderer)).transform.SetParent(root.transform);
+            var bones = new List<(string name, string parent, Vector3 at)> {
+                ("Hips", null, new Vector3(0, 1f, 0)), ("Spine", "Hips", new Vector3(0, 0.1f, 0)), ("Chest", "Spine", new Vector3(0, 0.2f, 0)),
+                ("Neck", "Chest", new Vector3(0, 0.25f, 0)), ("Head", "Neck", new Vector3(0, 0.1f, 0)) };
+            foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
+                bones.AddRange(new[] {
+                    (side + "Shoulder", "Chest", new Vector3(x * 0.05f, 0.2f, 0)), (side + "UpperArm", side + "Shoulder", new Vector3(x * 0.12f, 0, 0)),
+                    (side + "LowerArm", side + "UpperArm", new Vector3(x * 0.28f, 0, 0)), (side + "Hand", side + "LowerArm", new Vector3(x * 0.25f, 0, 0)),
+                    (side + "UpperLeg", "Hips", new Vector3(x * 0.1f, 0, 0)), (side + "LowerLeg", side + "UpperLeg", new Vector3(0, -0.45f, 0)),
+                    (side + "Foot", side + "LowerLeg", new Vector3(0, -0.45f, 0)), (side + "Toes", side + "Foot", new Vector3(0, -0.08f, 0.15f)),
+                    (side + "Heel", side + "Foot", new Vector3(0, -0.09f, -0.05f)) });
+            foreach (var bone in bones)
+            {
+                var t = new GameObject(bone.name).transform;
+                t.SetParent(bone.parent == null ? root.transform : System.Array.Find(root.GetComponentsInChildren<Transform>(true), b => b.name == bone.parent));
+                t.localPosition = bone.at;
+            }
+            var actor = root.AddComponent<SmartsuitStudioActor>();
+            actor.isRecording = Ref<BoolReference, bool, BoolVariable>(isRecording);
+            var filtered = root.AddComponent<FilteredActor>();
+            filtered.activeRecording = Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording);
+            filtered.playbackSpeed = Ref<FloatReference, float, FloatVariable>(playbackSpeed);
+            filtered.OnPrepareForPreprocess = Asset<StudioEvent>("OnPrepareForPreprocess");
+            filtered.OnPreprocessDone = Asset<StudioEvent>("OnPreprocessDone");
+            var playback = root.AddComponent<RawPlayback>();
+            playback.isRecording = actor.isRecording;
+            playback.activeRecording = filtered.activeRecording;
+            playback.playbackSpeed = filtered.playbackSpeed;
+            root.AddComponent<RecorderActor>();
+            root.AddComponent<SmartsuitScale>();
+            root.AddComponent<ScaleAvatar>();
+            var clone = root.AddComponent<CloneActor>();
+            clone.currentSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
+            clone.currentProjectFile = Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile);
+            var osc = root.AddComponent<SmartSuitOscForward>();
+            osc.oscforward = root.GetComponent<OSCForward>();
+            osc.oscforward.oscOutAddress = "/jalvorix-udoo1/sensor";
+            return root;
+        }
+
+        static void CreateActors()
+        {
+            var manager = Add<ActorsManager>("Actors", m => m.actorPrefab = ActorTemplate());
+            // The prefab's listener: a new take gets the live actor's filters in its .meta.
+            foreach (var actor in manager.livePool)
+            {
+                var listener = actor.gameObject.AddComponent<StudioEventListener>();
+                listener.Event = recordingFinished;
+                listener.Response.AddListener(actor.GetComponent<FilteredActor>().SaveLiveMetaFile);
+            }
+        }
+
+        static void CreateHub()
+        {
+            networkConfig = Asset<NetworkConfigVariable>("networkConfig");
+            networkConfig.Value = new QueryWriteNetwork();
+            networkConfig.Value.comname = Ref<StringReference, string, StringVariable>(Asset<StringVariable>("comname"));
+            networkConfig.Value.suitname = Ref<StringReference, string, StringVariable>(Asset<StringVariable>("suitname"));
+            Add<HubInterface>("Hub", hub =>
+            {
+                hub.networkConfig = networkConfig;
+                hub.coms = Asset<StudioStringData>("coms");
+                hub.processingVar = Asset<BoolVariable>("processing");
+                hub.processingListVar = Asset<BoolVariable>("processingList");
+                hub.wifiScanningVar = Asset<BoolVariable>("wifiScanning");
+                hub.connectingVar = Asset<BoolVariable>("connecting");
+                hub.connectedVar = Asset<BoolVariable>("connected");
+                hub.writingConfig = Asset<BoolVariable>("writingConfig");
+            });
+        }
+    }
+}
