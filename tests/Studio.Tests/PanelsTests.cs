@@ -121,5 +121,73 @@ namespace Studio.Tests
             Assert.Equal(Vector2.one * Mathf.Max(Screen.width, Screen.height) * 5, rect.sizeDelta);
             Object.Destroy(block.gameObject);
         }
+
+        static GameObject Child(string name, GameObject parent)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform);
+            return go;
+        }
+
+        [Fact]
+        public void NotificationShowsItsTextAndTheAnswerReachesTheCaller()
+        {
+            var root = new GameObject("NotificationRoot", typeof(RectTransform));
+            Child("Recorder", Child("Bottom", root)).AddComponent<RecorderPanel>();
+            var manager = Child("Notifications", root).AddComponent<NotificationManager>();
+            manager.container = (RectTransform)Child("Container", manager.gameObject).transform;
+            var template = Child("Template", root).AddComponent<Notification>();
+            template.notifText = Child("Text", template.gameObject).AddComponent<Text>();
+            template.group = template.gameObject.AddComponent<CanvasGroup>();
+            template.underline = Child("Underline", template.gameObject).AddComponent<Image>();
+            template.loadingIndicatorContainer = Child("Loading", template.gameObject);
+            template.loader = template.loadingIndicatorContainer.AddComponent<Image>();
+            template.imgIndicatorContainer = Child("Icon", template.gameObject);
+            template.img = template.imgIndicatorContainer.AddComponent<Image>();
+            template.buttonsContainer = Child("Buttons", template.gameObject);
+            manager.notificationTemplate = template;
+            Scene.Frames(1);
+
+            bool? answer = null;
+            var question = manager.ShowNotification(new NotificationOptions("Delete the take?", isQuestion: true));
+            question.OnYes += () => answer = true;
+            question.OnNo += () => answer = false;
+            var info = manager.ShowNotification(new NotificationOptions("Saved", 0.2f));
+            Scene.Frames(2);
+            Assert.Equal("Delete the take?", question.notifText.text);
+            Assert.True(question.buttonsContainer.activeSelf);
+            Assert.False(info.buttonsContainer.activeSelf);
+
+            question.YesClicked();
+            Assert.True(answer);
+            Scene.Until(() => !question && !info);
+            Object.Destroy(root);
+        }
+
+        [Fact]
+        public void TabAndShiftTabMoveTheSelectionOverActiveSelectables()
+        {
+            if (EventSystem.current == null) new GameObject("EventSystem").AddComponent<EventSystem>();
+            var nav = new GameObject("Navigator", typeof(RectTransform)).AddComponent<PanelNavigator>();
+            var first = Child("First", nav.gameObject).AddComponent<Button>();
+            var hidden = Child("Hidden", nav.gameObject).AddComponent<Button>();
+            var last = Child("Last", nav.gameObject).AddComponent<InputField>();
+            nav.selectables = new Selectable[] { first, hidden, last };
+            hidden.gameObject.SetActive(false);
+            Scene.Frames(1);
+
+            EngineLoop.Command("key Tab");
+            Scene.Frames(1);
+            Assert.Equal(first.gameObject, EventSystem.current.currentSelectedGameObject);
+            EngineLoop.Command("key Tab");
+            Scene.Frames(1);
+            Assert.Equal(last.gameObject, EventSystem.current.currentSelectedGameObject);
+            EngineLoop.Command("key LeftShift");
+            EngineLoop.Command("key Tab");
+            Scene.Frames(1);
+            Assert.Equal(first.gameObject, EventSystem.current.currentSelectedGameObject);
+            Object.Destroy(nav.gameObject);
+            Scene.Frames(1);
+        }
     }
 }
