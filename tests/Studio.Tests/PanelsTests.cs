@@ -121,5 +121,110 @@ namespace Studio.Tests
             Assert.Equal(Vector2.one * Mathf.Max(Screen.width, Screen.height) * 5, rect.sizeDelta);
             Object.Destroy(block.gameObject);
         }
+
+        static GameObject Child(string name, GameObject parent)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform);
+            return go;
+        }
+
+        [Fact]
+        public void NotificationShowsItsTextAndTheAnswerReachesTheCaller()
+        {
+            var root = new GameObject("NotificationRoot", typeof(RectTransform));
+            Child("Recorder", Child("Bottom", root)).AddComponent<RecorderPanel>();
+            var manager = Child("Notifications", root).AddComponent<NotificationManager>();
+            manager.container = (RectTransform)Child("Container", manager.gameObject).transform;
+            var template = Child("Template", root).AddComponent<Notification>();
+            template.notifText = Child("Text", template.gameObject).AddComponent<Text>();
+            template.group = template.gameObject.AddComponent<CanvasGroup>();
+            template.underline = Child("Underline", template.gameObject).AddComponent<Image>();
+            template.loadingIndicatorContainer = Child("Loading", template.gameObject);
+            template.loader = template.loadingIndicatorContainer.AddComponent<Image>();
+            template.imgIndicatorContainer = Child("Icon", template.gameObject);
+            template.img = template.imgIndicatorContainer.AddComponent<Image>();
+            template.buttonsContainer = Child("Buttons", template.gameObject);
+            manager.notificationTemplate = template;
+            Scene.Frames(1);
+
+            bool? answer = null;
+            var question = manager.ShowNotification(new NotificationOptions("Delete the take?", isQuestion: true));
+            question.OnYes += () => answer = true;
+            question.OnNo += () => answer = false;
+            var info = manager.ShowNotification(new NotificationOptions("Saved", 0.2f));
+            Scene.Frames(2);
+            Assert.Equal("Delete the take?", question.notifText.text);
+            Assert.True(question.buttonsContainer.activeSelf);
+            Assert.False(info.buttonsContainer.activeSelf);
+
+            question.YesClicked();
+            Assert.True(answer);
+            Scene.Until(() => !question && !info);
+            Object.Destroy(root);
+        }
+
+        [Fact]
+        public void TabAndShiftTabMoveTheSelectionOverActiveSelectables()
+        {
+            if (EventSystem.current == null) new GameObject("EventSystem").AddComponent<EventSystem>();
+            var nav = new GameObject("Navigator", typeof(RectTransform)).AddComponent<PanelNavigator>();
+            var first = Child("First", nav.gameObject).AddComponent<Button>();
+            var hidden = Child("Hidden", nav.gameObject).AddComponent<Button>();
+            var last = Child("Last", nav.gameObject).AddComponent<InputField>();
+            nav.selectables = new Selectable[] { first, hidden, last };
+            hidden.gameObject.SetActive(false);
+            Scene.Frames(1);
+
+            EngineLoop.Command("key Tab");
+            Scene.Frames(1);
+            Assert.Equal(first.gameObject, EventSystem.current.currentSelectedGameObject);
+            EngineLoop.Command("key Tab");
+            Scene.Frames(1);
+            Assert.Equal(last.gameObject, EventSystem.current.currentSelectedGameObject);
+            EngineLoop.Command("key LeftShift");
+            EngineLoop.Command("key Tab");
+            Scene.Frames(1);
+            Assert.Equal(first.gameObject, EventSystem.current.currentSelectedGameObject);
+            Object.Destroy(nav.gameObject);
+            Scene.Frames(1);
+        }
+
+        [Fact]
+        public void GenericButtonStepsTheTutorialAndFinishesTheOldStep()
+        {
+            var panel = new GameObject("Tutorial", typeof(RectTransform)).AddComponent<Jalvorix.Smartsuit.Studio.Tutorial.TutorialPanel>();
+            panel.panelContainer = Child("Steps", panel.gameObject).transform;
+            panel.dotsContainer = Child("Dots", panel.gameObject).transform;
+            panel.title = Child("Title", panel.gameObject).AddComponent<Text>();
+            int finished = 0;
+            for (int i = 0; i < 2; i++)
+            {
+                Child(i + "-" + (i == 0 ? "Welcome" : "Record"), panel.panelContainer.gameObject);
+                Child("Dot", panel.dotsContainer.gameObject).AddComponent<Image>();
+                var target = new GameObject("Target" + i).AddComponent<Jalvorix.Smartsuit.Studio.Tutorial.TutorialTarget>();
+                target.tutorialStep = i;
+                target.postUnityActions.AddListener(() => finished++);
+            }
+            var next = new GameObject("TutorialNext").AddComponent<Button>();
+            next.gameObject.AddComponent<ButtonGeneric>().action = new GenericAction
+            {
+                component = typeof(Jalvorix.Smartsuit.Studio.Tutorial.TutorialPanel).AssemblyQualifiedName,
+                method = "NextStep"
+            };
+            Scene.Frames(2);
+
+            panel.StartWizard();
+            Assert.Equal("Welcome", panel.title.text);
+            EngineLoop.Command("click TutorialNext");
+            Scene.Frames(1);
+            Assert.Equal(1, panel.Step);
+            Assert.Equal("Record", panel.title.text);
+            Assert.Equal(1, finished);
+            foreach (var target in Object.FindObjectsOfType<Jalvorix.Smartsuit.Studio.Tutorial.TutorialTarget>()) Object.Destroy(target.gameObject);
+            Object.Destroy(panel.gameObject);
+            Object.Destroy(next.gameObject);
+            Scene.Frames(1);
+        }
     }
 }
