@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Studio;
 using UnityEngine;
@@ -94,6 +95,34 @@ namespace Studio.Tests
             Assert.Equal(0.517f, Vector3.Distance(upper.position, lower.position), 3);
             Assert.Equal(0.483f, Vector3.Distance(lower.position, lower.Find("LeftFoot").position), 3);
             Object.Destroy(rig);
+            Scene.Frames(1);
+        }
+
+        [Fact]
+        public void ProfileIsSavedAndReloadedWithItsDimensions()
+        {
+            Scene.Frames(0);
+            var setup = new GameObject("IO", typeof(IOWarehouseSetup));
+            StoreBodyModel Store()
+            {
+                var store = ScriptableObject.CreateInstance<StoreBodyModel>();
+                store.persistor = ScriptableObject.CreateInstance<SourcePersistorBodyModelBinary>();
+                store.profiles = ScriptableObject.CreateInstance<DataSourceBodyProfiles>();
+                return store;
+            }
+            var profile = new BodyModel { name = "Tall Anna", TotalHeight = 1.92f, ShoulderHeight = 1.61f, HipHeight = 1.02f, AnkleHeight = 0.08f, ArmSpan = 1.95f, ShoulderWidth = 0.42f, HipWidth = 0.19f, FootLength = 0.28f, HeelOffset = 0.06f };
+            profile._Color = new Color32(0, 138, 152, 255);
+            Assert.True(Store().Add(profile));
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "profiles", "Tall Anna.ssprof")));
+
+            var reloaded = Store();
+            reloaded.LoadProfiles();
+            var back = reloaded.GetProfileByUUID(profile.uuid);
+            Assert.NotNull(back);
+            Assert.Equal("Tall Anna", back.name);
+            Assert.False(back.IsDifferentFrom(profile));
+            Assert.Equal((Color32)profile._Color, (Color32)back._Color);
+            Object.Destroy(setup);
             Scene.Frames(1);
         }
     }
