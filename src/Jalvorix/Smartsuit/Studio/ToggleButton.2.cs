@@ -4,12 +4,18 @@ using UnityEngine;
 
 namespace Jalvorix.Smartsuit.Studio
 {
-	[ExecuteInEditMode]
 	public partial class ToggleButton : MonoBehaviour
 	{
 		[Serializable]
 		public partial struct ToggleState
 		{
+			public Sprite icon;
+			public Color color;
+			public string tooltip;
+			public CompareState[] silentStateTrigger;
+			public UnityEngine.Events.UnityEvent OnActivate;
+			public GenericAction[] onActivateGeneric;
+
 			public void Activate()
 			{
 				if (OnActivate != null)
