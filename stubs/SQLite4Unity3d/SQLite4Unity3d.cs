@@ -31,7 +31,7 @@ namespace SQLite4Unity3d
             remove { traceHandlers -= value; Trace = traceHandlers != null; }
         }
 
-        public new int CreateTable<T>(CreateFlags createFlags = CreateFlags.None) where T : new() { Map(typeof(T)); return (int)base.CreateTable<T>(createFlags); }
+        public new int CreateTable<T>(CreateFlags createFlags = CreateFlags.None) { Map(typeof(T)); return (int)base.CreateTable(typeof(T), createFlags); }
         public new int Insert(object obj) { Map(obj.GetType()); return base.Insert(obj); }
         public new int Update(object obj) { Map(obj.GetType()); return base.Update(obj); }
         public new T Get<T>(object pk) where T : new() { Map(typeof(T)); return base.Get<T>(pk); }
