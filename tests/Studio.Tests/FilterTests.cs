@@ -8,8 +8,8 @@ namespace Studio.Tests
     public class FilterTests
     {
         [FilterClass("Joint Limit", priority: -10)]
-        class LimitLike { }
-        class LimitChild : LimitLike { }
+        abstract class LimitLike { }
+        abstract class LimitChild : LimitLike { }
 
         [Fact]
         public void FilterClassNamedPriorityIsTheOrderAndTheRestDefault()

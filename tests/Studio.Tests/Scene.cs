@@ -25,6 +25,14 @@ namespace Studio.Tests
             }
         }
 
+        // Destroys every root object, as the end of the program would.
+        public static void Clear()
+        {
+            foreach (GameObject go in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
+                if (go.transform.parent == null) UnityEngine.Object.Destroy(go);
+            Frames(1);
+        }
+
         public static void Until(Func<bool> done, int seconds = 5)
         {
             var until = DateTime.UtcNow.AddSeconds(seconds);

@@ -29,6 +29,7 @@ namespace Studio.Tests
             Object.Destroy(studio);
             Scene.Frames(1);
             Assert.True(studio == null);
+            Scene.Clear();
         }
 
         static IEnumerator Wait(float seconds, System.Action then)

@@ -1,0 +1,188 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Studio;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using Setting = Jalvorix.Studio.SolutionSettingsManager.Setting;
+
+namespace Studio.Tests
+{
+    // The jobs as they run from the program's start, with the suit stand-in streaming to it.
+    public class StudioJobsTests
+    {
+        // The demo project goes to the documents folder: keep it out of the user's own.
+        static StudioJobsTests()
+        {
+            var home = Path.Combine(Path.GetTempPath(), "studio-home-" + Environment.ProcessId);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+
+        static int FreeUdp()
+        {
+            using (var probe = new UdpClient(0)) return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+        }
+
+        static int FreeTcp()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        // The studio from its start, its ports set as the user would (after the start: a setting change
+        // also reaches the handlers of earlier tests' scenes), and the suit stand-in streaming to it.
+        static Process StartWithSuit()
+        {
+            StudioStart.CreateScene();
+            int port = FreeUdp();
+            SolutionSettingsManager.SetString(Setting.studio_port_range, port.ToString());
+            var sender = Jalvorix.Smartsuit.Networking.CommandSender.I;
+            sender.smartsuitPort = FreeUdp();
+            sender.commandPort = FreeUdp();
+            var suit = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
+                "127.0.0.1", port, "SIM", sender.smartsuitPort, sender.commandPort)) { RedirectStandardOutput = true });
+            Scene.Until(() => ActorsManager.I.GetLiveByName("SIM") != null, 10);
+            return suit;
+        }
+
+        static void Stop(Process suit)
+        {
+            suit.Kill();
+            suit.WaitForExit();
+            Scene.Clear();
+        }
+
+        // A project of its own and a folder of it, selected as the project and take panels do.
+        static string SelectProject()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "studio-project-" + Guid.NewGuid().ToString("N"));
+            StudioStart.selectedSolution.Value = StoreWarehouse.Get<StoreSolution>().CreateSolution(path);
+            Directory.CreateDirectory(Path.Combine(path, "scene-1"));
+            return StudioStart.selectedDirectory.Value = Path.Combine(path, "scene-1");
+        }
+
+        static string Record(Action toggle)
+        {
+            toggle();
+            Scene.Frames(30, 10);
+            toggle();
+            Scene.Frames(1);
+            return StudioStart.activeRecording.Value.fullpath;
+        }
+
+        static Transform Arm(SmartsuitStudioActor actor) { return actor.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftUpperArm); }
+
+        [Fact]
+        public void LiveActorAppearsAndTurns()
+        {
+            var suit = StartWithSuit();
+            var actor = ActorsManager.I.GetLiveByName("SIM");
+            Assert.Equal("L_SIM", actor.name);
+            Quaternion before = Arm(actor).rotation;
+            Scene.Frames(10, 10);
+            Assert.True(Quaternion.Angle(before, Arm(actor).rotation) > 1);
+            Stop(suit);
+        }
+
+        [Fact]
+        public void RecordHotkeyLeavesATakeAndItsMeta()
+        {
+            var suit = StartWithSuit();
+            var folder = SelectProject();
+            var path = Record(() => EngineLoop.Command("key " + SuitDataRecorder.I.recKC));
+            Assert.Equal(Path.Combine(folder, "take-1.srec"), path);
+            Assert.True(File.Exists(path + ".meta"));
+            var take = RecInfo.Load(path);
+            Assert.Equal("SIM", take.ssrInfo.Single().suitname);
+            Assert.InRange(take.FramesCount, 3, 100 * take.Duration + 2);
+            Stop(suit);
+        }
+
+        [Fact]
+        public void LoadedTakePosesAPlaybackActor()
+        {
+            var suit = StartWithSuit();
+            SelectProject();
+            var path = Record(SuitDataRecorder.I.ToggleRecording);
+            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(path)));
+            Scene.Frames(1);
+            var actor = ActorsManager.I.GetPlaybackByName("SIM");
+            Quaternion first = Arm(actor).rotation;
+            RawPlayback.PlayS();
+            Scene.Frames(10, 10);
+            Assert.True(Quaternion.Angle(first, Arm(actor).rotation) > 1);
+            Stop(suit);
+        }
+
+        [Fact]
+        public void RestApiRecordsATakeAndRefusesAWrongKey()
+        {
+            var suit = StartWithSuit();
+            var folder = SelectProject();
+            SolutionSettingsManager.SetInt(Setting.studio_int_web_command_server_port, FreeTcp());
+            SolutionSettingsManager.SetBool(Setting.studio_bool_web_command_server, true);
+            var root = "http://localhost:" + SolutionSettingsManager.GetInt(Setting.studio_int_web_command_server_port) + "/v1/";
+            string key = SolutionSettingsManager.GetString(Setting.studio_string_rest_service_api_key);
+            using (var http = new HttpClient())
+            {
+                Func<string, HttpResponseMessage> post = route =>
+                {
+                    var sent = http.PostAsync(root + route, new StringContent(""));
+                    Scene.Until(() => sent.IsCompleted);
+                    return sent.Result;
+                };
+                Assert.False(post("wrong/recording/start").IsSuccessStatusCode);
+                Assert.True(post(key + "/recording/start").IsSuccessStatusCode);
+                Scene.Frames(30, 10);
+                Assert.True(post(key + "/recording/stop").IsSuccessStatusCode);
+            }
+            SolutionSettingsManager.SetBool(Setting.studio_bool_web_command_server, false);
+            Scene.Until(() => File.Exists(Path.Combine(folder, "take-1.srec.meta")));
+            Assert.True(RecInfo.Load(Path.Combine(folder, "take-1.srec")).FramesCount > 2);
+            Stop(suit);
+        }
+
+        [Fact]
+        public void UdpForwardSendsTheLiveFrames()
+        {
+            using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                listener.Client.ReceiveTimeout = 5000;
+                SolutionSettingsManager.SetInt(Setting.studio_forward_port, ((IPEndPoint)listener.Client.LocalEndPoint).Port);
+                SolutionSettingsManager.SetInt(Setting.studio_forward, 1);
+                var suit = StartWithSuit();
+                Scene.Until(() => listener.Available > 0);
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                var packet = listener.Receive(ref from);
+                SolutionSettingsManager.SetInt(Setting.studio_forward, 0);
+                Assert.Equal("SIM", Encoding.ASCII.GetString(packet, 0, 3));
+                Assert.Equal(0, (packet.Length - 4) % 60);
+                Stop(suit);
+            }
+        }
+
+        [Fact]
+        public void FirstRunMakesTheDemoProjectAndProfile()
+        {
+            PlayerPrefs.DeleteKey("FirstUseProject1");
+            PlayerPrefs.DeleteKey("FirstUseProfile1");
+            var suit = StartWithSuit();
+            var demo = StudioStart.studioSettings.Value.solutions.Single(s => s.name == "SmartsuitDemo");
+            Assert.StartsWith(Environment.GetEnvironmentVariable("HOME"), demo.path);
+            Assert.True(Directory.Exists(Path.Combine(demo.path, "scene-1")));
+            Assert.Equal("DemoProfile", StoreWarehouse.Get<StoreBodyModel>().FindSameProfile("DemoProfile").name);
+            Stop(suit);
+        }
+    }
+}
