@@ -52,7 +52,7 @@ namespace Studio.Tests
             sender.commandPort = FreeUdp();
             var suit = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
                 "127.0.0.1", port, "SIM", sender.smartsuitPort, sender.commandPort)) { RedirectStandardOutput = true });
-            Scene.Until(() => ActorsManager.I.GetLiveByName("SIM") != null, 10);
+            Scene.Until(() => ActorsManager.I.GetLiveByName("SIM") != null && ActorsManager.I.GetLiveByName("SIM").Recordable, 10);
             return suit;
         }
 
