@@ -49,7 +49,7 @@ namespace Jalvorix.Smartsuit.Studio
         // Added to an inactive object, filled, then woken: Awake sees the fields as the scene gives them.
         static T Add<T>(string name, System.Action<T> fill) where T : Component
         {
-            var go = new GameObject(name);
+            var go = Child(name);
             go.SetActive(false);
             var c = go.AddComponent<T>();
             fill(c);
@@ -57,8 +57,18 @@ namespace Jalvorix.Smartsuit.Studio
             return c;
         }
 
+        static Transform core;
+
+        static GameObject Child(string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(core, false);
+            return go;
+        }
+
         static void CreateCore(GameObject studio)
         {
+            core = studio.transform;
             selectedSolution = Asset<SolutionVariable>("selectedSolution");
             currentProjectFile = Asset<ProjectFileVariable>("currentProjectFile");
             studioSettings = Asset<StudioSettingsVariable>("studioSettings");
@@ -74,11 +84,12 @@ namespace Jalvorix.Smartsuit.Studio
             onFlush = Asset<StudioEventRecording>("OnFlush");
             wifiPresets = Asset<WifiPresets>("wifiPresets");
 
-            new GameObject("IOWarehouse").AddComponent<IOWarehouseSetup>();
+            Child("IOWarehouse").AddComponent<IOWarehouseSetup>();
             CreateStores();
             CreateProjects();
             Add<LiveFiltersManager>("LiveFilters", m => m.filterSource = Asset<FilterData>("filters"));
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            var camera = Child("Main Camera");
+            camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0, 1.2f, -4f);
             camera.AddComponent<Camera>();
             camera.AddComponent<JalvorixEditor.CameraNavigation>();
@@ -150,7 +161,7 @@ namespace Jalvorix.Smartsuit.Studio
         // under an inactive holder as a prefab asset is; ActorsManager clones it into its pools.
         static GameObject ActorTemplate()
         {
-            var holder = new GameObject("Prefabs");
+            var holder = Child("Prefabs");
             holder.SetActive(false);
             var root = new GameObject("Actor");
             root.transform.SetParent(holder.transform);
