@@ -14,7 +14,7 @@ namespace Studio.Tests
 {
     public class LiveSuitTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             using (var probe = new UdpClient(0)) return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
         }
@@ -121,7 +121,7 @@ namespace Studio.Tests
         }
 
         // A blank humanoid rig: bones named after HumanBodyBones under an Animator.
-        static GameObject Rig()
+        internal static GameObject Rig()
         {
             var root = new GameObject("Actor");
             root.AddComponent<Animator>();

@@ -46,6 +46,8 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type) { return CreateInstance(type, null); }
+        // Not Unity's: stands for loading an asset saved with its fields, which are set before its Awake and OnEnable.
+        public static T CreateInstance<T>(Action<T> fill) where T : ScriptableObject { return (T)CreateInstance(typeof(T), so => fill((T)so)); }
         internal static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> fill)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);

@@ -376,6 +376,8 @@ namespace Jalvorix.Smartsuit.Studio
 			postureDirty = false;
 		}
 
+		Vector3 cogOffset;
+
 		public Vector3 GetCOGoffset()
 		{
 			return cogOffset;

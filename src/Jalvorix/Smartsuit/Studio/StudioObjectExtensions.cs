@@ -15,7 +15,9 @@ namespace Jalvorix.Smartsuit.Studio
 
             // GetMethod returns null when no such method exists, so this line needs the method to
             // be present.
-            return methodInfo.GetBaseDefinition() != methodInfo;
+            // .NET's MethodInfo of an inherited method differs from the base's by its reflected type, so the
+            // declaring types are compared.
+            return methodInfo.GetBaseDefinition().DeclaringType != methodInfo.DeclaringType;
         }
 
         /// <summary>
