@@ -57,9 +57,13 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Live(type).Where(o => o is GameObject g ? g.activeInHierarchy
+            var found = Live(type).Where(o => o is GameObject g ? g.activeInHierarchy
                 : o is Component c ? c.gameObject.activeInHierarchy
                 : true).ToArray();
+            // The array is of the type asked for, as Unity's is (callers cast it with `as T[]`).
+            var typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
         }
 
         internal static List<Object> Live(Type type)
@@ -116,6 +120,33 @@ namespace UnityEngine
             for (var type = from.GetType(); type != null && type != typeof(Object) && type != typeof(object); type = type.BaseType)
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (Serialized(f)) f.SetValue(to, Copy(f.GetValue(from), map));
+        }
+
+        // Fields start as Unity leaves them: null arrays and lists empty, strings "", [Serializable] classes created.
+        public static void Fill(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (var type = target.GetType(); type != null && type.Assembly != typeof(Object).Assembly && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!Serialized(f)) continue;
+                    var t = f.FieldType;
+                    var value = f.GetValue(target);
+                    if (value == null)
+                    {
+                        if (t == typeof(string)) value = "";
+                        else if (t.IsArray && t.GetArrayRank() == 1) value = Array.CreateInstance(t.GetElementType(), 0);
+                        else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+                        else if (t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t)
+                            && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                            Fill(value = Activator.CreateInstance(t, true), depth + 1);
+                        else continue;
+                    }
+                    else if (t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && t.IsDefined(typeof(SerializableAttribute), false))
+                        Fill(value, depth + 1);
+                    else continue;
+                    f.SetValue(target, value);
+                }
         }
 
         static bool Serialized(FieldInfo f)

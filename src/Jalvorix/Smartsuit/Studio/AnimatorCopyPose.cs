@@ -8,6 +8,7 @@ namespace Jalvorix.Smartsuit.Studio
         public Animator destination;//Animator to be copy to
 
         Personality personality;
+        protected aniset _orig, _dest;
         public bool move;
 
 
@@ -32,9 +33,9 @@ namespace Jalvorix.Smartsuit.Studio
 
             if (original == null)
             {
-                // Disabling does not stop Start here, so a missing original still reaches the
-                // GetComponent call below.
+                // Without an original there is nothing to copy.
                 this.enabled = false;
+                return;
             }
 
             _orig = new aniset();
