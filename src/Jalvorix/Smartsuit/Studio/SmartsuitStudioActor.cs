@@ -378,8 +378,6 @@ namespace Jalvorix.Smartsuit.Studio
 			postureDirty = false;
 		}
 
-		Vector3 cogOffset;
-
 		public Vector3 GetCOGoffset()
 		{
 			return cogOffset;
