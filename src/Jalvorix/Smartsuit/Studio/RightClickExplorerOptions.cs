@@ -27,6 +27,7 @@ namespace Jalvorix.Smartsuit.Studio
 		public Text newSceneText;
 		public string newScene = "New scene", newGroup = "New group";
 		public Button renameButton, deleteButton, openFolderButton;
+		public Vector3 mouseOffset;
 
 		bool firstTime = true;
 
