@@ -33,6 +33,8 @@ namespace Studio.Tests
         [Fact]
         public void ChoosingACityGivesItsMagneticFieldAndGravity()
         {
+            SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_country, "Denmark");
+            SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_city, "København");
             var manager = Sources();
             Assert.Equal("København", manager.selectedCity.name);
             var home = manager.sources.mags.GetGeoInfo(manager.selectedCity.latitude, manager.selectedCity.longitude, 2);
