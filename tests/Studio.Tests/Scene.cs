@@ -14,6 +14,9 @@ namespace Studio.Tests
         {
             var dir = Path.Combine(Path.GetTempPath(), "studio-tests-" + Environment.ProcessId);
             Environment.SetEnvironmentVariable("STUDIO_DATA_PATH", dir);
+            // The first-run demo project goes to the documents folder: keep it out of the user's own.
+            Directory.CreateDirectory(Path.Combine(dir, "home", "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(dir, "home"));
         }
 
         public static void Frames(int count, int millisecondsApart = 0)

@@ -11,6 +11,7 @@ namespace Studio.Tests
         [Fact]
         public void FrameLoopDrivesTheStartsObjects()
         {
+            Scene.Frames(0);
             var studio = StudioStart.CreateScene();
             int updates = 0;
             StudioEngine.I.UpdateAnyway += () => updates++;

@@ -18,14 +18,6 @@ namespace Studio.Tests
     // The jobs as they run from the program's start, with the suit stand-in streaming to it.
     public class StudioJobsTests
     {
-        // The demo project goes to the documents folder: keep it out of the user's own.
-        static StudioJobsTests()
-        {
-            var home = Path.Combine(Path.GetTempPath(), "studio-home-" + Environment.ProcessId);
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
-        }
-
         static int FreeUdp()
         {
             using (var probe = new UdpClient(0)) return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
@@ -178,9 +170,9 @@ namespace Studio.Tests
             PlayerPrefs.DeleteKey("FirstUseProject1");
             PlayerPrefs.DeleteKey("FirstUseProfile1");
             var suit = StartWithSuit();
-            var demo = StudioStart.studioSettings.Value.solutions.Single(s => s.name == "SmartsuitDemo");
-            Assert.StartsWith(Environment.GetEnvironmentVariable("HOME"), demo.path);
-            Assert.True(Directory.Exists(Path.Combine(demo.path, "scene-1")));
+            var demo = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents", "SmartsuitStudioProjects", "SmartsuitDemo");
+            Assert.Contains(StudioStart.studioSettings.Value.solutions, s => s.path == demo);
+            Assert.True(Directory.Exists(Path.Combine(demo, "scene-1")));
             Assert.Equal("DemoProfile", StoreWarehouse.Get<StoreBodyModel>().FindSameProfile("DemoProfile").name);
             Stop(suit);
         }
