@@ -165,6 +165,21 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void OscForwardSendsTheLiveSensors()
+        {
+            using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                listener.Client.ReceiveTimeout = 5000;
+                var suit = StartWithSuit();
+                ActorsManager.I.GetLiveByName("SIM").GetComponent<UniOSC.OSCForward>().oscOutPort = ((IPEndPoint)listener.Client.LocalEndPoint).Port;
+                Scene.Until(() => listener.Available > 0);
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                Assert.StartsWith("/jalvorix-udoo1/sensor\0", Encoding.ASCII.GetString(listener.Receive(ref from)));
+                Stop(suit);
+            }
+        }
+
+        [Fact]
         public void FirstRunMakesTheDemoProjectAndProfile()
         {
             PlayerPrefs.DeleteKey("FirstUseProject1");

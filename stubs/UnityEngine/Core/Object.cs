@@ -152,6 +152,8 @@ namespace UnityEngine
         static bool Serialized(FieldInfo f)
         {
             if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) return false;
+            // Unity serializes no dictionaries: a clone keeps the one its constructor made.
+            if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>)) return false;
             if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
