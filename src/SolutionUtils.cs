@@ -24,6 +24,6 @@ public class SolutionUtils {
 	}
 
 	public static string defaultProjectPath { 
-		get { return CrossPlatform.Path(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "SmartsuitStudioProjects"); }
+		get { return CrossPlatform.Path(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments, System.Environment.SpecialFolderOption.Create), "SmartsuitStudioProjects"); }
 	}
 }

@@ -35,8 +35,9 @@ namespace UnityEngine.UI
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
         public Transition transition { get; set; } = Transition.ColorTint;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+        // As the engine's Awake does, a selectable without one takes its object's graphic.
+        public Graphic targetGraphic { get { return m_TargetGraphic ? m_TargetGraphic : (m_TargetGraphic = GetComponent<Graphic>()); } set { m_TargetGraphic = value; } }
+        public Image image { get { return targetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         // Active, interactable, and no CanvasGroup above says otherwise.
         internal bool Usable

@@ -25,6 +25,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         public void OpenFbxFolder()
         {
+            if (!System.OperatingSystem.IsWindows()) { Debug.Log("Folder: " + getFbxPath()); return; }
             Process.Start("explorer.exe", getFbxPath());
         }
 
