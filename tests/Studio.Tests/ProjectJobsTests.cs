@@ -229,5 +229,106 @@ namespace Studio.Tests
             Object.Destroy(stores);
             Scene.Frames(1);
         }
+
+        // Gives each of the component's unset parts (objects, texts, images, fields...) a child of its own, as its prefab has.
+        static T Parts<T>(T owner) where T : Component
+        {
+            foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (f.GetValue(owner) as Object) continue;
+                var child = new GameObject(f.Name, typeof(RectTransform));
+                child.transform.SetParent(owner.transform);
+                if (f.FieldType == typeof(GameObject)) f.SetValue(owner, child);
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !typeof(T).IsAssignableFrom(f.FieldType))
+                    f.SetValue(owner, f.FieldType == typeof(Transform) || f.FieldType == typeof(RectTransform) ? child.transform : child.AddComponent(f.FieldType));
+            }
+            return owner;
+        }
+
+        [Fact]
+        public void ExplorerRenamesMovesAndDeletesTakesWithTheirMetaAndMakesFolders()
+        {
+            Scene.Frames(0);
+            var settings = SO<StudioSettingsVariable>();
+            settings.Value = new StudioSettings();
+            var stores = Stores(settings);
+            var solution = StoreWarehouse.Get<StoreSolution>().CreateSolution(Path.Combine(SolutionUtils.defaultProjectPath, "Explore"));
+            string Scene1(string name) => Path.Combine(solution.recordingsPath, "scene-1", name);
+            Directory.CreateDirectory(Path.Combine(solution.recordingsPath, "scene-1"));
+            Directory.CreateDirectory(Path.Combine(solution.recordingsPath, "scene-2"));
+            foreach (var take in new[] { "walk", "jump" })
+            {
+                File.Copy(Path.Combine(Application.streamingAssetsPath, "Studio", "DefaultRecordings", "demo-take.srec"), Scene1(take + ".srec"));
+                StoreWarehouse.Get<StoreRecMetaFile>().Save(Scene1(take + ".srec.meta"), new RecMetaFile());
+            }
+
+            var current = SO<SolutionVariable>();
+            current.Value = solution;
+            var projectFile = new ProjectFileReference { constantValue = StoreWarehouse.Get<StoreSolutionProject>().Load(solution) };
+            StringVariable file = SO<StringVariable>(), folder = SO<StringVariable>();
+            var playback = new GameObject("Actor").AddComponent<RawPlayback>();
+            playback.enabled = false;
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var rowPrefab = new GameObject("Row", typeof(RectTransform));
+            rowPrefab.transform.SetParent(prefabs.transform);
+            var template = Parts(rowPrefab.AddComponent<ExplorerRow>());
+            template.selectedFile = new StringReference { useConstant = false, variable = file };
+            template.selectedDirectory = new StringReference { useConstant = false, variable = folder };
+            template.currentSolution = Shared(current);
+            template.currentProjectFile = projectFile;
+            var events = new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            var ui = new GameObject("Explorer", typeof(RectTransform));
+            var explorer = ui.AddComponent<ExplorerPanel>();
+            explorer.enabled = false; // it only follows the mouse and the screen
+            Parts(explorer);
+            explorer.rowPrefab = rowPrefab;
+            (explorer.selectedFile, explorer.selectedDirectory, explorer.currentSolution, explorer.currentProjectFile) = (file, folder, Shared(current), projectFile);
+            var menu = Parts(new GameObject("RightClick", typeof(RectTransform)).AddComponent<RightClickExplorerOptions>());
+            explorer.OnSolutionSelected(solution);
+            Scene.Frames(2);
+            ExplorerRow Row(string path) => ExplorerRow.GetRow(path);
+
+            // Rename "walk" to "run".
+            menu.Show(Row(Scene1("walk.srec")), RightClickExplorerOptions.Mode.Recording);
+            menu.Rename();
+            var renamed = Row(Scene1("walk.srec"));
+            renamed.renameField.text = "run";
+            renamed.FinishRename();
+            Assert.True(File.Exists(Scene1("run.srec")) && File.Exists(Scene1("run.srec.meta")));
+            Assert.False(File.Exists(Scene1("walk.srec")) || File.Exists(Scene1("walk.srec.meta")));
+
+            // Drag "run" onto scene-2.
+            string Scene2(string name) => Path.Combine(solution.recordingsPath, "scene-2", name);
+            ExplorerRow.dragged = Row(Scene1("run.srec"));
+            Row(Path.Combine(solution.recordingsPath, "scene-2")).OnDrop(null);
+            ExplorerRow.dragged = null;
+            Assert.True(File.Exists(Scene2("run.srec")) && File.Exists(Scene2("run.srec.meta")));
+            Assert.False(File.Exists(Scene1("run.srec.meta")));
+
+            // Delete "jump".
+            menu.Show(Row(Scene1("jump.srec")), RightClickExplorerOptions.Mode.Recording);
+            menu.Delete();
+            Assert.False(File.Exists(Scene1("jump.srec")) || File.Exists(Scene1("jump.srec.meta")));
+
+            // A new folder in scene-2, named on its row.
+            Scene.Frames(1);
+            menu.Show(Row(Path.Combine(solution.recordingsPath, "scene-2")), RightClickExplorerOptions.Mode.Directory);
+            menu.NewFolder();
+            var made = Row(Path.Combine(solution.recordingsPath, "scene-2")).children.Single(r => r.isTemp);
+            made.renameField.text = "takes-b";
+            made.FinishRename();
+            Assert.True(Directory.Exists(Scene2("takes-b")));
+
+            foreach (var r in ExplorerRow.rows.ToList()) Object.Destroy(r.gameObject);
+            Object.Destroy(made.gameObject);
+            Object.Destroy(menu.gameObject);
+            Object.Destroy(ui);
+            Object.Destroy(events);
+            Object.Destroy(prefabs);
+            Object.Destroy(playback.gameObject);
+            Object.Destroy(stores);
+            Scene.Frames(1);
+        }
     }
 }
