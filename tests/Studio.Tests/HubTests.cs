@@ -127,10 +127,10 @@ namespace Studio.Tests
             File.Delete(file);
         }
 
-        static T Asset<T>() where T : ScriptableObject { return ScriptableObject.CreateInstance<T>(); }
+        internal static T Asset<T>() where T : ScriptableObject { return ScriptableObject.CreateInstance<T>(); }
 
         // The hub object as the scene holds it, its port name shared with the panels through a variable.
-        static HubInterface Hub(StringVariable suitname = null)
+        internal static HubInterface Hub(StringVariable suitname = null)
         {
             var go = new GameObject("Hub");
             go.SetActive(false);
