@@ -29,7 +29,6 @@ namespace Studio.Tests
             var raised = new List<(Setting, object)>();
             SolutionSettingsManager.OnSettingDel seen = (setting, value) => raised.Add((setting, value));
             SolutionSettingsManager.OnSettingChange += seen;
-            string city = SolutionSettingsManager.GetString(Setting.studio_city);
             SolutionSettingsManager.SetString(Setting.studio_city, "Aarhus");
             SolutionSettingsManager.SetBool(Setting.studio_bool_audio, false);
             SolutionSettingsManager.OnSettingChange -= seen;
@@ -38,7 +37,6 @@ namespace Studio.Tests
             Assert.Equal("Aarhus", SolutionSettingsManager.GetString(Setting.studio_city));
             Assert.False(SolutionSettingsManager.GetBool(Setting.studio_bool_audio));
             Assert.Equal(new List<(Setting, object)> { (Setting.studio_city, "Aarhus"), (Setting.studio_bool_audio, 0) }, raised);
-            SolutionSettingsManager.SetString(Setting.studio_city, city); // the other tests expect the default city
         }
 
         [Fact]
