@@ -27,6 +27,7 @@ namespace Jalvorix.Smartsuit.Studio
             studio.AddComponent<CommandSender>();
             studio.AddComponent<Networking.Studio.SmartsuitStudioReceiver>();
             new GameObject("EventSystem", typeof(EventSystem));
+            CreatePanels(studio);
 
             Debug.Log("Studio awake: " + string.Join(", ", System.Array.ConvertAll(studio.GetComponents<MonoBehaviour>(), c => c.GetType().Name)));
             return studio;

@@ -1,0 +1,232 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Jalvorix.Studio;
+using Jalvorix.Smartsuit.Studio.Research;
+using Jalvorix.Smartsuit.Studio.Tutorial;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    /// <summary>
+    /// The scene's panels: one Canvas with the notifications, panels, tooltips and the actor's tools. The
+    /// canvas is filled while inactive and then woken, so each Awake sees its fields as the scene gives them.
+    /// ActorTPoser (ActorsManager.I) and the settings panels
+    /// (SolutionSettingsManager) find the core's objects at run time.
+    /// </summary>
+    public static partial class StudioStart
+    {
+        static void CreatePanels(GameObject studio)
+        {
+            var canvasGo = new GameObject("Canvas", typeof(RectTransform));
+            canvasGo.transform.SetParent(studio.transform, false);
+            canvasGo.SetActive(false);
+            var canvas = canvasGo.AddComponent<Canvas>();
+            var ui = canvasGo.transform;
+            var hider = canvasGo.AddComponent<UIHider>();
+            hider.component = canvas;
+            hider.toggleKC = KeyCode.F12;
+            canvasGo.AddComponent<PanelManager>();
+
+            Ui<RecorderPanel>(Ui<RectTransform>(ui, "Timeline"), "RecorderPanel");
+            var notifications = Ui<NotificationManager>(ui, "Notifications");
+            notifications.container = Ui<RectTransform>(notifications.transform, "Container");
+            notifications.notificationTemplate = NotificationTemplate(notifications.transform);
+            var notificationsLeft = Ui<NotificationManagerLeft>(ui, "NotificationsLeft");
+            notificationsLeft.container = Ui<RectTransform>(notificationsLeft.transform, "Container");
+            notificationsLeft.notificationTemplate = NotificationTemplate(notificationsLeft.transform);
+
+            var singleTip = Ui<SingleTip>(ui, "SingleTip");
+            singleTip.tipText = Ui<Text>(singleTip.transform, "Text");
+            singleTip.Triangle = Ui<Image>(singleTip.transform, "Triangle").gameObject;
+
+            var header = Ui<HeaderPanel>(ui, "Header");
+            var apose = Ui<Button>(header.transform, "BtnApose");
+            apose.gameObject.AddComponent<BtnApose>();
+            Ui<Tooltip>(apose.transform, "Tip").tip = "A-pose calibration";
+            var loginBtn = Ui<Button>(header.transform, "LoginBtn");
+            Ui<Text>(loginBtn.transform, "Text").text = "Log in";
+            loginBtn.gameObject.AddComponent<Tooltip>().tip = "Log in";
+            var userBtn = Ui<Button>(header.transform, "UserBtn");
+            var custom = userBtn.gameObject.AddComponent<CustomTip>();
+            custom.tip = Ui<Text>(userBtn.transform, "Tip").gameObject;
+            custom.tip.GetComponent<Text>().text = "Log out";
+
+            var login = Ui<OpenCloseLogin>(ui, "Login");
+            login.loginBtn = loginBtn.gameObject;
+            login.userInitial = Ui<Text>(userBtn.transform, "Initial");
+            login.usernameTxt = Ui<Text>(userBtn.transform, "Username");
+            login.profileStatusPanel = userBtn.gameObject;
+            var loginPanel = Ui<LoginPanel>(login.transform, "LoginPanel");
+            login.loginPanel = loginPanel.gameObject;
+            login.usernameField = loginPanel.usernameTxt = Ui<InputField>(loginPanel.transform, "Username");
+            login.passwordField = loginPanel.passwordTxt = Ui<InputField>(loginPanel.transform, "Password");
+            var loginOk = Ui<Button>(loginPanel.transform, "Login");
+            loginOk.onClick.AddListener(login.Login);
+            var navigator = loginPanel.gameObject.AddComponent<PanelNavigator>();
+            navigator.selectables = loginPanel.GetComponentsInChildren<Selectable>(true);
+            navigator.selectOnEnable = true;
+            var logoutPanel = Ui<RectTransform>(login.transform, "LogoutPanel");
+            login.logoutPanel = logoutPanel.gameObject;
+            Ui<Button>(logoutPanel, "Logout").onClick.AddListener(login.Logout);
+            loginBtn.onClick.AddListener(() => login.loginPanel.SetActive(true));
+            userBtn.onClick.AddListener(() => login.logoutPanel.SetActive(true));
+
+            var confirm = Ui<ConfirmPanel>(ui, "ConfirmPanel");
+            confirm.apply = Ui<Button>(confirm.transform, "Apply");
+            confirm.close = Ui<Button>(confirm.transform, "Close");
+            confirm.cancel = Ui<Button>(confirm.transform, "Cancel");
+            confirm.apply.onClick.AddListener(confirm.ApplyButtonPressed);
+            confirm.close.onClick.AddListener(confirm.CloseButtonPressed);
+            confirm.cancel.onClick.AddListener(() => confirm.HidePanel(true));
+            confirm.gameObject.SetActive(false);
+
+            var quality = Ui<QualitySettingsPanel>(ui, "QualitySettingsPanel");
+            var firstTime = Ui<FirstTimeLocalSettingsPanel>(ui, "FirstTimeLocalSettingsPanel");
+            Ui<Button>(firstTime.transform, "Ok").onClick.AddListener(firstTime.Ok);
+
+            var debugRec = Ui<DebugRecorderPanel>(ui, "DebugRecorderPanel");
+            debugRec.isRecording = new BoolReference { useConstant = false, variable = Shared<BoolVariable>("isRecording") };
+            debugRec.activeRecording = new RecInfoReference { useConstant = false, variable = Shared<RecInfoVariable>("activeRecording") };
+            debugRec.introContainer = Ui<RectTransform>(debugRec.transform, "Intro").gameObject;
+            debugRec.progressContainer = Ui<RectTransform>(debugRec.transform, "Progress").gameObject;
+            debugRec.progress = Ui<Image>(debugRec.progressContainer.transform, "Bar");
+            debugRec.countDownTxt = Ui<Text>(debugRec.progressContainer.transform, "CountDown");
+            debugRec.filesContainer = Ui<RectTransform>(debugRec.transform, "Files").gameObject;
+            debugRec.filesTxt = Ui<Text>(debugRec.filesContainer.transform, "Text");
+            debugRec.startProgressButton = Ui<Button>(debugRec.introContainer.transform, "Start");
+            debugRec.startProgressButton.onClick.AddListener(debugRec.StartDebugRecording);
+            debugRec.doneButton = Ui<Button>(debugRec.filesContainer.transform, "Done");
+            debugRec.doneButton.onClick.AddListener(debugRec.DoneClicked);
+            debugRec.closeBtn = Ui<Button>(debugRec.transform, "Close");
+            debugRec.closeBtn.onClick.AddListener(() => debugRec.HidePanel(true));
+
+            var ml = Ui<MachineLearningPanel>(ui, "MachineLearningPanel");
+            ml.suitname = Ui<Text>(ml.transform, "SuitName");
+            ml.frames = Ui<Text>(ml.transform, "Frames");
+            ml.statusTxt = Ui<Text>(ml.transform, "Status");
+
+            var tutorial = Ui<TutorialPanel>(ui, "TutorialPanel");
+            tutorial.panelContainer = Ui<RectTransform>(tutorial.transform, "Panels");
+            tutorial.dotsContainer = Ui<RectTransform>(tutorial.transform, "Dots");
+            tutorial.title = Ui<Text>(tutorial.transform, "Title");
+
+            var diagnostics = Ui<RectTransform>(ui, "Diagnostics");
+            DiagnosticsCard(diagnostics);
+
+            var poser = new GameObject("ActorTPoser");
+            poser.transform.SetParent(studio.transform, false);
+            poser.SetActive(false);
+            poser.AddComponent<ActorTPoser>()._marker = ZeroMarkerTemplate(poser.transform);
+            poser.SetActive(true);
+
+            canvasGo.SetActive(true);
+        }
+
+        // A child with a RectTransform and the component, in one line.
+        static T Ui<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        // The core's asset of that name if it made one, else a new one (made once).
+        static V Shared<V>(string name) where V : ScriptableObject
+        {
+            var found = Resources.FindObjectsOfTypeAll<V>().FirstOrDefault(v => v.name == name);
+            if (found) return found;
+            found = ScriptableObject.CreateInstance<V>();
+            found.name = name;
+            return found;
+        }
+
+        // A button wired to its own prefab's method: a scene's persistent call, copied with the prefab.
+        class PersistentCall : MonoBehaviour
+        {
+            public Component target;
+            public string method;
+            void Awake() { GetComponent<Button>().onClick.AddListener(() => target.SendMessage(method)); }
+        }
+
+        static Button Call(Transform parent, string name, Component target, string method)
+        {
+            var button = Ui<Button>(parent, name);
+            var call = button.gameObject.AddComponent<PersistentCall>();
+            call.target = target;
+            call.method = method;
+            return button;
+        }
+
+        static Notification NotificationTemplate(Transform parent)
+        {
+            var n = Ui<Notification>(parent, "NotificationTemplate");
+            n.bgImg = n.gameObject.AddComponent<Image>();
+            n.group = n.gameObject.AddComponent<CanvasGroup>();
+            n.notifText = Ui<Text>(n.transform, "Text");
+            n.underline = Ui<Image>(n.transform, "Underline");
+            n.loadingIndicatorContainer = Ui<RectTransform>(n.transform, "Loading").gameObject;
+            n.loader = Ui<Image>(n.loadingIndicatorContainer.transform, "Loader");
+            n.imgIndicatorContainer = Ui<RectTransform>(n.transform, "Image").gameObject;
+            n.img = Ui<Image>(n.imgIndicatorContainer.transform, "Img");
+            n.buttonsContainer = Ui<RectTransform>(n.transform, "Buttons").gameObject;
+            Call(n.buttonsContainer.transform, "Yes", n, "YesClicked");
+            Call(n.buttonsContainer.transform, "No", n, "NoClicked");
+            return n;
+        }
+
+        static ZeroMarker ZeroMarkerTemplate(Transform parent)
+        {
+            var go = new GameObject("ZeroMarker");
+            go.transform.SetParent(parent, false);
+            var marker = go.AddComponent<ZeroMarker>();
+            marker.circle = Child<MeshRenderer>(go.transform, "Circle");
+            marker.arrow = Child<MeshRenderer>(go.transform, "Arrow");
+            go.SetActive(false);
+            return marker;
+        }
+
+        static T Child<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+
+        // The card the diagnostics list copies for each live actor; a card with no actor hides itself.
+        static DiagnosticsPanel DiagnosticsCard(Transform parent)
+        {
+            var d = Ui<DiagnosticsPanel>(parent, "DiagnosticsCard");
+            d.isRecording = new BoolReference { useConstant = false, variable = Shared<BoolVariable>("isRecording") };
+            d.gameObject.AddComponent<LayoutElement>();
+            d.nameTxt = Ui<Text>(d.transform, "Name");
+            d.nameTxt.gameObject.AddComponent<Tooltip>();
+            d.profileTxt = Ui<Text>(d.transform, "Profile");
+            d.fpsTxt = Ui<Text>(d.transform, "FPS");
+            d.vFpsTxt = Ui<Text>(d.transform, "VFPS");
+            d.initializingIndicator = Ui<Text>(d.transform, "Initializing");
+            d.predictionText = Ui<Text>(d.transform, "Prediction");
+            d.recIndicator = Ui<RectTransform>(d.transform, "PlaybackIndicator").gameObject;
+            d.doingRecordingIndicator = Ui<RectTransform>(d.transform, "RecordingIndicator").gameObject;
+            d.sensorAverage = Ui<Image>(d.transform, "SensorAverage");
+            d.sensorAverage.material = new Material(Shader.Find("UI/Default"));
+            d.AvgMaterial = d.sensorAverage.material;
+            d.SensorMagRadar = Ui<Image>(d.transform, "MagRadar");
+            d.avatarColor = Ui<Image>(d.transform, "AvatarColor");
+            d.upgradeBtn = Ui<Image>(d.transform, "Upgrade");
+            d.upgradeTooltip = d.upgradeBtn.gameObject.AddComponent<Tooltip>();
+            d.visibilityBtn = Ui<Image>(d.transform, "Visibility");
+            d.tposeToggleIcon = Ui<Image>(d.transform, "TPoseToggle");
+            d.sensorsToggleIcon = Ui<Image>(d.transform, "SensorsToggle");
+            d.sensorsModeIcon = Ui<Image>(d.transform, "SensorsMode");
+            d.broadcastToggle = Ui<ToggleButton>(d.transform, "Broadcast");
+            d.restartButton = Ui<Button>(d.transform, "Restart").gameObject;
+            d.calibrationButton = Ui<Button>(d.transform, "Calibrate").gameObject;
+            d.calibrationButton.AddComponent<BtnApose>().panel = d;
+            d.cameraFocus = Ui<Button>(d.transform, "Focus");
+            d.highlighter = Ui<RectTransform>(d.transform, "Highlighter").gameObject;
+            d.highlightRenderer = Child<MeshRenderer>(d.highlighter.transform, "Ring");
+            d.personalityParent = Ui<RectTransform>(d.transform, "Personalities");
+            return d;
+        }
+    }
+}
