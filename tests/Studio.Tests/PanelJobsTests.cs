@@ -72,5 +72,33 @@ namespace Studio.Tests
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
         }
+    
+        [Fact]
+        public void TheAPoseButtonCountsDownAndEndsWithNoLiveSuit()
+        {
+            var studio = StudioStart.CreateScene();
+            if (!ActorsManager.I)
+            {
+                // The core's part of the start (the actors' pool), until it lands beside the panels.
+                var holder = new GameObject("Actors");
+                holder.SetActive(false);
+                var prefab = new GameObject("Actor");
+                prefab.SetActive(false);
+                prefab.AddComponent<SmartsuitStudioActor>();
+                holder.AddComponent<ActorsManager>().actorPrefab = prefab;
+                holder.transform.SetParent(studio.transform);
+                holder.SetActive(true);
+            }
+            Scene.Frames(1);
+
+            Console("click Studio/Canvas/Header/BtnApose");
+            Assert.True(ActorTPoser.I.countingDown);
+            Assert.Equal(Vector3.zero, UnityEngine.Object.FindObjectOfType<ZeroMarker>().transform.position);
+            Scene.Until(() => !ActorTPoser.I.countingDown);
+            Assert.True(ActorTPoser.I.countDown <= 0);
+            foreach (var marker in Resources.FindObjectsOfTypeAll<ZeroMarker>()) UnityEngine.Object.Destroy(marker.gameObject);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
     }
 }
