@@ -133,7 +133,7 @@ namespace Jalvorix.Smartsuit.Studio
         // The core's asset of that name if it made one, else a new one (made once).
         static V Shared<V>(string name) where V : ScriptableObject
         {
-            var found = Resources.FindObjectsOfTypeAll<V>().FirstOrDefault(v => v.name == name);
+            var found = Resources.FindObjectsOfTypeAll<V>().LastOrDefault(v => v.name == name);
             if (found) return found;
             found = ScriptableObject.CreateInstance<V>();
             found.name = name;
