@@ -214,6 +214,7 @@ namespace Jalvorix.Smartsuit.Studio
             d.avatarColor = Ui<Image>(d.transform, "AvatarColor");
             d.upgradeBtn = Ui<Image>(d.transform, "Upgrade");
             d.upgradeTooltip = d.upgradeBtn.gameObject.AddComponent<Tooltip>();
+            d.buttTip = Ui<Tooltip>(d.transform, "FirmwareTip");
             d.visibilityBtn = Ui<Image>(d.transform, "Visibility");
             d.tposeToggleIcon = Ui<Image>(d.transform, "TPoseToggle");
             d.sensorsToggleIcon = Ui<Image>(d.transform, "SensorsToggle");
