@@ -52,8 +52,6 @@ namespace UnityEngine.UI
             }
         }
 
-        // As the UI package does at run time: the object's own graphic is the target unless one is set.
-        protected virtual void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
         public virtual void OnPointerDown(PointerEventData eventData)
         {
