@@ -3,109 +3,161 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Networking.Studio;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Studio;
 using UnityEngine;
 using Xunit;
 
 namespace Studio.Tests
 {
-    // A take's keys through CloneExporter, as FBXExporter and BVHExporter drive it, into the FbxLibrary stand-in.
-    // The rig is a placeholder humanoid: a root, the hips (1 m up), spine, head and two upper legs. Keys are
-    // CloneActor's: the T-pose at 0 ms, then ten frames 10 ms apart from 100 ms, the hips sliding 1 cm along x
-    // and the spine bending 3 degrees about x a frame.
+    // A take exported through the chain: CloneExportOptions.StartCloning plays it at speed, CloneActor keys each
+    // frame into the chosen exporter and writes the file at the end. The take: ten frames of suit S01, 100 ms
+    // apart, the hips recorded at x = 1 cm a frame; the frame's hips and a 3 degree spine bend a frame pose the
+    // placeholder humanoid (the pose filters are not in this scene).
     public class ExportTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid());
-        readonly List<Transform> ignore = new List<Transform>();
-        readonly Dictionary<string, Quaternion> lcr = new Dictionary<string, Quaternion>();
-        readonly Dictionary<string, Vector3> lct = new Dictionary<string, Vector3>(), lcs = new Dictionary<string, Vector3>();
-        readonly Dictionary<string, bool> isBone = new Dictionary<string, bool>();
-        Transform root, hips, spine;
+        readonly List<GameObject> scene = new List<GameObject>();
+        Transform hips, spine;
 
         public ExportTests() { Directory.CreateDirectory(dir); }
-        public void Dispose() { Directory.Delete(dir, true); }
-
-        Transform Bone(string name, Transform parent, Vector3 position)
+        public void Dispose()
         {
-            var bone = new GameObject(name).transform;
-            bone.SetParent(parent, false);
-            bone.localPosition = position;
-            return bone;
+            RawPlayback.UnloadPlayback();
+            CloneExportOptions.bvhFps = 30;
+            scene.ForEach(UnityEngine.Object.Destroy);
+            Scene.Frames(1);
+            Directory.Delete(dir, true);
         }
 
-        // The rest pose as Personality stores it: local values by name, the root at zero.
-        void Store(Transform t)
+        // Plays the take through the chain; the rows the playback posed: (ms, hips x, spine x degrees).
+        List<(float, float, float)> Export(CloneActor.ExportType type, int frames = 10)
         {
-            lcr[t.name] = t.localRotation;
-            lct[t.name] = t == root ? Vector3.zero : t.localPosition;
-            lcs[t.name] = t.localScale;
-            isBone[t.name] = t != root;
-            for (int i = 0; i < t.childCount; i++) Store(t.GetChild(i));
-        }
-
-        CloneExporter Take()
-        {
-            root = new GameObject("Actor" + Guid.NewGuid().ToString("N")).transform;
-            hips = Bone("Hips", root, new Vector3(0, 1, 0));
-            spine = Bone("Spine", hips, new Vector3(0, 0.1f, 0));
-            Bone("Head", spine, new Vector3(0, 0.5f, 0));
-            Bone("LeftUpperLeg", hips, new Vector3(-0.1f, -0.05f, 0));
-            Bone("RightUpperLeg", hips, new Vector3(0.1f, -0.05f, 0));
-            Store(root);
-            var exporter = new CloneExporter(false, "clone.clone");
-            exporter.Clone(root, ignore, lcr, lct, lcs, isBone, false);
-            exporter.AddKeys(root, ignore, lcr, lct, lcs, isBone, false, 0f, 3);
-            for (int i = 0; i < 10; i++)
+            var studio = new GameObject("Studio");
+            scene.Add(studio);
+            studio.SetActive(false);
+            studio.AddComponent<IOWarehouseSetup>();
+            var stores = new SourceStore[] { ScriptableObject.CreateInstance<StoreRecMetaFile>() };
+            typeof(StoreWarehouse).GetField("stores", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(studio.AddComponent<StoreWarehouse>(), stores);
+            studio.AddComponent<SmartsuitStudioReceiver>();
+            studio.AddComponent<Camera>().gameObject.AddComponent<JalvorixEditor.CameraNavigation>();
+            studio.AddComponent<CloneExportOptions>();
+            studio.SetActive(true);
+            var rig = LiveSuitTests.Rig();
+            scene.Add(rig);
+            hips = rig.transform.Find("Hips");
+            spine = hips.Find("Spine");
+            var actor = rig.AddComponent<SmartsuitStudioActor>();
+            actor.isPlayback = true;
+            actor.isRecording = new BoolReference();
+            actor.SetHubId("S01");
+            var posed = new List<(float, float, float)>();
+            actor.OnAfterFilters += (ref Frame hub) =>
             {
-                hips.localPosition = new Vector3(0.01f * i, 1, 0);
-                spine.localRotation = Quaternion.Euler(3 * i, 0, 0);
-                exporter.AddKeys(root, ignore, root, isBone, "Hips", 100 + 10 * i, false, 3);
+                hips.localPosition = hub.state.hipPos;
+                spine.localRotation = Quaternion.Euler(3 * hub.state.currentFrame, 0, 0);
+                posed.Add((hub.state.playbackTime * 1000, hips.localPosition.x, 3 * hub.state.currentFrame));
+            };
+            var playback = rig.AddComponent<RawPlayback>();
+            playback.playbackSpeed = new FloatReference();
+            playback.isRecording = new BoolReference();
+            playback.activeRecording = new RecInfoReference();
+            var personality = rig.AddComponent<Personality>();
+            personality.actor = actor;
+            personality.geometry = new GameObject("Geometry");
+            personality.ignoreBones = new List<Transform>();
+            rig.AddComponent<ScaleAvatar>();
+            var clone = rig.AddComponent<CloneActor>();
+            clone.currentSolution = new SolutionReference() { constantValue = new Solution() { path = dir } };
+            clone.currentProjectFile = new ProjectFileReference() { constantValue = new ProjectFile() { projectName = "Dance" } };
+            Scene.Frames(1);
+
+            var rec = RecInfo.Create(dir, "take-1");
+            var suit = new SSRInfo() { suitname = "S01", bodyModel = BodyModel.Default() };
+            for (int i = 0; i < frames; i++)
+            {
+                suit.AddRaw(Encoding.ASCII.GetBytes("S01").Concat(new byte[1 + 60 * 19]).ToArray());
+                suit.AddS(i * 0.1f);
+                suit.AddHipPosition(new Vector3(0.01f * i, 1, 0));
+                suit.AddVRs(new SSRInfo.VRTransform());
             }
-            return exporter;
+            suit.AddT(0);
+            rec.AddInfo(suit);
+            StudioSerializer_v1_2.WriteRecording(rec, rec.fullpath);
+            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(rec.fullpath)));
+            CloneExportOptions.filename = Path.Combine(dir, "export");
+            posed.Clear();
+            CloneExportOptions.StartCloning(type, null);
+            Scene.Until(() => !CloneExportOptions._Cloning);
+            return posed;
         }
+
+        string File(string extension) => Path.Combine(dir, "export", "take-1_S01" + extension);
 
         static double[] Numbers(string line) =>
             line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
 
         [Fact]
+        public void CsvHasAHeaderAndARowAFrameAsPlayed()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma-decimal locale
+            var posed = Export(CloneActor.ExportType.ET_CSV);
+            CultureInfo.CurrentCulture = culture;
+
+            var lines = System.IO.File.ReadAllLines(File(".csv"));
+            Assert.StartsWith("Timestamp,JalvorixGuy_root_P_x,", lines[0]);
+            var hipsColumn = Array.IndexOf(lines[0].Split(','), "Hips_P_x");
+            // Every frame played is a row: the first frame twice (the rewind, then play), the ten frames, and the
+            // rewind at the end, keyed after the last frame so time never goes back.
+            Assert.Equal(12, posed.Count);
+            Assert.Equal(posed.Count, lines.Length - 1);
+            var rows = lines.Skip(1).Select(Numbers).ToArray();
+            Assert.All(rows, row => Assert.Equal(1 + 7 * 22, row.Length));
+            for (int i = 0; i < posed.Count; i++) Assert.Equal(posed[i].Item2, rows[i][hipsColumn], 5);
+            for (int i = 0; i < posed.Count - 1; i++) Assert.Equal(posed[i].Item1, rows[i][0], 2);
+            Assert.Equal(900, rows[11][0], 2);
+        }
+
+        [Fact]
         public void BvhHoldsTheRigsJointsAndAFrameEveryStepAtTheChosenFps()
         {
-            var exporter = Take();
-            var name = Path.Combine(dir, "take");
-            exporter.ExportBVH(name, -1, "Hips", 1 / 25f);
-            exporter.Destroy();
+            CloneExportOptions.bvhFps = 25;
+            Export(CloneActor.ExportType.ET_BVH);
 
-            var lines = File.ReadAllLines(name + ".bvh");
-            Assert.Equal(new[] { "ROOT Hips", "JOINT Spine", "JOINT Head", "JOINT LeftUpperLeg", "JOINT RightUpperLeg" },
-                lines.Select(l => l.Trim()).Where(l => l.StartsWith("ROOT") || l.StartsWith("JOINT")));
+            var lines = System.IO.File.ReadAllLines(File(".bvh"));
+            Assert.Equal(hips.GetComponentsInChildren<Transform>().Select(t => t.name),
+                lines.Select(l => l.Trim()).Where(l => l.StartsWith("ROOT") || l.StartsWith("JOINT")).Select(l => l.Split(' ')[1]));
             // Offsets in cm: the spine sits 10 cm above the hips.
             Assert.Equal(new[] { 0.0, 10, 0 }, Numbers(lines[Array.FindIndex(lines, l => l.Trim() == "JOINT Spine") + 2].Trim().Substring(7)));
             int motion = Array.IndexOf(lines, "MOTION");
-            // From 0 to 190 ms every 40 ms: 0, 40, 80, 120, 160.
-            Assert.Equal("Frames: 5", lines[motion + 1]);
+            // Keys from 0 (the T-pose) to 1000 ms, every 40 ms.
+            Assert.Equal("Frames: 26", lines[motion + 1]);
             Assert.Equal(0.04, Numbers(lines[motion + 2].Substring("Frame Time:".Length))[0], 6);
             var frames = lines.Skip(motion + 3).Select(Numbers).ToArray();
-            Assert.Equal(5, frames.Length);
-            Assert.All(frames, f => Assert.Equal(6 + 3 * 4, f.Length));
-            // 160 ms is the seventh key: hips at x -6 cm (x is flipped), the spine's x rotation (its second channel) 18 degrees.
-            Assert.Equal(-6, frames[4][0], 3);
-            Assert.Equal(100, frames[4][1], 3);
-            Assert.Equal(18, frames[4][7], 3);
-            Assert.Equal(6, frames[3][7], 3);
+            Assert.Equal(26, frames.Length);
+            Assert.All(frames, f => Assert.Equal(6 + 3 * 20, f.Length));
+            // At 440 ms the key held (constant keys) is the take's fourth frame, keyed at 400 ms (100 ms after its
+            // playback time): hips at x -3 cm (x is flipped), 1 m up, the spine's x rotation (its second channel) 9 degrees.
+            Assert.Equal(-3, frames[11][0], 3);
+            Assert.Equal(100, frames[11][1], 3);
+            Assert.Equal(9, frames[11][7], 3);
         }
 
         [Fact]
         public void FbxHoldsTheSameNodesAndKeys()
         {
-            var exporter = Take();
-            var name = Path.Combine(dir, "take");
-            exporter.ExportFBX(name, CloneExporter.FBXFileVersion.FBX201600.ToString(), false, false, false, 30, -1);
-            exporter.Destroy();
+            var posed = Export(CloneActor.ExportType.ET_FBX);
 
-            var text = File.ReadAllText(name + ".fbx");
+            var text = System.IO.File.ReadAllText(File(".fbx"));
             Assert.StartsWith("; FBX 7.5.0 project file", text);
             var models = Regex.Matches(text, "Model: (\\d+), \"Model::([^\"]+)\"").ToDictionary(m => m.Groups[2].Value, m => m.Groups[1].Value);
-            Assert.Equal(new[] { root.name, "Hips", "Spine", "Head", "LeftUpperLeg", "RightUpperLeg" }, models.Keys);
+            Assert.Equal(new[] { "JalvorixGuy_root" }.Concat(hips.GetComponentsInChildren<Transform>().Select(t => t.name)), models.Keys);
             Assert.Contains($"C: \"OO\",{models["Spine"]},{models["Hips"]}", text);
 
             // The keys of one curve: the curve node on the model's property, then its curve for the axis.
@@ -117,12 +169,14 @@ namespace Studio.Tests
                 double[] Keys(string key) => Numbers(Regex.Match(body, key + ": \\*\\d+ \\{\\s*a: ([^\n]*)").Groups[1].Value);
                 return (Keys("KeyTime"), Keys("KeyValueFloat"));
             }
-            var frames = Enumerable.Range(0, 10);
+            // The T-pose at 0, then a key a frame played, 100 ms after its playback time; the rewind at the end is
+            // keyed after the last frame.
+            var times = new[] { 0.0 }.Concat(posed.Take(11).Select(p => Math.Round(p.Item1 + 100.0))).Append(1000);
             var spine = Curve("Spine", "Lcl Rotation", "X");
-            Assert.Equal(new[] { 0.0 }.Concat(frames.Select(i => (100 + 10 * i) * 46186158.0)), spine.times);
-            Assert.Equal(new[] { 0.0 }.Concat(frames.Select(i => 3.0 * i)), spine.values.Select(v => Math.Round(v, 3)));
+            Assert.Equal(times.Select(t => t * 46186158), spine.times.Select(t => Math.Round(t / 46186158) * 46186158));
+            Assert.Equal(new[] { 0.0 }.Concat(posed.Select(p => (double)p.Item3)), spine.values.Select(v => Math.Round(v, 3)));
             var hipsX = Curve("Hips", "Lcl Translation", "X");
-            Assert.Equal(new[] { 0.0 }.Concat(frames.Select(i => -1.0 * i)), hipsX.values.Select(v => Math.Round(v, 3) + 0.0));
+            Assert.Equal(posed.Select(p => Math.Round(-100.0 * p.Item2, 3) + 0.0), hipsX.values.Skip(1).Select(v => Math.Round(v, 3) + 0.0));
             Assert.Single(Curve("Spine", "Lcl Translation", "X").times);
         }
     }

@@ -12,6 +12,7 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
     {
         Personality targetPersonality;
         private StringBuilder buffer = new StringBuilder();
+        static string I(float v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
         public CSVExporter(Personality personality)
         {
@@ -21,18 +22,18 @@ namespace Jalvorix.Smartsuit.Studio.Exporters
         public void AddKeys(float time)
         {
             // Every timestamp is written shifted by -100, so a time of 102.5 is stored as 2.5.
-            buffer.Append(time + -100).Append(",");
+            buffer.Append(I(time + -100)).Append(",");
             // Row columns must follow the same bone order as the header that Clone builds, so both
             // use the same enumerator and ignore list.
             foreach (var trans in new HierarchyEnumerator(targetPersonality.transform, targetPersonality.ignoreBones))
             {
-                buffer.Append(trans.position.x).Append(",");
-                buffer.Append(trans.position.y).Append(",");
-                buffer.Append(trans.position.z).Append(",");
-                buffer.Append(trans.rotation.x).Append(",");
-                buffer.Append(trans.rotation.y).Append(",");
-                buffer.Append(trans.rotation.z).Append(",");
-                buffer.Append(trans.rotation.w).Append(",");
+                buffer.Append(I(trans.position.x)).Append(",");
+                buffer.Append(I(trans.position.y)).Append(",");
+                buffer.Append(I(trans.position.z)).Append(",");
+                buffer.Append(I(trans.rotation.x)).Append(",");
+                buffer.Append(I(trans.rotation.y)).Append(",");
+                buffer.Append(I(trans.rotation.z)).Append(",");
+                buffer.Append(I(trans.rotation.w)).Append(",");
             }
             // Removes the trailing comma; the timestamp column is always present, so there is
             // always a comma to drop.
