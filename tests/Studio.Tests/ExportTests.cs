@@ -16,7 +16,8 @@ using Xunit;
 namespace Studio.Tests
 {
     // A take exported through the chain: CloneExportOptions.StartCloning plays it at speed, CloneActor keys each
-    // frame into the chosen exporter and writes the file at the end. The take: ten frames of suit S01, 100 ms
+    // frame into the chosen exporter and writes the file at the end (ExportPanel and ExportRecOption, which load
+    // the take first, are not in this scene). The take: ten frames of suit S01, 100 ms
     // apart, the hips recorded at x = 1 cm a frame; the frame's hips and a 3 degree spine bend a frame pose the
     // placeholder humanoid (the pose filters are not in this scene).
     public class ExportTests : IDisposable
@@ -28,8 +29,9 @@ namespace Studio.Tests
         public ExportTests() { Directory.CreateDirectory(dir); }
         public void Dispose()
         {
-            RawPlayback.UnloadPlayback();
+            if (RawPlayback.HasRecording) RawPlayback.UnloadPlayback();
             CloneExportOptions.bvhFps = 30;
+            CloneExportOptions._Cloning = false;
             scene.ForEach(UnityEngine.Object.Destroy);
             Scene.Frames(1);
             Directory.Delete(dir, true);
@@ -54,6 +56,7 @@ namespace Studio.Tests
             spine = hips.Find("Spine");
             var actor = rig.AddComponent<SmartsuitStudioActor>();
             actor.isPlayback = true;
+            actor.actorAlive = frames > 0;   // as the actors manager leaves a playback actor with no take for it
             actor.isRecording = new BoolReference();
             actor.SetHubId("S01");
             var posed = new List<(float, float, float)>();
@@ -88,8 +91,11 @@ namespace Studio.Tests
             }
             suit.AddT(0);
             rec.AddInfo(suit);
-            StudioSerializer_v1_2.WriteRecording(rec, rec.fullpath);
-            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(rec.fullpath)));
+            if (frames > 0)
+            {
+                StudioSerializer_v1_2.WriteRecording(rec, rec.fullpath);
+                Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(rec.fullpath)));
+            }
             CloneExportOptions.filename = Path.Combine(dir, "export");
             posed.Clear();
             CloneExportOptions.StartCloning(type, null);
@@ -178,6 +184,20 @@ namespace Studio.Tests
             var hipsX = Curve("Hips", "Lcl Translation", "X");
             Assert.Equal(posed.Select(p => Math.Round(-100.0 * p.Item2, 3) + 0.0), hipsX.values.Skip(1).Select(v => Math.Round(v, 3) + 0.0));
             Assert.Single(Curve("Spine", "Lcl Translation", "X").times);
+        }
+
+        [Fact]
+        public void AnExportWithNothingLoadedWritesNothingAndSaysSo()
+        {
+            var console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { Export(CloneActor.ExportType.ET_CSV, 0); }
+            finally { Console.SetOut(console); }
+
+            Assert.False(CloneExportOptions._Cloning);
+            Assert.False(Directory.Exists(Path.Combine(dir, "export")));
+            Assert.Contains("Nothing to export.", log.ToString());
         }
     }
 }

@@ -58,6 +58,7 @@ namespace Jalvorix.Smartsuit.Studio
         /// </summary>
         public static void StartCloning(CloneActor.ExportType exportType, Jalvorix.Studio.RecRegion region)
         {
+            if (RawPlayback.currentRecording == null) { Debug.LogWarning("Nothing to export."); OnFinishExport?.Invoke(); return; }
             CloneExportOptions.region = region;
             CloneExportOptions.exportType = exportType;
             // Reset per export so timing state from a previous run cannot leak into this one.
