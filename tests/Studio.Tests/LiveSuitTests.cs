@@ -14,7 +14,7 @@ namespace Studio.Tests
 {
     public class LiveSuitTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             using (var probe = new UdpClient(0)) return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
         }
