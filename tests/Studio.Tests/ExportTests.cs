@@ -16,9 +16,8 @@ using Xunit;
 namespace Studio.Tests
 {
     // A take exported through the chain: CloneExportOptions.StartCloning plays it at speed, CloneActor keys each
-    // frame into the chosen exporter and writes the file at the end (ExportPanel and ExportRecOption, which load
-    // the take first, are not in this scene). The take: ten frames of suit S01, 100 ms
-    // apart, the hips recorded at x = 1 cm a frame; the frame's hips and a 3 degree spine bend a frame pose the
+    // frame into the chosen exporter and writes the file at the end; the export panel's row (ExportRecOption)
+    // loads the take first. The take: ten frames of suit S01, 100 ms apart, the hips recorded at x = 1 cm a frame; the frame's hips and a 3 degree spine bend a frame pose the
     // placeholder humanoid (the pose filters are not in this scene).
     public class ExportTests : IDisposable
     {
@@ -56,7 +55,7 @@ namespace Studio.Tests
             spine = hips.Find("Spine");
             var actor = rig.AddComponent<SmartsuitStudioActor>();
             actor.isPlayback = true;
-            actor.actorAlive = frames > 0;   // as the actors manager leaves a playback actor with no take for it
+            actor.actorAlive = false;   // as the actors manager leaves a playback actor until a take for it is loaded
             actor.isRecording = new BoolReference();
             actor.SetHubId("S01");
             var posed = new List<(float, float, float)>();
@@ -66,6 +65,7 @@ namespace Studio.Tests
                 spine.localRotation = Quaternion.Euler(3 * hub.state.currentFrame, 0, 0);
                 posed.Add((hub.state.playbackTime * 1000, hips.localPosition.x, 3 * hub.state.currentFrame));
             };
+            void Resurrect() => actor.actorAlive = true;   // what the actors manager does for the loaded take's suit
             var playback = rig.AddComponent<RawPlayback>();
             playback.playbackSpeed = new FloatReference();
             playback.isRecording = new BoolReference();
@@ -73,6 +73,7 @@ namespace Studio.Tests
             var personality = rig.AddComponent<Personality>();
             personality.actor = actor;
             personality.geometry = new GameObject("Geometry");
+            scene.Add(personality.geometry);
             personality.ignoreBones = new List<Transform>();
             rig.AddComponent<ScaleAvatar>();
             var clone = rig.AddComponent<CloneActor>();
@@ -91,14 +92,27 @@ namespace Studio.Tests
             }
             suit.AddT(0);
             rec.AddInfo(suit);
+            CloneExportOptions.filename = Path.Combine(dir, "export");
+            RecRegion region = null;
             if (frames > 0)
             {
+                // The export panel's row: it loads the take, then the export starts.
                 StudioSerializer_v1_2.WriteRecording(rec, rec.fullpath);
-                Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(rec.fullpath)));
+                var rows = new GameObject("Rows");
+                scene.Add(rows);
+                rows.SetActive(false);
+                var row = rows.AddComponent<ExplorerRow>();
+                (row.fullpath, row.path, row.currentSolution) = (rec.fullpath, "take-1.srec", clone.currentSolution);
+                var option = rows.AddComponent<ExportRecOption>();
+                option.Init(row, null);
+                RawPlayback.OnFileLoaded += Resurrect;
+                option.Export();
+                RawPlayback.OnFileLoaded -= Resurrect;
+                Assert.Equal(rec.fullpath, RawPlayback.currentRecording.fullpath);
+                region = option.region;
             }
-            CloneExportOptions.filename = Path.Combine(dir, "export");
             posed.Clear();
-            CloneExportOptions.StartCloning(type, null);
+            CloneExportOptions.StartCloning(type, region);
             Scene.Until(() => !CloneExportOptions._Cloning);
             return posed;
         }
