@@ -77,18 +77,6 @@ namespace Studio.Tests
         public void TheAPoseButtonCountsDownAndEndsWithNoLiveSuit()
         {
             var studio = StudioStart.CreateScene();
-            if (!ActorsManager.I)
-            {
-                // The core's part of the start (the actors' pool), until it lands beside the panels.
-                var holder = new GameObject("Actors");
-                holder.SetActive(false);
-                var prefab = new GameObject("Actor");
-                prefab.SetActive(false);
-                prefab.AddComponent<SmartsuitStudioActor>();
-                holder.AddComponent<ActorsManager>().actorPrefab = prefab;
-                holder.transform.SetParent(studio.transform);
-                holder.SetActive(true);
-            }
             Scene.Frames(1);
 
             Console("click Studio/Canvas/Header/BtnApose");
@@ -96,6 +84,30 @@ namespace Studio.Tests
             Assert.Equal(Vector3.zero, UnityEngine.Object.FindObjectOfType<ZeroMarker>().transform.position);
             Scene.Until(() => !ActorTPoser.I.countingDown);
             Assert.True(ActorTPoser.I.countDown <= 0);
+            foreach (var marker in Resources.FindObjectsOfTypeAll<ZeroMarker>()) UnityEngine.Object.Destroy(marker.gameObject);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        [Fact]
+        public void TheAPoseCountdownCalibratesTheLiveSuit()
+        {
+            int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
+            var studio = StudioStart.CreateScene();
+            var sender = studio.GetComponent<Jalvorix.Smartsuit.Networking.CommandSender>();
+            sender.smartsuitPort = suitPort;
+            sender.commandPort = replyPort;
+            Scene.Frames(1);
+            Jalvorix.Smartsuit.Networking.SmartsuitReceiver.I.RestartListening(port, port);
+            var simulator = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
+                "127.0.0.1", port, "SIM", suitPort, replyPort)) { RedirectStandardOutput = true });
+            try
+            {
+                Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.FPS > 0), 10);
+                Console("click Studio/Canvas/Header/BtnApose");
+                Scene.Until(() => System.Linq.Enumerable.Any(sender.OldSuitRequests, r => r.GetCommand() == (byte)Jalvorix.Smartsuit.Commands.SmartsuitCommandMSG.CMD_CALIBRATE && r.Succeeded()), 10);
+            }
+            finally { simulator.Kill(); simulator.WaitForExit(); }
             foreach (var marker in Resources.FindObjectsOfTypeAll<ZeroMarker>()) UnityEngine.Object.Destroy(marker.gameObject);
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
