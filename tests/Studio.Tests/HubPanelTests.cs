@@ -128,9 +128,8 @@ namespace Studio.Tests
             Scene.Until(() => hub.coms.Count == 1);
             caller.comName.Value = hub.coms.Data[0].AsValue();
             hub.TryGet();
-            Scene.Until(() => Shown(manager).Length == 1);
-            var notice = Shown(manager)[0];
-            Assert.StartsWith("New firmware", notice.Text);
+            Scene.Until(() => System.Array.Exists(Shown(manager), n => n.Text.StartsWith("New firmware")));
+            var notice = System.Array.Find(Shown(manager), n => n.Text.StartsWith("New firmware"));
             notice.OnPointerClick(null);
             Assert.True(modal.gameObject.activeSelf);
         }

@@ -4,9 +4,17 @@ using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Studio.Tests.CleanScene]
 
 namespace Studio.Tests
 {
+    // No objects of a test are left for the next one.
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Method)]
+    public class CleanSceneAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void After(System.Reflection.MethodInfo methodUnderTest) { Scene.Clear(); }
+    }
+
     // The engine is one per process: tests run one at a time, each with its own data folder.
     public static class Scene
     {

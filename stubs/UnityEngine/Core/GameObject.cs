@@ -28,7 +28,7 @@ namespace UnityEngine
         public SceneManagement.Scene scene { get { return new SceneManagement.Scene(); } }
         public int layer { get; set; }
         public bool activeSelf { get { return activeSelfFlag; } }
-        public bool activeInHierarchy { get { return activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SetActive(bool value)

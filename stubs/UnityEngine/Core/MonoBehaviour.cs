@@ -11,8 +11,8 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var m = Lifecycle.Find(GetType(), methodName, value == null ? 0 : 1);
-            var routine = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
+            var m = Lifecycle.Find(GetType(), methodName, 1) ?? Lifecycle.Find(GetType(), methodName, 0);
+            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             return Engine.Start(this, routine, methodName);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }

@@ -87,7 +87,10 @@ namespace Jalvorix.Smartsuit.Studio
             Child("IOWarehouse").AddComponent<IOWarehouseSetup>();
             CreateStores();
             CreateProjects();
-            Add<LiveFiltersManager>("LiveFilters", m => m.filterSource = Asset<FilterData>("filters"));
+            var filters = Asset<FilterData>("filters");
+            Add<LiveFiltersManager>("LiveFilters", m => m.filterSource = filters);
+            CreateDataSources(filters);
+            studio.AddComponent<WiFiLocalizationNotification>();
             var camera = Child("Main Camera");
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0, 1.2f, -4f);
@@ -143,6 +146,22 @@ namespace Jalvorix.Smartsuit.Studio
             });
         }
 
+        // The geo data sets, loaded from StreamingAssets/Studio/Geo as the scene's assets would be.
+        static void CreateDataSources(FilterData filters)
+        {
+            string dir = System.IO.Path.Combine(Application.streamingAssetsPath, "Studio", "Geo");
+            var csv = new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "cities.csv")));
+            var countries = ScriptableObject.CreateInstance<StudioGeoCountriesData>(c => { c.rawDataCSV = csv; c.Init(); });
+            Add<DataSourceManager>("DataSources", m => m.sources = new DataSource
+            {
+                countries = countries,
+                cities = ScriptableObject.CreateInstance<StudioGeoCitiesData>(c => { c.countries = countries; c.rawDataCSV = csv; c.Init(); }),
+                mags = ScriptableObject.CreateInstance<StudioMagsData>(m => { m.rawData = new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "mags.txt"))); m.Init(); }),
+                filters = filters,
+                playbacks = Asset<DataSourcePlaybackActors>("playbacks"),
+            });
+        }
+
         static void CreateRecorder()
         {
             Add<SuitDataRecorder>("Recorder", r =>
@@ -185,6 +204,7 @@ namespace Jalvorix.Smartsuit.Studio
             }
             var actor = root.AddComponent<SmartsuitStudioActor>();
             actor.isRecording = Ref<BoolReference, bool, BoolVariable>(isRecording);
+            root.AddComponent<SmartsuitLocalization>().UseForPlayback = false;
             var filtered = root.AddComponent<FilteredActor>();
             filtered.activeRecording = Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording);
             filtered.playbackSpeed = Ref<FloatReference, float, FloatVariable>(playbackSpeed);
