@@ -121,7 +121,7 @@ namespace Studio.Tests
         }
 
         // A blank humanoid rig: bones named after HumanBodyBones under an Animator.
-        static GameObject Rig()
+        internal static GameObject Rig()
         {
             var root = new GameObject("Actor");
             root.AddComponent<Animator>();

@@ -1,0 +1,197 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Jalvorix.Smartsuit;
+using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Data.Persisted;
+using Jalvorix.Smartsuit.Studio.Filters;
+using UnityEngine;
+using Xunit;
+
+namespace Studio.Tests
+{
+    public class FilterJobsTests : IDisposable
+    {
+        GameObject studio;
+        LiveFiltersManager manager;
+
+        public FilterJobsTests()
+        {
+            Scene.Frames(0);
+            PlayerPrefs.DeleteKey("defaultLiveFilters");
+            Studio();
+        }
+
+        // The studio's stores (default live filters in PlayerPrefs, take .meta files) and its live filters manager.
+        void Studio()
+        {
+            studio = new GameObject("Studio");
+            studio.SetActive(false);
+            var live = ScriptableObject.CreateInstance<StoreDefaultLiveFilters>();
+            live.persistor = ScriptableObject.CreateInstance<SourcePersistorDefaultFiltersJSon>();
+            live.defaultLiveFilters = ScriptableObject.CreateInstance<FiltersStaticList>();
+            var meta = ScriptableObject.CreateInstance<StoreRecMetaFile>();
+            meta.persistor = ScriptableObject.CreateInstance<SourcePersistorMetaFileBinary>();
+            studio.AddComponent<Jalvorix.Smartsuit.Networking.SmartsuitReceiver>();
+            var warehouse = studio.AddComponent<StoreWarehouse>();
+            typeof(StoreWarehouse).GetField("stores", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(warehouse, new SourceStore[] { live, meta });
+            studio.AddComponent<Jalvorix.Arrow>();
+            manager = studio.AddComponent<LiveFiltersManager>();
+            manager.filterSource = ScriptableObject.CreateInstance<FilterData>();
+            foreach (var s in manager.filterSource.Data.Where(s => !typeof(Filter).IsAssignableFrom(s.type))) manager.filterSource.Remove(s);
+            studio.SetActive(true);
+            Scene.Frames(1);
+        }
+
+        public void Dispose()
+        {
+            foreach (var actor in UnityEngine.Object.FindObjectsOfType<FilteredActor>()) UnityEngine.Object.Destroy(actor.gameObject);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        static FilteredActor LiveActor()
+        {
+            var rig = LiveSuitTests.Rig();
+            rig.AddComponent<SmartsuitStudioActor>();
+            var actor = rig.AddComponent<FilteredActor>();
+            Scene.Frames(1);
+            return actor;
+        }
+
+        // Live filters take their settings from the manager's dummy of their type, as the live panel edits it.
+        T Add<T>(FilteredActor actor) where T : Filter
+        {
+            if (!manager.GetDummy<T>()) manager.dummyLiveFilters.Add(Activator.CreateInstance<T>());
+            var filter = (T)actor.AddFilter(new FilterStruct { type = typeof(T), Setup = (FilterClass)typeof(T).GetCustomAttributes(typeof(FilterClass), true)[0] });
+            Scene.Frames(1);
+            return filter;
+        }
+
+        static void Run(Filter filter, int frame = 0) { filter.PAfterFrame(frame * 0.1f, frame, new Frame()); }
+
+        // One frame from the suit through the actor's filter chain.
+        static void Feed(FilteredActor actor, float timestamp, Frame frame = default(Frame))
+        {
+            frame.timestamp = timestamp;
+            typeof(FilteredActor).GetMethod("FrameReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(actor, new object[] { frame });
+        }
+
+        [Fact]
+        public void LiveFilterPosesTheLiveActorAndStaysEnabledAfterARestart()
+        {
+            int treadmill = Array.FindIndex(manager.FilterStructs, s => s.type == typeof(TreadmillFilter));
+            var actor = LiveActor();
+            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
+            hips.name = "JalvorixGuy_Hips";
+            manager.EnableFilter(treadmill);
+            Scene.Frames(1);
+            hips.position = new Vector3(0.5f, 1.2f, 0.3f);
+            Feed(actor, 0.01f);
+            Assert.Equal(new Vector3(0, 1.2f, 0), hips.position);
+            UnityEngine.Object.Destroy(actor.gameObject);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+
+            typeof(PlayerPrefs).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Studio();
+            Assert.True(manager.IsFilterEnabled(treadmill));
+            actor = LiveActor();
+            hips = actor.Actor.Bone(HumanBodyBones.Hips);
+            hips.name = "JalvorixGuy_Hips";
+            hips.position = new Vector3(-0.4f, 1.1f, 0.2f);
+            Feed(actor, 0.01f);
+            Assert.Equal(new Vector3(0, 1.1f, 0), hips.position);
+            manager.DisableFilter(treadmill);
+            hips.position = new Vector3(-0.4f, 1.1f, 0.2f);
+            Feed(actor, 0.02f);
+            Assert.Equal(new Vector3(-0.4f, 1.1f, 0.2f), hips.position);
+            UnityEngine.Object.Destroy(actor.gameObject);
+        }
+
+        [Fact]
+        public void JointLimitTakesTheRollOutOfTheHips()
+        {
+            var actor = LiveActor();
+            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
+            var limit = Add<JointLimitFilter>(actor);
+            var settings = (JointLimitFilter)manager.GetDummy<JointLimitFilter>();
+            settings.Legs = settings.Feet = false;
+            Scene.Frames(1);
+            hips.rotation = Quaternion.Euler(30, 40, 10);
+            Run(limit);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(30, 40, 0), hips.rotation) < 0.5f, hips.rotation.eulerAngles.ToString());
+            UnityEngine.Object.Destroy(actor.gameObject);
+        }
+
+        [Fact]
+        public void SoftStraightReadsTheResetPostureAsTheTPose()
+        {
+            var actor = LiveActor();
+            foreach (var leaf in actor.GetComponentsInChildren<Transform>().Where(t => t.childCount == 0).ToList()) new GameObject(leaf.name + "_End").transform.SetParent(leaf, false);
+            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
+            Quaternion rest = hips.rotation;
+            var straight = Add<StraightFilter>(actor);
+            Frame Reading(Quaternion q) => new Frame { sensors = actor.Actor.BoneOfAddr.Select(a => new MCU { addr = (byte)a, quaternion = q }).ToArray() };
+            Quaternion bent = Quaternion.Euler(20, 70, -15);
+            Run(straight);
+            straight.OnLiveActorReset();
+            for (int i = 0; i < 101; i++) straight.PAfterFrame(i * 0.01f, i, Reading(bent));
+            Assert.True(Quaternion.Angle(rest, hips.rotation) < 0.5f, hips.rotation.eulerAngles.ToString());
+            UnityEngine.Object.Destroy(actor.gameObject);
+        }
+
+        [Fact]
+        public void SpringLagsBehindAJumpOfTheHipsAndSettles()
+        {
+            var actor = LiveActor();
+            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
+            var spring = Add<SpringFilter>(actor);
+            var settings = (SpringFilter)manager.GetDummy<SpringFilter>();
+            settings._spring = 0.1f;
+            settings._damping = 0.9f;
+            Scene.Frames(1);
+            float t = 0;
+            void Hold(Vector3 at, int frames) { for (int i = 0; i < frames; i++) { hips.position = at; Feed(actor, t += 0.02f); } }
+            Hold(new Vector3(0, 1, 0), 200);
+            Assert.True(Vector3.Distance(new Vector3(0, 1, 0), hips.position) < 0.01f, hips.position.ToString());
+            Hold(new Vector3(1, 1, 0), 1);
+            Assert.InRange(hips.position.x, 0.01f, 0.9f);
+            Hold(new Vector3(1, 1, 0), 200);
+            Assert.True(Vector3.Distance(new Vector3(1, 1, 0), hips.position) < 0.01f, hips.position.ToString());
+            UnityEngine.Object.Destroy(actor.gameObject);
+        }
+
+        [Fact]
+        public void WalkKeepsTheLockedFootPlanted()
+        {
+            var actor = LiveActor();
+            foreach (var name in new[] { "LeftFoot", "RightFoot" }) actor.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject.AddComponent<SphereCollider>().radius = 0.05f;
+            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips), foot = actor.Actor.Bone(HumanBodyBones.LeftFoot);
+            var walk = Add<WalkFilter>(actor);
+            walk.curves[1].Clear();
+            walk.curves[1].Add(new BezierFrame { time = 0, value = 0 });
+            walk.curves[1].Add(new BezierFrame { time = 1, value = 0 });
+            Feed(actor, 0.01f);
+            Vector3 planted = foot.position, hipsAt = hips.position;
+            foot.localPosition += new Vector3(0, 0, 0.2f);
+            Feed(actor, 0.02f);
+            Assert.True(Vector3.Distance(planted, foot.position) < 1e-3f, foot.position.ToString());
+            Assert.True(Vector3.Distance(hipsAt - new Vector3(0, 0, 0.2f), hips.position) < 1e-3f, hips.position.ToString());
+            UnityEngine.Object.Destroy(actor.gameObject);
+        }
+
+        [Fact]
+        public void TreadmillPinsTheHipsOverTheAnchor()
+        {
+            var actor = LiveActor();
+            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
+            hips.name = "JalvorixGuy_Hips";
+            var treadmill = Add<TreadmillFilter>(actor);
+            hips.position = new Vector3(0.5f, 1.2f, 0.3f);
+            Run(treadmill);
+            Assert.Equal(new Vector3(0, 1.2f, 0), hips.position);
+            UnityEngine.Object.Destroy(actor.gameObject);
+        }
+    }
+}
