@@ -5,6 +5,7 @@ using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using Jalvorix.Smartsuit.Studio.Filters;
+using Jalvorix.Studio;
 using UnityEngine;
 using Xunit;
 
@@ -32,7 +33,10 @@ namespace Studio.Tests
             live.defaultLiveFilters = ScriptableObject.CreateInstance<FiltersStaticList>();
             var meta = ScriptableObject.CreateInstance<StoreRecMetaFile>();
             meta.persistor = ScriptableObject.CreateInstance<SourcePersistorMetaFileBinary>();
-            studio.AddComponent<Jalvorix.Smartsuit.Networking.SmartsuitReceiver>();
+            studio.AddComponent<Jalvorix.Smartsuit.Networking.Studio.SmartsuitStudioReceiver>();
+            new GameObject("Camera", typeof(Camera), typeof(JalvorixEditor.CameraNavigation)).transform.SetParent(studio.transform);
+            studio.AddComponent<StudioEngine>();
+            studio.AddComponent<IOWarehouseSetup>();
             var warehouse = studio.AddComponent<StoreWarehouse>();
             typeof(StoreWarehouse).GetField("stores", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(warehouse, new SourceStore[] { live, meta });
             studio.AddComponent<Jalvorix.Arrow>();
@@ -45,6 +49,8 @@ namespace Studio.Tests
 
         public void Dispose()
         {
+            if (RawPlayback.currentRecording != null) RawPlayback.UnloadPlayback();
+            CommandManager.Clear();
             foreach (var actor in UnityEngine.Object.FindObjectsOfType<FilteredActor>()) UnityEngine.Object.Destroy(actor.gameObject);
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
@@ -57,6 +63,149 @@ namespace Studio.Tests
             var actor = rig.AddComponent<FilteredActor>();
             Scene.Frames(1);
             return actor;
+        }
+
+        // A playback actor for the take's suit S01.
+        static FilteredActor PlaybackActor()
+        {
+            var rig = LiveSuitTests.Rig();
+            rig.SetActive(false);
+            var suit = rig.AddComponent<SmartsuitStudioActor>();
+            suit.isPlayback = true;
+            suit.autoSelect = false;
+            suit.HubID = "S01";
+            suit.isRecording = new BoolReference();
+            var playback = rig.AddComponent<RawPlayback>();
+            playback.isRecording = new BoolReference();
+            playback.activeRecording = new RecInfoReference();
+            playback.playbackSpeed = new FloatReference { constantValue = 1 };
+            var actor = rig.AddComponent<FilteredActor>();
+            actor.playbackSpeed = playback.playbackSpeed;
+            actor.activeRecording = playback.activeRecording;
+            actor.OnPrepareForPreprocess = ScriptableObject.CreateInstance<StudioEvent>();
+            actor.OnPreprocessDone = ScriptableObject.CreateInstance<StudioEvent>();
+            rig.SetActive(true);
+            Scene.Frames(1);
+            return actor;
+        }
+
+        static RecInfo Take(int frames)
+        {
+            var take = RecordingTests.Take(frames);
+            StudioSerializer_v1_2.WriteRecording(take, take.fullpath);
+            return RecInfo.Load(take.fullpath);
+        }
+
+        // A take of suit S01 whose hips sensor walks along x as the function says; the filter is saved in its .meta.
+        static RecInfo Take(int frames, Func<int, float> hipsX, Filter saved)
+        {
+            var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "studio-filters-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(dir);
+            var take = RecInfo.Create(dir, "walk");
+            var suit = new SSRInfo() { suitname = "S01", bodyModel = BodyModel.Default() };
+            int[] addresses = { 160, 1, 129, 2, 130, 3, 131, 161, 162, 163, 64, 33, 97, 34, 98, 35, 99, 36, 100 };
+            for (int i = 0; i < frames; i++)
+            {
+                var raw = new System.IO.MemoryStream();
+                var w = new System.IO.BinaryWriter(raw);
+                w.Write(new byte[] { (byte)'S', (byte)'0', (byte)'1', 0x18 });
+                foreach (int addr in addresses)
+                {
+                    w.Write(new byte[] { (byte)addr, 1, 2, 3 });
+                    float x = addr == 160 ? hipsX(i) : 0;
+                    foreach (var f in new[] { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, -x, 0f, -1f }) w.Write(f);
+                    w.Write(0u);
+                }
+                suit.AddRaw(raw.ToArray());
+                suit.AddS(i * 0.1f);
+                suit.AddHipPosition(new Vector3(hipsX(i), 1, 0));
+                suit.AddVRs(new SSRInfo.VRTransform());
+            }
+            suit.AddT(0);
+            take.AddInfo(suit);
+            StudioSerializer_v1_2.WriteRecording(take, take.fullpath);
+            saved.actorName = "S01";
+            var meta = new RecMetaFile();
+            meta.filters.Add(saved);
+            StoreWarehouse.Get<StoreRecMetaFile>().Save(take.MetafilePath, meta);
+            return RecInfo.Load(take.fullpath);
+        }
+
+        // Loads the take the way the studio does: its playback actor takes the filters from the .meta and the preprocessor runs them.
+        static FilteredActor LoadAndPreprocess(RecInfo take)
+        {
+            var actor = PlaybackActor();
+            var actors = new GameObject("Actors");
+            actors.SetActive(false);
+            ActorsManager.I = actors.AddComponent<ActorsManager>();
+            ActorsManager.I.playbackActors.Add(actor.Actor);
+            var preprocessor = new GameObject("Preprocessor").AddComponent<FilteredActorPreprocessor>();
+            preprocessor.playbacks = ScriptableObject.CreateInstance<DataSourceActors>();
+            preprocessor.playbacks.Add(new SmartsuitStudioActorValuable { hubID = "S01" });
+            Scene.Frames(1);
+            Assert.True(RawPlayback.LoadPlayback(take));
+            Assert.True(preprocessor.Preprocessing);
+            Scene.Until(() => !preprocessor.Preprocessing, 20);
+            Assert.True(RawPlayback.PlayingS);
+            RawPlayback.PauseS();
+            UnityEngine.Object.Destroy(preprocessor.gameObject);
+            UnityEngine.Object.Destroy(actors);
+            return actor;
+        }
+
+        static float HipsXAt(FilteredActor actor, int frame)
+        {
+            RawPlayback.GoToS(frame * 0.1f);
+            return actor.Actor.Bone(HumanBodyBones.Hips).position.x;
+        }
+
+        [Fact]
+        public void PreprocessorRunsTheFiltersOverTheWholeTakeAndDriftFixMovesItsEnds()
+        {
+            var actor = LoadAndPreprocess(Take(50, i => 0.02f * i, new DriftFilter()));
+            var drift = (DriftFilter)actor.GetFilterAtIndex(0);
+            Assert.True(drift.valuesSet);
+            Assert.Equal(0f, drift.userStartPosition.x, 3);
+            Assert.Equal(0.98f, drift.userEndPosition.x, 3);
+            drift.userStartPosition += Vector3.right;
+            drift.userEndPosition += Vector3.right;
+            Assert.Equal(1f, HipsXAt(actor, 0), 3);
+            Assert.Equal(1.5f, HipsXAt(actor, 25), 3);
+            Assert.Equal(1.98f, HipsXAt(actor, 49), 3);
+        }
+
+        [Fact]
+        public void SmoothAveragesTheHipsOverItsFrames()
+        {
+            var actor = LoadAndPreprocess(Take(60, i => i % 2 == 0 ? 0 : 0.2f, new SmoothFilter()));
+            Assert.Equal(0.1f, HipsXAt(actor, 31), 3);   // the suit puts it at 0.2
+        }
+
+        [Fact]
+        public void TakeFilterIsSavedWithItsSettingAndCurveAndUndoRestoresTheSetting()
+        {
+            var actor = PlaybackActor();
+            var take = Take(10);
+            Assert.True(RawPlayback.LoadPlayback(take));
+            Scene.Frames(2);
+            var treadmill = (TreadmillFilter)actor.AddFilter(manager.FilterStructs.First(s => s.type == typeof(TreadmillFilter)));
+            Scene.Frames(1);
+            var lockVertical = treadmill.Fields.First(f => f.info.Name == "LockVertical");
+            CommandManager.Execute(new CommandFilterField(treadmill, lockVertical, true));
+            CommandManager.Undo();
+            Assert.False(treadmill.LockVertical);
+            CommandManager.Redo();
+            Assert.True(treadmill.LockVertical);
+            treadmill.Weight(0.5f, 0f);
+            treadmill.MarkDirty();
+
+            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(take.fullpath)));
+            Scene.Frames(2);
+            var back = (TreadmillFilter)actor.GetFilterAtIndex(0);
+            Assert.NotSame(treadmill, back);
+            Assert.True(back.LockVertical);
+            Assert.Equal(new[] { 0f, 0.5f, 1f }, back.curves[0].keys.ConvertAll(k => k.time));
+            Assert.Equal(0f, back.Weight(0.5f));
         }
 
         // Live filters take their settings from the manager's dummy of their type, as the live panel edits it.

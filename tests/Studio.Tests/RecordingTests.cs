@@ -10,7 +10,7 @@ namespace Studio.Tests
     public class RecordingTests
     {
         // A take of one 19-sensor suit: frame i is 0.1 s after frame i-1 and its raw bytes all equal i.
-        static RecInfo Take(int frames)
+        internal static RecInfo Take(int frames)
         {
             var dir = Path.Combine(Path.GetTempPath(), "studio-rec-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
