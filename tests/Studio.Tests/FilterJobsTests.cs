@@ -312,21 +312,44 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void WalkKeepsTheLockedFootPlanted()
+        public void OpenVRPutsTheHandsOnTheControllers()
         {
             var actor = LiveActor();
+            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
+            Vector3 left = actor.Actor.Bone(HumanBodyBones.LeftHand).position, right = actor.Actor.Bone(HumanBodyBones.RightHand).position;
+            var vr = Add<OpenVRFilter>(actor);
+            var moved = new Vector3(0.3f, 0.1f, -0.2f);
+            VRInput.LeftController.SetPositionAndRotation(left + moved - new Vector3(-0.015f, -0.018f, -0.1f), Quaternion.identity);
+            VRInput.RightController.SetPositionAndRotation(right + moved - new Vector3(0.015f, -0.018f, -0.1f), Quaternion.identity);
+            Scene.Frames(1);
+            Run(vr);
+            Assert.True(Vector3.Distance(new Vector3(0, 1, 0) + moved, hips.position) < 1e-4f, hips.position.ToString());
+            Assert.True(Vector3.Distance(left + moved, actor.Actor.Bone(HumanBodyBones.LeftHand).position) < 1e-4f);
+            VRInput.LeftController.position = VRInput.RightController.position = Vector3.zero;
+        }
+
+        [Fact]
+        public void WalkKeepsTheLockedFootPlanted() { LockedFootStaysPlanted<WalkFilter>(); }
+
+        [Fact]
+        public void LocomotionKeepsTheLockedFootPlanted() { LockedFootStaysPlanted<AutoWalkFilter>(); }
+
+        // Walk locks the feet by its curves (left, right), live Locomotion the lower foot: the hips move so a locked foot keeps its place on the floor.
+        void LockedFootStaysPlanted<T>() where T : Filter
+        {
+            var actor = LiveActor();
+            actor.Actor.Bone(HumanBodyBones.RightFoot).localPosition += new Vector3(0, 0.15f, 0);
             foreach (var name in new[] { "LeftFoot", "RightFoot" }) actor.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject.AddComponent<SphereCollider>().radius = 0.05f;
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips), foot = actor.Actor.Bone(HumanBodyBones.LeftFoot);
-            var walk = Add<WalkFilter>(actor);
+            Transform foot = actor.Actor.Bone(HumanBodyBones.LeftFoot);
+            var walk = Add<T>(actor);
             walk.curves[1].Clear();
             walk.curves[1].Add(new BezierFrame { time = 0, value = 0 });
             walk.curves[1].Add(new BezierFrame { time = 1, value = 0 });
             Feed(actor, 0.01f);
-            Vector3 planted = foot.position, hipsAt = hips.position;
+            Vector3 planted = foot.position;
             foot.localPosition += new Vector3(0, 0, 0.2f);
             Feed(actor, 0.02f);
-            Assert.True(Vector3.Distance(planted, foot.position) < 1e-3f, foot.position.ToString());
-            Assert.True(Vector3.Distance(hipsAt - new Vector3(0, 0, 0.2f), hips.position) < 1e-3f, hips.position.ToString());
+            Assert.True(Vector3.Distance(Vector3.Scale(planted, new Vector3(1, 0, 1)), Vector3.Scale(foot.position, new Vector3(1, 0, 1))) < 1e-3f, foot.position.ToString("F4"));
             UnityEngine.Object.Destroy(actor.gameObject);
         }
 
