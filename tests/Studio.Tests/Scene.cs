@@ -14,6 +14,9 @@ namespace Studio.Tests
         {
             var dir = Path.Combine(Path.GetTempPath(), "studio-tests-" + Environment.ProcessId);
             Environment.SetEnvironmentVariable("STUDIO_DATA_PATH", dir);
+            // The first-run demo project goes to the documents folder: keep it out of the user's own.
+            Directory.CreateDirectory(Path.Combine(dir, "home", "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(dir, "home"));
         }
 
         public static void Frames(int count, int millisecondsApart = 0)
@@ -23,6 +26,14 @@ namespace Studio.Tests
                 if (millisecondsApart > 0) System.Threading.Thread.Sleep(millisecondsApart);
                 EngineLoop.Frame();
             }
+        }
+
+        // Destroys every root object, as the end of the program would.
+        public static void Clear()
+        {
+            foreach (GameObject go in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
+                if (go.transform.parent == null) UnityEngine.Object.Destroy(go);
+            Frames(1);
         }
 
         public static void Until(Func<bool> done, int seconds = 5)

@@ -11,6 +11,7 @@ namespace Studio.Tests
         [Fact]
         public void FrameLoopDrivesTheStartsObjects()
         {
+            Scene.Frames(0);
             var studio = StudioStart.CreateScene();
             int updates = 0;
             StudioEngine.I.UpdateAnyway += () => updates++;
@@ -29,6 +30,7 @@ namespace Studio.Tests
             Object.Destroy(studio);
             Scene.Frames(1);
             Assert.True(studio == null);
+            Scene.Clear();
         }
 
         static IEnumerator Wait(float seconds, System.Action then)

@@ -26,7 +26,9 @@ namespace Jalvorix.Smartsuit.Studio
             studio.AddComponent<MainThread>();
             studio.AddComponent<CommandSender>();
             studio.AddComponent<Networking.Studio.SmartsuitStudioReceiver>();
+            CreateCore(studio);
             new GameObject("EventSystem", typeof(EventSystem));
+            CreatePanels(studio);
 
             Debug.Log("Studio awake: " + string.Join(", ", System.Array.ConvertAll(studio.GetComponents<MonoBehaviour>(), c => c.GetType().Name)));
             return studio;
