@@ -138,6 +138,8 @@ namespace Studio.Tests
                 Assert.True(post(key + "/recording/start").IsSuccessStatusCode);
                 Scene.Frames(30, 10);
                 Assert.True(post(key + "/recording/stop").IsSuccessStatusCode);
+                Assert.True(post(key + "/calibrate").IsSuccessStatusCode);
+                Scene.Until(() => ActorTPoser.I.countingDown);
             }
             SolutionSettingsManager.SetBool(Setting.studio_bool_web_command_server, false);
             Scene.Until(() => File.Exists(Path.Combine(folder, "take-1.srec.meta")));
