@@ -45,22 +45,7 @@ namespace Studio.Tests
             return hub;
         }
 
-        NotificationManager Notices()
-        {
-            Child("Recorder", Child("Bottom")).AddComponent<RecorderPanel>();
-            var manager = Child("Notifications").AddComponent<NotificationManager>();
-            manager.container = (RectTransform)Child("Container", manager.gameObject).transform;
-            var template = Child("Template").AddComponent<Notification>();
-            template.notifText = Child("Text", template.gameObject).AddComponent<Text>();
-            template.group = template.gameObject.AddComponent<CanvasGroup>();
-            template.underline = Child("Underline", template.gameObject).AddComponent<Image>();
-            template.loadingIndicatorContainer = Child("Loading", template.gameObject);
-            template.loader = template.loadingIndicatorContainer.AddComponent<Image>();
-            template.imgIndicatorContainer = Child("Icon", template.gameObject);
-            template.img = template.imgIndicatorContainer.AddComponent<Image>();
-            manager.notificationTemplate = template;
-            return manager;
-        }
+        NotificationManager Notices() { return PanelsTests.Notices(root); }
 
         Notification[] Shown(NotificationManager manager) { return manager.container.GetComponentsInChildren<Notification>(); }
 

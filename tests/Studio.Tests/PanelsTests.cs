@@ -129,10 +129,9 @@ namespace Studio.Tests
             return go;
         }
 
-        [Fact]
-        public void NotificationShowsItsTextAndTheAnswerReachesTheCaller()
+        // A NotificationManager under root with the template its code copies, as the scene has it.
+        internal static NotificationManager Notices(GameObject root)
         {
-            var root = new GameObject("NotificationRoot", typeof(RectTransform));
             Child("Recorder", Child("Bottom", root)).AddComponent<RecorderPanel>();
             var manager = Child("Notifications", root).AddComponent<NotificationManager>();
             manager.container = (RectTransform)Child("Container", manager.gameObject).transform;
@@ -146,6 +145,14 @@ namespace Studio.Tests
             template.img = template.imgIndicatorContainer.AddComponent<Image>();
             template.buttonsContainer = Child("Buttons", template.gameObject);
             manager.notificationTemplate = template;
+            return manager;
+        }
+
+        [Fact]
+        public void NotificationShowsItsTextAndTheAnswerReachesTheCaller()
+        {
+            var root = new GameObject("NotificationRoot", typeof(RectTransform));
+            var manager = Notices(root);
             Scene.Frames(1);
 
             bool? answer = null;
