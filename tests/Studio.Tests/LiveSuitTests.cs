@@ -14,6 +14,13 @@ namespace Studio.Tests
 {
     public class LiveSuitTests
     {
+        // The suit stand-in, streaming as "SIM" to the port and answering commands on suitPort.
+        internal static Process Simulator(int port, int suitPort, int replyPort)
+        {
+            return Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
+                "127.0.0.1", port, "SIM", suitPort, replyPort)) { RedirectStandardOutput = true });
+        }
+
         internal static int FreePort()
         {
             using (var probe = new UdpClient(0)) return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
@@ -163,8 +170,7 @@ namespace Studio.Tests
             Transform arm = actor.Bone(HumanBodyBones.LeftUpperArm), otherArm = actor.Bone(HumanBodyBones.RightUpperArm);
             Quaternion rest = arm.rotation, otherRest = otherArm.rotation;
 
-            var simulator = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
-                "127.0.0.1", port, "SIM", suitPort, replyPort)) { RedirectStandardOutput = true });
+            var simulator = Simulator(port, suitPort, replyPort);
             try
             {
                 Scene.Until(() => actor.HubID == "SIM" && actor.FirmwareVersion == "1.2.3", 10);

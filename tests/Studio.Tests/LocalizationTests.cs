@@ -74,8 +74,7 @@ namespace Studio.Tests
             Scene.Frames(1);
             actor.Reserect();
 
-            var simulator = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
-                "127.0.0.1", port, "SIM", suitPort, replyPort)) { RedirectStandardOutput = true });
+            var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort);
             try
             {
                 Scene.Until(() => actor.GotGeoInfo, 10);

@@ -99,8 +99,7 @@ namespace Studio.Tests
             sender.commandPort = replyPort;
             Scene.Frames(1);
             Jalvorix.Smartsuit.Networking.SmartsuitReceiver.I.RestartListening(port, port);
-            var simulator = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
-                "127.0.0.1", port, "SIM", suitPort, replyPort)) { RedirectStandardOutput = true });
+            var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort);
             try
             {
                 Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.FPS > 0), 10);

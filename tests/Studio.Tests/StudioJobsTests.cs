@@ -42,8 +42,7 @@ namespace Studio.Tests
             var sender = Jalvorix.Smartsuit.Networking.CommandSender.I;
             sender.smartsuitPort = FreeUdp();
             sender.commandPort = FreeUdp();
-            var suit = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
-                "127.0.0.1", port, "SIM", sender.smartsuitPort, sender.commandPort)) { RedirectStandardOutput = true });
+            var suit = LiveSuitTests.Simulator(port, sender.smartsuitPort, sender.commandPort);
             Scene.Until(() => ActorsManager.I.GetLiveByName("SIM") != null && ActorsManager.I.GetLiveByName("SIM").Recordable, 10);
             return suit;
         }
