@@ -119,8 +119,20 @@ namespace Jalvorix.Smartsuit.Studio
             poser.AddComponent<ActorTPoser>()._marker = ZeroMarkerTemplate(poser.transform);
             poser.SetActive(true);
 
+            CreateTakePanels(ui);
+            CreateFilterPanels(ui);
+            CreateProjectPanels(ui);
+            CreateActorPanels(ui);
+            CreateWidgets(ui);
             canvasGo.SetActive(true);
         }
+
+        // Each area's panels, in its own StudioStart.*.cs file.
+        static partial void CreateTakePanels(Transform ui);
+        static partial void CreateFilterPanels(Transform ui);
+        static partial void CreateProjectPanels(Transform ui);
+        static partial void CreateActorPanels(Transform ui);
+        static partial void CreateWidgets(Transform ui);
 
         // A child with a RectTransform and the component, in one line.
         static T Ui<T>(Transform parent, string name) where T : Component
