@@ -10,7 +10,7 @@ namespace Studio.Tests
     // The panels' jobs from the start's scene, through the console's commands.
     public class PanelJobsTests
     {
-        static string Console(string line)
+        internal static string Console(string line)
         {
             var output = new StringWriter();
             var console = System.Console.Out;

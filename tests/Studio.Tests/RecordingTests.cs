@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Jalvorix.Smartsuit.Studio;
+using UnityEngine.EventSystems;
 using Jalvorix.Studio;
 using UnityEngine;
 using Xunit;
@@ -119,6 +121,122 @@ namespace Studio.Tests
             Assert.Equal(("Dance", 3, "/Export"), (read.projectName, read.numOfRecordings, read.exportFolder));
             Assert.Equal(new[] { "day-1" }, read.openHierarchy);
             Assert.Empty(read.defaultProfileNames);
+        }
+
+        const string Timeline = "Studio/Canvas/Timeline/RecorderPanel/";
+        static string Console(string line) => PanelJobsTests.Console(line);
+
+        // The start's scene with a project of its own and, loaded, its take of suit S01: frame i at 0.1 s * i,
+        // its hips at x = i. Returns the frames the playback actor is shown.
+        internal static System.Collections.Generic.List<Jalvorix.Smartsuit.Frame> LoadedTake(int frames = 10)
+        {
+            StudioStart.CreateScene();
+            Scene.Frames(1);
+            var path = Path.Combine(Path.GetTempPath(), "studio-takes-" + Guid.NewGuid().ToString("N"));
+            StudioStart.selectedSolution.Value = StoreWarehouse.Get<StoreSolution>().CreateSolution(path);
+            Directory.CreateDirectory(Path.Combine(path, "scene-1"));
+            var rec = RecInfo.Create(Path.Combine(path, "scene-1"), "take-1");
+            var suit = new SSRInfo() { suitname = "S01", bodyModel = Jalvorix.Smartsuit.BodyModel.Default() };
+            for (int i = 0; i < frames; i++)
+            {
+                suit.AddRaw(System.Text.Encoding.ASCII.GetBytes("S01").Concat(new byte[1 + 60 * 19]).ToArray());
+                suit.AddS(i * 0.1f);
+                suit.AddHipPosition(new Vector3(i, 1, 0));
+                suit.AddVRs(new SSRInfo.VRTransform());
+            }
+            suit.AddT(0);
+            rec.AddInfo(suit);
+            StudioSerializer_v1_2.WriteRecording(rec, rec.fullpath);
+            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(rec.fullpath)));
+            var shown = new System.Collections.Generic.List<Jalvorix.Smartsuit.Frame>();
+            ActorsManager.I.GetPlaybackByName("S01").OnAfterFilters += (ref Jalvorix.Smartsuit.Frame f) => shown.Add(f);
+            Scene.Until(() => !FilteredActorPreprocessor.I.Preprocessing);
+            Scene.Frames(1);
+            return shown;
+        }
+
+        [Fact]
+        public void TheTimelinePlaysPausesStopsLoopsAndChangesSpeed()
+        {
+            LoadedTake(30);
+            Console("click " + Timeline + "Pause");
+            Assert.False(RawPlayback.PlayingS);
+            Assert.False(RawPlayback.PlayingS);
+            Console("click " + Timeline + "LoopOff");
+            Console("click " + Timeline + "Advanced");
+            Console("call " + Timeline + "AdvancedPlayback/Speed Slider set_value 5");
+            Assert.Equal(4, StudioStart.playbackSpeed.Value);
+            Console("click " + Timeline + "Play");
+            Assert.True(RawPlayback.PlayingS);
+            Scene.Frames(3, 20);
+            Assert.InRange(RawPlayback.S_CurrentTime, 0.2f, 2.9f);
+            // Not looping, the take stops at its end and rewinds.
+            Scene.Until(() => !RawPlayback.PlayingS);
+            Assert.Equal(0, RawPlayback.S_CurrentTime);
+            Console("click " + Timeline + "LoopOn");
+            Console("click " + Timeline + "Play");
+            Scene.Frames(20, 20);
+            Assert.True(RawPlayback.PlayingS);
+            Console("click " + Timeline + "Stop");
+            Assert.False(RawPlayback.PlayingS);
+            Assert.Equal(0, RawPlayback.S_CurrentTime);
+            Assert.Contains("Frame = \"0\"", Console("ls " + Timeline + "Frame"));
+            Console("click " + Timeline + "Advanced");
+        }
+
+        [Fact]
+        public void SeekingShowsThatTimesFrameOnThePlaybackActor()
+        {
+            var shown = LoadedTake();
+            Console("click " + Timeline + "Pause");
+            // The scrubber pressed, moved to the middle and released, as the pointer does.
+            Console("call " + Timeline + "Scrubber RecordingSlider Down");
+            Console("call " + Timeline + "Scrubber Slider set_value 0.5");
+            Console("call " + Timeline + "Scrubber RecordingSlider Up");
+
+            Assert.Equal(0.45f, RawPlayback.S_CurrentTime, 4);
+            Assert.Equal((4, new Vector3(4, 1, 0)), (shown.Last().state.currentFrame, shown.Last().state.hipPos));
+            Assert.Contains("Frame = \"4\"", Console("ls " + Timeline + "Frame"));
+            Assert.False(RawPlayback.PlayingS);
+        }
+
+        [Fact]
+        public void ARegionIsAddedRenamedRemovedAndUndoneAndKeepsItsBounds()
+        {
+            LoadedTake();
+            var path = RawPlayback.currentRecording.fullpath;
+            Func<RecRegion[]> saved = () => StoreWarehouse.Get<StoreRecMetaFile>().Load(path + ".meta").regions.ToArray();
+            // A drag on the region strip from 20 % to 60 % of its width.
+            var strip = GameObject.Find("Studio").transform.Find("Canvas/Timeline/RecorderPanel/Regions").GetComponent<RegionContainer>();
+            var data = new PointerEventData(EventSystem.current);
+            Input.mousePosition = strip.transform.TransformPoint(new Vector3(200, 0, 0));
+            strip.OnBeginDrag(data);
+            Input.mousePosition = strip.transform.TransformPoint(new Vector3(600, 0, 0));
+            strip.OnDrag(data);
+            strip.OnEndDrag(data);
+            Scene.Frames(1);
+            const string region = Timeline + "Regions/Container/RegionPanel(Clone)/";
+            Console("type " + region + "Name intro");
+
+            var intro = Assert.Single(saved());
+            Assert.Equal(("intro", 0.18f, 0.54f), (intro.name, (float)Math.Round(intro.StartTime, 4), (float)Math.Round(intro.EndTime, 4)));
+            RawPlayback.LoadPlayback(RecInfo.Load(path));
+            Scene.Frames(1);
+            Assert.Equal(intro.StartTime, RawPlayback.currentMetaFile.regions.Single().EndTime - 0.36f, 4);
+            Console("click " + region + "Actions/Snippet");
+            // From the frame shown at the region's start to the one shown at its end.
+            var snippet = RecInfo.Load(Path.Combine(Path.GetDirectoryName(path), "take-1-intro.srec"));
+            Assert.Equal(new float[] { 1, 2, 3, 4, 5 }, snippet.ssrInfo[0].hipPositions.Select(h => h.x));
+
+            Console("click " + region + "Actions/Remove");
+            Assert.Empty(saved());
+            EngineLoop.Command("key LeftControl");
+            Console("key Z");
+            Assert.Equal("intro", saved().Single().name);
+            EngineLoop.Command("key LeftControl");
+            EngineLoop.Command("key LeftShift");
+            Console("key Z");
+            Assert.Empty(saved());
         }
     }
 }

@@ -165,6 +165,15 @@ namespace Jalvorix.Smartsuit.Studio
       cloning = true;
     }
 
+    // A cancelled export drops the keys taken so far.
+    public void CancelCloning()
+    {
+      if (!cloning) return;
+      cloning = false;
+      targetPersonality.transform.name = rootName;
+      exporter.Dispose();
+    }
+
     bool Export()
     {
       // cloning is cleared first so frames arriving during export are not added.

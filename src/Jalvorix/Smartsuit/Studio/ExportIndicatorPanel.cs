@@ -59,9 +59,18 @@ namespace Jalvorix.Smartsuit.Studio
 			}
 		}
 
+		/// <summary>
+		/// Files are written only when the take's loop ends, so stopping the cloning before that writes
+		/// nothing; the rows left in the export panel are not started.
+		/// </summary>
 		public void CancelExport()
 		{
-			Debug.LogWarning("Cancel export is not implemented yet....");
+			if(!CloneExportOptions._Cloning) return;
+			CloneExportOptions._Cloning = false;
+			foreach(CloneActor clone in CloneActor.clones) clone.CancelCloning();
+			RawPlayback.StopS();
+			RawPlayback.PlaybackSpeedS = 1;
+			ShowNotification(new NotificationOptions("Export cancelled: nothing was written.", 4, false));
 		}
 	}
 }

@@ -1,0 +1,246 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Jalvorix.Studio;
+using Jalvorix.UI;
+using Setting = Jalvorix.Studio.SolutionSettingsManager.Setting;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    /// <summary>
+    /// The takes' panels: the timeline's transport, scrubber, speed and regions with their undo, and the
+    /// export panel with its options and its progress indicator.
+    /// </summary>
+    public static partial class StudioStart
+    {
+        static partial void CreateTakePanels(Transform ui)
+        {
+            var timeline = (RectTransform)ui.Find("Timeline");
+            timeline.sizeDelta = new Vector2(1000, 120);
+            timeline.gameObject.AddComponent<CommandBehaviour>();
+            var recorder = timeline.Find("RecorderPanel");
+            Transport(recorder, "Play", "PlayS", s => s.useIsPlaying = true);
+            Transport(recorder, "Pause", "PauseS", s => (s.useIsPlaying, s.isPlaying) = (true, true));
+            Transport(recorder, "Stop", "StopS", s => { });
+            Transport(recorder, "LoopOn", "EnableLoop", s => s.useLooping = true);
+            Transport(recorder, "LoopOff", "DisableLoop", s => (s.useLooping, s.isLooping) = (true, true));
+            var frame = Ui<ShowFrameCount>(recorder, "Frame");
+            frame.text = frame.gameObject.AddComponent<Text>();
+            frame.rawPlayback = ActorsManager.I.playbackPool[0].GetComponent<RawPlayback>();
+            Scrubber(recorder);
+            Regions(recorder);
+
+            var advanced = Ui<AdvancedPlaybackControlPanel>(recorder, "AdvancedPlayback");
+            Ui<Button>(advanced.transform, "Previous").onClick.AddListener(advanced.PreviousFrame);
+            Ui<Button>(advanced.transform, "Next").onClick.AddListener(advanced.NextFrame);
+            Ui<Button>(advanced.transform, "Begin").onClick.AddListener(advanced.GoToBegin);
+            Ui<Button>(advanced.transform, "End").onClick.AddListener(advanced.GoToEnd);
+            var speed = Ui<Slider>(advanced.transform, "Speed").gameObject.AddComponent<SliderSnapperWholeKeys>();
+            speed.reference = Ref<FloatReference, float, FloatVariable>(playbackSpeed);
+            speed.snaps = System.Array.ConvertAll(new[] { 0.1f, 0.25f, 0.5f, 1, 2, 4 }, v => new SliderSnapperWholeKeys.SnapValue { value = v, label = v + "x" });
+            speed.OnSnap.AddListener(advanced.SetPlaybackSnap);
+            var showAdvanced = Ui<Toggle>(recorder, "Advanced");
+            showAdvanced.isOn = SolutionSettingsManager.GetBool(Setting.studio_advanced_playback);
+            showAdvanced.onValueChanged.AddListener(on => SolutionSettingsManager.SetBool(Setting.studio_advanced_playback, on));
+
+            CreateExport(ui, recorder);
+        }
+
+        // A transport button: the scene's generic call of RawPlayback's static method, clickable while its state passes.
+        static void Transport(Transform parent, string name, string method, System.Action<CompareStatePlayback> state)
+        {
+            var button = Ui<Button>(parent, name).gameObject.AddComponent<ButtonGeneric>();
+            button.action = new GenericAction { component = typeof(RawPlayback).FullName, method = method };
+            var pass = button.gameObject.AddComponent<CompareStatePlayback>();
+            (pass.useHasRecording, pass.hasRecording) = (true, true);
+            state(pass);
+            button.settings = new ButtonGenericSettings { updateButtonState = true, state = pass };
+        }
+
+        // The scene's EventTrigger: pointer down and up call the component's methods.
+        class PointerCalls : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+        {
+            public UnityEngine.Events.UnityEvent down = new UnityEngine.Events.UnityEvent(), up = new UnityEngine.Events.UnityEvent();
+            public void OnPointerDown(PointerEventData data) { down.Invoke(); }
+            public void OnPointerUp(PointerEventData data) { up.Invoke(); }
+        }
+
+        static void Scrubber(Transform recorder)
+        {
+            var scrubber = Ui<RecordingSlider>(recorder, "Scrubber");
+            ((RectTransform)scrubber.transform).sizeDelta = new Vector2(1000, 20);
+            scrubber.slider = scrubber.gameObject.AddComponent<Slider>();
+            scrubber.draggingKey = Ref<BoolReference, bool, BoolVariable>(Shared<BoolVariable>("draggingKey"));
+            scrubber.tooltip = scrubber.gameObject.AddComponent<Tooltip>();
+            scrubber.tipTarget = Ui<RectTransform>(scrubber.transform, "Handle");
+            scrubber.filler = Ui<Image>(scrubber.transform, "Filler").gameObject;
+            scrubber.slider.onValueChanged.AddListener(scrubber.GoToFrame);
+            var pointer = scrubber.gameObject.AddComponent<PointerCalls>();
+            pointer.down.AddListener(scrubber.Down);
+            pointer.up.AddListener(scrubber.Up);
+        }
+
+        // The timeline's region strip (drag on it to add a region) and the region panel it copies for each region.
+        static void Regions(Transform recorder)
+        {
+            var regions = Ui<RegionContainer>(recorder, "Regions");
+            var rect = (RectTransform)regions.transform;
+            (rect.pivot, rect.sizeDelta) = (new Vector2(0, 0.5f), new Vector2(1000, 40));
+            regions.container = Ui<RectTransform>(regions.transform, "Container");
+            regions.container.anchorMin = Vector2.zero;
+            (regions.container.anchorMax, regions.container.pivot, regions.container.sizeDelta) = (Vector2.one, new Vector2(0, 0.5f), Vector2.zero);
+            (regions.timeline, regions.front, regions.back) = (recorder, Ui<RectTransform>(regions.transform, "Front"), Ui<RectTransform>(regions.transform, "Back"));
+
+            var panel = Ui<RegionPanel>(regions.transform, "RegionPanel");
+            panel.gameObject.SetActive(false);
+            regions.regionPrefab = panel;
+            var p = panel.transform;
+            panel.bgImg = panel.gameObject.AddComponent<Image>();
+            panel.cgroup = panel.gameObject.AddComponent<CanvasGroup>();
+            Call(p, "Select", panel, "SelectRegion");
+            panel.nameField = Ui<InputField>(p, "Name");
+            var rename = panel.nameField.gameObject.AddComponent<PersistentEndEdit>();
+            (rename.target, rename.method) = (panel, "Rename");
+            var hover = Ui<RectTransform>(p, "Frames");
+            panel.activeOnHover = new List<GameObject> { hover.gameObject };
+            panel.startFrameTxt = Ui<Text>(hover, "StartFrame");
+            panel.endFrameTxt = Ui<Text>(hover, "EndFrame");
+            panel.startTime = Ui<Text>(p, "Start");
+            panel.endTime = Ui<Text>(p, "Length");
+            panel.progress = Ui<Image>(p, "Progress");
+            var actions = Ui<RegionActionsContainer>(p, "Actions");
+            (actions.regionRect, actions.minWidth) = ((RectTransform)p, 120);
+            panel.playImg = Call(actions.transform, "Play", panel, "PlayRegion").gameObject.AddComponent<Image>();
+            Call(actions.transform, "Remove", panel, "RemoveRegion");
+            Call(actions.transform, "Snippet", panel, "MakeRecordingSnippet");
+            panel.sameNameErrorPanel = Ui<RectTransform>(p, "SameNameError").gameObject;
+            panel.sameNameErrorMessage = Ui<Text>(panel.sameNameErrorPanel.transform, "Text");
+            panel.sameNameErrorMessage.text = "A region with this name already exists.";
+            Call(panel.sameNameErrorPanel.transform, "Close", panel, "CloseSameNameErrorPanel");
+            panel.sameNameErrorOutline = panel.nameField.gameObject.AddComponent<Outline>();
+            (panel.leftHandle, panel.rightHandle) = (Handle(panel, "Left"), Handle(panel, "Right"));
+        }
+
+        // The region panel's name field, wired to its own prefab's method as a scene's persistent call.
+        class PersistentEndEdit : MonoBehaviour
+        {
+            public Component target;
+            public string method;
+            void Awake() { GetComponent<InputField>().onEndEdit.AddListener(_ => target.SendMessage(method)); }
+        }
+
+        static RegionPanelHandle Handle(RegionPanel panel, string name)
+        {
+            var handle = Ui<RegionPanelHandle>(panel.transform, name);
+            handle.panel = panel;
+            handle.tip = handle.gameObject.AddComponent<CustomTip>();
+            handle.tip.tip = Ui<Text>(handle.transform, "Tip").gameObject;
+            handle.extender = Ui<Image>(handle.transform, "Extender").gameObject;
+            return handle;
+        }
+
+        static void CreateExport(Transform ui, Transform recorder)
+        {
+            var options = Add<CloneExportOptions>("Export", o => o.currentProjectFile = Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile));
+            Add<FilteredActorPreprocessor>("Preprocessor", f => f.playbacks = Shared<DataSourcePlaybackActors>("playbacks"));
+            var exportBtn = Ui<ExportBtn>(recorder, "ExportBtn");
+            exportBtn.btn = exportBtn.gameObject.AddComponent<Button>();
+            exportBtn.bgImg = exportBtn.gameObject.AddComponent<Image>();
+            exportBtn.btn.onClick.AddListener(exportBtn.Export);
+
+            var panel = Ui<ExportPanel>(ui, "ExportPanel");
+            var p = panel.transform;
+            panel.distancer = panel.gameObject.AddComponent<UI_MaintainDistance>();
+            panel.gameObject.AddComponent<ExportRecordingDropable>().bckgndImage = panel.gameObject.AddComponent<Image>();
+            OnSelectSolution(panel.gameObject, panel.OnSelectSolution);
+            OnSelectSolution(options.gameObject, options.OnSelectSolution);
+            panel.container = Ui<RectTransform>(p, "Files");
+            var row = Ui<ExportRecOption>(p, "FileRow");
+            row.currentSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
+            row.toggle = row.gameObject.AddComponent<Toggle>();
+            row.toggle.isOn = true;
+            row.fileTxt = Ui<Text>(row.transform, "File");
+            row.gameObject.SetActive(false);
+            panel.imaginePrefab = row.gameObject;
+            foreach (var format in new[] { ExportPanel.ExportFormat.EF_FBX, ExportPanel.ExportFormat.EF_BVH, ExportPanel.ExportFormat.EF_CSV })
+            {
+                var button = Ui<ExportFormatBtn>(p, format.ToString().Substring(3));
+                (button.format, button.bgImg) = (format, button.gameObject.AddComponent<Image>());
+                button.gameObject.AddComponent<Button>().onClick.AddListener(button.ToggleFormat);
+            }
+            var fbx = new List<ExportPanel.ExportFormat> { ExportPanel.ExportFormat.EF_FBX };
+            var animated = new List<ExportPanel.ExportFormat> { ExportPanel.ExportFormat.EF_FBX, ExportPanel.ExportFormat.EF_BVH };
+            Ui<ExporterExtension>(p, "Extension").gameObject.AddComponent<Text>();
+            var fileName = Ui<CsvFileName>(p, "Folder");
+            fileName.field = fileName.gameObject.AddComponent<InputField>();
+            (fileName.currentSolution, fileName.currentProjectFile) = (Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution), Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile));
+            Ui<Button>(fileName.transform, "Browse").onClick.AddListener(fileName.ChangeFileName);
+
+            var version = Dropdown(p, "FbxVersion", System.Enum.GetNames(typeof(CloneExporter.FBXFileVersion))).gameObject.AddComponent<ExportVersionBtn>();
+            version.onFormats = fbx;
+            version.GetComponent<StudioDropdown>().onValueChanged.AddListener(_ => version.SelectVersion());
+            foreach (var format in new[] { CloneExporter.FBXFileFormat.Binary, CloneExporter.FBXFileFormat.ASCII })
+            {
+                var button = Ui<FbxVersionBtn>(p, format.ToString());
+                (button.format, button.bgImg) = (format, button.gameObject.AddComponent<Image>());
+                button.gameObject.AddComponent<Button>().onClick.AddListener(button.SetFormat);
+                button.gameObject.AddComponent<ExporterInteractableBtn>().onFormats = fbx;
+            }
+            var target = Dropdown(p, "Target", new[] { SkeletonTarget.DEFAULT.ToString(), SkeletonTarget.MAX_BVHBIPED.ToString() }).gameObject.AddComponent<ExportTargetBtn>();
+            target.onFormats = animated;
+            target.GetComponent<StudioDropdown>().onValueChanged.AddListener(_ => target.SelectVersion());
+            var hierarchy = Ui<Toggle>(p, "Hierarchy").gameObject.AddComponent<HierarchyBtn>();
+            hierarchy.GetComponent<Toggle>().onValueChanged.AddListener(hierarchy.ToggleHierarchy);
+            var bones = Ui<Toggle>(p, "HumanBonesOnly").gameObject.AddComponent<AllBonesCheck>();
+            bones.GetComponent<Toggle>().onValueChanged.AddListener(bones.ToggleBones);
+            var interpolation = Ui<InterpolationBtns>(p, "Interpolation");
+            interpolation.linearBtn = OptionButton(interpolation.transform, "Linear", interpolation.SetLinearInterp, fbx);
+            interpolation.cubicBtn = OptionButton(interpolation.transform, "Cubic", interpolation.SetCubicInterp, fbx);
+            interpolation.constantBtn = OptionButton(interpolation.transform, "Constant", interpolation.SetConstantInterpo, fbx);
+            var resample = Ui<ResampleBtn>(p, "Resample");
+            resample.bgImg = OptionButton(p, "ResampleToggle", resample.ToggleClone, fbx);
+            resample.field = Ui<InputField>(resample.transform, "Fps");
+            resample.field.onEndEdit.AddListener(resample.SetFps);
+            resample.field.gameObject.AddComponent<ExporterInteractableInput>().onFormats = animated;
+            var reducer = Ui<reducerBtn>(p, "KeyReducer");
+            reducer.bgImg = OptionButton(reducer.transform, "Toggle", reducer.ToggleClone, fbx);
+            var unroll = Ui<UnrollBtn>(p, "Unroll");
+            unroll.bgImg = OptionButton(unroll.transform, "Toggle", unroll.ToggleClone, fbx);
+            Ui<Button>(p, "Export").onClick.AddListener(panel.Export);
+            Ui<Button>(p, "Close").onClick.AddListener(panel.HidePanel);
+
+            var indicator = Ui<ExportIndicatorPanel>(ui, "ExportIndicator");
+            indicator.settings = new StudioPanelSettings { NoBlocking = true, IgnoreBlocking = true, ignoreCatcher = true };
+            indicator.indicatorTxt = Ui<Text>(indicator.transform, "Text");
+            Ui<Button>(indicator.transform, "Cancel").onClick.AddListener(indicator.CancelExport);
+        }
+
+        static void OnSelectSolution(GameObject go, UnityEngine.Events.UnityAction<Solution> response)
+        {
+            var listener = go.AddComponent<StudioEventListenerSolution>();
+            listener.Event = Shared<StudioEventSolution>("OnSelectSolution");
+            listener.Response.AddListener(response);
+        }
+
+        // An option's button, clickable for the formats it applies to; its image shows whether it is on.
+        static Image OptionButton(Transform parent, string name, UnityEngine.Events.UnityAction click, List<ExportPanel.ExportFormat> formats)
+        {
+            var button = Ui<Button>(parent, name);
+            button.onClick.AddListener(click);
+            button.gameObject.AddComponent<ExporterInteractableBtn>().onFormats = formats;
+            return button.gameObject.AddComponent<Image>();
+        }
+
+        // A dropdown with its list's template (an item toggle with its label), as Unity's dropdown is made.
+        static StudioDropdown Dropdown(Transform parent, string name, string[] options)
+        {
+            var dropdown = Ui<StudioDropdown>(parent, name);
+            var item = Ui<Toggle>(Ui<RectTransform>(dropdown.transform, "Template"), "Item");
+            Ui<Text>(item.transform, "Label");
+            dropdown.AddOptions(System.Array.ConvertAll(options, o => new Dropdown.OptionData(o)).ToList());
+            return dropdown;
+        }
+    }
+}
