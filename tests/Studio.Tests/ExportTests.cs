@@ -29,7 +29,7 @@ namespace Studio.Tests
         public void Dispose()
         {
             if (RawPlayback.HasRecording) RawPlayback.UnloadPlayback();
-            CloneExportOptions.bvhFps = 30;
+            (CloneExportOptions.bvhFps, CloneExportOptions.fps, CloneExportOptions.hierarchy) = (30, 30, true);
             CloneExportOptions._Cloning = false;
             scene.ForEach(UnityEngine.Object.Destroy);
             Scene.Frames(1);
@@ -203,15 +203,91 @@ namespace Studio.Tests
         [Fact]
         public void AnExportWithNothingLoadedWritesNothingAndSaysSo()
         {
-            var console = Console.Out;
+            var console = System.Console.Out;
             var log = new StringWriter();
-            Console.SetOut(log);
+            System.Console.SetOut(log);
             try { Export(CloneActor.ExportType.ET_CSV, 0); }
-            finally { Console.SetOut(console); }
+            finally { System.Console.SetOut(console); }
 
             Assert.False(CloneExportOptions._Cloning);
             Assert.False(Directory.Exists(Path.Combine(dir, "export")));
             Assert.Contains("Nothing to export.", log.ToString());
+        }
+
+        const string Panel = "Studio/Canvas/ExportPanel/";
+        static string Console(string line) => PanelJobsTests.Console(line);
+
+        // The start's scene with its take loaded (RecordingTests.LoadedTake), shown in the export panel from the
+        // take's explorer row; the take's export folder.
+        string PanelWithTake(int frames, RecRegion region = null)
+        {
+            RecordingTests.LoadedTake(frames);
+            foreach (var actor in ActorsManager.I.playbackPool)
+                if (!actor.GetComponent<Personality>())
+                {
+                    var personality = actor.gameObject.AddComponent<Personality>();
+                    (personality.actor, personality.geometry, personality.ignoreBones) = (actor, actor.transform.Find("Body").gameObject, new List<Transform>());
+                }
+            var take = RawPlayback.currentRecording;
+            if (region != null)
+            {
+                RawPlayback.currentMetaFile.regions.Add(region);
+                StoreWarehouse.Get<StoreRecMetaFile>().Save(take.MetafilePath, RawPlayback.currentMetaFile);
+            }
+            var rows = new GameObject("Rows");
+            rows.SetActive(false);
+            var row = rows.AddComponent<ExplorerRow>();
+            (row.fullpath, row.path, row.currentSolution) = (take.fullpath, "take-1.srec", new SolutionReference { constantValue = StudioStart.selectedSolution.Value });
+            row.Export();
+            Scene.Frames(1);
+            return CloneExportOptions.filename;
+        }
+
+        [Fact]
+        public void TheExportPanelWritesABvhAtTheFpsTyped()
+        {
+            var folder = PanelWithTake(10);
+            Console("click " + Panel + "BVH");
+            Console("type " + Panel + "Resample/Fps 25");
+            Console("click " + Panel + "Export");
+            var bvh = Path.Combine(folder, "scene-1", "take-1_S01.bvh");
+            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(bvh));
+
+            var lines = System.IO.File.ReadAllLines(bvh);
+            Assert.Equal("Frame Time: 0.040000", lines[Array.IndexOf(lines, "MOTION") + 2]);
+        }
+
+        [Fact]
+        public void ACancelledExportWritesNothingAndSaysSo()
+        {
+            var folder = PanelWithTake(300);
+            Console("click " + Panel + "CSV");
+            Console("click " + Panel + "Export");
+            Scene.Until(() => CloneExportOptions._Cloning);
+            Console("click Studio/Canvas/ExportIndicator/Cancel");
+            Scene.Frames(5);
+
+            Assert.False(CloneExportOptions._Cloning || RawPlayback.PlayingS);
+            Assert.Empty(Directory.GetFiles(folder, "*", SearchOption.AllDirectories));
+            Assert.Contains("Export cancelled: nothing was written.", Console("ls Studio/Canvas/Notifications/Container"));
+        }
+
+        [Fact]
+        public void ARegionExportsJustItsSpanInAFileOfItsName()
+        {
+            var folder = PanelWithTake(10, new RecRegion { name = "intro", StartTime = 0.2f, EndTime = 0.5f });
+            Assert.Contains("FileRow(Clone) = on", Console("ls " + Panel + "Files"));
+            Console("click " + Panel + "CSV");
+            Console("click " + Panel + "Hierarchy");
+            Console("click " + Panel + "Export");
+            // Without the hierarchy the take's folders join the project's name in the file's name.
+            var csv = Path.Combine(folder, StudioStart.currentProjectFile.Value.projectName + "_scene-1_take-1_S01_intro.csv");
+            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(csv));
+
+            var times = System.IO.File.ReadAllLines(csv).Skip(1).Select(l => Numbers(l)[0]).ToArray();
+            // The frames from 0.2 s to the last before 0.5 s, timed from the region's start (the first and the last
+            // twice: the rewind, then play, and the rewind at the end).
+            Assert.Equal(new[] { 0.0, 0, 100, 200, 200 }, times.Select(t => Math.Round(t, 2)));
         }
     }
 }

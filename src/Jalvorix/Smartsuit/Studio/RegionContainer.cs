@@ -219,6 +219,12 @@ namespace Jalvorix.Smartsuit.Studio
             RawPlayback.OnFileUnload += RawPlayback_OnFileUnload;
         }
 
+        void OnDestroy()
+        {
+            RawPlayback.OnFileLoaded -= RawPlayback_OnFileLoaded;
+            RawPlayback.OnFileUnload -= RawPlayback_OnFileUnload;
+        }
+
         public void Update()
         {
             // Keeps the height equal to the container's, with the width left as set.

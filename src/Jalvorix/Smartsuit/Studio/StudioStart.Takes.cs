@@ -200,7 +200,7 @@ namespace Jalvorix.Smartsuit.Studio
             interpolation.cubicBtn = OptionButton(interpolation.transform, "Cubic", interpolation.SetCubicInterp, fbx);
             interpolation.constantBtn = OptionButton(interpolation.transform, "Constant", interpolation.SetConstantInterpo, fbx);
             var resample = Ui<ResampleBtn>(p, "Resample");
-            resample.bgImg = OptionButton(p, "ResampleToggle", resample.ToggleClone, fbx);
+            resample.bgImg = OptionButton(resample.transform, "Toggle", resample.ToggleClone, fbx);
             resample.field = Ui<InputField>(resample.transform, "Fps");
             resample.field.onEndEdit.AddListener(resample.SetFps);
             resample.field.gameObject.AddComponent<ExporterInteractableInput>().onFormats = animated;
