@@ -1,147 +1,168 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using Jalvorix.Studio;
 using UnityEngine;
-using UnityEngine.UI;
-using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Studio.Tests
 {
-    // The projects' part of the scene, built as the scene gives it: the stores with their persistors and the shared variables.
+    // The projects' jobs from the start's scene, through the console's commands.
     public class ProjectJobsTests
     {
         static T SO<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
-        static void Set(object target, string field, object value)
+        static string Console(string line)
         {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new MissingFieldException(field);
+            var output = new StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try { EngineLoop.Command(line); Scene.Frames(1); }
+            finally { System.Console.SetOut(console); }
+            return output.ToString();
         }
 
-        static SolutionReference Shared<V>(V variable) where V : SolutionVariable => new SolutionReference { useConstant = false, variable = variable };
-
-        // The stores, under a home of its own (the projects folder is in the user's documents).
-        static GameObject Stores(StudioSettingsVariable settings)
+        // The start as after the first run's questions, in a home of its own: the demo project and profile are made.
+        static GameObject Start()
         {
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Application.persistentDataPath, "home-" + Guid.NewGuid().ToString("N")));
-            var go = new GameObject("Stores");
-            go.SetActive(false);
-            go.AddComponent<IOWarehouseSetup>();
-            var solutions = SO<StoreSolution>();
-            var solutionFiles = SO<SourcePersistorSolutionBinary>();
-            solutions.persistor = solutionFiles;
-            solutions.settings = settings;
-            var projects = SO<StoreSolutionProject>();
-            projects.persistor = SO<SourcePersistorProjectFileBinary>();
-            var bodies = SO<StoreBodyModel>();
-            bodies.persistor = SO<SourcePersistorBodyModelBinary>();
-            bodies.profiles = SO<DataSourceBodyProfiles>();
-            var metas = SO<StoreRecMetaFile>();
-            metas.persistor = SO<SourcePersistorMetaFileBinary>();
-            solutionFiles.metaFileStore = metas;
-            Set(go.AddComponent<StoreWarehouse>(), "stores", new SourceStore[] { solutions, projects, bodies, metas });
-            go.SetActive(true);
-            return go;
+            PlayerPrefs.DeleteKey("FirstUseProject1");
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_first_time_local_settings, true);
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_bool_first_time_walkthrough, true);
+            var studio = StudioStart.CreateScene();
+            Scene.Frames(2);
+            return studio;
         }
 
-        static GameObject WithText(string name, Transform parent)
+        const string Explorer = "Studio/Canvas/Explorer/Scroller/Content/", Body = "Studio/Canvas/BodyDimensions/";
+
+        // The console path of the explorer's row showing that name.
+        static string Row(string shown)
         {
-            var go = new GameObject(name, typeof(Text));
-            go.transform.SetParent(parent);
-            return go;
+            var rows = GameObject.Find("Studio").transform.Find("Canvas/Explorer/Scroller/Content");
+            for (int i = 0; i < rows.childCount; i++)
+                if (rows.GetChild(i).GetComponent<ExplorerRow>().pathTxt.text == shown) return Explorer + "TakeRow(Clone)[" + i + "]";
+            throw new ArgumentException("no row " + shown);
+        }
+
+        static string Demo(params string[] parts) => Path.Combine(new[] { SolutionUtils.defaultProjectPath, "SmartsuitDemo" }.Concat(parts).ToArray());
+
+        [Fact]
+        public void NewProjectJoinsTheRecentListAndAnotherOpensFromIt()
+        {
+            Start();
+            var list = Console("ls Studio/Canvas/Projects/Recent/List");
+            Assert.Contains("Name = \"SmartsuitDemo\"", list);
+            Assert.Contains("Takes = \"Takes: 1\"", list);
+            Assert.Contains("Name = \"DemoProfile\"", Console("ls Studio/Canvas/Projects/Profiles/List"));
+
+            Console("type Studio/Canvas/Projects/Name Dance");
+            Console("click Studio/Canvas/Projects/Create");
+            var dance = Path.Combine(SolutionUtils.defaultProjectPath, "Dance");
+            Assert.Single(Directory.GetFiles(dance, "*.ss"));
+            Assert.Equal(dance, StudioStart.selectedSolution.Value.path);
+            Assert.False(ProjectView.I.ActivePanel);
+
+            Console("click Studio/Canvas/Header/ProjectsBtn");
+            list = Console("ls Studio/Canvas/Projects/Recent/List");
+            Assert.InRange(list.IndexOf("\"Dance\""), 0, list.IndexOf("\"SmartsuitDemo\""));
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[1]/Open");
+            Assert.Equal(Demo(), StudioStart.selectedSolution.Value.path);
+            Assert.Contains("Name = \"scene-1\"", Console("ls " + Explorer));
         }
 
         [Fact]
-        public void FirstRunMakesTheDemoAndANewProjectJoinsTheRecentList()
+        public void ExplorerRenamesMovesAndDeletesTakesWithTheirMetaAndMakesFolders()
         {
-            Scene.Frames(0);
-            PlayerPrefs.DeleteKey("FirstUseProject1");
-            PlayerPrefs.DeleteKey("FirstUseProfile1");
-            var settings = SO<StudioSettingsVariable>();
-            var stores = Stores(settings);
-            var solution = SO<SolutionVariable>();
+            Start();
+            foreach (var take in new[] { "walk", "jump" })
+            {
+                File.Copy(Demo("scene-1", "demo-take.srec"), Demo("scene-1", take + ".srec"));
+                File.WriteAllText(Demo("scene-1", take + ".srec.meta"), "{}");
+            }
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+            Console("click " + Row("scene-1") + "/Expand/Folder/OpenFolder");
 
-            var playback = new GameObject("Actor").AddComponent<RawPlayback>();
-            playback.enabled = false;
-            var managerObject = new GameObject("SolutionManager");
-            managerObject.SetActive(false);
-            var manager = managerObject.AddComponent<SolutionManager>();
-            manager.selectedSolution = Shared(solution);
-            Set(manager, "currentProjectFile", new ProjectFileReference());
-            Set(manager, "studioSettings", settings);
-            Set(manager, "selectedDirectory", SO<StringVariable>());
-            Set(manager, "selectedFile", SO<StringVariable>());
-            managerObject.SetActive(true);
-            Scene.Frames(1);
+            Console("click " + Row("walk") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/Rename");
+            Console("type " + Row("walk") + "/Expand/Rename run");
+            Assert.True(File.Exists(Demo("scene-1", "run.srec")) && File.Exists(Demo("scene-1", "run.srec.meta")));
+            Assert.False(File.Exists(Demo("scene-1", "walk.srec")) || File.Exists(Demo("scene-1", "walk.srec.meta")));
 
-            var demo = Path.Combine(SolutionUtils.defaultProjectPath, "SmartsuitDemo");
-            Assert.True(manager.IsKnownSolution(demo));
-            var demoSolution = settings.Value.solutions.Single(s => s.path == demo);
-            Assert.True(File.Exists(Path.Combine(demoSolution.recordingsPath, "scene-1", "demo-take.srec")));
-            Assert.Equal(1, StoreWarehouse.Get<StoreSolutionProject>().Load(demoSolution).numOfRecordings);
-            Assert.Equal("DemoProfile", StoreWarehouse.Get<StoreBodyModel>().FindSameProfile("DemoProfile").name);
+            Console("click " + Row("scene-1") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/NewFolder");
+            Console("type " + Row("group-1") + "/Expand/Rename takes-b");
+            Assert.True(Directory.Exists(Demo("scene-1", "takes-b")));
 
-            // The dashboard: the new-project form and the recent list with its row template.
-            var view = new GameObject("Projects");
-            view.SetActive(false);
-            var rowPrefab = new GameObject("Row").AddComponent<ProjectRow>();
-            rowPrefab.pathTxt = WithText("Path", rowPrefab.transform).GetComponent<Text>();
-            rowPrefab.dateTxt = WithText("Date", rowPrefab.transform).GetComponent<Text>();
-            rowPrefab.descrTxt = WithText("Info", rowPrefab.transform).GetComponent<Text>();
-            rowPrefab.profilesContainer = rowPrefab.transform;
-            rowPrefab.currentSolution = Shared(solution);
-            var prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            rowPrefab.transform.SetParent(prefabs.transform); // a template kept out of play, as a prefab is
-            var recent = view.AddComponent<RecentProjectsView>();
-            recent.rowPrefab = rowPrefab;
-            recent.container = new GameObject("List").transform;
-            var projectView = view.AddComponent<ProjectView>();
-            projectView.currentSolution = Shared(solution);
-            projectView.recentProjects = recent;
-            projectView.projectName = WithText("Name", view.transform).AddComponent<InputField>();
-            projectView.newProject = new GameObject("New", typeof(Outline)).AddComponent<NewProjectDropable>();
-            view.SetActive(true);
-            Scene.Frames(1);
+            Console("drag " + Row("run") + " " + Row("takes-b"));
+            Assert.True(File.Exists(Demo("scene-1", "takes-b", "run.srec")) && File.Exists(Demo("scene-1", "takes-b", "run.srec.meta")));
+            Assert.False(File.Exists(Demo("scene-1", "run.srec.meta")));
 
-            projectView.projectName.text = "Dance";
-            projectView.CreateProject();
-            Scene.Frames(1);
+            Console("click " + Row("jump") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/Delete");
+            Assert.False(File.Exists(Demo("scene-1", "jump.srec")) || File.Exists(Demo("scene-1", "jump.srec.meta")));
+            Assert.DoesNotContain("\"jump\"", Console("ls " + Explorer));
+        }
 
-            var dance = Path.Combine(SolutionUtils.defaultProjectPath, "Dance");
-            Assert.True(Directory.Exists(dance));
-            Assert.Single(Directory.GetFiles(dance, "*.ss"));
-            Assert.Equal(dance, solution.Value.path);
-            Assert.Equal("Dance", StoreWarehouse.Get<StoreSolutionProject>().Load(solution.Value).projectName);
-            var rows = recent.container.GetComponentsInChildren<ProjectRow>(true);
-            Assert.Equal(new[] { "Dance", "SmartsuitDemo" }, rows.Take(2).Select(r => r.pathTxt.text));
+        [Fact]
+        public void ExplorerLoadsATake()
+        {
+            Start();
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+            Console("click " + Row("scene-1") + "/Expand/Folder/OpenFolder");
+            Console("click " + Row("demo-take") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/Load");
+            Assert.Equal(Demo("scene-1", "demo-take.srec"), RawPlayback.currentRecording.fullpath);
+            Assert.True(RawPlayback.hasData);
+        }
 
-            Object.Destroy(playback.gameObject);
-            Object.Destroy(view);
-            Object.Destroy(prefabs);
-            Object.Destroy(recent.container.gameObject);
-            Object.Destroy(managerObject);
-            Object.Destroy(stores);
-            Scene.Frames(1);
+        [Fact]
+        public void ProfileMadeWithGivenDimensionsIsSavedAndScalesTheAvatar()
+        {
+            var studio = Start();
+            Console("click Studio/Canvas/Projects/Profiles/AddProfile");
+            Console("type " + Body + "Name Tall Anna");
+            foreach (var (dimension, cm) in new[] { ("TotalHeight", 192), ("ShoulderHeight", 161), ("HipHeight", 102), ("AnkleHeight", 8), ("ArmSpan", 195),
+                ("ShoulderWidth", 42), ("HipWidth", 19), ("FootLength", 28), ("HeelOffset", 6) })
+                Console("type " + Body + "Dimensions/" + dimension + "/Input " + cm);
+            Console("click " + Body + "Save");
+            Assert.Contains("Name = \"Tall Anna\"", Console("ls Studio/Canvas/Projects/Profiles/List"));
+
+            var store = SO<StoreBodyModel>();
+            store.persistor = SO<SourcePersistorBodyModelBinary>();
+            store.profiles = SO<DataSourceBodyProfiles>();
+            store.LoadProfiles();
+            var saved = store.profiles.GetProfileByName("Tall Anna");
+            Assert.Equal((1.92f, 1.61f, 1.02f, 0.08f, 1.95f, 0.42f, 0.19f, 0.28f, 0.06f), (saved.TotalHeight, saved.ShoulderHeight, saved.HipHeight,
+                saved.AnkleHeight, saved.ArmSpan, saved.ShoulderWidth, saved.HipWidth, saved.FootLength, saved.HeelOffset));
+            var hips = studio.transform.Find("ProfileAvatar/Hips");
+            Transform upper = hips.Find("LeftUpperLeg"), lower = upper.Find("LeftLowerLeg"), foot = lower.Find("LeftFoot");
+            // The avatar's legs reach from the hip height down to the ankle height.
+            Assert.Equal(1.02f - 0.08f, Vector3.Distance(upper.position, lower.position) + Vector3.Distance(lower.position, foot.position), 3);
+        }
+
+        [Fact]
+        public void ProfileIsRefusedOnATakenNameWithAMessageAndOnABadHeight()
+        {
+            Start();
+            Console("click Studio/Canvas/Projects/Profiles/AddProfile");
+            Console("type " + Body + "Name DemoProfile");
+            Assert.Contains("Text = \"DemoProfile already exists. Do you want to edit this profile?\"", Console("ls " + Body + "NameError"));
+            Assert.Contains("interactable=False", Console("show " + Body + "Save"));
+
+            Console("type " + Body + "Name Bea");
+            Console("type " + Body + "Dimensions/TotalHeight/Input -5");
+            Assert.Contains("Outline: ", Console("show " + Body + "Dimensions/TotalHeight/Input"));
+            Assert.Contains("interactable=False", Console("show " + Body + "Save"));
         }
 
         [Fact]
         public void ProjectInitializerFillsTheDatabaseWithTheTakes()
         {
-            Scene.Frames(0);
-            var settings = SO<StudioSettingsVariable>();
-            settings.Value = new StudioSettings();
-            var stores = Stores(settings);
+            Start();
             var solution = StoreWarehouse.Get<StoreSolution>().CreateSolution(Path.Combine(SolutionUtils.defaultProjectPath, "Db"));
             var takeDir = Path.Combine(solution.recordingsPath, "scene-1");
             Directory.CreateDirectory(takeDir);
@@ -163,172 +184,6 @@ namespace Studio.Tests
             var recorded = Assert.Single(db.ReadRecordings(guid, solution.recordingsPath));
             Assert.Equal(System.Security.Cryptography.SHA1.HashData(File.ReadAllBytes(take)), db.ReadRecordingHash(recorded.Guid));
             db.Close();
-            Object.Destroy(init.gameObject);
-            Object.Destroy(stores);
-            Scene.Frames(1);
-        }
-
-        [Fact]
-        public void ProfileWithATakenNameIsRefusedWithAMessage()
-        {
-            Scene.Frames(0);
-            var stores = Stores(SO<StudioSettingsVariable>());
-            var anna = new BodyModel { name = "Anna", TotalHeight = 1.7f };
-            StoreWarehouse.Get<StoreBodyModel>().Add(anna);
-
-            // The panel on its canvas, with the pieces its Start and buttons reach.
-            var canvas = new GameObject("Canvas", typeof(Canvas));
-            GameObject Part(string name, params Type[] components)
-            {
-                var go = new GameObject(name, components);
-                go.transform.SetParent(canvas.transform);
-                return go;
-            }
-            T Off<T>(T behaviour) where T : Behaviour { behaviour.enabled = false; return behaviour; }
-            SuccessButton Success(string name)
-            {
-                var part = Part(name);
-                part.SetActive(false);
-                var b = part.AddComponent<SuccessButton>();
-                b.button = Part(name + "Button").AddComponent<Button>();
-                return b;
-            }
-            var go = Part("BodyDimensions");
-            go.SetActive(false);
-            var panel = go.AddComponent<BodyDimensionsPanel>();
-            panel.loader = Part("Loader");
-            panel.overlayFill = Part("Overlay");
-            panel.nameErrorIndicator = Part("NameError");
-            panel.nameErrorText = Part("NameErrorText", typeof(Text)).GetComponent<Text>();
-            panel.nameErrorOutline = Part("NameOutline", typeof(Outline)).GetComponent<Outline>();
-            panel.heightErrorOutline = Part("HeightOutline", typeof(Outline)).GetComponent<Outline>();
-            panel.helper = Off(Part("Helper").AddComponent<DimensionHelper>());
-            panel.ruller = Off(Part("Ruler").AddComponent<UIRuller>());
-            panel.confirmClosePop = Part("Confirm").AddComponent<ConfirmPanel>();
-            panel.SaveSuccesButton = Success("Save");
-            panel.ApplySuccessToSuitButton = Success("Apply");
-            panel.SaveAsButton = Part("SaveAs").AddComponent<Button>();
-            go.SetActive(true);
-            Scene.Frames(1);
-
-            // A new profile is given the name of one already kept, and saved.
-            var name = Part("Name", typeof(Text)).AddComponent<InputField>();
-            panel.selectedProfile = BodyModel.Default();
-            panel.bufferProfile = panel.selectedProfile.Clone();
-            name.text = "Anna";
-            panel.setBufferedName(name);
-            panel.SaveBufferedProfile();
-
-            Assert.Equal("Anna already exists. Do you want to edit this profile?", panel.nameErrorText.text);
-            Assert.True(panel.nameErrorIndicator.activeSelf);
-            Assert.False(panel.SaveSuccesButton.button.interactable);
-            var kept = StoreWarehouse.Get<StoreBodyModel>().profiles;
-            Assert.Null(kept.OtherProfileWithSameName("Anna", anna));
-            Assert.False(kept.Contains(panel.bufferProfile));
-            Object.Destroy(canvas);
-            Object.Destroy(stores);
-            Scene.Frames(1);
-        }
-
-        // Gives each of the component's unset parts (objects, texts, images, fields...) a child of its own, as its prefab has.
-        static T Parts<T>(T owner) where T : Component
-        {
-            foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
-            {
-                if (f.GetValue(owner) as Object) continue;
-                var child = new GameObject(f.Name, typeof(RectTransform));
-                child.transform.SetParent(owner.transform);
-                if (f.FieldType == typeof(GameObject)) f.SetValue(owner, child);
-                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !typeof(T).IsAssignableFrom(f.FieldType))
-                    f.SetValue(owner, f.FieldType == typeof(Transform) || f.FieldType == typeof(RectTransform) ? child.transform : child.AddComponent(f.FieldType));
-            }
-            return owner;
-        }
-
-        [Fact]
-        public void ExplorerRenamesMovesAndDeletesTakesWithTheirMetaAndMakesFolders()
-        {
-            Scene.Frames(0);
-            var settings = SO<StudioSettingsVariable>();
-            settings.Value = new StudioSettings();
-            var stores = Stores(settings);
-            var solution = StoreWarehouse.Get<StoreSolution>().CreateSolution(Path.Combine(SolutionUtils.defaultProjectPath, "Explore"));
-            string Scene1(string name) => Path.Combine(solution.recordingsPath, "scene-1", name);
-            Directory.CreateDirectory(Path.Combine(solution.recordingsPath, "scene-1"));
-            Directory.CreateDirectory(Path.Combine(solution.recordingsPath, "scene-2"));
-            foreach (var take in new[] { "walk", "jump" })
-            {
-                File.Copy(Path.Combine(Application.streamingAssetsPath, "Studio", "DefaultRecordings", "demo-take.srec"), Scene1(take + ".srec"));
-                StoreWarehouse.Get<StoreRecMetaFile>().Save(Scene1(take + ".srec.meta"), new RecMetaFile());
-            }
-
-            var current = SO<SolutionVariable>();
-            current.Value = solution;
-            var projectFile = new ProjectFileReference { constantValue = StoreWarehouse.Get<StoreSolutionProject>().Load(solution) };
-            StringVariable file = SO<StringVariable>(), folder = SO<StringVariable>();
-            var playback = new GameObject("Actor").AddComponent<RawPlayback>();
-            playback.enabled = false;
-            var prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            var rowPrefab = new GameObject("Row", typeof(RectTransform));
-            rowPrefab.transform.SetParent(prefabs.transform);
-            var template = Parts(rowPrefab.AddComponent<ExplorerRow>());
-            template.selectedFile = new StringReference { useConstant = false, variable = file };
-            template.selectedDirectory = new StringReference { useConstant = false, variable = folder };
-            template.currentSolution = Shared(current);
-            template.currentProjectFile = projectFile;
-            var events = new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
-            var ui = new GameObject("Explorer", typeof(RectTransform));
-            var explorer = ui.AddComponent<ExplorerPanel>();
-            explorer.enabled = false; // it only follows the mouse and the screen
-            Parts(explorer);
-            explorer.rowPrefab = rowPrefab;
-            (explorer.selectedFile, explorer.selectedDirectory, explorer.currentSolution, explorer.currentProjectFile) = (file, folder, Shared(current), projectFile);
-            var menu = Parts(new GameObject("RightClick", typeof(RectTransform)).AddComponent<RightClickExplorerOptions>());
-            explorer.OnSolutionSelected(solution);
-            Scene.Frames(2);
-            ExplorerRow Row(string path) => ExplorerRow.GetRow(path);
-
-            // Rename "walk" to "run".
-            menu.Show(Row(Scene1("walk.srec")), RightClickExplorerOptions.Mode.Recording);
-            menu.Rename();
-            var renamed = Row(Scene1("walk.srec"));
-            renamed.renameField.text = "run";
-            renamed.FinishRename();
-            Assert.True(File.Exists(Scene1("run.srec")) && File.Exists(Scene1("run.srec.meta")));
-            Assert.False(File.Exists(Scene1("walk.srec")) || File.Exists(Scene1("walk.srec.meta")));
-
-            // Drag "run" onto scene-2.
-            string Scene2(string name) => Path.Combine(solution.recordingsPath, "scene-2", name);
-            ExplorerRow.dragged = Row(Scene1("run.srec"));
-            Row(Path.Combine(solution.recordingsPath, "scene-2")).OnDrop(null);
-            ExplorerRow.dragged = null;
-            Assert.True(File.Exists(Scene2("run.srec")) && File.Exists(Scene2("run.srec.meta")));
-            Assert.False(File.Exists(Scene1("run.srec.meta")));
-
-            // Delete "jump".
-            menu.Show(Row(Scene1("jump.srec")), RightClickExplorerOptions.Mode.Recording);
-            menu.Delete();
-            Assert.False(File.Exists(Scene1("jump.srec")) || File.Exists(Scene1("jump.srec.meta")));
-
-            // A new folder in scene-2, named on its row.
-            Scene.Frames(1);
-            menu.Show(Row(Path.Combine(solution.recordingsPath, "scene-2")), RightClickExplorerOptions.Mode.Directory);
-            menu.NewFolder();
-            var made = Row(Path.Combine(solution.recordingsPath, "scene-2")).children.Single(r => r.isTemp);
-            made.renameField.text = "takes-b";
-            made.FinishRename();
-            Assert.True(Directory.Exists(Scene2("takes-b")));
-
-            foreach (var r in ExplorerRow.rows.ToList()) Object.Destroy(r.gameObject);
-            Object.Destroy(made.gameObject);
-            Object.Destroy(menu.gameObject);
-            Object.Destroy(ui);
-            Object.Destroy(events);
-            Object.Destroy(prefabs);
-            Object.Destroy(playback.gameObject);
-            Object.Destroy(stores);
-            Scene.Frames(1);
         }
     }
 }

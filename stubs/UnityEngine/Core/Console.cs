@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's screen, mouse and keyboard: the console commands ls, show, click, type, key and call.
+// Stand-in for the Unity engine's screen, mouse and keyboard: the console commands ls, show, click, drag, type, key and call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,8 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    // A PATH is a slash path of object names from a root object; a word with spaces is quoted ("Item 1: a").
+    // A PATH is a slash path of object names from a root object; a word with spaces is quoted ("Item 1: a");
+    // NAME[i] is the i-th child of that name (from 0), for lists of copies of one template.
     public static partial class EngineConsole
     {
         static partial void More(string[] words, string line, ref bool handled)
@@ -23,7 +24,8 @@ namespace UnityEngine
             {
                 case "ls": if (args.Count > 1) List(Find(args[1]).transform, 0); else foreach (var r in Roots()) List(r.transform, 0); break;
                 case "show": Show(Find(At(1))); break;
-                case "click": Click(Find(At(1))); break;
+                case "click": Click(Find(At(1)), args.Count > 2 && args[2] == "right"); break;
+                case "drag": Drag(Find(At(1)), Find(At(2))); break;
                 case "type": Type(Find(At(1)), args.Count > 2 ? Unquote(line.Substring(ends[1]).Trim()) : ""); break;
                 case "key": Input.Press(Enum.TryParse<KeyCode>(At(1), true, out var key) ? key.ToString() : args[1]); break;
                 case "call": Call(Find(At(1)), At(2), At(3), args.Skip(4).ToArray()); break;
@@ -51,13 +53,21 @@ namespace UnityEngine
         static IEnumerable<GameObject> Roots() { return Object.Live(typeof(GameObject)).Cast<GameObject>().Where(g => g.transform.parent == null); }
         static GameObject Find(string path)
         {
-            var parts = path.Trim('/').Split(new[] { '/' }, 2);
+            var parts = path.Trim('/').Split('/');
             foreach (var root in Roots().Where(r => r.name == parts[0]))
             {
-                var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                var t = root.transform;
+                for (int i = 1; t != null && i < parts.Length; i++) t = Nth(t, parts[i]);
                 if (t != null) return t.gameObject;
             }
             throw new ArgumentException("no object " + path);
+        }
+        static Transform Nth(Transform parent, string part)
+        {
+            int open = part.LastIndexOf('['), n = 0;
+            if (open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out n)) part = part.Substring(0, open);
+            foreach (Transform child in parent) if (child.name == part && n-- == 0) return child;
+            return null;
         }
 
         static void List(Transform t, int depth)
@@ -118,9 +128,9 @@ namespace UnityEngine
         }
 
         // As the input module does: down, up and click go to the nearest object up the tree that handles each.
-        static void Click(GameObject go)
+        static void Click(GameObject go, bool right = false)
         {
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = go.transform.position };
+            var data = new PointerEventData(EventSystem.current) { button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left, position = go.transform.position };
             data.pointerCurrentRaycast = new RaycastResult { gameObject = go, worldPosition = go.transform.position };
             var system = EventSystem.current;
             if (system != null && Handler<ISelectHandler>(go) != system.currentSelectedGameObject) system.SetSelectedGameObject(null, data);
@@ -128,6 +138,16 @@ namespace UnityEngine
             handled |= ExecuteEvents.Execute<IPointerUpHandler>(Handler<IPointerUpHandler>(go), data, (h, d) => h.OnPointerUp((PointerEventData)d));
             handled |= ExecuteEvents.Execute<IPointerClickHandler>(Handler<IPointerClickHandler>(go), data, (h, d) => h.OnPointerClick((PointerEventData)d));
             if (!handled) Console.WriteLine("nothing handles a click on " + go.name);
+        }
+        // A drag of FROM dropped on TO: begin drag and drag on FROM, drop on TO, then end drag on FROM.
+        static void Drag(GameObject from, GameObject to)
+        {
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = to.transform.position };
+            var source = Handler<IBeginDragHandler>(from);
+            if (!ExecuteEvents.Execute<IBeginDragHandler>(source, data, (h, d) => h.OnBeginDrag((PointerEventData)d))) Console.WriteLine("nothing drags " + from.name);
+            ExecuteEvents.Execute<IDragHandler>(source, data, (h, d) => h.OnDrag((PointerEventData)d));
+            if (!ExecuteEvents.Execute<IDropHandler>(Handler<IDropHandler>(to), data, (h, d) => h.OnDrop((PointerEventData)d))) Console.WriteLine("nothing takes a drop on " + to.name);
+            ExecuteEvents.Execute<IEndDragHandler>(source, data, (h, d) => h.OnEndDrag((PointerEventData)d));
         }
         static GameObject Handler<T>(GameObject go)
         {

@@ -182,26 +182,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             var holder = Child("Prefabs");
             holder.SetActive(false);
-            var root = new GameObject("Actor");
-            root.transform.SetParent(holder.transform);
-            root.AddComponent<Animator>();
-            new GameObject("Body", typeof(SkinnedMeshRenderer)).transform.SetParent(root.transform);
-            var bones = new List<(string name, string parent, Vector3 at)> {
-                ("Hips", null, new Vector3(0, 1f, 0)), ("Spine", "Hips", new Vector3(0, 0.1f, 0)), ("Chest", "Spine", new Vector3(0, 0.2f, 0)),
-                ("Neck", "Chest", new Vector3(0, 0.25f, 0)), ("Head", "Neck", new Vector3(0, 0.1f, 0)) };
-            foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
-                bones.AddRange(new[] {
-                    (side + "Shoulder", "Chest", new Vector3(x * 0.05f, 0.2f, 0)), (side + "UpperArm", side + "Shoulder", new Vector3(x * 0.12f, 0, 0)),
-                    (side + "LowerArm", side + "UpperArm", new Vector3(x * 0.28f, 0, 0)), (side + "Hand", side + "LowerArm", new Vector3(x * 0.25f, 0, 0)),
-                    (side + "UpperLeg", "Hips", new Vector3(x * 0.1f, 0, 0)), (side + "LowerLeg", side + "UpperLeg", new Vector3(0, -0.45f, 0)),
-                    (side + "Foot", side + "LowerLeg", new Vector3(0, -0.45f, 0)), (side + "Toes", side + "Foot", new Vector3(0, -0.08f, 0.15f)),
-                    (side + "Heel", side + "Foot", new Vector3(0, -0.09f, -0.05f)) });
-            foreach (var bone in bones)
-            {
-                var t = new GameObject(bone.name).transform;
-                t.SetParent(bone.parent == null ? root.transform : System.Array.Find(root.GetComponentsInChildren<Transform>(true), b => b.name == bone.parent));
-                t.localPosition = bone.at;
-            }
+            var root = Rig("Actor", holder.transform);
             var actor = root.AddComponent<SmartsuitStudioActor>();
             actor.isRecording = Ref<BoolReference, bool, BoolVariable>(isRecording);
             root.AddComponent<SmartsuitLocalization>().UseForPlayback = false;
@@ -223,6 +204,32 @@ namespace Jalvorix.Smartsuit.Studio
             var osc = root.AddComponent<SmartSuitOscForward>();
             osc.oscforward = root.GetComponent<OSCForward>();
             osc.oscforward.oscOutAddress = "/jalvorix-udoo1/sensor";
+            return root;
+        }
+
+        // The rig: an Animator, a skinned body and the bones.
+        static GameObject Rig(string name, Transform parent)
+        {
+            var root = new GameObject(name);
+            root.transform.SetParent(parent);
+            root.AddComponent<Animator>();
+            new GameObject("Body", typeof(SkinnedMeshRenderer)).transform.SetParent(root.transform);
+            var bones = new List<(string name, string parent, Vector3 at)> {
+                ("Hips", null, new Vector3(0, 1f, 0)), ("Spine", "Hips", new Vector3(0, 0.1f, 0)), ("Chest", "Spine", new Vector3(0, 0.2f, 0)),
+                ("Neck", "Chest", new Vector3(0, 0.25f, 0)), ("Head", "Neck", new Vector3(0, 0.1f, 0)) };
+            foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
+                bones.AddRange(new[] {
+                    (side + "Shoulder", "Chest", new Vector3(x * 0.05f, 0.2f, 0)), (side + "UpperArm", side + "Shoulder", new Vector3(x * 0.12f, 0, 0)),
+                    (side + "LowerArm", side + "UpperArm", new Vector3(x * 0.28f, 0, 0)), (side + "Hand", side + "LowerArm", new Vector3(x * 0.25f, 0, 0)),
+                    (side + "UpperLeg", "Hips", new Vector3(x * 0.1f, 0, 0)), (side + "LowerLeg", side + "UpperLeg", new Vector3(0, -0.45f, 0)),
+                    (side + "Foot", side + "LowerLeg", new Vector3(0, -0.45f, 0)), (side + "Toes", side + "Foot", new Vector3(0, -0.08f, 0.15f)),
+                    (side + "Heel", side + "Foot", new Vector3(0, -0.09f, -0.05f)) });
+            foreach (var bone in bones)
+            {
+                var t = new GameObject(bone.name).transform;
+                t.SetParent(bone.parent == null ? root.transform : System.Array.Find(root.GetComponentsInChildren<Transform>(true), b => b.name == bone.parent));
+                t.localPosition = bone.at;
+            }
             return root;
         }
 
