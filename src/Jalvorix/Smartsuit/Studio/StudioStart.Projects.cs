@@ -88,8 +88,13 @@ namespace Jalvorix.Smartsuit.Studio
             explorer.content = Ui<RectTransform>(explorer.scrollerRect, "Content");
             explorer.searchField = Ui<InputField>(t, "Search");
             explorer.searchField.onValueChanged.AddListener(explorer.DoSearch);
-            explorer.browserLockBtn = Ui<ToggleButton>(t, "Lock");
-            explorer.browserLockBtn.bgImg = explorer.browserLockBtn.gameObject.AddComponent<Image>();
+            // The lock: state 0 keeps the explorer shown, 1 lets it hide when the mouse leaves it.
+            var lockBtn = explorer.browserLockBtn = Ui<ToggleButton>(t, "Lock");
+            lockBtn.bgImg = lockBtn.gameObject.AddComponent<Image>();
+            for (int i = 0; i < 2; i++)
+                lockBtn._states.Add(new ToggleButton.ToggleState { silentStateTrigger = new CompareState[0], onActivateGeneric = new GenericAction[0] });
+            lockBtn.OnChange.AddListener(explorer.ToggleLock);
+            lockBtn.gameObject.AddComponent<Button>().onClick.AddListener(lockBtn.Toggle);
             Ui<Button>(t, "ExportFolder").onClick.AddListener(explorer.OpenExportFolder);
             OnSelectSolution(explorer, explorer.OnSolutionSelected);
 
