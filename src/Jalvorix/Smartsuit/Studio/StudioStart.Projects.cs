@@ -11,19 +11,20 @@ namespace Jalvorix.Smartsuit.Studio
     /// </summary>
     public static partial class StudioStart
     {
-        static SolutionReference SolutionRef() { return Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution); }
-        static ProjectFileReference ProjectFileRef() { return Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile); }
-        static GameObject Part(Transform parent, string name) { return Ui<RectTransform>(parent, name).gameObject; }
+        static SolutionReference CurrentSolution() { return Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution); }
+        static ProjectFileReference CurrentProjectFile() { return Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile); }
+        static GameObject Holder(Transform parent, string name) { return Ui<RectTransform>(parent, name).gameObject; }
 
         // An input field's end of edit wired to its own prefab's method, as a scene's persistent call is.
-        class PersistentEndEdit : MonoBehaviour
+        class EndEditCall : MonoBehaviour
         {
             public Component target;
             public string method;
             void Awake() { GetComponent<InputField>().onEndEdit.AddListener(_ => target.SendMessage(method)); }
         }
 
-        static void OnSelectSolution(Component listener, UnityEngine.Events.UnityAction<Solution> response)
+        // A listener of the project opened (SolutionManager's OnSelectSolution), on that object.
+        static void OnSolutionSelected(Component listener, UnityEngine.Events.UnityAction<Solution> response)
         {
             var l = listener.gameObject.AddComponent<StudioEventListenerSolution>();
             l.Event = Shared<StudioEventSolution>("OnSelectSolution");
@@ -40,7 +41,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             // The dashboard: open at the start until a project is opened.
             var dashboard = Ui<ProjectView>(ui, "Projects");
-            dashboard.currentSolution = SolutionRef();
+            dashboard.currentSolution = CurrentSolution();
             dashboard.projectName = Ui<InputField>(dashboard.transform, "Name");
             dashboard.newProject = Ui<NewProjectDropable>(dashboard.transform, "NewProject");
             dashboard.newProject.gameObject.AddComponent<Outline>();
@@ -53,8 +54,8 @@ namespace Jalvorix.Smartsuit.Studio
             row.gameObject.AddComponent<Button>();
             var select = row.gameObject.AddComponent<PersistentCall>();
             (select.target, select.method) = (row, "SelectSolution");
-            row.currentSolution = SolutionRef();
-            row.currentProjectFile = ProjectFileRef();
+            row.currentSolution = CurrentSolution();
+            row.currentProjectFile = CurrentProjectFile();
             row.pathTxt = Ui<Text>(row.transform, "Name");
             row.dateTxt = Ui<Text>(row.transform, "Date");
             row.descrTxt = Ui<Text>(row.transform, "Takes");
@@ -78,8 +79,8 @@ namespace Jalvorix.Smartsuit.Studio
             var t = explorer.transform;
             explorer.selectedFile = selectedFile;
             explorer.selectedDirectory = selectedDirectory;
-            explorer.currentSolution = SolutionRef();
-            explorer.currentProjectFile = ProjectFileRef();
+            explorer.currentSolution = CurrentSolution();
+            explorer.currentProjectFile = CurrentProjectFile();
             explorer.activeRecording = Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording);
             explorer.fileSearching = Asset<BoolVariable>("fileSearching");
             explorer.scroller = Ui<ScrollRect>(t, "Scroller");
@@ -96,38 +97,38 @@ namespace Jalvorix.Smartsuit.Studio
             lockBtn.OnChange.AddListener(explorer.ToggleLock);
             lockBtn.gameObject.AddComponent<Button>().onClick.AddListener(lockBtn.Toggle);
             Ui<Button>(t, "ExportFolder").onClick.AddListener(explorer.OpenExportFolder);
-            OnSelectSolution(explorer, explorer.OnSolutionSelected);
+            OnSolutionSelected(explorer, explorer.OnSolutionSelected);
 
             var r = Ui<ExplorerRow>(prefabs, "TakeRow");
             explorer.rowPrefab = r.gameObject;
             r.selectedFile = Ref<StringReference, string, StringVariable>(selectedFile);
             r.selectedDirectory = Ref<StringReference, string, StringVariable>(selectedDirectory);
-            r.currentSolution = SolutionRef();
-            r.currentProjectFile = ProjectFileRef();
+            r.currentSolution = CurrentSolution();
+            r.currentProjectFile = CurrentProjectFile();
             r.highlighter = r.gameObject.AddComponent<Image>();
             r.spacer = Ui<RectTransform>(r.transform, "Spacer");
             r.expandContainer = Ui<RectTransform>(r.transform, "Expand");
-            r.openFolderIndicatorContainer = Part(r.expandContainer, "Folder");
+            r.openFolderIndicatorContainer = Holder(r.expandContainer, "Folder");
             var open = Call(r.openFolderIndicatorContainer.transform, "OpenFolder", r, "ToggleOpenFolder");
             r.openFolderButton = open.GetComponent<Image>() ?? open.gameObject.AddComponent<Image>();
             r.pathTxt = Ui<Text>(r.expandContainer, "Name");
             r.infoTxt = Ui<Text>(r.expandContainer, "Info");
             r.renameField = Ui<InputField>(r.expandContainer, "Rename");
             r.renameField.gameObject.SetActive(false);
-            var rename = r.renameField.gameObject.AddComponent<PersistentEndEdit>();
+            var rename = r.renameField.gameObject.AddComponent<EndEditCall>();
             (rename.target, rename.method) = (r, "FinishRename");
             r.sameNameErrorOutline = r.renameField.gameObject.AddComponent<Outline>();
-            r.sameNameErrorPanel = Part(r.transform, "SameNameError");
+            r.sameNameErrorPanel = Holder(r.transform, "SameNameError");
             r.sameNameErrorMessage = Ui<Text>(r.sameNameErrorPanel.transform, "Text");
             Call(r.sameNameErrorPanel.transform, "Close", r, "CloseSameNameError");
             r.sameNameErrorPanel.SetActive(false);
-            r.recIndicator = Part(r.transform, "Recording");
+            r.recIndicator = Holder(r.transform, "Recording");
             r.playbackIndicator = Ui<Image>(r.transform, "Playing");
-            r.folderIndicatorsContainer = Part(r.transform, "FolderIndicators");
+            r.folderIndicatorsContainer = Holder(r.transform, "FolderIndicators");
             var folders = r.folderIndicatorsContainer.transform;
-            (r.folderIndicator, r.exportIndicator, r.sceneIndicator, r.projectIndicator) = (Part(folders, "Folder"), Part(folders, "Export"), Part(folders, "Scene"), Part(folders, "Project"));
-            r.fileIndicatorsContainer = Part(r.transform, "FileIndicators");
-            (r.fileIndicator, r.fbxIndicator) = (Part(r.fileIndicatorsContainer.transform, "Take"), Part(r.fileIndicatorsContainer.transform, "Fbx"));
+            (r.folderIndicator, r.exportIndicator, r.sceneIndicator, r.projectIndicator) = (Holder(folders, "Folder"), Holder(folders, "Export"), Holder(folders, "Scene"), Holder(folders, "Project"));
+            r.fileIndicatorsContainer = Holder(r.transform, "FileIndicators");
+            (r.fileIndicator, r.fbxIndicator) = (Holder(r.fileIndicatorsContainer.transform, "Take"), Holder(r.fileIndicatorsContainer.transform, "Fbx"));
 
             var menu = Ui<RightClickExplorerOptions>(ui, "ExplorerMenu");
             Button Item(string name, UnityEngine.Events.UnityAction action)
@@ -168,7 +169,7 @@ namespace Jalvorix.Smartsuit.Studio
             body.nameField = body.suitProfileTxt = Ui<InputField>(t, "Name");
             body.nameField.onEndEdit.AddListener(_ => body.setBufferedName(body.nameField));
             body.nameErrorOutline = body.nameField.gameObject.AddComponent<Outline>();
-            body.nameErrorIndicator = Part(t, "NameError");
+            body.nameErrorIndicator = Holder(t, "NameError");
             body.nameErrorText = Ui<Text>(body.nameErrorIndicator.transform, "Text");
             Ui<Button>(body.nameErrorIndicator.transform, "Edit").onClick.AddListener(body.EditProfileByName);
             Ui<Button>(body.nameErrorIndicator.transform, "Cancel").onClick.AddListener(body.CancelProfileNameError);
@@ -196,8 +197,8 @@ namespace Jalvorix.Smartsuit.Studio
             var navigator = body.gameObject.AddComponent<PanelNavigator>();
             navigator.selectables = body.GetComponentsInChildren<InputField>(true);
             body.colorPickerPosition = Ui<RectTransform>(t, "ColorPickerPosition");
-            body.loader = Part(t, "Loader");
-            body.overlayFill = Part(t, "Overlay");
+            body.loader = Holder(t, "Loader");
+            body.overlayFill = Holder(t, "Overlay");
             body.ruller = Ui<UIRuller>(t, "Ruler");
             body.ruller.renderTextureCamera = helper.cam;
             SuccessButton Success(string name, UnityEngine.Events.UnityAction action)
@@ -214,7 +215,7 @@ namespace Jalvorix.Smartsuit.Studio
             body.SaveAsButton = Ui<Button>(t, "SaveAs");
             body.SaveAsButton.onClick.AddListener(body.SaveBufferedProfileAsNew);
             Ui<Button>(t, "Close").onClick.AddListener(() => body.HidePanel(false));
-            body.profileSelector = Part(t, "ProfileOptions");
+            body.profileSelector = Holder(t, "ProfileOptions");
             body.profileSelectorView = body.profileSelector.AddComponent<ProfileSelectorView>();
             Ui<Button>(t, "ShowProfiles").onClick.AddListener(body.ShowProfileOption);
             var confirm = body.confirmClosePop = Ui<ConfirmPanel>(t, "ConfirmClose");
@@ -239,8 +240,8 @@ namespace Jalvorix.Smartsuit.Studio
 
             // The prompt beside a live suit still on the default profile: the project's default profiles.
             var prompt = Ui<DefaultProfilePanel>(ui, "DefaultProfile");
-            prompt.currentSolution = SolutionRef();
-            prompt.currentProjectFile = ProjectFileRef();
+            prompt.currentSolution = CurrentSolution();
+            prompt.currentProjectFile = CurrentProjectFile();
             prompt.heading = Ui<Text>(prompt.transform, "Heading");
             prompt.profileContainer = Ui<RectTransform>(prompt.transform, "Profiles");
             prompt.profileHead = head;
@@ -248,7 +249,7 @@ namespace Jalvorix.Smartsuit.Studio
             other.onClick.AddListener(prompt.OpenBodyDimensionPanel);
             prompt.otherProfile = Ui<Text>(other.transform, "Text");
             Ui<Button>(prompt.transform, "Skip").onClick.AddListener(prompt.SkipActor);
-            OnSelectSolution(prompt, prompt.OnSelectSolution);
+            OnSolutionSelected(prompt, prompt.OnSelectSolution);
         }
     }
 }
