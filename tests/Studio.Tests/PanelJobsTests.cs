@@ -3,6 +3,7 @@ using System.IO;
 using Jalvorix.Smartsuit.Studio;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Studio.Tests
@@ -108,6 +109,96 @@ namespace Studio.Tests
             }
             finally { simulator.Kill(); simulator.WaitForExit(); }
             foreach (var marker in Resources.FindObjectsOfTypeAll<ZeroMarker>()) UnityEngine.Object.Destroy(marker.gameObject);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        // The first run opens the local settings panel first; it blocks other panels until it is answered.
+        static void AnswerFirstRun()
+        {
+            Scene.Frames(2);
+            if (GameObject.Find("FirstTimeLocalSettingsPanel")) Console("click Studio/Canvas/FirstTimeLocalSettingsPanel/Ok");
+        }
+
+        [Fact]
+        public void TheMenuButtonOpensQualitySettingsWhoseChangesApplyAndEscCloses()
+        {
+            var studio = StudioStart.CreateScene();
+            AnswerFirstRun();
+            const string panel = "Studio/Canvas/QualitySettingsPanel";
+            float distance = QualitySettings.shadowDistance;
+            var shadows = QualitySettings.shadows;
+
+            Console("click Studio/Canvas/Header/QualityBtn");
+            Assert.Contains("ShadowDistance = \"" + distance + "\"", Console("ls " + panel));
+            Console("type " + panel + "/ShadowDistance 40");
+            Console("click " + panel + "/Shadows/Previous");
+            Assert.Equal(40f, QualitySettings.shadowDistance);
+            Assert.Equal(shadows - 1, QualitySettings.shadows);
+            Console("key Escape");
+            Assert.False(studio.transform.Find("Canvas/QualitySettingsPanel").gameObject.activeSelf);
+
+            Console("click Studio/Canvas/Header/QualityBtn");
+            Assert.Contains("Label = \"Hard only\"", Console("ls " + panel + "/Shadows"));
+            QualitySettings.shadowDistance = distance;
+            QualitySettings.shadows = shadows;
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        [Fact]
+        public void TheTutorialStepsThroughItsTargetsAndCloses()
+        {
+            var studio = StudioStart.CreateScene();
+            var tutorial = studio.transform.Find("Canvas/TutorialPanel");
+            var mask = studio.transform.Find("Canvas/TutorialMask");
+            AnswerFirstRun();
+
+            Console("click Studio/Canvas/Header/TutorialBtn");
+            Assert.Equal("Welcome", tutorial.Find("Title").GetComponent<Text>().text);
+            Console("click Studio/Canvas/TutorialPanel/Next");
+            Assert.Equal("Calibrate", tutorial.Find("Title").GetComponent<Text>().text);
+            Assert.Contains("Stand in an A-pose", Console("ls Studio/Canvas/TutorialPanel/Panels/1-Calibrate"));
+            Assert.Equal(Vector3.zero, mask.position);
+            Console("click Studio/Canvas/TutorialPanel/Previous");
+            Console("click Studio/Canvas/TutorialPanel/Previous");
+            Assert.Equal("Log in", tutorial.Find("Title").GetComponent<Text>().text);
+
+            Console("click Studio/Canvas/TutorialPanel/Close");
+            Assert.False(tutorial.gameObject.activeSelf);
+            Assert.Equal(-100000f, mask.position.x);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        [Fact]
+        public void ShiftTabMovesTheLoginSelectionBackAndLoginIsGreyedWhileOpen()
+        {
+            var studio = StudioStart.CreateScene();
+            Scene.Frames(1);
+
+            Console("click Studio/Canvas/Header/LoginBtn");
+            Scene.Frames(1);
+            Assert.Equal("Username", EventSystem.current.currentSelectedGameObject.name);
+            Console("key LeftShift Tab");
+            Assert.Equal("Login", EventSystem.current.currentSelectedGameObject.name);
+            Assert.False(studio.transform.Find("Canvas/Header/LoginBtn").GetComponent<Button>().interactable);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        [Fact]
+        public void HoveringAButtonShowsItsTipAndLeavingHidesIt()
+        {
+            var studio = StudioStart.CreateScene();
+            var tip = studio.transform.Find("Canvas/SingleTip");
+            Scene.Frames(1);
+
+            Console("hover Studio/Canvas/Header/BtnApose");
+            Scene.Until(() => tip.gameObject.activeSelf && tip.position.x > -10000);
+            Assert.Contains("Text = \"A-pose calibration\"", Console("ls Studio/Canvas/SingleTip"));
+            Console("hover");
+            Assert.False(tip.gameObject.activeSelf);
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
         }

@@ -233,5 +233,23 @@ namespace Studio.Tests
             Object.Destroy(next.gameObject);
             Scene.Frames(1);
         }
+
+        [Fact]
+        public void TheHeadersRecIndicatorShowsOnlyWhileRecording()
+        {
+            var studio = StudioStart.CreateScene();
+            var rec = studio.transform.Find("Canvas/Header/RecIndicator").gameObject;
+            Scene.Frames(2);
+            Assert.False(rec.activeSelf);
+
+            StudioStart.isRecording.Value = true;
+            Scene.Frames(1);
+            Assert.True(rec.activeSelf);
+            StudioStart.isRecording.Value = false;
+            Scene.Frames(1);
+            Assert.False(rec.activeSelf);
+            Object.Destroy(studio);
+            Scene.Frames(1);
+        }
     }
 }

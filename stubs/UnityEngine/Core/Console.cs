@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's screen, mouse and keyboard: the console commands ls, show, click, type, key and call.
+// Stand-in for the Unity engine's screen, mouse and keyboard: the console commands ls, show, click, hover, type, key and call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +25,8 @@ namespace UnityEngine
                 case "show": Show(Find(At(1))); break;
                 case "click": Click(Find(At(1))); break;
                 case "type": Type(Find(At(1)), args.Count > 2 ? Unquote(line.Substring(ends[1]).Trim()) : ""); break;
-                case "key": Input.Press(Enum.TryParse<KeyCode>(At(1), true, out var key) ? key.ToString() : args[1]); break;
+                case "hover": Hover(args.Count > 1 ? Find(args[1]) : null); break;
+                case "key": At(1); foreach (var k in args.Skip(1)) Input.Press(Enum.TryParse<KeyCode>(k, true, out var key) ? key.ToString() : k); break;
                 case "call": Call(Find(At(1)), At(2), At(3), args.Skip(4).ToArray()); break;
                 default: handled = false; break;
             }
@@ -134,6 +135,23 @@ namespace UnityEngine
             for (var t = go.transform; t != null; t = t.parent)
                 if (t.GetComponents<T>().Any(h => !(h is Behaviour b) || b.isActiveAndEnabled)) return t.gameObject;
             return null;
+        }
+
+        // As the input module does when the pointer moves: the objects it leaves get pointer exit and those
+        // it comes onto get pointer enter, each from the object up the tree; no PATH leaves them all.
+        static readonly List<GameObject> hovered = new List<GameObject>();
+        static void Hover(GameObject go)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = go ? (Vector2)go.transform.position : Vector2.zero };
+            var now = new List<GameObject>();
+            for (var t = go ? go.transform : null; t != null; t = t.parent) now.Add(t.gameObject);
+            foreach (var old in hovered.Where(o => o && !now.Contains(o)))
+                ExecuteEvents.Execute<IPointerExitHandler>(old, data, (h, d) => h.OnPointerExit((PointerEventData)d));
+            foreach (var o in now.Where(o => !hovered.Contains(o)))
+                ExecuteEvents.Execute<IPointerEnterHandler>(o, data, (h, d) => h.OnPointerEnter((PointerEventData)d));
+            hovered.Clear();
+            hovered.AddRange(now);
+            if (go) Input.mousePosition = go.transform.position;
         }
 
         static void Type(GameObject go, string text)

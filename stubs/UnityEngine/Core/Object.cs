@@ -99,6 +99,7 @@ namespace UnityEngine
                 copy.name = so.name + "(Clone)";
                 return copy;
             }
+            if (original is Material material) return new Material(material) { name = material.name + "(Clone)" };
             var source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>();
             var root = GameObject.CloneTree(source, map);

@@ -37,12 +37,14 @@ namespace Jalvorix.Smartsuit.Studio
 
             var singleTip = Ui<SingleTip>(ui, "SingleTip");
             singleTip.tipText = Ui<Text>(singleTip.transform, "Text");
+            singleTip.gameObject.AddComponent<ContentSizeFitter>();
+            singleTip.tipText.gameObject.AddComponent<ContentSizeFitter>();
             singleTip.Triangle = Ui<Image>(singleTip.transform, "Triangle").gameObject;
 
             var header = Ui<HeaderPanel>(ui, "Header");
             var apose = Ui<Button>(header.transform, "BtnApose");
             apose.gameObject.AddComponent<BtnApose>();
-            Ui<Tooltip>(apose.transform, "Tip").tip = "A-pose calibration";
+            apose.gameObject.AddComponent<Tooltip>().tip = "A-pose calibration";
             var loginBtn = Ui<Button>(header.transform, "LoginBtn");
             Ui<Text>(loginBtn.transform, "Text").text = "Log in";
             loginBtn.gameObject.AddComponent<Tooltip>().tip = "Log in";
@@ -80,7 +82,6 @@ namespace Jalvorix.Smartsuit.Studio
             confirm.cancel.onClick.AddListener(() => confirm.HidePanel(true));
             confirm.gameObject.SetActive(false);
 
-            var quality = Ui<QualitySettingsPanel>(ui, "QualitySettingsPanel");
             var firstTime = Ui<FirstTimeLocalSettingsPanel>(ui, "FirstTimeLocalSettingsPanel");
             Ui<Button>(firstTime.transform, "Ok").onClick.AddListener(firstTime.Ok);
 
@@ -104,11 +105,6 @@ namespace Jalvorix.Smartsuit.Studio
             ml.suitname = Ui<Text>(ml.transform, "SuitName");
             ml.frames = Ui<Text>(ml.transform, "Frames");
             ml.statusTxt = Ui<Text>(ml.transform, "Status");
-
-            var tutorial = Ui<TutorialPanel>(ui, "TutorialPanel");
-            tutorial.panelContainer = Ui<RectTransform>(tutorial.transform, "Panels");
-            tutorial.dotsContainer = Ui<RectTransform>(tutorial.transform, "Dots");
-            tutorial.title = Ui<Text>(tutorial.transform, "Title");
 
             var diagnostics = Ui<RectTransform>(ui, "Diagnostics");
             DiagnosticsCard(diagnostics);
