@@ -202,5 +202,19 @@ namespace Studio.Tests
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
         }
+
+        [Fact]
+        public void TheLogoShowsTheVersionPanelAndCloseHidesIt()
+        {
+            var studio = StudioStart.CreateScene();
+            AnswerFirstRun();
+
+            Console("click Studio/Canvas/Header/Logo");
+            Assert.Contains("Version = \"Version " + Jalvorix.Studio.SmartsuitStudioVersion.Version + "\"", Console("ls Studio/Canvas/StudioVersionPanel"));
+            Console("click Studio/Canvas/StudioVersionPanel/Close");
+            Assert.False(studio.transform.Find("Canvas/StudioVersionPanel").gameObject.activeSelf);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
     }
 }

@@ -7,7 +7,8 @@ namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
     /// The remaining widgets: the quality settings panel and the header's menu button that opens it, the
-    /// tutorial with its steps, mask and targets, the scene loader, and the header's state-driven widgets.
+    /// tutorial with its steps, mask and targets, the scene loader, the version panel
+    /// the logo opens, and the header's state-driven widgets.
     /// </summary>
     public static partial class StudioStart
     {
@@ -18,7 +19,12 @@ namespace Jalvorix.Smartsuit.Studio
             CreateQualitySettings(ui, header);
             CreateTutorial(ui, header);
 
+            Ui<Tooltip>(ui.Find("FirstTimeLocalSettingsPanel"), "CityInfo").gameObject.AddComponent<CityInfoTip>();
             Ui<VersionLabel>(header, "Version");
+            var version = Ui<Jalvorix.Studio.StudioVersionPanel>(ui, "StudioVersionPanel");
+            version.versionTxt = Ui<Text>(version.transform, "Version");
+            Ui<Button>(version.transform, "Close").onClick.AddListener(version.HidePanel);
+            Ui<Button>(header, "Logo").onClick.AddListener(ui.Find("Login").GetComponent<OpenCloseLogin>().ShowHide);
             var rec = Ui<RectTransform>(header, "RecIndicator").gameObject;
             Ui<Text>(rec.transform, "Text").text = "REC";
             var recVisibility = header.gameObject.AddComponent<ObjectsVisibilityByBool>();
