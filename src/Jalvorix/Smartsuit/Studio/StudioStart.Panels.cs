@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Studio;
 using Jalvorix.Smartsuit.Studio.Research;
-using Jalvorix.Smartsuit.Studio.Tutorial;
 
 namespace Jalvorix.Smartsuit.Studio
 {
