@@ -230,12 +230,9 @@ namespace Studio.Tests
 
             Console("click " + region + "Actions/Remove");
             Assert.Empty(saved());
-            EngineLoop.Command("key LeftControl");
-            Console("key Z");
+            Console("key LeftControl Z");
             Assert.Equal("intro", saved().Single().name);
-            EngineLoop.Command("key LeftControl");
-            EngineLoop.Command("key LeftShift");
-            Console("key Z");
+            Console("key LeftControl LeftShift Z");
             Assert.Empty(saved());
         }
     }
