@@ -29,7 +29,7 @@ namespace Studio.Tests
         public void Dispose()
         {
             if (RawPlayback.HasRecording) RawPlayback.UnloadPlayback();
-            (CloneExportOptions.bvhFps, CloneExportOptions.fps, CloneExportOptions.hierarchy) = (30, 30, true);
+            (CloneExportOptions.bvhFps, CloneExportOptions.fps, CloneExportOptions.hierarchy, CloneExportOptions.onlyBones) = (30, 30, true, false);
             CloneExportOptions._Cloning = false;
             scene.ForEach(UnityEngine.Object.Destroy);
             Scene.Frames(1);
@@ -218,8 +218,8 @@ namespace Studio.Tests
         static string Console(string line) => PanelJobsTests.Console(line);
 
         // The start's scene with its take loaded (RecordingTests.LoadedTake), shown in the export panel from the
-        // take's explorer row; the take's export folder.
-        string PanelWithTake(int frames, RecRegion region = null)
+        // explorer's menu on the take's row (or the timeline's export button); the take's export folder.
+        string PanelWithTake(int frames, RecRegion region = null, bool fromTimeline = false)
         {
             RecordingTests.LoadedTake(frames);
             foreach (var actor in ActorsManager.I.playbackPool)
@@ -234,12 +234,13 @@ namespace Studio.Tests
                 RawPlayback.currentMetaFile.regions.Add(region);
                 StoreWarehouse.Get<StoreRecMetaFile>().Save(take.MetafilePath, RawPlayback.currentMetaFile);
             }
-            var rows = new GameObject("Rows");
-            rows.SetActive(false);
-            var row = rows.AddComponent<ExplorerRow>();
-            (row.fullpath, row.path, row.currentSolution) = (take.fullpath, "take-1.srec", new SolutionReference { constantValue = StudioStart.selectedSolution.Value });
-            row.Export();
-            Scene.Frames(1);
+            if (fromTimeline) Console("click Studio/Canvas/Timeline/RecorderPanel/ExportBtn");
+            else
+            {
+                Console("click " + ProjectJobsTests.Row("scene-1") + "/Expand/Folder/OpenFolder");
+                Console("click " + ProjectJobsTests.Row("take-1") + " right");
+                Console("click Studio/Canvas/ExplorerMenu/Export");
+            }
             return CloneExportOptions.filename;
         }
 
@@ -260,7 +261,7 @@ namespace Studio.Tests
         [Fact]
         public void ACancelledExportWritesNothingAndSaysSo()
         {
-            var folder = PanelWithTake(300);
+            var folder = PanelWithTake(300, fromTimeline: true);
             Console("click " + Panel + "CSV");
             Console("click " + Panel + "Export");
             Scene.Until(() => CloneExportOptions._Cloning);
@@ -288,6 +289,22 @@ namespace Studio.Tests
             // The frames from 0.2 s to the last before 0.5 s, timed from the region's start (the first and the last
             // twice: the rewind, then play, and the rewind at the end).
             Assert.Equal(new[] { 0.0, 0, 100, 200, 200 }, times.Select(t => Math.Round(t, 2)));
+        }
+
+        [Fact]
+        public void HumanBonesOnlyLeavesTheOtherNodesOutOfTheFbx()
+        {
+            var folder = PanelWithTake(10);
+            Console("click " + Panel + "HumanBonesOnly");
+            Console("click " + Panel + "Export");
+            var fbx = Path.Combine(folder, "scene-1", "take-1_S01.fbx");
+            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(fbx));
+
+            var text = System.IO.File.ReadAllText(fbx);
+            Assert.Contains("\"Model::Hips\"", text);
+            Assert.Contains("\"Model::LeftToes\"", text);
+            Assert.DoesNotContain("\"Model::Body\"", text);
+            Assert.DoesNotContain("\"Model::LeftHeel\"", text);
         }
     }
 }

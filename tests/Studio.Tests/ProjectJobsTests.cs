@@ -40,7 +40,7 @@ namespace Studio.Tests
         const string Explorer = "Studio/Canvas/Explorer/Scroller/Content/", Body = "Studio/Canvas/BodyDimensions/";
 
         // The console path of the explorer's row showing that name.
-        static string Row(string shown)
+        internal static string Row(string shown)
         {
             var rows = GameObject.Find("Studio").transform.Find("Canvas/Explorer/Scroller/Content");
             for (int i = 0; i < rows.childCount; i++)

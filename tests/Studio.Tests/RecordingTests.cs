@@ -133,7 +133,6 @@ namespace Studio.Tests
             StudioStart.CreateScene();
             Scene.Frames(1);
             var path = Path.Combine(Path.GetTempPath(), "studio-takes-" + Guid.NewGuid().ToString("N"));
-            StudioStart.selectedSolution.Value = StoreWarehouse.Get<StoreSolution>().CreateSolution(path);
             Directory.CreateDirectory(Path.Combine(path, "scene-1"));
             var rec = RecInfo.Create(Path.Combine(path, "scene-1"), "take-1");
             var suit = new SSRInfo() { suitname = "S01", bodyModel = Jalvorix.Smartsuit.BodyModel.Default() };
@@ -147,6 +146,8 @@ namespace Studio.Tests
             suit.AddT(0);
             rec.AddInfo(suit);
             StudioSerializer_v1_2.WriteRecording(rec, rec.fullpath);
+            StudioStart.selectedSolution.Value = StoreWarehouse.Get<StoreSolution>().CreateSolution(path);
+            Scene.Frames(1);
             Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(rec.fullpath)));
             var shown = new System.Collections.Generic.List<Jalvorix.Smartsuit.Frame>();
             ActorsManager.I.GetPlaybackByName("S01").OnAfterFilters += (ref Jalvorix.Smartsuit.Frame f) => shown.Add(f);
