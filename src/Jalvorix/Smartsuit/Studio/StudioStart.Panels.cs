@@ -119,6 +119,7 @@ namespace Jalvorix.Smartsuit.Studio
             CreateProjectPanels(ui);
             CreateActorPanels(ui);
             CreateWidgets(ui);
+            CreateHubPanels(ui);
             canvasGo.SetActive(true);
         }
 
@@ -128,6 +129,7 @@ namespace Jalvorix.Smartsuit.Studio
         static partial void CreateProjectPanels(Transform ui);
         static partial void CreateActorPanels(Transform ui);
         static partial void CreateWidgets(Transform ui);
+        static partial void CreateHubPanels(Transform ui);
 
         // A child with a RectTransform and the component, in one line.
         static T Ui<T>(Transform parent, string name) where T : Component
