@@ -101,6 +101,22 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void TheRecordButtonRecordsATakeShowingItsDuration()
+        {
+            var suit = StartWithSuit();
+            var folder = SelectProject();
+            const string record = "Studio/Canvas/Timeline/RecorderPanel/Record";
+            EngineLoop.Command("click " + record);
+            Scene.Frames(30, 10);
+            Assert.Matches("Duration = \"0[.,][1-9]\\d s\"", PanelJobsTests.Console("ls " + record));
+            EngineLoop.Command("click " + record);
+            Scene.Frames(1);
+            Assert.True(RecInfo.Load(Path.Combine(folder, "take-1.srec")).FramesCount > 2);
+            Assert.Contains("Duration = \"\"", PanelJobsTests.Console("ls " + record));
+            Stop(suit);
+        }
+
+        [Fact]
         public void LoadedTakePosesAPlaybackActor()
         {
             var suit = StartWithSuit();

@@ -21,11 +21,21 @@ namespace Jalvorix.Smartsuit.Studio
             timeline.sizeDelta = new Vector2(1000, 120);
             timeline.gameObject.AddComponent<CommandBehaviour>();
             var recorder = timeline.Find("RecorderPanel");
-            Transport(recorder, "Play", "PlayS", s => s.useIsPlaying = true);
-            Transport(recorder, "Pause", "PauseS", s => (s.useIsPlaying, s.isPlaying) = (true, true));
-            Transport(recorder, "Stop", "StopS", s => { });
-            Transport(recorder, "LoopOn", "EnableLoop", s => s.useLooping = true);
-            Transport(recorder, "LoopOff", "DisableLoop", s => (s.useLooping, s.isLooping) = (true, true));
+            var record = Transport<SuitDataRecorder, CompareStateAnyLiveOrRecording>(recorder, "Record", "ToggleRecording");
+            var duration = Ui<Text>(record.transform, "Duration").gameObject.AddComponent<RecordingDurationText>();
+            (duration.isRecording, duration.currentOrLastRecording) = (Ref<BoolReference, bool, BoolVariable>(isRecording), Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording));
+            var recorded = recorder.gameObject.AddComponent<RecordingNotifCaller>();
+            recorded.currentSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
+            var flushed = recorder.gameObject.AddComponent<StudioEventListenerRecording>();
+            flushed.Event = onFlush;
+            flushed.Response.AddListener(recorded.OnFlush);
+            Transport(recorder, "Play", "PlayS").useIsPlaying = true;
+            var pause = Transport(recorder, "Pause", "PauseS");
+            (pause.useIsPlaying, pause.isPlaying) = (true, true);
+            Transport(recorder, "Stop", "StopS");
+            Transport(recorder, "LoopOn", "EnableLoop").useLooping = true;
+            var loopOff = Transport(recorder, "LoopOff", "DisableLoop");
+            (loopOff.useLooping, loopOff.isLooping) = (true, true);
             var frame = Ui<ShowFrameCount>(recorder, "Frame");
             frame.text = frame.gameObject.AddComponent<Text>();
             frame.rawPlayback = ActorsManager.I.playbackPool[0].GetComponent<RawPlayback>();
@@ -48,15 +58,21 @@ namespace Jalvorix.Smartsuit.Studio
             CreateExport(ui, recorder);
         }
 
-        // A transport button: the scene's generic call of RawPlayback's static method, clickable while its state passes.
-        static void Transport(Transform parent, string name, string method, System.Action<CompareStatePlayback> state)
+        // A button of the scene's generic call of T's method, clickable while its state S passes.
+        static S Transport<T, S>(Transform parent, string name, string method) where S : CompareState
         {
             var button = Ui<Button>(parent, name).gameObject.AddComponent<ButtonGeneric>();
-            button.action = new GenericAction { component = typeof(RawPlayback).FullName, method = method };
-            var pass = button.gameObject.AddComponent<CompareStatePlayback>();
-            (pass.useHasRecording, pass.hasRecording) = (true, true);
-            state(pass);
-            button.settings = new ButtonGenericSettings { updateButtonState = true, state = pass };
+            button.action = new GenericAction { component = typeof(T).FullName, method = method };
+            button.settings = new ButtonGenericSettings { updateButtonState = true, state = button.gameObject.AddComponent<S>() };
+            return (S)button.settings.state;
+        }
+
+        // A transport button: RawPlayback's static method, clickable while a take is loaded (and the state set on it passes).
+        static CompareStatePlayback Transport(Transform parent, string name, string method)
+        {
+            var state = Transport<RawPlayback, CompareStatePlayback>(parent, name, method);
+            (state.useHasRecording, state.hasRecording) = (true, true);
+            return state;
         }
 
         // The scene's EventTrigger: pointer down and up call the component's methods.
