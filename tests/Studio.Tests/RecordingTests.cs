@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Jalvorix.Smartsuit.Studio;
-using UnityEngine.EventSystems;
 using Jalvorix.Studio;
 using UnityEngine;
 using Xunit;
@@ -202,19 +201,13 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void ARegionIsAddedRenamedRemovedAndUndoneAndKeepsItsBounds()
+        public void ARegionIsAddedRenamedPlayedRemovedAndUndoneAndKeepsItsBounds()
         {
             LoadedTake();
             var path = RawPlayback.currentRecording.fullpath;
             Func<RecRegion[]> saved = () => StoreWarehouse.Get<StoreRecMetaFile>().Load(path + ".meta").regions.ToArray();
-            // A drag on the region strip from 20 % to 60 % of its width.
-            var strip = GameObject.Find("Studio").transform.Find("Canvas/Timeline/RecorderPanel/Regions").GetComponent<RegionContainer>();
-            var data = new PointerEventData(EventSystem.current);
-            Input.mousePosition = strip.transform.TransformPoint(new Vector3(200, 0, 0));
-            strip.OnBeginDrag(data);
-            Input.mousePosition = strip.transform.TransformPoint(new Vector3(600, 0, 0));
-            strip.OnDrag(data);
-            strip.OnEndDrag(data);
+            // A drag on the region strip from its mark at 20 % to the one at 60 %.
+            Console("drag " + Timeline + "Regions/Tick2 " + Timeline + "Regions/Tick6");
             Scene.Frames(1);
             const string region = Timeline + "Regions/Container/RegionPanel(Clone)/";
             Console("type " + region + "Name intro");
@@ -222,8 +215,14 @@ namespace Studio.Tests
             var intro = Assert.Single(saved());
             Assert.Equal(("intro", 0.18f, 0.54f), (intro.name, (float)Math.Round(intro.StartTime, 4), (float)Math.Round(intro.EndTime, 4)));
             RawPlayback.LoadPlayback(RecInfo.Load(path));
-            Scene.Frames(1);
-            Assert.Equal(intro.StartTime, RawPlayback.currentMetaFile.regions.Single().EndTime - 0.36f, 4);
+            Scene.Frames(2);
+            var shown = Console("ls " + region);
+            Assert.Contains("Start = \"0.18\"", shown);
+            Assert.Contains("Length = \"0.36\"", shown);
+            Console("click " + region + "Actions/Play");
+            Scene.Frames(10, 10);
+            Assert.True(RawPlayback.PlayingS);
+            Assert.InRange(RawPlayback.S_CurrentTime, 0.18f, 0.54f);
             Console("click " + region + "Actions/Snippet");
             // From the frame shown at the region's start to the one shown at its end.
             var snippet = RecInfo.Load(Path.Combine(Path.GetDirectoryName(path), "take-1-intro.srec"));

@@ -108,6 +108,8 @@ namespace Jalvorix.Smartsuit.Studio
             regions.container.anchorMin = Vector2.zero;
             (regions.container.anchorMax, regions.container.pivot, regions.container.sizeDelta) = (Vector2.one, new Vector2(0, 0.5f), Vector2.zero);
             (regions.timeline, regions.front, regions.back) = (recorder, Ui<RectTransform>(regions.transform, "Front"), Ui<RectTransform>(regions.transform, "Back"));
+            // The strip's ruler: a mark every tenth of the take, for the pointer to drag between.
+            for (int i = 0; i <= 10; i++) Ui<RectTransform>(regions.transform, "Tick" + i).localPosition = new Vector3(rect.sizeDelta.x * i / 10, 0, 0);
 
             var panel = Ui<RegionPanel>(regions.transform, "RegionPanel");
             panel.gameObject.SetActive(false);
