@@ -189,10 +189,7 @@ namespace Studio.Tests
         {
             var shown = LoadedTake();
             Console("click " + Timeline + "Pause");
-            // The scrubber pressed, moved to the middle and released, as the pointer does.
-            Console("call " + Timeline + "Scrubber RecordingSlider Down");
-            Console("call " + Timeline + "Scrubber Slider set_value 0.5");
-            Console("call " + Timeline + "Scrubber RecordingSlider Up");
+            Console("click " + Timeline + "Scrubber/Tick5");
 
             Assert.Equal(0.45f, RawPlayback.S_CurrentTime, 4);
             Assert.Equal((4, new Vector3(4, 1, 0)), (shown.Last().state.currentFrame, shown.Last().state.hipPos));

@@ -92,8 +92,22 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    // A press or a drag sets the value from the pointer's place along the slider's rect, left to right.
+    public class Slider : Selectable, IDragHandler
     {
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            if (eventData.button == PointerEventData.InputButton.Left) OnDrag(eventData);
+        }
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!Usable) return;
+            var rect = (RectTransform)transform;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, eventData.position, null, out var local);
+            value = Mathf.Lerp(m_MinValue, m_MaxValue, Mathf.Clamp01((local.x - rect.rect.x) / rect.rect.width));
+        }
+
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] bool m_WholeNumbers;

@@ -93,9 +93,16 @@ namespace Jalvorix.Smartsuit.Studio
             scrubber.tipTarget = Ui<RectTransform>(scrubber.transform, "Handle");
             scrubber.filler = Ui<Image>(scrubber.transform, "Filler").gameObject;
             scrubber.slider.onValueChanged.AddListener(scrubber.GoToFrame);
+            Ruler((RectTransform)scrubber.transform);
             var pointer = scrubber.gameObject.AddComponent<PointerCalls>();
             pointer.down.AddListener(scrubber.Down);
             pointer.up.AddListener(scrubber.Up);
+        }
+
+        // A timeline's ruler: a mark every tenth of the take, for the pointer to press on or drag between.
+        static void Ruler(RectTransform strip)
+        {
+            for (int i = 0; i <= 10; i++) Ui<RectTransform>(strip, "Tick" + i).localPosition = new Vector3(strip.rect.x + strip.rect.width * i / 10, 0, 0);
         }
 
         // The timeline's region strip (drag on it to add a region) and the region panel it copies for each region.
@@ -108,8 +115,7 @@ namespace Jalvorix.Smartsuit.Studio
             regions.container.anchorMin = Vector2.zero;
             (regions.container.anchorMax, regions.container.pivot, regions.container.sizeDelta) = (Vector2.one, new Vector2(0, 0.5f), Vector2.zero);
             (regions.timeline, regions.front, regions.back) = (recorder, Ui<RectTransform>(regions.transform, "Front"), Ui<RectTransform>(regions.transform, "Back"));
-            // The strip's ruler: a mark every tenth of the take, for the pointer to drag between.
-            for (int i = 0; i <= 10; i++) Ui<RectTransform>(regions.transform, "Tick" + i).localPosition = new Vector3(rect.sizeDelta.x * i / 10, 0, 0);
+            Ruler(rect);
 
             var panel = Ui<RegionPanel>(regions.transform, "RegionPanel");
             panel.gameObject.SetActive(false);
