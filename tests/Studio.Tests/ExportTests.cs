@@ -245,11 +245,16 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void TheExportPanelWritesABvhAtTheFpsTyped()
+        public void TheExportPanelWritesABvhAtTheFpsTypedInTheFolderChosen()
         {
-            var folder = PanelWithTake(10);
+            PanelWithTake(10);
             Console("click " + Panel + "BVH");
             Console("type " + Panel + "Resample/Fps 25");
+            // A folder inside the project is kept in the project file relative to it.
+            Console("click " + Panel + "Folder/Browse");
+            var folder = Path.Combine(StudioStart.selectedSolution.Value.path, "Out");
+            Console("call NativeFileBrowser NativeFileBrowser Answer " + folder);
+            Assert.Equal(("/Out", folder), (StudioStart.currentProjectFile.Value.exportFolder, CloneExportOptions.filename));
             Console("click " + Panel + "Export");
             var bvh = Path.Combine(folder, "scene-1", "take-1_S01.bvh");
             Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(bvh));
