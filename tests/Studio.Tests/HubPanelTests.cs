@@ -5,16 +5,14 @@ using System.Runtime.InteropServices;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Smartsuit.Usb;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Studio.Tests
 {
-    // The hub panels and notices as the scene wires them, against the C stand-in's hub.
+    // The hub's panels and notices from the start, through the console, against the C stand-in's hub.
     public class HubPanelTests : IDisposable
     {
         readonly string state = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".state");
-        readonly GameObject root = new GameObject("Root", typeof(RectTransform), typeof(Canvas));
         [DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
         [DllImport("libc")] static extern int unsetenv(string name);
 
@@ -24,99 +22,102 @@ namespace Studio.Tests
         {
             Time.timeScale = 1;
             unsetenv("TELRIDEX_HUB_ABSENT");
-            UnityEngine.Object.Destroy(root);
-            Scene.Frames(1);
+            Scene.Clear();
             File.Delete(state);
         }
 
-        GameObject Child(string name, GameObject parent = null)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent((parent ?? root).transform);
-            return go;
-        }
+        const string Usb = "Studio/Canvas/UsbInterfacePanel/", Notices = "Studio/Canvas/Notifications/Container";
+
+        static string Console(string line) { return ProjectJobsTests.Console(line); }
 
         string State(string key) { return File.ReadAllLines(state).First(l => l.StartsWith(key + "=")).Substring(key.Length + 1); }
 
-        HubInterface Hub()
+        static string[] Shown() { return NotificationManager.I.container.GetComponentsInChildren<Notification>().Select(n => n.Text).ToArray(); }
+
+        static void Open(string command)
         {
-            var hub = HubTests.Hub();
-            hub.transform.SetParent(root.transform);
-            return hub;
+            Console("click Studio/Canvas/Header/CommandsBtn");
+            Console("click Studio/Canvas/Header/Commands/" + command);
         }
 
-        NotificationManager Notices() { return PanelsTests.Notices(root); }
-
-        Notification[] Shown(NotificationManager manager) { return manager.container.GetComponentsInChildren<Notification>(); }
+        // The hub configuration panel open and the plugged hub read.
+        static void Connect()
+        {
+            Open("HubConfiguration");
+            Scene.Until(() => HubInterface.I.coms.Count == 1);
+            Console("click " + Usb + "Connect");
+            Scene.Until(() => Console("ls " + Usb + "Status").Contains("\"Hub read\""));
+        }
 
         [Fact]
-        public void BootloaderPanelUpgradesTheHubFromTheBundledFilesWithProgress()
+        public void NoticeTellsWhenTheHubIsPluggedAndUnpluggedAndOpensItsPanel()
         {
-            var hub = Hub();
-            var panel = Child("Upgrade").AddComponent<BootloaderUpdatePanel>();
-            panel.noSuitPanel = Child("NoSuit"); panel.connectingPanel = Child("Connecting"); panel.reviewPanel = Child("Review");
-            panel.upgradePanel = Child("Upgrading"); panel.donePanel = Child("Done"); panel.failPanel = Child("Fail");
-            panel.comName = hub.networkConfig.Value.comname.variable;
-            panel.hubProcessing = hub.processingVar;
-            panel.hubConnecting = hub.connectingVar;
-            panel.coms = hub.coms;
-            panel.upgradeButton = Child("Button").AddComponent<Button>();
-            panel.upgradeFiller = Child("Filler").AddComponent<Image>();
-            panel.suitBootloader = Child("Suit").AddComponent<Text>();
-            panel.availableBootloader = Child("Available").AddComponent<Text>();
-            Scene.Until(() => panel.reviewPanel.activeSelf && hub.connectedVar.Value);
-            Assert.Equal("1.1.0", hub.FirmwareVersionStr);
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            ProjectJobsTests.Start();
+            Scene.Frames(30, 5);
+            Assert.Empty(Shown());
+
+            unsetenv("TELRIDEX_HUB_ABSENT");
+            Scene.Until(() => Shown().SequenceEqual(new[] { "Connecting Smartsuit" }));
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            Scene.Until(() => Shown().Length == 0);
+
+            unsetenv("TELRIDEX_HUB_ABSENT");
+            Scene.Until(() => Shown().Length == 1 && Shown()[0].EndsWith("Click here to set it up."));
+            Console("click " + Notices + "/NotificationTemplate(Clone)");
+            Assert.True(UsbInterfacePanel.I.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void HubPanelWritesTheScannedNetworkPasswordAndPortToTheHub()
+        {
+            ProjectJobsTests.Start();
+            Connect();
+            Assert.Contains("ServerIP = \"127.0.0.1\"", Console("ls " + Usb));
+
+            Console("click " + Usb + "Scan");
+            var networks = UsbInterfacePanel.I.transform.Find("Networks").GetComponent<UnityEngine.UI.Dropdown>();
+            Scene.Until(() => networks.options.Count == 3);
+            Console("click " + Usb + "Networks");
+            Console("click \"" + Usb + "Networks/Dropdown List/Item 1: StudioNet_2.4G\"");
+            Console("type " + Usb + "Password secret99");
+            Console("type " + Usb + "Port 14045");
+            Console("click " + Usb + "Write");
+            Scene.Until(() => State("ssid") == "StudioNet_2.4G" && !HubInterface.I.processingVar.Value);
+            Assert.Equal(("secret99", "14045"), (State("psk"), State("server_port")));
+            Assert.Contains("SSID = \"StudioNet_2.4G\"", Console("ls " + Usb));
+        }
+
+        [Fact]
+        public void FirmwareWindowUpgradesTheHubFromTheBundledFilesWithProgress()
+        {
+            ProjectJobsTests.Start();
+            Open("FirmwareUpdate");
+            var panel = UnityEngine.Object.FindObjectOfType<BootloaderUpdatePanel>();
+            Scene.Until(() => panel.reviewPanel.activeSelf && HubInterface.I.connectedVar.Value);
+            Assert.Contains("Bootloader = \"Hub's bootloader\n", Console("ls Studio/Canvas/FirmwareUpdateModal/BootloaderUpdate/Review"));
 
             Time.timeScale = 40; // the panel's fixed pauses between the files
-            panel.PerformUpgrade();
+            Console("click Studio/Canvas/FirmwareUpdateModal/BootloaderUpdate/Review/Upgrade");
             Scene.Until(() => panel.upgradePanel.activeSelf);
             Scene.Until(() => !panel.upgradePanel.activeSelf, 30);
             Assert.True(panel.donePanel.activeSelf);
             Assert.InRange(panel.upgradeFiller.fillAmount, 0.01f, 0.99f);
             Assert.Equal(("100", "66048", "65538"), (State("upgrade_progress"), State("firmware"), State("bootloader")));
-            Assert.Equal("", panel.comName.Value);
-        }
-
-        [Fact]
-        public void NoticeTellsWhenTheHubIsPluggedAndUnplugged()
-        {
-            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
-            var manager = Notices();
-            var audio = Child("Audio").AddComponent<AudioManager>();
-            audio.Muted = true;
-            Child("UsbPanel").AddComponent<UsbInterfacePanel>();
-            var hub = Hub();
-            var caller = Child("Connected").AddComponent<UsbConnectedNotifCaller>();
-            caller.coms = hub.coms;
-            caller.hubProcessing = hub.processingVar;
-            Scene.Frames(30, 5);
-            Assert.Empty(Shown(manager));
-
-            unsetenv("TELRIDEX_HUB_ABSENT");
-            Scene.Until(() => Shown(manager).Length == 1);
-            Assert.Equal("Connecting Smartsuit", Shown(manager)[0].Text);
-            Scene.Until(() => Shown(manager)[0].Text.EndsWith("Click here to set it up."));
-            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
-            Scene.Until(() => Shown(manager).Length == 0);
+            Console("click Studio/Canvas/FirmwareUpdateModal/BootloaderUpdate/Done/Close");
+            Assert.False(FirmwareUpdateModal.I.gameObject.activeSelf);
         }
 
         [Fact]
         public void NoticeOffersTheUpgradeWhenTheHubsFirmwareIsOld()
         {
-            var manager = Notices();
-            var modal = Child("FirmwareModal").AddComponent<FirmwareUpdateModal>();
-            var hub = Hub();
-            var caller = Child("Upgrade").AddComponent<UsbUpgradeNotifCaller>();
-            caller.comName = hub.networkConfig.Value.comname.variable;
-            caller.coms = hub.coms;
-            caller.hubConnecting = hub.connectingVar;
-            Scene.Until(() => hub.coms.Count == 1);
-            caller.comName.Value = hub.coms.Data[0].AsValue();
-            hub.TryGet();
-            Scene.Until(() => System.Array.Exists(Shown(manager), n => n.Text.StartsWith("New firmware")));
-            var notice = System.Array.Find(Shown(manager), n => n.Text.StartsWith("New firmware"));
-            notice.OnPointerClick(null);
-            Assert.True(modal.gameObject.activeSelf);
+            ProjectJobsTests.Start();
+            Connect();
+            Console("click " + Usb + "Close");
+            Scene.Until(() => Shown().Any(n => n.StartsWith("New firmware")));
+            var notice = NotificationManager.I.container.GetComponentsInChildren<Notification>().First(n => n.Text.StartsWith("New firmware"));
+            Console("click " + Notices + "/NotificationTemplate(Clone)[" + notice.transform.GetSiblingIndex() + "]");
+            Assert.True(FirmwareUpdateModal.I.gameObject.activeSelf);
         }
     }
 }

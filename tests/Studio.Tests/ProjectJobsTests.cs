@@ -15,7 +15,7 @@ namespace Studio.Tests
     {
         static T SO<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
-        static string Console(string line)
+        internal static string Console(string line)
         {
             var output = new StringWriter();
             var console = System.Console.Out;
@@ -26,7 +26,7 @@ namespace Studio.Tests
         }
 
         // The start as after the first run's questions, in a home of its own: the demo project and profile are made.
-        static GameObject Start()
+        internal static GameObject Start()
         {
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Application.persistentDataPath, "home-" + Guid.NewGuid().ToString("N")));
             PlayerPrefs.DeleteKey("FirstUseProject1");
@@ -40,7 +40,7 @@ namespace Studio.Tests
         const string Explorer = "Studio/Canvas/Explorer/Scroller/Content/", Body = "Studio/Canvas/BodyDimensions/";
 
         // The console path of the explorer's row showing that name.
-        static string Row(string shown)
+        internal static string Row(string shown)
         {
             var rows = GameObject.Find("Studio").transform.Find("Canvas/Explorer/Scroller/Content");
             for (int i = 0; i < rows.childCount; i++)

@@ -1,0 +1,125 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Jalvorix.Smartsuit.Usb;
+using Jalvorix.Smartsuit.Studio.UI;
+
+namespace Jalvorix.Smartsuit.Studio
+{
+    /// <summary>
+    /// The hub's panels: the header's commands dropdown that opens them, the hub configuration panel (port,
+    /// the network fields bound to the hub's variables, WiFi scan, write), the firmware upgrade window and
+    /// the hub's notices. Also the explorer's recording listeners and the new take's notice.
+    /// </summary>
+    public static partial class StudioStart
+    {
+        static partial void CreateHubPanels(Transform ui)
+        {
+            var hub = HubInterface.I;
+            var net = networkConfig.Value;
+            var header = ui.Find("Header");
+            // The dropdown wakes before it is hidden, so DropDownCommandsHeader.I is set while it is closed.
+            var commands = new GameObject("Commands", typeof(RectTransform)).AddComponent<DropDownCommandsHeader>();
+            commands.transform.SetParent(header, false);
+            commands.gameObject.SetActive(false);
+            var toggle = commands.gameObject.AddComponent<ToggleActive>();
+            Ui<Button>(header, "CommandsBtn").onClick.AddListener(toggle.Toggle);
+            var hubBtn = Ui<Button>(commands.transform, "HubConfiguration");
+            hubBtn.gameObject.AddComponent<BtnHubConfiguration>();
+            hubBtn.onClick.AddListener(toggle.Toggle);
+            var firmwareBtn = Ui<Button>(commands.transform, "FirmwareUpdate");
+            firmwareBtn.onClick.AddListener(() => FirmwareUpdateModal.I.ShowPanel());
+            firmwareBtn.onClick.AddListener(toggle.Toggle);
+
+            var usb = Ui<UsbInterfacePanel>(ui, "UsbInterfacePanel");
+            var p = usb.transform;
+            var port = Choice(p, "UsbPort").gameObject.AddComponent<DropdownDataStringVariable>();
+            port.data = hub.coms;
+            port.setting = net.comname.variable;
+            Ui<Button>(p, "Connect").onClick.AddListener(() =>
+            {
+                if (hub.coms.Count > 0) port.ApplySetting(port.GetComponent<StudioDropdown>().value);
+                hub.TryGet();
+            });
+            var status = Ui<TextFromBool>(p, "Status");
+            status.reference = Ref<BoolReference, bool, BoolVariable>(hub.connectedVar);
+            (status.textOnTrue, status.textOnFalse) = ("Hub read", "No hub read");
+            void Bound<B>(string name, System.Action<B> bind) where B : Component { bind(Ui<InputField>(p, name).gameObject.AddComponent<B>()); }
+            StringReference Text(string name) { return Ref<StringReference, string, StringVariable>(Asset<StringVariable>(name)); }
+            Bound<StringReferenceInputBehaviour>("SSID", b => b.stringReference = net.ssid = Text("ssid"));
+            Bound<StringReferenceInputBehaviour>("Password", b => b.stringReference = net.psk = Text("psk"));
+            Bound<StringReferenceInputBehaviour>("SuitName", b => b.stringReference = net.suitname);
+            Bound<StringReferenceInputBehaviour>("ServerIP", b => b.stringReference = net.serverIp = Text("serverIp"));
+            Bound<StringReferenceInputBehaviour>("DeviceIP", b => b.stringReference = net.deviceIp = Text("deviceIp"));
+            Bound<StringReferenceInputBehaviour>("Gateway", b => b.stringReference = net.gateway = Text("gateway"));
+            Bound<UIntReferenceInputBehaviour>("Port", b => b.uintReference = net.port = Ref<UIntReference, uint, UIntVariable>(Asset<UIntVariable>("port")));
+            Bound<UIntReferenceInputBehaviour>("Channel", b => b.uintReference = net.channel = Ref<UIntReference, uint, UIntVariable>(Asset<UIntVariable>("channel")));
+            Bound<IntReferenceInputBehaviour>("Dhcp", b => b.intReference = net.dhcpMode = Ref<IntReference, int, IntVariable>(Asset<IntVariable>("dhcpMode")));
+            Bound<IntReferenceInputBehaviour>("Security", b => b.intReference = net.securityType = Ref<IntReference, int, IntVariable>(Asset<IntVariable>("securityType")));
+            Bound<IntReferenceInputBehaviour>("Band", b => b.intReference = net.rsiBand = Ref<IntReference, int, IntVariable>(Asset<IntVariable>("rsiBand")));
+            // The networks the hub sees on its band, after the list's "Choose network ..." entry; picking one sets the SSID.
+            var wifis = Asset<StudioWiFiData>("wifis");
+            var networks = Choice(p, "Networks").gameObject.AddComponent<DropdownDataStringVariable>();
+            networks.data = wifis;
+            networks.setting = net.ssid.variable;
+            Ui<Button>(p, "Scan").onClick.AddListener(() => hub.TryScanForWifi((byte)net.rsiBand.Value, (ok, found) =>
+                wifis.ResetRange(new[] { new HubConfiguration.USB_scan_info_t { ssid = "Choose network ..." } }.Concat(found.scan_info.Take(found._num_networks_found)))));
+            Ui<Button>(p, "Write").onClick.AddListener(() => hub.TryWrite(ok => hub.TryGet()));
+            Ui<Button>(p, "Close").onClick.AddListener(usb.HidePanel);
+
+            var modal = Ui<FirmwareUpdateModal>(ui, "FirmwareUpdateModal");
+            var b = Ui<BootloaderUpdatePanel>(modal.transform, "BootloaderUpdate");
+            var t = b.transform;
+            (b.noSuitPanel, b.connectingPanel, b.reviewPanel) = (Holder(t, "NoSuit"), Holder(t, "Connecting"), Holder(t, "Review"));
+            (b.upgradePanel, b.donePanel, b.failPanel) = (Holder(t, "Upgrading"), Holder(t, "Done"), Holder(t, "Fail"));
+            var dots = Ui<Text>(b.connectingPanel.transform, "Text");
+            dots.text = "Connecting";
+            dots.gameObject.AddComponent<AnimateThreeDotsIfBool>().animateBool = Ref<BoolReference, bool, BoolVariable>(hub.connectingVar);
+            b.comName = net.comname.variable;
+            b.hubProcessing = hub.processingVar;
+            b.hubConnecting = hub.connectingVar;
+            b.coms = hub.coms;
+            b.suitBootloader = Ui<Text>(b.reviewPanel.transform, "Bootloader");
+            b.suitBootloader.text = "Hub's bootloader";
+            b.availableBootloader = Ui<Text>(b.reviewPanel.transform, "Available");
+            b.availableBootloader.text = "Available bootloader";
+            b.upgradeButton = Ui<Button>(b.reviewPanel.transform, "Upgrade");
+            b.upgradeButton.onClick.AddListener(b.PerformUpgrade);
+            b.upgradeFiller = Ui<Image>(b.upgradePanel.transform, "Filler");
+            Ui<Button>(b.failPanel.transform, "Retry").onClick.AddListener(b.Retry);
+            Ui<Button>(b.donePanel.transform, "Close").onClick.AddListener(modal.HidePanel);
+            Ui<Button>(modal.transform, "Close").onClick.AddListener(modal.HidePanel);
+
+            Ui<AudioManager>(ui, "Audio");
+            var notices = Ui<RectTransform>(ui, "HubNotices");
+            var plugged = notices.gameObject.AddComponent<UsbConnectedNotifCaller>();
+            (plugged.comName, plugged.coms, plugged.hubProcessing) = (net.comname.variable, hub.coms, hub.processingVar);
+            var upgrade = notices.gameObject.AddComponent<UsbUpgradeNotifCaller>();
+            (upgrade.comName, upgrade.coms, upgrade.hubConnecting) = (net.comname.variable, hub.coms, hub.connectingVar);
+            notices.gameObject.AddComponent<UsbOnealertNofifCaller>().coms = hub.coms;
+
+            // The explorer follows the recorder: a row for the take while it records, kept when its file is written.
+            var explorer = ui.Find("Explorer").GetComponent<ExplorerPanel>();
+            var started = explorer.gameObject.AddComponent<StudioEventListener>();
+            started.Event = recordingStarted;
+            started.Response.AddListener(explorer.OnStartRecording);
+            var ended = explorer.gameObject.AddComponent<StudioEventListener>();
+            ended.Event = recordingFinished;
+            ended.Response.AddListener(explorer.OnEndRecording);
+            var notice = explorer.gameObject.AddComponent<RecordingNotifCaller>();
+            notice.currentSolution = CurrentSolution();
+            var flushed = explorer.gameObject.AddComponent<StudioEventListenerRecording>();
+            flushed.Event = onFlush;
+            flushed.Response = new UnityEventRecording();
+            flushed.Response.AddListener(notice.OnFlush);
+        }
+
+        // A dropdown with the list template it opens.
+        static StudioDropdown Choice(Transform parent, string name)
+        {
+            var d = Ui<StudioDropdown>(parent, name);
+            Ui<Text>(Ui<Toggle>(Ui<RectTransform>(d.transform, "Template"), "Item").transform, "Label");
+            return d;
+        }
+    }
+}
