@@ -120,6 +120,41 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void RecordingAddsTheTakesRowToTheSelectedFolderAndTellsItWhileTheExplorerIsHidden()
+        {
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, false);
+            var suit = StudioJobsTests.StartWithSuit(Start);
+            try
+            {
+                Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+                Console("click " + Row("scene-1"));
+                Console("key R");
+                Assert.True(ExplorerRow.GetRow(StudioStart.activeRecording.Value.fullpath).isTemp);
+                Scene.Frames(30, 10);
+                Console("key R");
+                Assert.False(ExplorerRow.GetRow(Demo("scene-1", "take-1.srec")).isTemp);
+                Assert.Contains("Name = \"take-1\"", Console("ls " + Row("take-1")));
+                Assert.Contains("scene-1/take-1.srec", Console("ls Studio/Canvas/NotificationsLeft/Container"));
+            }
+            finally { suit.Kill(); suit.WaitForExit(); SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, true); }
+        }
+
+        [Fact]
+        public void RelockedExplorerShowsOnceTheCommandsDropdownCloses()
+        {
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, false);
+            Start();
+            Assert.False(ExplorerPanel.I.Showing);
+            Console("click Studio/Canvas/Header/CommandsBtn");
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+            Console("click Studio/Canvas/Explorer/Lock");
+            Scene.Frames(5);
+            Assert.False(ExplorerPanel.I.Showing);
+            Console("click Studio/Canvas/Header/CommandsBtn");
+            Assert.True(ExplorerPanel.I.Showing);
+        }
+
+        [Fact]
         public void ProfileMadeWithGivenDimensionsIsSavedAndScalesTheAvatar()
         {
             var studio = Start();

@@ -34,9 +34,9 @@ namespace Studio.Tests
 
         // The studio from its start, its ports set as the user would (after the start: a setting change
         // also reaches the handlers of earlier tests' scenes), and the suit stand-in streaming to it.
-        static Process StartWithSuit()
+        internal static Process StartWithSuit(Func<GameObject> start = null)
         {
-            StudioStart.CreateScene();
+            (start ?? StudioStart.CreateScene)();
             int port = FreeUdp();
             SolutionSettingsManager.SetString(Setting.studio_port_range, port.ToString());
             var sender = Jalvorix.Smartsuit.Networking.CommandSender.I;
@@ -54,13 +54,15 @@ namespace Studio.Tests
             Scene.Clear();
         }
 
-        // A project of its own and a folder of it, selected as the project and take panels do.
+        // A project of its own opened, and its folder selected in the explorer as a user would.
         static string SelectProject()
         {
             var path = Path.Combine(Path.GetTempPath(), "studio-project-" + Guid.NewGuid().ToString("N"));
-            StudioStart.selectedSolution.Value = StoreWarehouse.Get<StoreSolution>().CreateSolution(path);
             Directory.CreateDirectory(Path.Combine(path, "scene-1"));
-            return StudioStart.selectedDirectory.Value = Path.Combine(path, "scene-1");
+            StudioStart.selectedSolution.Value = StoreWarehouse.Get<StoreSolution>().CreateSolution(path);
+            Scene.Frames(1);
+            ProjectJobsTests.Console("click " + ProjectJobsTests.Row("scene-1"));
+            return StudioStart.selectedDirectory.Value;
         }
 
         static string Record(Action toggle)
