@@ -15,7 +15,7 @@ namespace Studio.Tests
     {
         static T SO<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
-        static string Console(string line)
+        internal static string Console(string line)
         {
             var output = new StringWriter();
             var console = System.Console.Out;
@@ -26,7 +26,7 @@ namespace Studio.Tests
         }
 
         // The start as after the first run's questions, in a home of its own: the demo project and profile are made.
-        static GameObject Start()
+        internal static GameObject Start()
         {
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Application.persistentDataPath, "home-" + Guid.NewGuid().ToString("N")));
             PlayerPrefs.DeleteKey("FirstUseProject1");
@@ -117,6 +117,41 @@ namespace Studio.Tests
             Console("click Studio/Canvas/ExplorerMenu/Load");
             Assert.Equal(Demo("scene-1", "demo-take.srec"), RawPlayback.currentRecording.fullpath);
             Assert.True(RawPlayback.hasData);
+        }
+
+        [Fact]
+        public void RecordingAddsTheTakesRowToTheSelectedFolderAndTellsItWhileTheExplorerIsHidden()
+        {
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, false);
+            var suit = StudioJobsTests.StartWithSuit(Start);
+            try
+            {
+                Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+                Console("click " + Row("scene-1"));
+                Console("key R");
+                Assert.True(ExplorerRow.GetRow(StudioStart.activeRecording.Value.fullpath).isTemp);
+                Scene.Frames(30, 10);
+                Console("key R");
+                Assert.False(ExplorerRow.GetRow(Demo("scene-1", "take-1.srec")).isTemp);
+                Assert.Contains("Name = \"take-1\"", Console("ls " + Row("take-1")));
+                Assert.Contains("scene-1/take-1.srec", Console("ls Studio/Canvas/NotificationsLeft/Container"));
+            }
+            finally { suit.Kill(); suit.WaitForExit(); SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, true); }
+        }
+
+        [Fact]
+        public void RelockedExplorerShowsOnceTheCommandsDropdownCloses()
+        {
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, false);
+            Start();
+            Assert.False(ExplorerPanel.I.Showing);
+            Console("click Studio/Canvas/Header/CommandsBtn");
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+            Console("click Studio/Canvas/Explorer/Lock");
+            Scene.Frames(5);
+            Assert.False(ExplorerPanel.I.Showing);
+            Console("click Studio/Canvas/Header/CommandsBtn");
+            Assert.True(ExplorerPanel.I.Showing);
         }
 
         [Fact]
