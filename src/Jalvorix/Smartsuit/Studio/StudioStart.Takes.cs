@@ -24,11 +24,6 @@ namespace Jalvorix.Smartsuit.Studio
             var record = Transport<SuitDataRecorder, CompareStateAnyLiveOrRecording>(recorder, "Record", "ToggleRecording");
             var duration = Ui<Text>(record.transform, "Duration").gameObject.AddComponent<RecordingDurationText>();
             (duration.isRecording, duration.currentOrLastRecording) = (Ref<BoolReference, bool, BoolVariable>(isRecording), Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording));
-            var recorded = recorder.gameObject.AddComponent<RecordingNotifCaller>();
-            recorded.currentSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
-            var flushed = recorder.gameObject.AddComponent<StudioEventListenerRecording>();
-            flushed.Event = onFlush;
-            flushed.Response.AddListener(recorded.OnFlush);
             Transport(recorder, "Play", "PlayS").useIsPlaying = true;
             var pause = Transport(recorder, "Pause", "PauseS");
             (pause.useIsPlaying, pause.isPlaying) = (true, true);
