@@ -181,6 +181,10 @@ namespace Studio.Tests
             Assert.False(RawPlayback.PlayingS);
             Assert.Equal(0, RawPlayback.S_CurrentTime);
             Assert.Contains("Frame = \"0\"", Console("ls " + Timeline + "Frame"));
+            Console("key Space");
+            Assert.True(RawPlayback.PlayingS);
+            Console("key Space");
+            Assert.False(RawPlayback.PlayingS);
             Console("click " + Timeline + "Advanced");
         }
 
