@@ -89,15 +89,15 @@ namespace Studio.Tests
             return actor;
         }
 
-        static RecInfo Take(int frames)
+        internal static RecInfo Take(int frames)
         {
             var take = RecordingTests.Take(frames);
             StudioSerializer_v1_2.WriteRecording(take, take.fullpath);
             return RecInfo.Load(take.fullpath);
         }
 
-        // A take of suit S01 whose hips sensor walks along x as the function says; the filter is saved in its .meta.
-        static RecInfo Take(int frames, Func<int, float> hipsX, Filter saved)
+        // A take of suit S01 whose hips sensor walks along x as the function says; the filter, if any, is saved in its .meta.
+        internal static RecInfo Take(int frames, Func<int, float> hipsX, Filter saved = null)
         {
             var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "studio-filters-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(dir);
@@ -124,6 +124,7 @@ namespace Studio.Tests
             suit.AddT(0);
             take.AddInfo(suit);
             StudioSerializer_v1_2.WriteRecording(take, take.fullpath);
+            if (saved == null) return take;
             saved.actorName = "S01";
             var meta = new RecMetaFile();
             meta.filters.Add(saved);
@@ -364,6 +365,111 @@ namespace Studio.Tests
             Run(treadmill);
             Assert.Equal(new Vector3(0, 1.2f, 0), hips.position);
             UnityEngine.Object.Destroy(actor.gameObject);
+        }
+    }
+
+    // The playback filter rack from the start, through the console, with a take of suit S01 loaded.
+    public class FilterPanelJobsTests : IDisposable
+    {
+        const string Rack = "Studio/Canvas/Filters", Row = Rack + "/Rows/FilterRow(Clone)", Curve = Row + "/Timelines/Timeline(Clone)";
+        const string Field = Curve + "/SettingsPanel/FilterPanel/Fields/Float(Clone)", Speed = Field + "/Input";
+        readonly RecInfo take;
+
+        public FilterPanelJobsTests()
+        {
+            Scene.Frames(0);
+            StudioStart.CreateScene();
+            Scene.Frames(1);
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_advanced_playback, true);
+            take = FilterJobsTests.Take(20, i => 0);
+            Load();
+        }
+
+        public void Dispose()
+        {
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_advanced_playback, false);
+            RawPlayback.UnloadPlayback();
+            Scene.Clear();
+        }
+
+        void Load()
+        {
+            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(take.fullpath)));
+            Scene.Frames(2);
+        }
+
+        // The lines run in one frame, as keys held together.
+        static string Console(params string[] lines)
+        {
+            var output = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try { foreach (var line in lines) EngineLoop.Command(line); Scene.Frames(1); }
+            finally { System.Console.SetOut(console); }
+            return output.ToString();
+        }
+
+        static FilteredActor Actor { get { return ActorsManager.I.GetPlaybackByName("S01").GetComponent<FilteredActor>(); } }
+
+        static JointLimitFilter AddJointLimit()
+        {
+            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(JointLimitFilter));
+            Console("click " + Rack + "/Add");
+            Console("click \"" + Rack + "/Add/Dropdown List/Item " + index + ": Joint Limit/Switch\"");
+            Scene.Frames(1);
+            Assert.Contains("Title = \"Joint Limit\"", Console("ls " + Row));
+            return (JointLimitFilter)Actor.GetFilterAtIndex(0);
+        }
+
+        // A key at the middle of the take, set to 0 with the 0 key.
+        static void KeyTheMiddleToZero()
+        {
+            RawPlayback.GoToS(RawPlayback.currentRecording.Duration / 2);
+            Console("click " + Curve + "/Right/AddKey");
+            Console("key Alpha0");
+        }
+
+        [Fact]
+        public void AFilterAddedSetAndKeyedInTheRackIsSavedWithTheTakeAndRemoved()
+        {
+            var limit = AddJointLimit();
+            Console("click " + Curve + "/Left/Settings");
+            Console("type \"" + Speed + "\" 2.5");
+            Console("type \"" + Speed + "\" 3");
+            Assert.Equal(3f, limit.adaptSpeed);
+            Console("key LeftControl", "key Z");
+            Assert.Equal(2.5f, limit.adaptSpeed);
+            Assert.Contains("Input = \"2.5\"", Console("ls \"" + Field + "\""));
+            KeyTheMiddleToZero();
+            Assert.Equal(0f, limit.Weight(0.5f), 3);
+
+            Load();
+            limit = (JointLimitFilter)Actor.GetFilterAtIndex(0);
+            Assert.Equal(2.5f, limit.adaptSpeed);
+            Assert.Equal(0f, limit.Weight(0.5f), 3);
+            Console("click " + Curve + "/Left/Settings");
+            Assert.Contains("Input = \"2.5\"", Console("ls \"" + Field + "\""));
+
+            Console("click " + Curve + "/Left/Remove");
+            Assert.DoesNotContain("FilterRow(Clone)", Console("ls " + Rack + "/Rows"));
+            Load();
+            Assert.DoesNotContain("FilterRow(Clone)", Console("ls " + Rack + "/Rows"));
+            Assert.False(Actor.HasFilter(typeof(JointLimitFilter)));
+        }
+
+        [Fact]
+        public void UndoOfACurveKeyRestoresTheCurveAndRedoKeysItAgain()
+        {
+            var limit = AddJointLimit();
+            KeyTheMiddleToZero();
+            Assert.Equal(new[] { 0f, 0.5f, 1f }, limit.curves[0].keys.ConvertAll(k => k.time));
+            Console("key LeftControl", "key Z");
+            Assert.Equal(1f, limit.Weight(0.5f), 3);
+            Console("key LeftControl", "key Z");
+            Assert.Equal(new[] { 0f, 1f }, limit.curves[0].keys.ConvertAll(k => k.time));
+            Console("key LeftControl", "key LeftShift", "key Z");
+            Console("key LeftControl", "key LeftShift", "key Z");
+            Assert.Equal(0f, limit.Weight(0.5f), 3);
         }
     }
 }
