@@ -96,8 +96,9 @@ namespace Studio.Tests
             return RecInfo.Load(take.fullpath);
         }
 
-        // A take of suit S01 whose hips sensor walks along x as the function says; the filter, if any, is saved in its .meta.
-        internal static RecInfo Take(int frames, Func<int, float> hipsX, Filter saved = null)
+        // A take of suit S01 whose hips sensor walks along x as the function says (or each sensor reads, by frame and
+        // index, the acceleration, quaternion, gyro and magnetometer given); the filter, if any, is saved in its .meta.
+        internal static RecInfo Take(int frames, Func<int, float> hipsX, Filter saved = null, Func<int, int, float[]> reading = null)
         {
             var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "studio-filters-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(dir);
@@ -109,11 +110,10 @@ namespace Studio.Tests
                 var raw = new System.IO.MemoryStream();
                 var w = new System.IO.BinaryWriter(raw);
                 w.Write(new byte[] { (byte)'S', (byte)'0', (byte)'1', 0x18 });
-                foreach (int addr in addresses)
+                for (int s = 0; s < addresses.Length; s++)
                 {
-                    w.Write(new byte[] { (byte)addr, 1, 2, 3 });
-                    float x = addr == 160 ? hipsX(i) : 0;
-                    foreach (var f in new[] { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, -x, 0f, -1f }) w.Write(f);
+                    w.Write(new byte[] { (byte)addresses[s], 1, 2, 3 });
+                    foreach (var f in reading?.Invoke(i, s) ?? new[] { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, addresses[s] == 160 ? -hipsX(i) : 0, 0f, -1f }) w.Write(f);
                     w.Write(0u);
                 }
                 suit.AddRaw(raw.ToArray());
@@ -133,9 +133,10 @@ namespace Studio.Tests
         }
 
         // Loads the take the way the studio does: its playback actor takes the filters from the .meta and the preprocessor runs them.
-        static FilteredActor LoadAndPreprocess(RecInfo take)
+        static FilteredActor LoadAndPreprocess(RecInfo take, Action<FilteredActor> pose = null)
         {
             var actor = PlaybackActor();
+            pose?.Invoke(actor);
             var actors = new GameObject("Actors");
             actors.SetActive(false);
             ActorsManager.I = actors.AddComponent<ActorsManager>();
@@ -351,6 +352,66 @@ namespace Studio.Tests
             foot.localPosition += new Vector3(0, 0, 0.2f);
             Feed(actor, 0.02f);
             Assert.True(Vector3.Distance(Vector3.Scale(planted, new Vector3(1, 0, 1)), Vector3.Scale(foot.position, new Vector3(1, 0, 1))) < 1e-3f, foot.position.ToString("F4"));
+            UnityEngine.Object.Destroy(actor.gameObject);
+        }
+
+        [Fact]
+        public void BodySmoothAveragesTheHipsOverItsHipFrames()
+        {
+            var actor = LoadAndPreprocess(Take(40, i => i % 2 == 0 ? 0 : 0.2f, new ikSmoothFilter()));
+            Assert.Equal(0.2f * 8 / 17, HipsXAt(actor, 20), 3);   // 17 frames about it, 8 of them at 0.2
+        }
+
+        [Fact]
+        public void MasterExampleHoldsTheHipsWhereTheLeftFootWasPlanted()
+        {
+            var actor = LoadAndPreprocess(Take(10, i => 0.1f * i, new MasterExampleFilter()));
+            for (int frame = 0; frame < 6; frame++) Assert.Equal(0f, HipsXAt(actor, frame), 3);   // the take walks 0.1 a frame
+        }
+
+        [Fact]
+        public void MotionGraphDrawsEachSensorsFieldAndTheLeftLegsStep()
+        {
+            float[] field = { 0, 0.6f, 0.8f, 1f };   // x times y of the field of sensors 0 to 3
+            var actor = LoadAndPreprocess(Take(10, i => 0, new MotionGraphFilter(), (i, s) => new[] { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, 1f, s < 4 ? field[s] : 0, -1f }));
+            var graph = (MotionGraphFilter)actor.GetFilterAtIndex(0);
+            // Sensors 0 to 3 by their field, then the left leg (1 to 3 rising over 0.5: a step) and the right.
+            Assert.Equal(new[] { 2.5f, 1.6f, 1.3f, 1f, 1f, 0f }, new uint[] { 0, 1, 2, 3, 20, 21 }.Select(c => (float)Math.Round(graph.GetColumnHeight(c, 0.5f), 3)));
+        }
+
+        // Stands for a take whose left foot steps down half way: lowers it before the filters run.
+        class LeftStep : MonoBehaviour, IFilterBeforeGizmo
+        {
+            public void Do(Filter filter) { if (filter.FilteredActor.Timestamp > 0.45f) filter.Animator.GetBoneTransform(HumanBodyBones.LeftFoot).position += Vector3.down * 0.01f; }
+            public void OnLoop(Filter filter) { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void SlaveExampleBakesTheWeightToOneWhereTheLeftFootIsLower()
+        {
+            var actor = LoadAndPreprocess(Take(10, i => 0, new SlaveExampleFilter()), a => a.gameObject.AddComponent<LeftStep>());
+            var keys = ((SlaveExampleFilter)actor.GetFilterAtIndex(0)).curves[0].keys;
+            // Frame 5 (of 0 to 9) is the first with the left foot lower: keyed 0 just before it and 1 at it.
+            Assert.Equal(new[] { (0f, 0f), (0.546f, 0f), (0.556f, 1f), (1f, 0f) }, keys.ConvertAll(k => ((float)Math.Round(k.time, 3), k.value)));
+        }
+
+        [Fact]
+        public void ToeBendPointsATipBelowTheFloorAtTheFloor()
+        {
+            var actor = LiveActor();
+            Transform left = actor.Actor.Bone(HumanBodyBones.LeftToes), right = actor.Actor.Bone(HumanBodyBones.RightToes);
+            foreach (var (toe, height) in new[] { (left, 0.02f), (right, 0.1f) })
+            {
+                toe.SetPositionAndRotation(new Vector3(toe.position.x, height, 0.1f), Quaternion.Euler(-30, 0, 0));   // tip 5 cm forward and down
+                new GameObject("Tip").transform.SetParent(toe, false);
+                toe.GetChild(0).localPosition = new Vector3(0, -0.05f, 0);
+            }
+            var toes = Add<ToeFilter>(actor);
+            Run(toes);
+            Vector3 tip = left.GetChild(0).position - left.position;
+            Assert.True(Vector3.Angle(new Vector3(0, -0.02f, 0.05f * 0.5f), tip) < 0.1f, tip.ToString("F4"));   // toward the floor under the tip
+            Assert.True(Quaternion.Angle(Quaternion.Euler(-30, 0, 0), right.rotation) < 0.1f, right.rotation.eulerAngles.ToString());
             UnityEngine.Object.Destroy(actor.gameObject);
         }
 

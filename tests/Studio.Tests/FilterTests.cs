@@ -49,8 +49,8 @@ namespace Studio.Tests
             var ramp = new PositionBuffer(3);
             for (int i = 0; i < 3; i++) ramp.Store(i, new Vector3(i, 0, 0));
             Assert.Equal(0.6f, ramp.Sample(0, 2).x, 4); // 0, 0, 0, 1, 2: the ends repeat
-            Assert.Equal(0f, buffer.LockBlend(1, 1, 0.1f));
-            Assert.Equal(2f / 3f, buffer.LockBlend(4, 1, 0.1f), 4);
+            Assert.Equal(1f, buffer.LockBlend(1, 1, 0.1f)); // a still foot is locked
+            Assert.Equal(1f / 3f, buffer.LockBlend(4, 1, 0.1f), 4);
         }
 
         [Fact]

@@ -32,8 +32,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             return sample / (feather * 2 + 1);
         }
         /// <summary>
-        /// Fraction of steps in the window that moved more than changeThreshold, from 0 (all still,
-        /// locked) to 1 (moving every frame); the first step compares against the sample just
+        /// Fraction of steps in the window that moved no more than changeThreshold, from 1 (all still,
+        /// locked) to 0 (moving every frame); the first step compares against the sample just
         /// before the window.
         /// </summary>
         public float LockBlend(int index, int feather, float changeThreshold)
@@ -50,7 +50,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 }
                 last = v;
             }
-            return (float)changes / (float)(feather * 2 + 1);
+            return 1f - (float)changes / (float)(feather * 2 + 1);
         }
 
     }
