@@ -130,22 +130,22 @@ namespace Jalvorix.Smartsuit.Studio
             panel.container = Ui<RectTransform>(panel.transform, "Fields");
             panel.applyButton = Call(panel.container, "Apply", panel, "Apply").transform;
 
-            panel.boolField = Field<FilterFieldBool>(panel, "Bool");
+            panel.boolField = ParamField<FilterFieldBool>(panel, "Bool");
             panel.boolField.toggle = Ui<Toggle>(panel.boolField.transform, "Toggle");
             Listen(panel.boolField.toggle, "onValueChanged", panel.boolField, "SetValue");
-            panel.floatField = Field<FilterFieldFloat>(panel, "Float");
+            panel.floatField = ParamField<FilterFieldFloat>(panel, "Float");
             panel.floatField.input = FieldInput(panel.floatField, "Input");
-            panel.intField = Field<FilterFieldInt>(panel, "Int");
+            panel.intField = ParamField<FilterFieldInt>(panel, "Int");
             panel.intField.input = FieldInput(panel.intField, "Input");
-            panel.stringField = Field<FilterFieldString>(panel, "String");
+            panel.stringField = ParamField<FilterFieldString>(panel, "String");
             panel.stringField.input = FieldInput(panel.stringField, "Input");
-            panel.vector3Field = Field<FilterFieldVector3>(panel, "Vector3");
+            panel.vector3Field = ParamField<FilterFieldVector3>(panel, "Vector3");
             panel.vector3Field.inputX = FieldInput(panel.vector3Field, "X");
             panel.vector3Field.inputY = FieldInput(panel.vector3Field, "Y");
             panel.vector3Field.inputZ = FieldInput(panel.vector3Field, "Z");
-            panel.buttonField = Field<FilterFieldButton>(panel, "Button");
+            panel.buttonField = ParamField<FilterFieldButton>(panel, "Button");
             Listen(panel.buttonField.gameObject.AddComponent<Button>(), "onClick", panel.buttonField, "Execute");
-            panel.dropdownField = Field<FilterFieldDropdown>(panel, "Dropdown");
+            panel.dropdownField = ParamField<FilterFieldDropdown>(panel, "Dropdown");
             panel.dropdownField.dropdown = Ui<Dropdown>(panel.dropdownField.transform, "Options");
             var options = Ui<RectTransform>(panel.dropdownField.dropdown.transform, "Template");
             options.gameObject.SetActive(false);
@@ -154,7 +154,7 @@ namespace Jalvorix.Smartsuit.Studio
             return panel;
         }
 
-        static T Field<T>(FilterPanel panel, string name) where T : Component
+        static T ParamField<T>(FilterPanel panel, string name) where T : Component
         {
             var field = Ui<T>(panel.transform, name);
             Assign(field, "title", Ui<Text>(field.transform, "Title"));
