@@ -250,13 +250,12 @@ namespace Studio.Tests
             Scene.Frames(2);
         }
 
-        // The lines run in one frame, as keys held together.
-        static string Console(params string[] lines)
+        static string Console(string line)
         {
             var output = new System.IO.StringWriter();
             var console = System.Console.Out;
             System.Console.SetOut(output);
-            try { foreach (var line in lines) EngineLoop.Command(line); Scene.Frames(1); }
+            try { EngineLoop.Command(line); Scene.Frames(1); }
             finally { System.Console.SetOut(console); }
             return output.ToString();
         }
@@ -289,7 +288,7 @@ namespace Studio.Tests
             Console("type \"" + Speed + "\" 2.5");
             Console("type \"" + Speed + "\" 3");
             Assert.Equal(3f, limit.adaptSpeed);
-            Console("key LeftControl", "key Z");
+            Console("key LeftControl Z");
             Assert.Equal(2.5f, limit.adaptSpeed);
             Assert.Contains("Input = \"2.5\"", Console("ls \"" + Field + "\""));
             KeyTheMiddleToZero();
@@ -315,12 +314,12 @@ namespace Studio.Tests
             var limit = AddJointLimit();
             KeyTheMiddleToZero();
             Assert.Equal(new[] { 0f, 0.5f, 1f }, limit.curves[0].keys.ConvertAll(k => k.time));
-            Console("key LeftControl", "key Z");
+            Console("key LeftControl Z");
             Assert.Equal(1f, limit.Weight(0.5f), 3);
-            Console("key LeftControl", "key Z");
+            Console("key LeftControl Z");
             Assert.Equal(new[] { 0f, 1f }, limit.curves[0].keys.ConvertAll(k => k.time));
-            Console("key LeftControl", "key LeftShift", "key Z");
-            Console("key LeftControl", "key LeftShift", "key Z");
+            Console("key LeftControl LeftShift Z");
+            Console("key LeftControl LeftShift Z");
             Assert.Equal(0f, limit.Weight(0.5f), 3);
         }
     }
