@@ -309,6 +309,28 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ALiveFilterSwitchedOnInTheListIsSetThereAndStaysOnAfterARestart()
+        {
+            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(TreadmillFilter));
+            string item = "Studio/Canvas/LiveFilters/Dropdown List/Item " + index + ": Treadmill";
+            Console("click Studio/Canvas/LiveFilters");
+            Assert.DoesNotContain("Joint Limit", Console("ls Studio/Canvas/LiveFilters").Split('\n').Where(l => !l.Contains("(inactive)")));
+            Console("click \"" + item + "/Switch\"");
+            Assert.True(LiveFiltersManager.I.IsFilterEnabled(index));
+            Console("click \"" + item + "/Settings\"");
+            Console("click \"" + item + "/SettingsPanel/FilterPanel/Fields/Bool(Clone)/Toggle\"");
+            Assert.True(((TreadmillFilter)LiveFiltersManager.I.GetDummy(index)).LockVertical);
+
+            Scene.Clear();
+            StudioStart.CreateScene();
+            Scene.Frames(1);
+            Console("click Studio/Canvas/LiveFilters");
+            Assert.Contains("Switch = on", Console("ls \"" + item + "\""));
+            Console("click \"" + item + "/Switch\"");
+            Assert.False(LiveFiltersManager.I.IsFilterEnabled(index));
+        }
+
+        [Fact]
         public void UndoOfACurveKeyRestoresTheCurveAndRedoKeysItAgain()
         {
             var limit = AddJointLimit();

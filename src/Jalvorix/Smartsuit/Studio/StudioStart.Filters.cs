@@ -12,10 +12,10 @@ using Object = UnityEngine.Object;
 namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
-    /// The filters' panels: the playback filter rack (FilterMasterPanel, shown with the advanced playback
-    /// setting) with a dropdown whose switches add and remove filters on the playback actor, a row per filter
-    /// with a timeline per curve (its key frames, and a settings panel built from the filter's parameters),
-    /// and the undo history (Ctrl+Z, Ctrl+Shift+Z).
+    /// The filters' panels: the live filters list (a switch and the settings of each), the playback filter rack
+    /// (FilterMasterPanel, shown with the advanced playback setting) with a dropdown whose switches add and remove
+    /// filters on the playback actor, a row per filter with a timeline per curve (its key frames, and a settings
+    /// panel built from the filter's parameters), and the undo history (Ctrl+Z, Ctrl+Shift+Z).
     /// </summary>
     public static partial class StudioStart
     {
@@ -24,6 +24,23 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<RectTransform>(ui, "History").gameObject.AddComponent<CommandBehaviour>();
             var paint = Asset<DrawingColumnsCompute>("ComputeColumnDrawTexture");
             paint.shader = new ComputeShader();
+
+            // The live filters: a switch per filter that supports live, and the settings its live actors copy.
+            var live = Ui<StudioDropdown>(ui, "LiveFilters");
+            live.gameObject.AddComponent<DropdownDataBasic>().data = Shared<FilterData>("filters");
+            var liveTemplate = Ui<RectTransform>(live.transform, "Template");
+            liveTemplate.gameObject.SetActive(false);
+            var liveItem = Ui<Toggle>(liveTemplate, "Item");
+            Ui<Text>(liveItem.transform, "Label");
+            var liveFilter = liveItem.gameObject.AddComponent<DropdownItemFilter>();
+            liveFilter.toggle = Switch(liveItem.transform, "Switch", liveFilter, "EnableFilter", "DisableFilter");
+            var liveSettings = Ui<RectTransform>(liveItem.transform, "SettingsPanel");
+            var open = Ui<Button>(liveItem.transform, "Settings");
+            liveFilter.settingsButton = open.gameObject;
+            Listen(open, "onClick", liveFilter, "OpenFilterOptions");
+            Listen(open, "onClick", liveSettings.gameObject, "SetActive", "true");
+            FilterPanelTemplate(liveSettings);
+            liveSettings.gameObject.SetActive(false);
 
             var master = Ui<FilterMasterPanel>(ui, "Filters");
             var dropdown = Ui<StudioDropdown>(master.transform, "Add");
