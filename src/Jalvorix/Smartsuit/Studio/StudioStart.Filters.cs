@@ -28,14 +28,9 @@ namespace Jalvorix.Smartsuit.Studio
             // The live filters: a switch per filter that supports live, and the settings its live actors copy.
             var live = Ui<StudioDropdown>(ui, "LiveFilters");
             live.gameObject.AddComponent<DropdownDataBasic>().data = Shared<FilterData>("filters");
-            var liveTemplate = Ui<RectTransform>(live.transform, "Template");
-            liveTemplate.gameObject.SetActive(false);
-            var liveItem = Ui<Toggle>(liveTemplate, "Item");
-            Ui<Text>(liveItem.transform, "Label");
-            var liveFilter = liveItem.gameObject.AddComponent<DropdownItemFilter>();
-            liveFilter.toggle = Switch(liveItem.transform, "Switch", liveFilter, "EnableFilter", "DisableFilter");
-            var liveSettings = Ui<RectTransform>(liveItem.transform, "SettingsPanel");
-            var open = Ui<Button>(liveItem.transform, "Settings");
+            var liveFilter = FilterItem(live, true);
+            var liveSettings = Ui<RectTransform>(liveFilter.transform, "SettingsPanel");
+            var open = Ui<Button>(liveFilter.transform, "Settings");
             liveFilter.settingsButton = open.gameObject;
             Listen(open, "onClick", liveFilter, "OpenFilterOptions");
             Listen(open, "onClick", liveSettings.gameObject, "SetActive", "true");
@@ -47,13 +42,7 @@ namespace Jalvorix.Smartsuit.Studio
             var data = dropdown.gameObject.AddComponent<DropdownDataMemorySetting>();
             data.setting = MemoryBehavior.StudioMemorySetting.SELECTED_FILTER;
             data.data = Shared<FilterData>("filters");
-            var template = Ui<RectTransform>(dropdown.transform, "Template");
-            template.gameObject.SetActive(false);
-            var item = Ui<Toggle>(template, "Item");
-            Ui<Text>(item.transform, "Label");
-            var filterItem = item.gameObject.AddComponent<DropdownItemFilter>();
-            filterItem.forLive = false;
-            filterItem.toggle = Switch(item.transform, "Switch", filterItem, "EnableFilter", "DisableFilter");
+            FilterItem(dropdown, false);
             Call(master.transform, "AddSelected", master, "AddFilter");
             Call(master.transform, "Preprocess", master, "PreProcessAll");
 
@@ -65,6 +54,19 @@ namespace Jalvorix.Smartsuit.Studio
             row.bubble.bubble = Ui<Text>(row.bubble.transform, "Text");
             row.bubble.gameObject.SetActive(false);
             row.timelinePrefab = FilterTimelineTemplate(row, paint);
+        }
+
+        // The list's item: the filter's name and the switch that adds or removes it.
+        static DropdownItemFilter FilterItem(StudioDropdown list, bool forLive)
+        {
+            var template = Ui<RectTransform>(list.transform, "Template");
+            template.gameObject.SetActive(false);
+            var item = Ui<Toggle>(template, "Item");
+            Ui<Text>(item.transform, "Label");
+            var filter = item.gameObject.AddComponent<DropdownItemFilter>();
+            filter.forLive = forLive;
+            filter.toggle = Switch(item.transform, "Switch", filter, "EnableFilter", "DisableFilter");
+            return filter;
         }
 
         // One curve of a filter: its key frames on the time track, the filter's switches and buttons
