@@ -18,6 +18,10 @@ namespace Studio.Tests
     // The engine is one per process: tests run one at a time, each with its own data folder.
     public static class Scene
     {
+        // Before any test touches PlayerPrefs or the start, the data folder is the tests' own.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void SetDataFolder() { }
+
         static Scene()
         {
             var dir = Path.Combine(Path.GetTempPath(), "studio-tests-" + Environment.ProcessId);
