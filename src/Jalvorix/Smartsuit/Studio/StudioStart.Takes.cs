@@ -11,7 +11,7 @@ namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
     /// The takes' panels: the timeline's transport, scrubber, speed and regions with their undo, and the
-    /// export panel with its options and its progress indicator.
+    /// export panel with its options and its progress indicator (the undo history is the filters' "History").
     /// </summary>
     public static partial class StudioStart
     {
@@ -19,7 +19,6 @@ namespace Jalvorix.Smartsuit.Studio
         {
             var timeline = (RectTransform)ui.Find("Timeline");
             timeline.sizeDelta = new Vector2(1000, 120);
-            timeline.gameObject.AddComponent<CommandBehaviour>();
             var recorder = timeline.Find("RecorderPanel");
             var record = Transport<SuitDataRecorder, CompareStateAnyLiveOrRecording>(recorder, "Record", "ToggleRecording");
             var duration = Ui<Text>(record.transform, "Duration").gameObject.AddComponent<RecordingDurationText>();
