@@ -15,10 +15,10 @@ namespace Studio.Tests
     public class LiveSuitTests
     {
         // The suit stand-in, streaming as "SIM" to the port and answering commands on suitPort.
-        internal static Process Simulator(int port, int suitPort, int replyPort)
+        internal static Process Simulator(int port, int suitPort, int replyPort, params string[] more)
         {
             return Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
-                "127.0.0.1", port, "SIM", suitPort, replyPort)) { RedirectStandardOutput = true });
+                "127.0.0.1", port, "SIM", suitPort, replyPort, string.Join(" ", more))) { RedirectStandardOutput = true });
         }
 
         internal static int FreePort()

@@ -223,6 +223,7 @@ namespace Jalvorix.Smartsuit.Studio
             var osc = root.AddComponent<SmartSuitOscForward>();
             osc.oscforward = root.GetComponent<OSCForward>();
             osc.oscforward.oscOutAddress = "/jalvorix-udoo1/sensor";
+            ActorTools(root);
             return root;
         }
 

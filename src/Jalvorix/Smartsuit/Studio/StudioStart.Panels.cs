@@ -84,34 +84,10 @@ namespace Jalvorix.Smartsuit.Studio
             var firstTime = Ui<FirstTimeLocalSettingsPanel>(ui, "FirstTimeLocalSettingsPanel");
             Ui<Button>(firstTime.transform, "Ok").onClick.AddListener(firstTime.Ok);
 
-            var debugRec = Ui<DebugRecorderPanel>(ui, "DebugRecorderPanel");
-            debugRec.isRecording = new BoolReference { useConstant = false, variable = Shared<BoolVariable>("isRecording") };
-            debugRec.activeRecording = new RecInfoReference { useConstant = false, variable = Shared<RecInfoVariable>("activeRecording") };
-            debugRec.introContainer = Ui<RectTransform>(debugRec.transform, "Intro").gameObject;
-            debugRec.progressContainer = Ui<RectTransform>(debugRec.transform, "Progress").gameObject;
-            debugRec.progress = Ui<Image>(debugRec.progressContainer.transform, "Bar");
-            debugRec.countDownTxt = Ui<Text>(debugRec.progressContainer.transform, "CountDown");
-            debugRec.filesContainer = Ui<RectTransform>(debugRec.transform, "Files").gameObject;
-            debugRec.filesTxt = Ui<Text>(debugRec.filesContainer.transform, "Text");
-            debugRec.startProgressButton = Ui<Button>(debugRec.introContainer.transform, "Start");
-            debugRec.startProgressButton.onClick.AddListener(debugRec.StartDebugRecording);
-            debugRec.doneButton = Ui<Button>(debugRec.filesContainer.transform, "Done");
-            debugRec.doneButton.onClick.AddListener(debugRec.DoneClicked);
-            debugRec.closeBtn = Ui<Button>(debugRec.transform, "Close");
-            debugRec.closeBtn.onClick.AddListener(() => debugRec.HidePanel(true));
-
-            var ml = Ui<MachineLearningPanel>(ui, "MachineLearningPanel");
-            ml.suitname = Ui<Text>(ml.transform, "SuitName");
-            ml.frames = Ui<Text>(ml.transform, "Frames");
-            ml.statusTxt = Ui<Text>(ml.transform, "Status");
-
             var tutorial = Ui<TutorialPanel>(ui, "TutorialPanel");
             tutorial.panelContainer = Ui<RectTransform>(tutorial.transform, "Panels");
             tutorial.dotsContainer = Ui<RectTransform>(tutorial.transform, "Dots");
             tutorial.title = Ui<Text>(tutorial.transform, "Title");
-
-            var diagnostics = Ui<RectTransform>(ui, "Diagnostics");
-            DiagnosticsCard(diagnostics);
 
             var poser = new GameObject("ActorTPoser");
             poser.transform.SetParent(studio.transform, false);
@@ -202,44 +178,6 @@ namespace Jalvorix.Smartsuit.Studio
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
             return go.AddComponent<T>();
-        }
-
-        // The card the diagnostics list copies for each live actor; a card with no actor hides itself.
-        static DiagnosticsPanel DiagnosticsCard(Transform parent)
-        {
-            var d = Ui<DiagnosticsPanel>(parent, "DiagnosticsCard");
-            d.isRecording = new BoolReference { useConstant = false, variable = Shared<BoolVariable>("isRecording") };
-            d.gameObject.AddComponent<LayoutElement>();
-            d.nameTxt = Ui<Text>(d.transform, "Name");
-            d.nameTxt.gameObject.AddComponent<Tooltip>();
-            d.profileTxt = Ui<Text>(d.transform, "Profile");
-            d.fpsTxt = Ui<Text>(d.transform, "FPS");
-            d.vFpsTxt = Ui<Text>(d.transform, "VFPS");
-            d.initializingIndicator = Ui<Text>(d.transform, "Initializing");
-            d.predictionText = Ui<Text>(d.transform, "Prediction");
-            d.recIndicator = Ui<RectTransform>(d.transform, "PlaybackIndicator").gameObject;
-            d.doingRecordingIndicator = Ui<RectTransform>(d.transform, "RecordingIndicator").gameObject;
-            d.sensorAverage = Ui<Image>(d.transform, "SensorAverage");
-            d.sensorAverage.material = new Material(Shader.Find("UI/Default"));
-            d.AvgMaterial = d.sensorAverage.material;
-            d.SensorMagRadar = Ui<Image>(d.transform, "MagRadar");
-            d.avatarColor = Ui<Image>(d.transform, "AvatarColor");
-            d.upgradeBtn = Ui<Image>(d.transform, "Upgrade");
-            d.upgradeTooltip = d.upgradeBtn.gameObject.AddComponent<Tooltip>();
-            d.buttTip = Ui<Tooltip>(d.transform, "FirmwareTip");
-            d.visibilityBtn = Ui<Image>(d.transform, "Visibility");
-            d.tposeToggleIcon = Ui<Image>(d.transform, "TPoseToggle");
-            d.sensorsToggleIcon = Ui<Image>(d.transform, "SensorsToggle");
-            d.sensorsModeIcon = Ui<Image>(d.transform, "SensorsMode");
-            d.broadcastToggle = Ui<ToggleButton>(d.transform, "Broadcast");
-            d.restartButton = Ui<Button>(d.transform, "Restart").gameObject;
-            d.calibrationButton = Ui<Button>(d.transform, "Calibrate").gameObject;
-            d.calibrationButton.AddComponent<BtnApose>().panel = d;
-            d.cameraFocus = Ui<Button>(d.transform, "Focus");
-            d.highlighter = Ui<RectTransform>(d.transform, "Highlighter").gameObject;
-            d.highlightRenderer = Child<MeshRenderer>(d.highlighter.transform, "Ring");
-            d.personalityParent = Ui<RectTransform>(d.transform, "Personalities");
-            return d;
         }
     }
 }
