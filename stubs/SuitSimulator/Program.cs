@@ -1,5 +1,6 @@
 // Stands in for the suit: streams sensor frames over UDP and answers the studio's commands.
-// Usage: SuitSimulator [host=127.0.0.1] [port=14041] [name=SIM] [commandPort=4000] [replyPort=5000]
+// Usage: SuitSimulator [host=127.0.0.1] [port=14041] [name=SIM] [commandPort=4000] [replyPort=5000] [magnetic=0]
+// (magnetic: how many sensors, from the hips on, report magnetic interference)
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -22,7 +23,7 @@ static class SuitSimulator
     const float DegreesPerSecond = 90f;    // ... steadily about the forward axis
 
     static string host, name;
-    static int port;
+    static int port, magnetic;
     static bool unicast, hasProfile = true, profileToggle, bodyModel = true, fused = true;
     static readonly Stopwatch clock = Stopwatch.StartNew();
     static long turnStart;
@@ -34,6 +35,7 @@ static class SuitSimulator
         port = args.Length > 1 ? int.Parse(args[1]) : 14041;
         name = (args.Length > 2 ? args[2] : "SIM").PadRight(3).Substring(0, 3);
         int commandPort = args.Length > 3 ? int.Parse(args[3]) : 4000, replyPort = args.Length > 4 ? int.Parse(args[4]) : 5000;
+        magnetic = args.Length > 5 ? int.Parse(args[5]) : 0;
 
         var commands = new UdpClient(new IPEndPoint(IPAddress.Any, commandPort));
         new Thread(() => Answer(commands, replyPort)) { IsBackground = true }.Start();
@@ -65,7 +67,7 @@ static class SuitSimulator
             var q = TPose[i];
             if (i == TurningSensor) q = Mul(Axis(angle, 0, 0, 1), q);
             q = Mul(q, new float[] { 0, 0, -1, 0 });                    // undo the studio's 180 degree roll
-            w.Write(new byte[] { Addresses[i], 1, 0, 0 });
+            w.Write(new byte[] { Addresses[i], 1, 0, (byte)(i < magnetic ? 0x80 : 0) });   // command bit 7: magnetic interference
             w.Write(0f); w.Write(0f); w.Write(-1f);                      // gravity
             w.Write(q[3]); w.Write(q[0]); w.Write(-q[2]); w.Write(q[1]); // Unity space to NED
             w.Write(0f); w.Write(0f); w.Write(i == TurningSensor ? DegreesPerSecond * (float)Math.PI / 180f : 0f);

@@ -28,6 +28,9 @@ namespace Studio.Tests
         static void WithSuit(Action<CommandSender> job, params string[] suitArgs)
         {
             int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
+            // A returning user: the first run's settings panel and walkthrough would block the other panels.
+            Jalvorix.Studio.SolutionSettingsManager.SetBool(Jalvorix.Studio.SolutionSettingsManager.Setting.studio_first_time_local_settings, true);
+            Jalvorix.Studio.SolutionSettingsManager.SetBool(Jalvorix.Studio.SolutionSettingsManager.Setting.studio_bool_first_time_walkthrough, true);
             var studio = StudioStart.CreateScene();
             var sender = studio.GetComponent<CommandSender>();
             sender.smartsuitPort = suitPort;
@@ -73,6 +76,125 @@ namespace Studio.Tests
                 Assert.Equal(ActorsManager.I.GetLiveByName("SIM"), JalvorixEditor.CameraNavigation.I.focusedActor);
                 Console("click " + Card + "/Unfocus");
                 Assert.Null(JalvorixEditor.CameraNavigation.I.focusedActor);
+            });
+        }
+
+        [Fact]
+        public void PoorDataWarningShowsWhileSensorsReportInterference()
+        {
+            WithSuit(sender =>
+            {
+                Resources.FindObjectsOfTypeAll<PoorDataPanel>().Single().minSecondsToAppear = 0.5f;   // 4 s in the scene
+                Scene.Until(() => !Console("ls Studio/Canvas").Contains("PoorDataPanel (inactive)"));
+                Console("click Studio/Canvas/PoorDataPanel/DontShowAgain");
+                Assert.False(Jalvorix.Studio.SolutionSettingsManager.GetBool(Jalvorix.Studio.SolutionSettingsManager.Setting.studio_bool_poor_data_warning));
+                Console("click Studio/Canvas/PoorDataPanel/DontShowAgain");
+                Console("click Studio/Canvas/PoorDataPanel/Close");
+                Assert.Contains("PoorDataPanel (inactive)", Console("ls Studio/Canvas"));
+            }, "3");
+        }
+
+        [Fact]
+        public void TheCardOpensTheSensorViewsOfItsActor()
+        {
+            WithSuit(sender =>
+            {
+                var actor = ActorsManager.I.GetLiveByName("SIM");
+                Console("click " + Card + "/SensorStatus");
+                Assert.True(actor.GetComponent<SensorDiagnostics>().enabled);
+                Console("click " + Card + "/InspectSensors");
+                Scene.Frames(2, 10);
+                string view = Console("ls L_SIM/InspectSensors");
+                Assert.DoesNotContain("Camera (inactive)", view);
+                Assert.Equal(19, view.Split('\n').Count(l => l.Contains("SensorBox(Clone)")));
+                Console("click " + Card + "/InspectSensors");
+                Assert.Contains("Camera (inactive)", Console("ls L_SIM/InspectSensors"));
+            });
+        }
+
+        [Fact]
+        public void ThePersonalityButtonShowsTheActorAsTheSkeleton()
+        {
+            WithSuit(sender =>
+            {
+                var actor = ActorsManager.I.GetLiveByName("SIM");
+                var skeleton = Resources.FindObjectsOfTypeAll<Personality>().Single(p => p.actor == actor && p.persona == Persona.SKELETON);
+                Console("click " + Card + "/Expand");
+                Scene.Frames(1);
+                var buttons = DiagnosticsPanel.GetLivePanel(actor).personalityParent;
+                Assert.Equal(2, buttons.childCount);
+                buttons.GetChild(1).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Scene.Frames(3, 10);
+                Assert.Equal(Persona.SKELETON, actor.GetComponent<ActorPersonalities>().activePersonality.persona);
+                Assert.False(actor.transform.Find("Body").gameObject.activeSelf);
+                Assert.True(skeleton.geometry.activeSelf);
+                Transform arm = actor.Bone(HumanBodyBones.LeftUpperArm), copy = skeleton.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftUpperArm);
+                Assert.True(Quaternion.Angle(Quaternion.identity, arm.rotation) > 1f);
+                Assert.True(Quaternion.Angle(arm.rotation, copy.rotation) < 5f);
+            });
+        }
+
+        [Fact]
+        public void TheMachineLearningCaptureWritesItsCsv()
+        {
+            WithSuit(sender =>
+            {
+                Console("click " + Card + "/MachineLearning");
+                Assert.Contains("SuitName = \"SIM\"", Console("ls Studio/Canvas/MachineLearningPanel"));
+                var ml = Jalvorix.Smartsuit.Studio.Research.MachineLearningPanel.I;
+                (ml.delay, ml.recordTime) = (0.2f, 0.5f);   // 7 s and 60 s in the scene
+                Console("click Studio/Canvas/MachineLearningPanel/Grab");
+                Scene.Until(() => Console("ls Studio/Canvas/MachineLearningPanel").Contains("doing nothing"));
+                string csv = Path.Combine(Application.dataPath, "export_ML.csv");
+                File.Delete(csv);
+                Console("click Studio/Canvas/MachineLearningPanel/Export");
+                var lines = File.ReadAllLines(csv);
+                File.Delete(csv);
+                Assert.StartsWith("index,sensorCount,Hips_pos_x,Hips_pos_y,Hips_pos_z,", lines[0]);
+                Assert.Equal(lines[0].Split(',').Length, lines[1].Split(',').Length);
+                Assert.InRange(lines.Length - 1, 5, 15);   // 20 frames a second for 0.5 s
+            });
+        }
+
+        [Fact]
+        public void TheDebugRecorderRecordsThreeTakesInTheirModes()
+        {
+            WithSuit(sender =>
+            {
+                string folder = StudioJobsTests.SelectProject();
+                Console("call Studio/Canvas/DebugRecorderPanel DebugRecorderPanel ShowPanel");
+                Console("click Studio/Canvas/DebugRecorderPanel/Intro/Start");
+                Time.timeScale = 20;   // three 10 s captures and nine 1 s waits
+                try { Scene.Until(() => !Console("ls Studio/Canvas/DebugRecorderPanel").Contains("Done (inactive)"), 10); }
+                finally { Time.timeScale = 1; }
+                string files = Console("ls Studio/Canvas/DebugRecorderPanel/Files");
+                foreach (var take in new[] { "debug-rec-rnb", "debug-rec-fb", "debug-rec-fnb" })
+                {
+                    Assert.Contains(take, files);
+                    Assert.True(RecInfo.Load(Path.Combine(folder, take + ".srec")).ssrInfo.Single().suitname == "SIM");
+                }
+                Assert.True(Acknowledged(sender, SmartsuitCommandMSG.CMD_RAW_DATA) && Acknowledged(sender, SmartsuitCommandMSG.CMD_FFM_MODE));
+                var actor = ActorsManager.I.GetLiveByName("SIM");
+                Scene.Until(() => actor.CurrentState.isUsingFuseData && actor.CurrentState.isRunningBodyModel);
+            });
+        }
+
+        [Fact]
+        public void TheLiveActorIsAGhostWhileATakeIsLoaded()
+        {
+            WithSuit(sender =>
+            {
+                var body = ActorsManager.I.GetLiveByName("SIM").transform.Find("Body").GetComponent<Renderer>();
+                Scene.Frames(1);
+                Assert.Equal("Suit", body.sharedMaterial.name);
+                StudioJobsTests.SelectProject();
+                Console("key R");
+                Scene.Frames(5, 10);
+                Console("key R");
+                Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(StudioStart.activeRecording.Value.fullpath)));
+                Scene.Until(() => body.sharedMaterial.name == "SuitTransparent");
+                RawPlayback.UnloadPlayback();
+                Scene.Until(() => body.sharedMaterial.name == "Suit");
             });
         }
     }

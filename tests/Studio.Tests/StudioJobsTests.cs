@@ -55,7 +55,7 @@ namespace Studio.Tests
         }
 
         // A project of its own and a folder of it, selected as the project and take panels do.
-        static string SelectProject()
+        internal static string SelectProject()
         {
             var path = Path.Combine(Path.GetTempPath(), "studio-project-" + Guid.NewGuid().ToString("N"));
             StudioStart.selectedSolution.Value = StoreWarehouse.Get<StoreSolution>().CreateSolution(path);

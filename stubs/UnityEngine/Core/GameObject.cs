@@ -218,7 +218,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [NonSerialized] bool enabledFlag = true;
+        bool enabledFlag = true;   // serialized: a copy keeps it, as in Unity
         public bool enabled
         {
             get { return enabledFlag; }

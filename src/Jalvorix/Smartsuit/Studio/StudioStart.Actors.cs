@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Studio;
@@ -46,6 +47,9 @@ namespace Jalvorix.Smartsuit.Studio
             poorData.displayToggle.onValueChanged.AddListener(poorData.SetPoorDataDisplayValue);
             Ui<Button>(poorData.transform, "Close").onClick.AddListener(() => poorData.HidePanel(true));
 
+            // The actor's isRecording is not serialized, so each copy of the prefab is given it here.
+            foreach (var actor in ActorsManager.I.livePool.Concat(ActorsManager.I.playbackPool))
+                actor.isRecording = Ref<BoolReference, bool, BoolVariable>(isRecording);
             var diagnostics = Ui<RectTransform>(ui, "Diagnostics");
             var card = DiagnosticsCard(diagnostics);
             foreach (var actor in ActorsManager.I.livePool)
