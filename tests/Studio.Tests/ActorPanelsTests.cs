@@ -25,7 +25,9 @@ namespace Studio.Tests
         }
 
         // The start's scene with the suit stand-in streaming to it; the job runs once the live actor has frames.
-        static void WithSuit(Action<CommandSender> job, params string[] suitArgs)
+        static void WithSuit(Action<CommandSender> job, params string[] suitArgs) { WithSuit((sender, suit) => job(sender), suitArgs); }
+
+        static void WithSuit(Action<CommandSender, System.Diagnostics.Process> job, params string[] suitArgs)
         {
             int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
             // A returning user: the first run's settings panel and walkthrough would block the other panels.
@@ -41,7 +43,7 @@ namespace Studio.Tests
             try
             {
                 Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.FPS > 0 && a.FirmwareVersion == "1.2.3"), 10);
-                job(sender);
+                job(sender, simulator);
             }
             finally { simulator.Kill(); simulator.WaitForExit(); }
             UnityEngine.Object.Destroy(studio);
@@ -102,6 +104,9 @@ namespace Studio.Tests
                 var actor = ActorsManager.I.GetLiveByName("SIM");
                 Console("click " + Card + "/SensorStatus");
                 Assert.True(actor.GetComponent<SensorDiagnostics>().enabled);
+                foreach (var tool in new[] { "RawDiagnostics", "SensorPositions", "FootLocking" })
+                    Assert.All(Console("click " + Card + "/" + tool).Split('\n').Where(l => l.Contains(" at Jalvorix")), l => Assert.Contains("DiagnosticsPanel.LateUpdate", l));
+                Assert.True(actor.GetComponent<Jalvorix.Smartsuit.Extra.SmartsuitDiagnostics>().enabled && actor.GetComponent<SensorPositions>().enabled && actor.GetComponent<FootLockingShow>().enabled);
                 Console("click " + Card + "/InspectSensors");
                 Scene.Frames(2, 10);
                 string view = Console("ls L_SIM/InspectSensors");
@@ -196,6 +201,39 @@ namespace Studio.Tests
                 RawPlayback.UnloadPlayback();
                 Scene.Until(() => body.sharedMaterial.name == "Suit");
             });
+        }
+
+        [Fact]
+        public void ASilentSuitsCardRemovesItsActor()
+        {
+            WithSuit((sender, suit) =>
+            {
+                var actor = ActorsManager.I.GetLiveByName("SIM");
+                suit.Kill();
+                Scene.Until(() => actor.TTL < 0 && actor.FPS <= 0, 10);
+                Console("click " + Card + "/Visibility");
+                Assert.False(actor.actorAlive);
+                Assert.DoesNotContain("DiagnosticsCard(Clone)", Console("ls Studio/Canvas/Diagnostics"));
+            });
+        }
+
+        [Fact]
+        public void AnimatorCopyPoseCopiesTheOriginalsPose()
+        {
+            var original = LiveSuitTests.Rig();
+            var copy = LiveSuitTests.Rig();
+            var pose = copy.AddComponent<AnimatorCopyPose>();
+            (pose.original, pose.move) = (original.GetComponent<Animator>(), true);
+            Scene.Frames(1);
+            var arm = original.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftUpperArm);
+            arm.rotation = Quaternion.Euler(0, 0, 60) * arm.rotation;
+            original.transform.Find("Hips").position = new Vector3(1, 0.5f, 0);
+            Scene.Frames(1);
+            Assert.True(Quaternion.Angle(arm.rotation, copy.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftUpperArm).rotation) < 0.1f);
+            Assert.Equal(new Vector3(1, 0.5f, 0), copy.transform.Find("Hips").position);
+            UnityEngine.Object.Destroy(original);
+            UnityEngine.Object.Destroy(copy);
+            Scene.Frames(1);
         }
     }
 }

@@ -171,8 +171,11 @@ namespace Jalvorix.Smartsuit.Studio
 
             root.AddComponent<SensorDiagnostics>().enabled = false;
             root.AddComponent<Extra.SmartsuitDiagnostics>().enabled = false;
-            root.AddComponent<SensorPositions>().enabled = false;
-            root.AddComponent<FootLockingShow>().enabled = false;
+            var mark = new Jalvorix.Structs.meshGroup { mesh = new Mesh(), material = new Material(Shader.Find("Standard")) };
+            var positions = root.AddComponent<SensorPositions>();
+            (positions.sensor, positions.bone, positions.arrow, positions.enabled) = (mark, mark, mark, false);
+            var locking = root.AddComponent<FootLockingShow>();
+            (locking.mesh, locking._VirtualSensor, locking.enabled) = (mark, mark, false);
             root.AddComponent<RawSensorDisplay>();
             var inspect = root.AddComponent<inspectSensorsLinked>();
             inspect.enabled = false;
