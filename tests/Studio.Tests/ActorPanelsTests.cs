@@ -109,6 +109,7 @@ namespace Studio.Tests
                 Assert.True(actor.GetComponent<Jalvorix.Smartsuit.Extra.SmartsuitDiagnostics>().enabled && actor.GetComponent<SensorPositions>().enabled && actor.GetComponent<FootLockingShow>().enabled);
                 Console("click " + Card + "/InspectSensors");
                 Scene.Frames(2, 10);
+                Assert.True(actor.GetComponent<RawSensorDisplay>().Inclination < 85f);   // the hips sensor's field lies along gravity
                 string view = Console("ls L_SIM/InspectSensors");
                 Assert.DoesNotContain("Camera (inactive)", view);
                 Assert.Equal(19, view.Split('\n').Count(l => l.Contains("SensorBox(Clone)")));
@@ -176,7 +177,8 @@ namespace Studio.Tests
                 foreach (var take in new[] { "debug-rec-rnb", "debug-rec-fb", "debug-rec-fnb" })
                 {
                     Assert.Contains(take, files);
-                    Assert.True(RecInfo.Load(Path.Combine(folder, take + ".srec")).ssrInfo.Single().suitname == "SIM");
+                    Scene.Until(() => File.Exists(Path.Combine(folder, take + ".srec.meta")));
+                    Assert.Equal("SIM", RecInfo.Load(Path.Combine(folder, take + ".srec")).ssrInfo.Single().suitname);
                 }
                 Assert.True(Acknowledged(sender, SmartsuitCommandMSG.CMD_RAW_DATA) && Acknowledged(sender, SmartsuitCommandMSG.CMD_FFM_MODE));
                 var actor = ActorsManager.I.GetLiveByName("SIM");
@@ -190,7 +192,8 @@ namespace Studio.Tests
             WithSuit(sender =>
             {
                 var body = ActorsManager.I.GetLiveByName("SIM").transform.Find("Body").GetComponent<Renderer>();
-                Scene.Frames(1);
+                RawPlayback.UnloadPlayback();   // an earlier test's take may still be loaded
+                Scene.Frames(30, 10);           // the ghost state is checked every 0.25 s
                 Assert.Equal("Suit", body.sharedMaterial.name);
                 StudioJobsTests.SelectProject();
                 Console("key R");

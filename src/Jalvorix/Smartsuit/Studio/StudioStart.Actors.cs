@@ -113,6 +113,8 @@ namespace Jalvorix.Smartsuit.Studio
             Call(d.transform, "SensorStatus", d, "ToggleSensorStatus");
             Call(d.transform, "RawDiagnostics", d, "ToggleRawDiag");
             Call(d.transform, "SensorPositions", d, "ToggleBodyModel");
+            Call(d.transform, "SensorBones", d, "ToggleBodyModeBones");
+            Call(d.transform, "SensorArrows", d, "ToggleBodyModelArrows");
             Call(d.transform, "InspectSensors", d, "ToggleInspectSensors");
             Call(d.transform, "FootLocking", d, "ToggleLockingBalls");
             Call(d.transform, "MachineLearning", d, "ShowDeepLearning");

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Studio;
-using Jalvorix.Smartsuit.Studio.Research;
 using Jalvorix.Smartsuit.Studio.Tutorial;
 
 namespace Jalvorix.Smartsuit.Studio
