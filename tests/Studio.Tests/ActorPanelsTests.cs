@@ -68,6 +68,11 @@ namespace Studio.Tests
                 Assert.Equal(panel.SensorColorActive, panel.sensorIcons.Single(i => i.sensor == "UpperArmLeft").icon.color);
                 Assert.Equal(panel.SensorColorOff, panel.sensorIcons.Single(i => i.sensor == "ToesLeft").icon.color);
 
+                Console("hover " + Card);
+                Assert.Contains("NameBubble(Clone)\n  Text = \"SIM\"", Console("ls"));
+                Console("hover");
+                Assert.Contains("NameBubble(Clone) (inactive)", Console("ls"));
+
                 Console("click " + Card + "/Restart");
                 Scene.Until(() => Acknowledged(sender, SmartsuitCommandMSG.CMD_RESTART));
                 Console("click " + Card + "/Broadcast");
@@ -127,9 +132,8 @@ namespace Studio.Tests
                 var skeleton = Resources.FindObjectsOfTypeAll<Personality>().Single(p => p.actor == actor && p.persona == Persona.SKELETON);
                 Console("click " + Card + "/Expand");
                 Scene.Frames(1);
-                var buttons = DiagnosticsPanel.GetLivePanel(actor).personalityParent;
-                Assert.Equal(2, buttons.childCount);
-                buttons.GetChild(1).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Assert.Equal(2, DiagnosticsPanel.GetLivePanel(actor).personalityParent.childCount);
+                Console("click \"" + Card + "/Personalities/PersonalityButton(Clone)[1]\"");
                 Scene.Frames(3, 10);
                 Assert.Equal(Persona.SKELETON, actor.GetComponent<ActorPersonalities>().activePersonality.persona);
                 Assert.False(actor.transform.Find("Body").gameObject.activeSelf);

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Studio.Tests
 {
-    public class FilterJobsTests : IDisposable
+    public partial class FilterJobsTests : IDisposable
     {
         GameObject studio;
         LiveFiltersManager manager;
@@ -89,15 +89,9 @@ namespace Studio.Tests
             return actor;
         }
 
-        static RecInfo Take(int frames)
-        {
-            var take = RecordingTests.Take(frames);
-            StudioSerializer_v1_2.WriteRecording(take, take.fullpath);
-            return RecInfo.Load(take.fullpath);
-        }
-
-        // A take of suit S01 whose hips sensor walks along x as the function says; the filter is saved in its .meta.
-        static RecInfo Take(int frames, Func<int, float> hipsX, Filter saved)
+        // A take of suit S01 whose hips sensor walks along x as the function says (or each sensor reads, by frame and
+        // index, the acceleration, quaternion, gyro and magnetometer given); the filter, if any, is saved in its .meta.
+        internal static RecInfo Take(int frames, Func<int, float> hipsX, Filter saved = null, Func<int, int, float[]> reading = null)
         {
             var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "studio-filters-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(dir);
@@ -109,11 +103,10 @@ namespace Studio.Tests
                 var raw = new System.IO.MemoryStream();
                 var w = new System.IO.BinaryWriter(raw);
                 w.Write(new byte[] { (byte)'S', (byte)'0', (byte)'1', 0x18 });
-                foreach (int addr in addresses)
+                for (int s = 0; s < addresses.Length; s++)
                 {
-                    w.Write(new byte[] { (byte)addr, 1, 2, 3 });
-                    float x = addr == 160 ? hipsX(i) : 0;
-                    foreach (var f in new[] { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, -x, 0f, -1f }) w.Write(f);
+                    w.Write(new byte[] { (byte)addresses[s], 1, 2, 3 });
+                    foreach (var f in reading?.Invoke(i, s) ?? new[] { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, addresses[s] == 160 ? -hipsX(i) : 0, 0f, -1f }) w.Write(f);
                     w.Write(0u);
                 }
                 suit.AddRaw(raw.ToArray());
@@ -124,6 +117,7 @@ namespace Studio.Tests
             suit.AddT(0);
             take.AddInfo(suit);
             StudioSerializer_v1_2.WriteRecording(take, take.fullpath);
+            if (saved == null) return take;
             saved.actorName = "S01";
             var meta = new RecMetaFile();
             meta.filters.Add(saved);
@@ -132,9 +126,10 @@ namespace Studio.Tests
         }
 
         // Loads the take the way the studio does: its playback actor takes the filters from the .meta and the preprocessor runs them.
-        static FilteredActor LoadAndPreprocess(RecInfo take)
+        static FilteredActor LoadAndPreprocess(RecInfo take, Action<FilteredActor> pose = null)
         {
             var actor = PlaybackActor();
+            pose?.Invoke(actor);
             var actors = new GameObject("Actors");
             actors.SetActive(false);
             ActorsManager.I = actors.AddComponent<ActorsManager>();
@@ -172,40 +167,6 @@ namespace Studio.Tests
             Assert.Equal(1f, HipsXAt(actor, 0), 3);
             Assert.Equal(1.5f, HipsXAt(actor, 25), 3);
             Assert.Equal(1.98f, HipsXAt(actor, 49), 3);
-        }
-
-        [Fact]
-        public void SmoothAveragesTheHipsOverItsFrames()
-        {
-            var actor = LoadAndPreprocess(Take(60, i => i % 2 == 0 ? 0 : 0.2f, new SmoothFilter()));
-            Assert.Equal(0.1f, HipsXAt(actor, 31), 3);   // the suit puts it at 0.2
-        }
-
-        [Fact]
-        public void TakeFilterIsSavedWithItsSettingAndCurveAndUndoRestoresTheSetting()
-        {
-            var actor = PlaybackActor();
-            var take = Take(10);
-            Assert.True(RawPlayback.LoadPlayback(take));
-            Scene.Frames(2);
-            var treadmill = (TreadmillFilter)actor.AddFilter(manager.FilterStructs.First(s => s.type == typeof(TreadmillFilter)));
-            Scene.Frames(1);
-            var lockVertical = treadmill.Fields.First(f => f.info.Name == "LockVertical");
-            CommandManager.Execute(new CommandFilterField(treadmill, lockVertical, true));
-            CommandManager.Undo();
-            Assert.False(treadmill.LockVertical);
-            CommandManager.Redo();
-            Assert.True(treadmill.LockVertical);
-            treadmill.Weight(0.5f, 0f);
-            treadmill.MarkDirty();
-
-            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(take.fullpath)));
-            Scene.Frames(2);
-            var back = (TreadmillFilter)actor.GetFilterAtIndex(0);
-            Assert.NotSame(treadmill, back);
-            Assert.True(back.LockVertical);
-            Assert.Equal(new[] { 0f, 0.5f, 1f }, back.curves[0].keys.ConvertAll(k => k.time));
-            Assert.Equal(0f, back.Weight(0.5f));
         }
 
         // Live filters take their settings from the manager's dummy of their type, as the live panel edits it.
@@ -257,113 +218,131 @@ namespace Studio.Tests
             Assert.Equal(new Vector3(-0.4f, 1.1f, 0.2f), hips.position);
             UnityEngine.Object.Destroy(actor.gameObject);
         }
+    }
 
-        [Fact]
-        public void JointLimitTakesTheRollOutOfTheHips()
+    // The playback filter rack from the start, through the console, with a take of suit S01 loaded.
+    public class FilterPanelJobsTests : IDisposable
+    {
+        const string Rack = "Studio/Canvas/Filters", Row = Rack + "/Rows/FilterRow(Clone)", Curve = Row + "/Timelines/Timeline(Clone)";
+        const string Field = Curve + "/SettingsPanel/FilterPanel/Fields/Float(Clone)", Speed = Field + "/Input";
+        readonly RecInfo take;
+
+        public FilterPanelJobsTests()
         {
-            var actor = LiveActor();
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            var limit = Add<JointLimitFilter>(actor);
-            var settings = (JointLimitFilter)manager.GetDummy<JointLimitFilter>();
-            settings.Legs = settings.Feet = false;
+            Scene.Frames(0);
+            StudioStart.CreateScene();
             Scene.Frames(1);
-            hips.rotation = Quaternion.Euler(30, 40, 10);
-            Run(limit);
-            Assert.True(Quaternion.Angle(Quaternion.Euler(30, 40, 0), hips.rotation) < 0.5f, hips.rotation.eulerAngles.ToString());
-            UnityEngine.Object.Destroy(actor.gameObject);
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_advanced_playback, true);
+            take = FilterJobsTests.Take(20, i => 0);
+            Load();
         }
 
-        [Fact]
-        public void SoftStraightReadsTheResetPostureAsTheTPose()
+        public void Dispose()
         {
-            var actor = LiveActor();
-            foreach (var leaf in actor.GetComponentsInChildren<Transform>().Where(t => t.childCount == 0).ToList()) new GameObject(leaf.name + "_End").transform.SetParent(leaf, false);
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            Quaternion rest = hips.rotation;
-            var straight = Add<StraightFilter>(actor);
-            Frame Reading(Quaternion q) => new Frame { sensors = actor.Actor.BoneOfAddr.Select(a => new MCU { addr = (byte)a, quaternion = q }).ToArray() };
-            Quaternion bent = Quaternion.Euler(20, 70, -15);
-            Run(straight);
-            straight.OnLiveActorReset();
-            for (int i = 0; i < 101; i++) straight.PAfterFrame(i * 0.01f, i, Reading(bent));
-            Assert.True(Quaternion.Angle(rest, hips.rotation) < 0.5f, hips.rotation.eulerAngles.ToString());
-            UnityEngine.Object.Destroy(actor.gameObject);
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_advanced_playback, false);
+            RawPlayback.UnloadPlayback();
+            Scene.Clear();
         }
 
-        [Fact]
-        public void SpringLagsBehindAJumpOfTheHipsAndSettles()
+        void Load()
         {
-            var actor = LiveActor();
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            var spring = Add<SpringFilter>(actor);
-            var settings = (SpringFilter)manager.GetDummy<SpringFilter>();
-            settings._spring = 0.1f;
-            settings._damping = 0.9f;
+            Assert.True(RawPlayback.LoadPlayback(RecInfo.Load(take.fullpath)));
+            Scene.Frames(2);
+        }
+
+        static string Console(string line)
+        {
+            var output = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try { EngineLoop.Command(line); Scene.Frames(1); }
+            finally { System.Console.SetOut(console); }
+            return output.ToString();
+        }
+
+        static FilteredActor Actor { get { return ActorsManager.I.GetPlaybackByName("S01").GetComponent<FilteredActor>(); } }
+
+        static JointLimitFilter AddJointLimit()
+        {
+            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(JointLimitFilter));
+            Console("click " + Rack + "/Add");
+            Console("click \"" + Rack + "/Add/Dropdown List/Item " + index + ": Joint Limit/Switch\"");
             Scene.Frames(1);
-            float t = 0;
-            void Hold(Vector3 at, int frames) { for (int i = 0; i < frames; i++) { hips.position = at; Feed(actor, t += 0.02f); } }
-            Hold(new Vector3(0, 1, 0), 200);
-            Assert.True(Vector3.Distance(new Vector3(0, 1, 0), hips.position) < 0.01f, hips.position.ToString());
-            Hold(new Vector3(1, 1, 0), 1);
-            Assert.InRange(hips.position.x, 0.01f, 0.9f);
-            Hold(new Vector3(1, 1, 0), 200);
-            Assert.True(Vector3.Distance(new Vector3(1, 1, 0), hips.position) < 0.01f, hips.position.ToString());
-            UnityEngine.Object.Destroy(actor.gameObject);
+            Assert.Contains("Title = \"Joint Limit\"", Console("ls " + Row));
+            return (JointLimitFilter)Actor.GetFilterAtIndex(0);
+        }
+
+        // A key at the middle of the take, set to 0 with the 0 key.
+        static void KeyTheMiddleToZero()
+        {
+            RawPlayback.GoToS(RawPlayback.currentRecording.Duration / 2);
+            Console("click " + Curve + "/Right/AddKey");
+            Console("key Alpha0");
         }
 
         [Fact]
-        public void OpenVRPutsTheHandsOnTheControllers()
+        public void AFilterAddedSetAndKeyedInTheRackIsSavedWithTheTakeAndRemoved()
         {
-            var actor = LiveActor();
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            Vector3 left = actor.Actor.Bone(HumanBodyBones.LeftHand).position, right = actor.Actor.Bone(HumanBodyBones.RightHand).position;
-            var vr = Add<OpenVRFilter>(actor);
-            var moved = new Vector3(0.3f, 0.1f, -0.2f);
-            VRInput.LeftController.SetPositionAndRotation(left + moved - new Vector3(-0.015f, -0.018f, -0.1f), Quaternion.identity);
-            VRInput.RightController.SetPositionAndRotation(right + moved - new Vector3(0.015f, -0.018f, -0.1f), Quaternion.identity);
+            var limit = AddJointLimit();
+            Console("click " + Curve + "/Left/Settings");
+            Console("type \"" + Speed + "\" 2.5");
+            Console("type \"" + Speed + "\" 3");
+            Assert.Equal(3f, limit.adaptSpeed);
+            Console("key LeftControl Z");
+            Assert.Equal(2.5f, limit.adaptSpeed);
+            Assert.Contains("Input = \"2.5\"", Console("ls \"" + Field + "\""));
+            KeyTheMiddleToZero();
+            Assert.Equal(0f, limit.Weight(0.5f), 3);
+
+            Load();
+            limit = (JointLimitFilter)Actor.GetFilterAtIndex(0);
+            Assert.Equal(2.5f, limit.adaptSpeed);
+            Assert.Equal(0f, limit.Weight(0.5f), 3);
+            Console("click " + Curve + "/Left/Settings");
+            Assert.Contains("Input = \"2.5\"", Console("ls \"" + Field + "\""));
+
+            Console("click " + Curve + "/Left/Remove");
+            Assert.DoesNotContain("FilterRow(Clone)", Console("ls " + Rack + "/Rows"));
+            Load();
+            Assert.DoesNotContain("FilterRow(Clone)", Console("ls " + Rack + "/Rows"));
+            Assert.False(Actor.HasFilter(typeof(JointLimitFilter)));
+        }
+
+        [Fact]
+        public void ALiveFilterSwitchedOnInTheListIsSetThereAndStaysOnAfterARestart()
+        {
+            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(TreadmillFilter));
+            string item = "Studio/Canvas/LiveFilters/Dropdown List/Item " + index + ": Treadmill";
+            Console("click Studio/Canvas/LiveFilters");
+            Assert.DoesNotContain("Joint Limit", Console("ls Studio/Canvas/LiveFilters").Split('\n').Where(l => !l.Contains("(inactive)")));
+            Console("click \"" + item + "/Switch\"");
+            Assert.True(LiveFiltersManager.I.IsFilterEnabled(index));
+            Console("click \"" + item + "/Settings\"");
+            Console("click \"" + item + "/SettingsPanel/FilterPanel/Fields/Bool(Clone)/Toggle\"");
+            Assert.True(((TreadmillFilter)LiveFiltersManager.I.GetDummy(index)).LockVertical);
+
+            Scene.Clear();
+            StudioStart.CreateScene();
             Scene.Frames(1);
-            Run(vr);
-            Assert.True(Vector3.Distance(new Vector3(0, 1, 0) + moved, hips.position) < 1e-4f, hips.position.ToString());
-            Assert.True(Vector3.Distance(left + moved, actor.Actor.Bone(HumanBodyBones.LeftHand).position) < 1e-4f);
-            VRInput.LeftController.position = VRInput.RightController.position = Vector3.zero;
+            Console("click Studio/Canvas/LiveFilters");
+            Assert.Contains("Switch = on", Console("ls \"" + item + "\""));
+            Console("click \"" + item + "/Switch\"");
+            Assert.False(LiveFiltersManager.I.IsFilterEnabled(index));
         }
 
         [Fact]
-        public void WalkKeepsTheLockedFootPlanted() { LockedFootStaysPlanted<WalkFilter>(); }
-
-        [Fact]
-        public void LocomotionKeepsTheLockedFootPlanted() { LockedFootStaysPlanted<AutoWalkFilter>(); }
-
-        // Walk locks the feet by its curves (left, right), live Locomotion the lower foot: the hips move so a locked foot keeps its place on the floor.
-        void LockedFootStaysPlanted<T>() where T : Filter
+        public void UndoOfACurveKeyRestoresTheCurveAndRedoKeysItAgain()
         {
-            var actor = LiveActor();
-            actor.Actor.Bone(HumanBodyBones.RightFoot).localPosition += new Vector3(0, 0.15f, 0);
-            foreach (var name in new[] { "LeftFoot", "RightFoot" }) actor.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject.AddComponent<SphereCollider>().radius = 0.05f;
-            Transform foot = actor.Actor.Bone(HumanBodyBones.LeftFoot);
-            var walk = Add<T>(actor);
-            walk.curves[1].Clear();
-            walk.curves[1].Add(new BezierFrame { time = 0, value = 0 });
-            walk.curves[1].Add(new BezierFrame { time = 1, value = 0 });
-            Feed(actor, 0.01f);
-            Vector3 planted = foot.position;
-            foot.localPosition += new Vector3(0, 0, 0.2f);
-            Feed(actor, 0.02f);
-            Assert.True(Vector3.Distance(Vector3.Scale(planted, new Vector3(1, 0, 1)), Vector3.Scale(foot.position, new Vector3(1, 0, 1))) < 1e-3f, foot.position.ToString("F4"));
-            UnityEngine.Object.Destroy(actor.gameObject);
-        }
-
-        [Fact]
-        public void TreadmillPinsTheHipsOverTheAnchor()
-        {
-            var actor = LiveActor();
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            hips.name = "JalvorixGuy_Hips";
-            var treadmill = Add<TreadmillFilter>(actor);
-            hips.position = new Vector3(0.5f, 1.2f, 0.3f);
-            Run(treadmill);
-            Assert.Equal(new Vector3(0, 1.2f, 0), hips.position);
-            UnityEngine.Object.Destroy(actor.gameObject);
+            var limit = AddJointLimit();
+            KeyTheMiddleToZero();
+            Assert.Equal(new[] { 0f, 0.5f, 1f }, limit.curves[0].keys.ConvertAll(k => k.time));
+            Console("key LeftControl Z");
+            Assert.Equal(1f, limit.Weight(0.5f), 3);
+            Console("key LeftControl Z");
+            Assert.Equal(new[] { 0f, 1f }, limit.curves[0].keys.ConvertAll(k => k.time));
+            Console("key LeftControl LeftShift Z");
+            Console("key LeftControl LeftShift Z");
+            Assert.Equal(0f, limit.Weight(0.5f), 3);
         }
     }
 }

@@ -152,12 +152,9 @@ namespace Jalvorix.Smartsuit.Studio
             var own = root.AddComponent<Personality>();
             (own.actor, own.geometry, own.persona) = (actor, body, Persona.IZZY);
             root.AddComponent<AnimatorCopySource>();
-            var skeleton = new GameObject("Skeleton");
-            skeleton.transform.SetParent(root.transform.parent, false);
-            skeleton.AddComponent<Animator>();
-            Object.Instantiate(root.transform.Find("Hips").gameObject, skeleton.transform).name = "Hips";
+            var skeleton = Rig("Skeleton", root.transform.parent);
             var other = skeleton.AddComponent<Personality>();
-            (other.persona, other.target, other.geometry) = (Persona.SKELETON, SkeletonTarget.MAX_BVHBIPED, Child<MeshRenderer>(skeleton.transform, "Bones").gameObject);
+            (other.persona, other.target, other.geometry) = (Persona.SKELETON, SkeletonTarget.MAX_BVHBIPED, skeleton.transform.Find("Body").gameObject);
             skeleton.AddComponent<AnimatorCopyPoseFiltered>();
             root.AddComponent<ActorPersonalities>().personalities.Add(other);
 

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Studio;
-using Jalvorix.Smartsuit.Studio.Tutorial;
 
 namespace Jalvorix.Smartsuit.Studio
 {
@@ -36,12 +35,14 @@ namespace Jalvorix.Smartsuit.Studio
 
             var singleTip = Ui<SingleTip>(ui, "SingleTip");
             singleTip.tipText = Ui<Text>(singleTip.transform, "Text");
+            singleTip.gameObject.AddComponent<ContentSizeFitter>();
+            singleTip.tipText.gameObject.AddComponent<ContentSizeFitter>();
             singleTip.Triangle = Ui<Image>(singleTip.transform, "Triangle").gameObject;
 
             var header = Ui<HeaderPanel>(ui, "Header");
             var apose = Ui<Button>(header.transform, "BtnApose");
             apose.gameObject.AddComponent<BtnApose>();
-            Ui<Tooltip>(apose.transform, "Tip").tip = "A-pose calibration";
+            apose.gameObject.AddComponent<Tooltip>().tip = "A-pose calibration";
             var loginBtn = Ui<Button>(header.transform, "LoginBtn");
             Ui<Text>(loginBtn.transform, "Text").text = "Log in";
             loginBtn.gameObject.AddComponent<Tooltip>().tip = "Log in";
@@ -79,14 +80,8 @@ namespace Jalvorix.Smartsuit.Studio
             confirm.cancel.onClick.AddListener(() => confirm.HidePanel(true));
             confirm.gameObject.SetActive(false);
 
-            var quality = Ui<QualitySettingsPanel>(ui, "QualitySettingsPanel");
             var firstTime = Ui<FirstTimeLocalSettingsPanel>(ui, "FirstTimeLocalSettingsPanel");
             Ui<Button>(firstTime.transform, "Ok").onClick.AddListener(firstTime.Ok);
-
-            var tutorial = Ui<TutorialPanel>(ui, "TutorialPanel");
-            tutorial.panelContainer = Ui<RectTransform>(tutorial.transform, "Panels");
-            tutorial.dotsContainer = Ui<RectTransform>(tutorial.transform, "Dots");
-            tutorial.title = Ui<Text>(tutorial.transform, "Title");
 
             var poser = new GameObject("ActorTPoser");
             poser.transform.SetParent(studio.transform, false);
@@ -99,6 +94,7 @@ namespace Jalvorix.Smartsuit.Studio
             CreateProjectPanels(ui);
             CreateActorPanels(ui);
             CreateWidgets(ui);
+            CreateHubPanels(ui);
             canvasGo.SetActive(true);
         }
 
@@ -108,6 +104,7 @@ namespace Jalvorix.Smartsuit.Studio
         static partial void CreateProjectPanels(Transform ui);
         static partial void CreateActorPanels(Transform ui);
         static partial void CreateWidgets(Transform ui);
+        static partial void CreateHubPanels(Transform ui);
 
         // A child with a RectTransform and the component, in one line.
         static T Ui<T>(Transform parent, string name) where T : Component
