@@ -79,6 +79,11 @@ namespace Studio.Tests
                 Scene.Until(() => Console("show " + Card + "/Broadcast").Contains("tip=\"Unicast"));
                 Console("click " + Card + "/Raw");
                 Scene.Until(() => !ActorsManager.I.GetLiveByName("SIM").CurrentState.isUsingFuseData);
+                Console("click " + Card + "/SelectProfile");
+                Assert.DoesNotContain("ProfileSelector (inactive)", Console("ls Studio/Canvas"));
+                Assert.Equal(ActorsManager.I.GetLiveByName("SIM"), PanelProfileSelector.I.actor);
+                Console("click " + Card + "/SelectProfile");
+                Assert.Contains("ProfileSelector (inactive)", Console("ls Studio/Canvas"));
                 Console("click " + Card + "/Focus");
                 Assert.Equal(ActorsManager.I.GetLiveByName("SIM"), JalvorixEditor.CameraNavigation.I.focusedActor);
                 Console("click " + Card + "/Unfocus");

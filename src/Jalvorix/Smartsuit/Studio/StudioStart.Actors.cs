@@ -107,7 +107,7 @@ namespace Jalvorix.Smartsuit.Studio
             d.cameraFocus = Call(d.transform, "Unfocus", d, "CenterMonkey");
             Call(d.transform, "Raw", d, "RequestRaw");
             Call(d.transform, "Fused", d, "RequestFused");
-            Call(d.transform, "Profile", d, "ShowProfileSelector");
+            Call(d.transform, "SelectProfile", d, "ShowProfileSelector");
             Call(d.transform, "BodyDimensions", d, "OpenBodyDimensionsPanel");
             Call(d.transform, "ClearCalibration", d, "ClearCalibration");
             Call(d.transform, "SensorStatus", d, "ToggleSensorStatus");
