@@ -177,7 +177,7 @@ namespace Studio.Tests
             WithSuit(sender =>
             {
                 string folder = StudioJobsTests.SelectProject();
-                Console("call Studio/Canvas/DebugRecorderPanel DebugRecorderPanel ShowPanel");
+                Console("click Studio/Canvas/Header/DebugRecorderBtn");
                 Console("click Studio/Canvas/DebugRecorderPanel/Intro/Start");
                 Time.timeScale = 20;   // three 10 s captures and nine 1 s waits
                 try { Scene.Until(() => !Console("ls Studio/Canvas/DebugRecorderPanel").Contains("Done (inactive)"), 10); }

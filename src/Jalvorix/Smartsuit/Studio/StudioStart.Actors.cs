@@ -31,6 +31,9 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<Button>(debugRec.filesContainer.transform, "OpenFolder").onClick.AddListener(debugRec.OpenExportFolder);
             debugRec.closeBtn = Ui<Button>(debugRec.transform, "Close");
             debugRec.closeBtn.onClick.AddListener(() => debugRec.HidePanel(true));
+            var openDebugRec = Ui<Button>(ui.Find("Header"), "DebugRecorderBtn");
+            openDebugRec.gameObject.AddComponent<OpenPanelGeneric>().panelName = typeof(DebugRecorderPanel).FullName;
+            openDebugRec.gameObject.AddComponent<Tooltip>().tip = "Debug recording";
 
             var ml = Ui<MachineLearningPanel>(ui, "MachineLearningPanel");
             ml.suitname = Ui<Text>(ml.transform, "SuitName");
