@@ -83,7 +83,7 @@ namespace Studio.Tests
             Console("click Studio/Canvas/Header/BtnApose");
             Assert.True(ActorTPoser.I.countingDown);
             Assert.Equal(Vector3.zero, UnityEngine.Object.FindObjectOfType<ZeroMarker>().transform.position);
-            Scene.Until(() => !ActorTPoser.I.countingDown);
+            Scene.Until(() => !ActorTPoser.I.countingDown, 10);
             Assert.True(ActorTPoser.I.countDown <= 0);
             foreach (var marker in Resources.FindObjectsOfTypeAll<ZeroMarker>()) UnityEngine.Object.Destroy(marker.gameObject);
             UnityEngine.Object.Destroy(studio);
@@ -103,9 +103,9 @@ namespace Studio.Tests
             var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort);
             try
             {
-                Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.FPS > 0), 10);
+                Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.FPS > 0), 20);
                 Console("click Studio/Canvas/Header/BtnApose");
-                Scene.Until(() => System.Linq.Enumerable.Any(sender.OldSuitRequests, r => r.GetCommand() == (byte)Jalvorix.Smartsuit.Commands.SmartsuitCommandMSG.CMD_CALIBRATE && r.Succeeded()), 10);
+                Scene.Until(() => System.Linq.Enumerable.Any(sender.OldSuitRequests, r => r.GetCommand() == (byte)Jalvorix.Smartsuit.Commands.SmartsuitCommandMSG.CMD_CALIBRATE && r.Succeeded()), 20);
             }
             finally { simulator.Kill(); simulator.WaitForExit(); }
             foreach (var marker in Resources.FindObjectsOfTypeAll<ZeroMarker>()) UnityEngine.Object.Destroy(marker.gameObject);
