@@ -55,7 +55,7 @@ namespace Studio.Tests
         }
 
         // A project of its own opened, and its folder selected in the explorer as a user would.
-        static string SelectProject()
+        internal static string SelectProject()
         {
             var path = Path.Combine(Path.GetTempPath(), "studio-project-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(path, "scene-1"));
