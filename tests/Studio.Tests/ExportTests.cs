@@ -30,6 +30,7 @@ namespace Studio.Tests
         {
             if (RawPlayback.HasRecording) RawPlayback.UnloadPlayback();
             (CloneExportOptions.bvhFps, CloneExportOptions.fps, CloneExportOptions.hierarchy, CloneExportOptions.onlyBones) = (30, 30, true, false);
+            CloneExportOptions.skeletonTarget = SkeletonTarget.DEFAULT;
             CloneExportOptions._Cloning = false;
             scene.ForEach(UnityEngine.Object.Destroy);
             Scene.Frames(1);
@@ -222,12 +223,6 @@ namespace Studio.Tests
         string PanelWithTake(int frames, RecRegion region = null, bool fromTimeline = false)
         {
             RecordingTests.LoadedTake(frames);
-            foreach (var actor in ActorsManager.I.playbackPool)
-                if (!actor.GetComponent<Personality>())
-                {
-                    var personality = actor.gameObject.AddComponent<Personality>();
-                    (personality.actor, personality.geometry, personality.ignoreBones) = (actor, actor.transform.Find("Body").gameObject, new List<Transform>());
-                }
             var take = RawPlayback.currentRecording;
             if (region != null)
             {
@@ -310,6 +305,22 @@ namespace Studio.Tests
             Assert.Contains("\"Model::LeftToes\"", text);
             Assert.DoesNotContain("\"Model::Body\"", text);
             Assert.DoesNotContain("\"Model::LeftHeel\"", text);
+        }
+
+        [Fact]
+        public void TheTargetSkeletonIsTheOneExported()
+        {
+            var folder = PanelWithTake(10);
+            Console("click " + Panel + "Target");
+            Console("click \"" + Panel + "Target/Dropdown List/Item 1: MAX_BVHBIPED\"");
+            Console("click " + Panel + "Export");
+            var fbx = Path.Combine(folder, "scene-1", "take-1_S01.fbx");
+            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(fbx));
+
+            var text = System.IO.File.ReadAllText(fbx);
+            // The skeleton's rig, without the actor's own children (its sensors' view).
+            Assert.Contains("\"Model::LeftHeel\"", text);
+            Assert.DoesNotContain("\"Model::InspectSensors\"", text);
         }
     }
 }

@@ -159,6 +159,7 @@ namespace Jalvorix.Smartsuit.Studio
             var other = skeleton.AddComponent<Personality>();
             (other.persona, other.target, other.geometry) = (Persona.SKELETON, SkeletonTarget.MAX_BVHBIPED, skeleton.transform.Find("Body").gameObject);
             skeleton.AddComponent<AnimatorCopyPoseFiltered>();
+            skeleton.AddComponent<ScaleAvatar>();   // an export's T-pose of the hips reads it
             root.AddComponent<ActorPersonalities>().personalities.Add(other);
 
             var ghost = root.AddComponent<SmartsuitTransparency>();
