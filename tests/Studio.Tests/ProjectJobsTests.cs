@@ -195,30 +195,17 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void ProjectInitializerFillsTheDatabaseWithTheTakes()
+        public void OpeningAProjectFillsTheDatabaseWithItsTakes()
         {
             Start();
-            var solution = StoreWarehouse.Get<StoreSolution>().CreateSolution(Path.Combine(SolutionUtils.defaultProjectPath, "Db"));
-            var takeDir = Path.Combine(solution.recordingsPath, "scene-1");
-            Directory.CreateDirectory(takeDir);
-            var take = Path.Combine(takeDir, "demo-take.srec");
-            File.Copy(Path.Combine(Application.streamingAssetsPath, "Studio", "DefaultRecordings", "demo-take.srec"), take);
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[0]/Open");
+            Scene.Frames(2);
 
-            File.Delete(Path.Combine(Application.persistentDataPath, "projects.db"));
-            var db = SO<SQLiteHelper>();
-            db.Init("projects.db");
-            var init = new GameObject("Init").AddComponent<ProjectInitializer>();
-            init.databaseHelper = db;
-            init.solution = new SolutionReference { constantValue = solution };
-            init.project = new ProjectFileReference { constantValue = StoreWarehouse.Get<StoreSolutionProject>().Load(solution) };
-            var run = init.Initialize();
-            while (run.MoveNext()) { }
-
-            var guid = db.ReadProjectGuid(solution.path);
-            Assert.Equal(init.project.Value.Guid, guid);
-            var recorded = Assert.Single(db.ReadRecordings(guid, solution.recordingsPath));
-            Assert.Equal(System.Security.Cryptography.SHA1.HashData(File.ReadAllBytes(take)), db.ReadRecordingHash(recorded.Guid));
-            db.Close();
+            var db = Resources.FindObjectsOfTypeAll<SQLiteHelper>().Last();
+            var guid = db.ReadProjectGuid(Demo());
+            Assert.Equal(StudioStart.currentProjectFile.Value.Guid, guid);
+            var recorded = Assert.Single(db.ReadRecordings(guid, Demo()));
+            Assert.Equal(System.Security.Cryptography.SHA1.HashData(File.ReadAllBytes(Demo("scene-1", "demo-take.srec"))), db.ReadRecordingHash(recorded.Guid));
         }
     }
 }

@@ -87,6 +87,7 @@ namespace Jalvorix.Smartsuit.Studio
             Child("IOWarehouse").AddComponent<IOWarehouseSetup>();
             CreateStores();
             CreateProjects();
+            CreateDatabase();
             var filters = Asset<FilterData>("filters");
             Add<LiveFiltersManager>("LiveFilters", m => m.filterSource = filters);
             CreateDataSources(filters);
@@ -143,6 +144,19 @@ namespace Jalvorix.Smartsuit.Studio
                 Assign(m, "OnNewSolution", Asset<StudioEventSolution>("OnNewSolution"));
                 Assign(m, "OnDeleteSolution", Asset<StudioEventSolution>("OnDeleteSolution"));
                 Assign(m, "OnSelectSolution", Asset<StudioEventSolution>("OnSelectSolution"));
+            });
+        }
+
+        // The project database: a project opened for the first time is read into projects.db.
+        static void CreateDatabase()
+        {
+            var db = Asset<SQLiteHelper>("database");
+            Add<DatabaseBehaviour>("Database", d =>
+            {
+                var init = d.GetComponent<ProjectInitializer>();
+                d.databaseHelper = init.databaseHelper = db;
+                d.solution = init.solution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
+                d.projectFile = init.project = Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile);
             });
         }
 
