@@ -164,6 +164,7 @@ namespace Studio.Tests
             Assert.False(RawPlayback.PlayingS);
             Console("click " + Timeline + "LoopOff");
             Console("click " + Timeline + "Advanced");
+            Console("click " + Timeline + "AdvancedPlayback/SpeedBtn");
             Console("call " + Timeline + "AdvancedPlayback/Speed Slider set_value 5");
             Assert.Equal(4, StudioStart.playbackSpeed.Value);
             Console("click " + Timeline + "Play");
@@ -185,6 +186,24 @@ namespace Studio.Tests
             Assert.True(RawPlayback.PlayingS);
             Console("key Space");
             Assert.False(RawPlayback.PlayingS);
+            Console("click " + Timeline + "Advanced");
+        }
+
+        [Fact]
+        public void TheSpeedWidgetShowsItsSpeedAndADoubleClickResetsItToOne()
+        {
+            LoadedTake();
+            Console("click " + Timeline + "Advanced");
+            Console("click " + Timeline + "AdvancedPlayback/SpeedBtn");
+            Console("call " + Timeline + "AdvancedPlayback/Speed Slider set_value 1");
+            Assert.Equal((0.25f, 0.25f), (StudioStart.playbackSpeed.Value, RawPlayback.PlaybackSpeedS));
+            Assert.Contains("Value = \"0.25 x\"", Console("ls " + Timeline + "AdvancedPlayback/Speed"));
+            Console("click " + Timeline + "AdvancedPlayback/Speed");
+            Console("click " + Timeline + "AdvancedPlayback/Speed");
+            Assert.Equal((1f, 1f), (StudioStart.playbackSpeed.Value, RawPlayback.PlaybackSpeedS));
+            Assert.Contains("Value = \"1 x\"", Console("ls " + Timeline + "AdvancedPlayback/Speed"));
+            Console("click " + Timeline + "AdvancedPlayback/SpeedBtn");
+            Assert.Contains("Speed (inactive)", Console("ls " + Timeline + "AdvancedPlayback"));
             Console("click " + Timeline + "Advanced");
         }
 

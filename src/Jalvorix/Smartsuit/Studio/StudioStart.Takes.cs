@@ -23,6 +23,10 @@ namespace Jalvorix.Smartsuit.Studio
             var record = Transport<SuitDataRecorder, CompareStateAnyLiveOrRecording>(recorder, "Record", "ToggleRecording");
             var duration = Ui<Text>(record.transform, "Duration").gameObject.AddComponent<RecordingDurationText>();
             (duration.isRecording, duration.currentOrLastRecording) = (Ref<BoolReference, bool, BoolVariable>(isRecording), Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording));
+            var recBtn = record.gameObject.AddComponent<RecBtn>();
+            (recBtn.isRecording, recBtn.activeRecording, recBtn.btnBg) = (duration.isRecording, duration.currentOrLastRecording, record.gameObject.AddComponent<Image>());
+            (recBtn.animate, recBtn.recCanvas, recBtn.animatedObject) = (true, ui.GetComponent<Canvas>(), record.gameObject);
+            NewRecordingTip(ui, recorder);
             Transport(recorder, "Play", "PlayS").useIsPlaying = true;
             var pause = Transport(recorder, "Pause", "PauseS");
             (pause.useIsPlaying, pause.isPlaying) = (true, true);
@@ -33,6 +37,9 @@ namespace Jalvorix.Smartsuit.Studio
             var frame = Ui<ShowFrameCount>(recorder, "Frame");
             frame.text = frame.gameObject.AddComponent<Text>();
             frame.rawPlayback = ActorsManager.I.playbackPool[0].GetComponent<RawPlayback>();
+            frame.gameObject.AddComponent<ShowHideOnPlayback>().txt = frame.text;
+            var unfocus = Ui<UnfocusRegionBtn>(recorder, "UnfocusRegion");
+            unfocus.gameObject.AddComponent<Button>().onClick.AddListener(unfocus.UnfocusRegion);
             Scrubber(recorder);
             Regions(recorder);
 
@@ -41,15 +48,38 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<Button>(advanced.transform, "Next").onClick.AddListener(advanced.NextFrame);
             Ui<Button>(advanced.transform, "Begin").onClick.AddListener(advanced.GoToBegin);
             Ui<Button>(advanced.transform, "End").onClick.AddListener(advanced.GoToEnd);
+            OnSelectSolution(recorder.gameObject, recorder.gameObject.AddComponent<ResetAdvancedPlaybackToHide>().ResetAdvancedPlayback);
             var speed = Ui<Slider>(advanced.transform, "Speed").gameObject.AddComponent<SliderSnapperWholeKeys>();
             speed.reference = Ref<FloatReference, float, FloatVariable>(playbackSpeed);
-            speed.snaps = System.Array.ConvertAll(new[] { 0.1f, 0.25f, 0.5f, 1, 2, 4 }, v => new SliderSnapperWholeKeys.SnapValue { value = v, label = v + "x" });
+            speed.snaps = System.Array.ConvertAll(new[] { 0.1f, 0.25f, 0.5f, 1, 2, 4 }, v => new SliderSnapperWholeKeys.SnapValue { value = v, label = v.ToString() });
+            speed.defaultIndex = 3;
+            speed.gameObject.SetActive(false);
             speed.OnSnap.AddListener(advanced.SetPlaybackSnap);
+            Ui<Text>(speed.transform, "Value").gameObject.AddComponent<UI.SliderValueToText>();
+            var reset = speed.gameObject.AddComponent<SliderResetter>();
+            (reset.slider, reset.state, reset.defaultValue) = (speed.GetComponent<Slider>(), speed.gameObject.AddComponent<ButtonGUIState>(), 3);
+            reset.state.graphic = Ui<Image>(speed.transform, "Handle");
+            var speedSettings = advanced.gameObject.AddComponent<SpeedSettings>();
+            speedSettings.sliderWrapper = speed.gameObject;
+            Ui<Button>(advanced.transform, "SpeedBtn").onClick.AddListener(speedSettings.ToggleSpeedSliderWrapper);
             var showAdvanced = Ui<Toggle>(recorder, "Advanced");
             showAdvanced.isOn = SolutionSettingsManager.GetBool(Setting.studio_advanced_playback);
             showAdvanced.onValueChanged.AddListener(on => SolutionSettingsManager.SetBool(Setting.studio_advanced_playback, on));
 
             CreateExport(ui, recorder);
+        }
+
+        // After a take, a tip names the live filters it was recorded with (when advanced playback is off).
+        static void NewRecordingTip(Transform ui, Transform recorder)
+        {
+            var tip = Ui<NewRecordingTooltip>(ui, "NewRecordingTooltip");
+            tip.contentText = Ui<Text>(tip.transform, "Text");
+            (tip.beforeFiltersContent, tip.afterFiltersContent) = ("This take was recorded with ", "on. Turn on advanced playback to change its filters.");
+            Ui<Button>(tip.transform, "Close").onClick.AddListener(tip.HidePanel);
+            tip.gameObject.SetActive(false);
+            var listener = recorder.gameObject.AddComponent<StudioEventListener>();
+            listener.Event = recordingFinished;
+            listener.Response.AddListener(tip.ShowPanelIfNecessary);
         }
 
         // A button of the scene's generic call of T's method, clickable while its state S passes.
@@ -110,6 +140,7 @@ namespace Jalvorix.Smartsuit.Studio
             (regions.container.anchorMax, regions.container.pivot, regions.container.sizeDelta) = (Vector2.one, new Vector2(0, 0.5f), Vector2.zero);
             (regions.timeline, regions.front, regions.back) = (recorder, Ui<RectTransform>(regions.transform, "Front"), Ui<RectTransform>(regions.transform, "Back"));
             Ruler(rect);
+            regions.gameObject.AddComponent<TipTimeline>().tooltip = regions.gameObject.AddComponent<Tooltip>();
 
             var panel = Ui<RegionPanel>(regions.transform, "RegionPanel");
             panel.gameObject.SetActive(false);
@@ -180,6 +211,9 @@ namespace Jalvorix.Smartsuit.Studio
             row.toggle = row.gameObject.AddComponent<Toggle>();
             row.toggle.isOn = true;
             row.fileTxt = Ui<Text>(row.transform, "File");
+            var rowSize = row.gameObject.AddComponent<ExportRowSize>();
+            (rowSize.hook, rowSize.scroller) = ((RectTransform)row.fileTxt.transform, (RectTransform)p);
+            panel.container.gameObject.AddComponent<ExportContentSize>();
             row.gameObject.SetActive(false);
             panel.imaginePrefab = row.gameObject;
             foreach (var format in new[] { ExportPanel.ExportFormat.EF_FBX, ExportPanel.ExportFormat.EF_BVH, ExportPanel.ExportFormat.EF_CSV })
