@@ -208,6 +208,24 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void AZoomedTimelineSeeksAndMarksTimeWithinItsPartUntilAdvancedPlaybackIsOff()
+        {
+            LoadedTake();
+            Console("click " + Timeline + "Pause");
+            Console("click " + Timeline + "Advanced");
+            Console("call " + Timeline + "AdvancedPlayback/Zoom ZoomRegion ScrollZoom -1 0");
+            Console("call " + Timeline + "AdvancedPlayback/Zoom ZoomRegion ScrollZoom -1 0");
+            Console("click " + Timeline + "Scrubber/Tick5");
+            Assert.Equal(0.36f, RawPlayback.S_CurrentTime, 4);
+            var marks = Console("ls " + Timeline + "TimeSlices");
+            Assert.Contains("Text = \"0.7\"", marks);
+            Assert.Contains("Text (inactive) = \"0.8\"", marks);
+            Console("click " + Timeline + "Advanced");
+            Console("click " + Timeline + "Scrubber/Tick5");
+            Assert.Equal(0.45f, RawPlayback.S_CurrentTime, 4);
+        }
+
+        [Fact]
         public void SeekingShowsThatTimesFrameOnThePlaybackActor()
         {
             var shown = LoadedTake();

@@ -79,6 +79,7 @@ namespace Jalvorix.Smartsuit.Studio
             t.curveTitle = Ui<Text>(t.transform, "CurveTitle");
             t.timeTrans = Ui<RectTransform>(t.transform, "Time");
             t.cursor = Ui<RectTransform>(t.timeTrans, "Cursor");
+            t.timeTrans.gameObject.AddComponent<FilterLine>();
             t.drawing = Ui<RawImage>(t.timeTrans, "Drawing").gameObject.AddComponent<RelativeColumnDrawing>();
             t.drawing.computePaint = paint;
             t.drawing.isZoomable = true;

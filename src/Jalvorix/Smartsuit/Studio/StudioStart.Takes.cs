@@ -19,6 +19,7 @@ namespace Jalvorix.Smartsuit.Studio
         {
             var timeline = (RectTransform)ui.Find("Timeline");
             timeline.sizeDelta = new Vector2(1000, 120);
+            timeline.gameObject.AddComponent<RecorderShowHide>().lockedOpen = Ref<BoolReference, bool, BoolVariable>(Shared<BoolVariable>("timelineLockedOpen"));
             var recorder = timeline.Find("RecorderPanel");
             var record = Transport<SuitDataRecorder, CompareStateAnyLiveOrRecording>(recorder, "Record", "ToggleRecording");
             var duration = Ui<Text>(record.transform, "Duration").gameObject.AddComponent<RecordingDurationText>();
@@ -41,6 +42,10 @@ namespace Jalvorix.Smartsuit.Studio
             var unfocus = Ui<UnfocusRegionBtn>(recorder, "UnfocusRegion");
             unfocus.gameObject.AddComponent<Button>().onClick.AddListener(unfocus.UnfocusRegion);
             Scrubber(recorder);
+            var slices = (RectTransform)Ui<TimeSlices>(recorder, "TimeSlices").transform;
+            (slices.pivot, slices.sizeDelta) = (new Vector2(0, 0.5f), new Vector2(1000, 20));
+            var slice = Ui<TimeSlice>(slices, "TimeSlice");
+            slice.txt = Ui<Text>(slice.transform, "Text");
             Regions(recorder);
 
             var advanced = Ui<AdvancedPlaybackControlPanel>(recorder, "AdvancedPlayback");
@@ -62,6 +67,7 @@ namespace Jalvorix.Smartsuit.Studio
             var speedSettings = advanced.gameObject.AddComponent<SpeedSettings>();
             speedSettings.sliderWrapper = speed.gameObject;
             Ui<Button>(advanced.transform, "SpeedBtn").onClick.AddListener(speedSettings.ToggleSpeedSliderWrapper);
+            Zoom(advanced.transform);
             var showAdvanced = Ui<Toggle>(recorder, "Advanced");
             showAdvanced.isOn = SolutionSettingsManager.GetBool(Setting.studio_advanced_playback);
             showAdvanced.onValueChanged.AddListener(on => SolutionSettingsManager.SetBool(Setting.studio_advanced_playback, on));
@@ -97,6 +103,20 @@ namespace Jalvorix.Smartsuit.Studio
             var state = Transport<RawPlayback, CompareStatePlayback>(parent, name, method);
             (state.useHasRecording, state.hasRecording) = (true, true);
             return state;
+        }
+
+        // The zoom bar: the shown part of the take (dragged by its middle or its ends) over the whole take's playhead.
+        static void Zoom(Transform advanced)
+        {
+            var zoom = Ui<ZoomRegion>(advanced, "Zoom");
+            zoom.regionContainer = (RectTransform)zoom.transform;
+            (zoom.regionContainer.pivot, zoom.regionContainer.sizeDelta) = (new Vector2(0, 0.5f), new Vector2(1000, 20));
+            zoom.slider = Ui<Slider>(zoom.transform, "Playhead");
+            zoom.region = Ui<RectTransform>(zoom.transform, "Region");
+            zoom.region.pivot = new Vector2(0, 0.5f);
+            zoom.region.gameObject.AddComponent<ZoomHandler>().OnDragHandler.AddListener(zoom.RegionHandler_OnDragHandler);
+            Ui<ZoomHandler>(zoom.region, "Left").OnDragHandler.AddListener(zoom.LeftHandler_OnDragHandler);
+            Ui<ZoomHandler>(zoom.region, "Right").OnDragHandler.AddListener(zoom.RightHandler_OnDragHandler);
         }
 
         // The scene's EventTrigger: pointer down and up call the component's methods.
