@@ -53,7 +53,6 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<Button>(advanced.transform, "Next").onClick.AddListener(advanced.NextFrame);
             Ui<Button>(advanced.transform, "Begin").onClick.AddListener(advanced.GoToBegin);
             Ui<Button>(advanced.transform, "End").onClick.AddListener(advanced.GoToEnd);
-            OnSelectSolution(recorder.gameObject, recorder.gameObject.AddComponent<ResetAdvancedPlaybackToHide>().ResetAdvancedPlayback);
             var speed = Ui<Slider>(advanced.transform, "Speed").gameObject.AddComponent<SliderSnapperWholeKeys>();
             speed.reference = Ref<FloatReference, float, FloatVariable>(playbackSpeed);
             speed.snaps = System.Array.ConvertAll(new[] { 0.1f, 0.25f, 0.5f, 1, 2, 4 }, v => new SliderSnapperWholeKeys.SnapValue { value = v, label = v.ToString() });
@@ -69,8 +68,10 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<Button>(advanced.transform, "SpeedBtn").onClick.AddListener(speedSettings.ToggleSpeedSliderWrapper);
             Zoom(advanced.transform);
             var showAdvanced = Ui<Toggle>(recorder, "Advanced");
-            showAdvanced.isOn = SolutionSettingsManager.GetBool(Setting.studio_advanced_playback);
             showAdvanced.onValueChanged.AddListener(on => SolutionSettingsManager.SetBool(Setting.studio_advanced_playback, on));
+            // Advanced playback is off when the studio starts and when a project opens.
+            OnSelectSolution(recorder.gameObject, recorder.gameObject.AddComponent<ResetAdvancedPlaybackToHide>().ResetAdvancedPlayback);
+            recorder.GetComponent<StudioEventListenerSolution>().Response.AddListener(_ => showAdvanced.isOn = false);
 
             CreateExport(ui, recorder);
         }
