@@ -54,6 +54,8 @@ namespace Jalvorix.Smartsuit.Studio
             foreach (var actor in ActorsManager.I.livePool.Concat(ActorsManager.I.playbackPool))
                 actor.isRecording = Ref<BoolReference, bool, BoolVariable>(isRecording);
             var diagnostics = Ui<RectTransform>(ui, "Diagnostics");
+            diagnostics.gameObject.AddComponent<ContentSizeFitter>();
+            diagnostics.gameObject.AddComponent<ContentSizeFitterForced>();   // as high as its cards
             var card = DiagnosticsCard(diagnostics);
             foreach (var actor in ActorsManager.I.livePool)
             {
@@ -88,6 +90,9 @@ namespace Jalvorix.Smartsuit.Studio
             d.sensorAverage.material = new Material(Shader.Find("UI/Default"));
             d.AvgMaterial = d.sensorAverage.material;
             d.SensorMagRadar = Ui<Image>(d.transform, "MagRadar");
+            var bubbles = d.SensorMagRadar.gameObject.AddComponent<StudioObjectVisibility>();   // shown with the magnetic bubbles setting
+            bubbles.memorySettings = new StudioObjectVisibility.MemoryVisibilitySetting[0];
+            bubbles.persistentSettings = new[] { new StudioObjectVisibility.PersistentVisibilitySetting { setting = SolutionSettingsManager.Setting.studio_magnetic_bubbles, isVisible = true } };
             d.avatarColor = Ui<Image>(d.transform, "AvatarColor");
             d.upgradeBtn = Call(d.transform, "Upgrade", d, "OpenUpgradePanel").gameObject.AddComponent<Image>();
             d.upgradeTooltip = d.upgradeBtn.gameObject.AddComponent<Tooltip>();
@@ -103,6 +108,10 @@ namespace Jalvorix.Smartsuit.Studio
             foreach (var tip in new[] { "Broadcast: the suit streams to every studio", "Unicast: the suit streams to this computer" })
                 d.broadcastToggle._states.Add(new ToggleButton.ToggleState { color = Color.white, tooltip = tip, silentStateTrigger = new CompareState[0], OnActivate = new UnityEngine.Events.UnityEvent(), onActivateGeneric = new GenericAction[0] });
             d.restartButton = Call(d.transform, "Restart", d, "RestartSuit").gameObject;
+            // While the card's actor is live: restart can be clicked, and hovering shows clear calibration.
+            var live = d.gameObject.AddComponent<CompareStateDiagnosticIsPlayback>();
+            (live.target, live.UseLive, live.IsLive) = (d, true, true);
+            d.restartButton.AddComponent<InteractableByState>().state = live;
             d.calibrationButton = Ui<Button>(d.transform, "Calibrate").gameObject;
             d.calibrationButton.AddComponent<BtnApose>().panel = d;
             // Focus moves the camera onto the actor; the focused card's button then puts it back.
@@ -112,7 +121,8 @@ namespace Jalvorix.Smartsuit.Studio
             Call(d.transform, "Fused", d, "RequestFused");
             Call(d.transform, "SelectProfile", d, "ShowProfileSelector");
             Call(d.transform, "BodyDimensions", d, "OpenBodyDimensionsPanel");
-            Call(d.transform, "ClearCalibration", d, "ClearCalibration");
+            var hover = d.gameObject.AddComponent<Jalvorix.UI.Effects.HoverEffect>();
+            (hover.requiredState, hover.visibleOnHover) = (live, new[] { Call(d.transform, "ClearCalibration", d, "ClearCalibration").gameObject });
             Call(d.transform, "SensorStatus", d, "ToggleSensorStatus");
             Call(d.transform, "RawDiagnostics", d, "ToggleRawDiag");
             Call(d.transform, "SensorPositions", d, "ToggleBodyModel");

@@ -23,13 +23,26 @@ namespace Jalvorix.Smartsuit.Studio
             commands.transform.SetParent(header, false);
             commands.gameObject.SetActive(false);
             var toggle = commands.gameObject.AddComponent<ToggleActive>();
-            Ui<Button>(header, "CommandsBtn").onClick.AddListener(toggle.Toggle);
+            var commandsBtn = Ui<Button>(header, "CommandsBtn");
+            commandsBtn.onClick.AddListener(toggle.Toggle);
+            // Green while a hub's port is listed.
+            var hubColour = commandsBtn.gameObject.AddComponent<ConnectSuitBehaviour>();
+            (hubColour.bgImg, hubColour.plusImg, hubColour.txt, hubColour.coms) = (commandsBtn.gameObject.AddComponent<Image>(), Ui<Image>(commandsBtn.transform, "Plus"), Ui<Text>(commandsBtn.transform, "Text"), hub.coms);
+            hubColour.txt.text = "Hub";
             var hubBtn = Ui<Button>(commands.transform, "HubConfiguration");
             hubBtn.gameObject.AddComponent<BtnHubConfiguration>();
             hubBtn.onClick.AddListener(toggle.Toggle);
             var firmwareBtn = Ui<Button>(commands.transform, "FirmwareUpdate");
             firmwareBtn.onClick.AddListener(() => FirmwareUpdateModal.I.ShowPanel());
             firmwareBtn.onClick.AddListener(toggle.Toggle);
+            var (normalAlpha, hoverAlpha) = (Asset<IntVariable>("normalAlpha"), Asset<IntVariable>("hoverAlpha"));
+            (normalAlpha.Value, hoverAlpha.Value) = (150, 255);
+            foreach (var (item, label) in new[] { (hubBtn, "Hub configuration"), (firmwareBtn, "Firmware update") })
+            {
+                Ui<Text>(item.transform, "Label").text = label;
+                var alpha = item.gameObject.AddComponent<AlphaOnHover>();
+                (alpha.normalAlpha, alpha.hoverAlpha) = (normalAlpha, hoverAlpha);
+            }
 
             var usb = Ui<UsbInterfacePanel>(ui, "UsbInterfacePanel");
             var p = usb.transform;
@@ -64,7 +77,16 @@ namespace Jalvorix.Smartsuit.Studio
             networks.setting = net.ssid.variable;
             Ui<Button>(p, "Scan").onClick.AddListener(() => hub.TryScanForWifi((byte)net.rsiBand.Value, (ok, found) =>
                 wifis.ResetRange(new[] { new HubConfiguration.USB_scan_info_t { ssid = "Choose network ..." } }.Concat(found.scan_info.Take(found._num_networks_found)))));
-            Ui<Button>(p, "Write").onClick.AddListener(() => hub.TryWrite(ok => hub.TryGet()));
+            foreach (var ip in new[] { "ServerIP", "DeviceIP", "Gateway" })
+                p.Find(ip).gameObject.AddComponent<ValidateInputIP>().mainInputField = p.Find(ip).GetComponent<InputField>();
+            var noHub = Ui<Text>(p, "NoHub");
+            noHub.text = "No hub plugged in";
+            var noHubVisibility = p.gameObject.AddComponent<ObjectsVisibilityByDataSource>();
+            (noHubVisibility.source, noHubVisibility.objects) = (hub.coms, new System.Collections.Generic.List<GameObject> { noHub.gameObject });
+            // Writing is possible once the hub's configuration was read.
+            var write = Ui<Button>(p, "Write");
+            write.onClick.AddListener(() => hub.TryWrite(ok => hub.TryGet()));
+            write.gameObject.AddComponent<InteractableOrBoolVariable>().variablesState = new[] { new VariableState { variable = hub.connectedVar, activeOnTrue = true } };
             Ui<Button>(p, "Close").onClick.AddListener(usb.HidePanel);
 
             var modal = Ui<FirmwareUpdateModal>(ui, "FirmwareUpdateModal");
@@ -83,6 +105,7 @@ namespace Jalvorix.Smartsuit.Studio
             b.suitBootloader.text = "Hub's bootloader";
             b.availableBootloader = Ui<Text>(b.reviewPanel.transform, "Available");
             b.availableBootloader.text = "Available bootloader";
+            Ui<TextFromString>(b.reviewPanel.transform, "Port").reference = net.comname;
             b.upgradeButton = Ui<Button>(b.reviewPanel.transform, "Upgrade");
             b.upgradeButton.onClick.AddListener(b.PerformUpgrade);
             b.upgradeFiller = Ui<Image>(b.upgradePanel.transform, "Filler");

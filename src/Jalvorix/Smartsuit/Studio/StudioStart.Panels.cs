@@ -148,6 +148,8 @@ namespace Jalvorix.Smartsuit.Studio
             n.group = n.gameObject.AddComponent<CanvasGroup>();
             n.notifText = Ui<Text>(n.transform, "Text");
             n.underline = Ui<Image>(n.transform, "Underline");
+            var fit = n.underline.gameObject.AddComponent<NotificationAdjustSize>();   // the underline reaches the text's end
+            (fit.driver, fit.extraWidth) = (n.notifText.rectTransform, 10);
             n.loadingIndicatorContainer = Ui<RectTransform>(n.transform, "Loading").gameObject;
             n.loader = Ui<Image>(n.loadingIndicatorContainer.transform, "Loader");
             n.imgIndicatorContainer = Ui<RectTransform>(n.transform, "Image").gameObject;

@@ -19,12 +19,20 @@ namespace Jalvorix.Smartsuit.Studio
             CreateQualitySettings(ui, header);
             CreateTutorial(ui, header);
 
-            Ui<Tooltip>(ui.Find("FirstTimeLocalSettingsPanel"), "CityInfo").gameObject.AddComponent<CityInfoTip>();
+            var firstTime = ui.Find("FirstTimeLocalSettingsPanel");
+            Ui<Tooltip>(firstTime, "CityInfo").gameObject.AddComponent<CityInfoTip>();
+            Ui<Button>(firstTime, "Declination").gameObject.AddComponent<GoToURL>().url = "http://www.magnetic-declination.com/";
+            var username = ui.Find("Login/LoginPanel/Username").GetComponent<InputField>();
+            var remember = username.gameObject.AddComponent<RememberInputValue>();
+            (remember.inputfield, remember.stringname, remember.initialvalue) = (username, "username", "");
+            username.onEndEdit.AddListener(remember.SaveMem);
             Ui<VersionLabel>(header, "Version");
             var version = Ui<Jalvorix.Studio.StudioVersionPanel>(ui, "StudioVersionPanel");
             version.versionTxt = Ui<Text>(version.transform, "Version");
             Ui<Button>(version.transform, "Close").onClick.AddListener(version.HidePanel);
-            Ui<Button>(header, "Logo").onClick.AddListener(ui.Find("Login").GetComponent<OpenCloseLogin>().ShowHide);
+            var logo = Ui<Button>(header, "Logo");
+            logo.onClick.AddListener(ui.Find("Login").GetComponent<OpenCloseLogin>().ShowHide);
+            logo.gameObject.AddComponent<ButtonExtended>().targetImage = Ui<Image>(logo.transform, "Highlight");
             var rec = Ui<RectTransform>(header, "RecIndicator").gameObject;
             Ui<Text>(rec.transform, "Text").text = "REC";
             var recVisibility = header.gameObject.AddComponent<ObjectsVisibilityByBool>();
@@ -104,6 +112,8 @@ namespace Jalvorix.Smartsuit.Studio
         static void CreateTutorial(Transform ui, Transform header)
         {
             var tutorial = Ui<TutorialPanel>(ui, "TutorialPanel");
+            tutorial.gameObject.AddComponent<NoTip>();
+            tutorial.gameObject.AddComponent<AnimateCanvasGroupAlpha>().duration = 0.3f;
             tutorial.panelContainer = Ui<RectTransform>(tutorial.transform, "Panels");
             tutorial.dotsContainer = Ui<RectTransform>(tutorial.transform, "Dots");
             tutorial.title = Ui<Text>(tutorial.transform, "Title");
