@@ -32,6 +32,8 @@ namespace Studio.Tests
             Scene.Frames(1);
 
             Assert.Contains("Text = \"Use the suit here?\"", Console("ls Studio/Canvas/Notifications/Container"));
+            var underline = (RectTransform)question.underline.transform;
+            Assert.Equal(question.notifText.transform.localPosition.x + question.notifText.rectTransform.rect.width + 10, underline.sizeDelta.x);
             Console("click \"Studio/Canvas/Notifications/Container/NotificationTemplate(Clone)/Buttons/Yes\"");
             Assert.True(yes);
             Scene.Until(() => !question);
@@ -213,6 +215,57 @@ namespace Studio.Tests
             Assert.Contains("Version = \"Version " + Jalvorix.Studio.SmartsuitStudioVersion.Version + "\"", Console("ls Studio/Canvas/StudioVersionPanel"));
             Console("click Studio/Canvas/StudioVersionPanel/Close");
             Assert.False(studio.transform.Find("Canvas/StudioVersionPanel").gameObject.activeSelf);
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
+        [System.Runtime.InteropServices.DllImport("libc")] static extern int unsetenv(string name);
+        const string Usb = "Studio/Canvas/UsbInterfacePanel/";
+
+        [Fact]
+        public void TheHubPanelNotesNoHubWritesOnlyAfterAReadAndItsIpFieldTakesAnAddress()
+        {
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            try
+            {
+                var studio = ProjectJobsTests.Start();
+                Console("click Studio/Canvas/Header/CommandsBtn");
+                Console("click Studio/Canvas/Header/Commands/HubConfiguration");
+                Assert.Contains("NoHub: position", Console("show " + Usb + "NoHub"));
+                var write = studio.transform.Find("Canvas/UsbInterfacePanel/Write").GetComponent<Button>();
+                Assert.False(write.interactable);
+
+                unsetenv("TELRIDEX_HUB_ABSENT");
+                Scene.Until(() => Jalvorix.Smartsuit.Usb.HubInterface.I.coms.Count == 1);
+                Scene.Frames(1);
+                Assert.Contains("NoHub (inactive)", Console("show " + Usb + "NoHub"));
+                Console("click " + Usb + "Connect");
+                Scene.Until(() => write.interactable);
+                Console("type " + Usb + "ServerIP 10,0.0.x5");
+                Assert.Equal("10.0.0.5", StudioStart.networkConfig.Value.serverIp.Value);
+                UnityEngine.Object.Destroy(studio);
+                Scene.Frames(1);
+            }
+            finally { unsetenv("TELRIDEX_HUB_ABSENT"); }
+        }
+
+        [Fact]
+        public void HoveringACommandBrightensItAndTheLogoFadesInItsHighlight()
+        {
+            var studio = StudioStart.CreateScene();
+            Scene.Frames(1);
+            var label = studio.transform.Find("Canvas/Header/Commands/HubConfiguration/Label").GetComponent<Text>();
+            var highlight = studio.transform.Find("Canvas/Header/Logo/Highlight").GetComponent<Image>();
+
+            Console("click Studio/Canvas/Header/CommandsBtn");
+            Console("hover Studio/Canvas/Header/Commands/HubConfiguration");
+            Assert.Equal(1f, label.color.a);
+            Console("hover Studio/Canvas/Header/Logo");
+            Assert.Equal(150 / 255f, label.color.a);
+            Scene.Until(() => highlight.color.a > 0.5f);
+            Console("hover");
+            Scene.Until(() => highlight.color.a < 0.1f);
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
         }

@@ -251,5 +251,53 @@ namespace Studio.Tests
             Object.Destroy(studio);
             Scene.Frames(1);
         }
+
+        [Fact]
+        public void AnObjectShowsAndHidesWithItsSetting()
+        {
+            var studio = StudioStart.CreateScene();
+            var bubbles = Jalvorix.Studio.SolutionSettingsManager.Setting.studio_magnetic_bubbles;
+            Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, false);
+            var radar = new GameObject("MagRadar");
+            var visibility = radar.AddComponent<StudioObjectVisibility>();
+            visibility.memorySettings = new StudioObjectVisibility.MemoryVisibilitySetting[0];
+            visibility.persistentSettings = new[] { new StudioObjectVisibility.PersistentVisibilitySetting { setting = bubbles, isVisible = true } };
+            Scene.Frames(1);
+            Assert.False(radar.activeSelf);
+
+            Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, true);
+            Assert.True(radar.activeSelf);
+            Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, false);
+            Assert.False(radar.activeSelf);
+            Object.Destroy(radar);
+            Object.Destroy(studio);
+            Scene.Frames(1);
+        }
+
+        [Fact]
+        public void AHoverShowsItsObjectsOnlyWhileItsStatePasses()
+        {
+            var card = new GameObject("HoverCard", typeof(RectTransform));
+            var tool = Child("Tool", card);
+            var state = card.AddComponent<CompareStateDiagnosticIsPlayback>();
+            var hover = card.AddComponent<Jalvorix.UI.Effects.HoverEffect>();
+            (hover.requiredState, hover.visibleOnHover) = (state, new[] { tool });
+            Scene.Frames(1);
+            Assert.False(tool.activeSelf);
+
+            EngineLoop.Command("hover HoverCard");
+            Scene.Frames(1);
+            Assert.False(tool.activeSelf);
+            var panel = new GameObject("Panel");
+            panel.SetActive(false);
+            state.target = panel.AddComponent<DiagnosticsPanel>();
+            Scene.Frames(1);
+            Assert.True(tool.activeSelf);
+            EngineLoop.Command("hover");
+            Scene.Frames(1);
+            Assert.False(tool.activeSelf);
+            Object.Destroy(card);
+            Object.Destroy(panel);
+        }
     }
 }

@@ -32,7 +32,8 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<Button>(version.transform, "Close").onClick.AddListener(version.HidePanel);
             var logo = Ui<Button>(header, "Logo");
             logo.onClick.AddListener(ui.Find("Login").GetComponent<OpenCloseLogin>().ShowHide);
-            logo.gameObject.AddComponent<ButtonExtended>().targetImage = Ui<Image>(logo.transform, "Highlight");
+            var glow = logo.gameObject.AddComponent<ButtonExtended>();
+            (glow.targetImage, glow.speed) = (Ui<Image>(logo.transform, "Highlight"), 4);
             var rec = Ui<RectTransform>(header, "RecIndicator").gameObject;
             Ui<Text>(rec.transform, "Text").text = "REC";
             var recVisibility = header.gameObject.AddComponent<ObjectsVisibilityByBool>();
