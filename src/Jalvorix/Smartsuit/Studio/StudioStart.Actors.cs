@@ -136,6 +136,8 @@ namespace Jalvorix.Smartsuit.Studio
             d.highlightRenderer = Child<MeshRenderer>(d.highlighter.transform, "Ring");
             d.nameBubble = Ui<NameLabelBubble>(parent, "NameBubble");
             d.nameBubble.nameTxt = Ui<Text>(d.nameBubble.transform, "Text");
+            var fit = d.nameBubble.gameObject.AddComponent<Jalvorix.Smartsuit.Studio.UI.AdjustSizeToFitChild>();   // as wide as the name
+            (fit.target, fit.settings.adjustHorizontal) = (d.nameBubble.nameTxt.rectTransform, true);
             d.nameBubble.gameObject.SetActive(false);
             d.personalityParent = Ui<RectTransform>(d.transform, "Personalities");
             var persona = Call(d.transform, "PersonalityButton", null, "SelectActor");
