@@ -8,7 +8,8 @@ namespace Jalvorix.Smartsuit.Studio
     /// <summary>
     /// The remaining widgets: the quality settings panel and the header's menu button that opens it, the
     /// tutorial with its steps, mask and targets, the scene loader, the version panel
-    /// the logo opens, and the header's state-driven widgets.
+    /// the logo opens (its highlight fades in on hover), the header's state-driven widgets, the remembered
+    /// login name and the local settings' declination link.
     /// </summary>
     public static partial class StudioStart
     {
