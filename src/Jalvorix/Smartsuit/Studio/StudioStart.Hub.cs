@@ -8,8 +8,8 @@ namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
     /// The hub's panels: the header's commands dropdown that opens them, the hub configuration panel (port,
-    /// the network fields bound to the hub's variables, WiFi scan, write), the firmware upgrade window and
-    /// the hub's notices. Also the explorer's recording listeners and the new take's notice.
+    /// the network fields bound to the hub's variables, IP fields that take only an address, WiFi scan, write once
+    /// the hub is read, a note while no hub is plugged), the firmware upgrade window and the hub's notices. Also the explorer's recording listeners and the new take's notice.
     /// </summary>
     public static partial class StudioStart
     {
