@@ -8,7 +8,8 @@ namespace Jalvorix.Smartsuit.Studio
     /// <summary>
     /// The remaining widgets: the quality settings panel and the header's menu button that opens it, the
     /// tutorial with its steps, mask and targets, the scene loader, the version panel
-    /// the logo opens, and the header's state-driven widgets.
+    /// the logo opens (its highlight fades in on hover), the header's state-driven widgets, the remembered
+    /// login name and the local settings' declination link.
     /// </summary>
     public static partial class StudioStart
     {
@@ -19,12 +20,21 @@ namespace Jalvorix.Smartsuit.Studio
             CreateQualitySettings(ui, header);
             CreateTutorial(ui, header);
 
-            Ui<Tooltip>(ui.Find("FirstTimeLocalSettingsPanel"), "CityInfo").gameObject.AddComponent<CityInfoTip>();
+            var firstTime = ui.Find("FirstTimeLocalSettingsPanel");
+            Ui<Tooltip>(firstTime, "CityInfo").gameObject.AddComponent<CityInfoTip>();
+            Ui<Button>(firstTime, "Declination").gameObject.AddComponent<GoToURL>().url = "http://www.magnetic-declination.com/";
+            var username = ui.Find("Login/LoginPanel/Username").GetComponent<InputField>();
+            var remember = username.gameObject.AddComponent<RememberInputValue>();
+            (remember.inputfield, remember.stringname, remember.initialvalue) = (username, "username", "");
+            username.onEndEdit.AddListener(remember.SaveMem);
             Ui<VersionLabel>(header, "Version");
             var version = Ui<Jalvorix.Studio.StudioVersionPanel>(ui, "StudioVersionPanel");
             version.versionTxt = Ui<Text>(version.transform, "Version");
             Ui<Button>(version.transform, "Close").onClick.AddListener(version.HidePanel);
-            Ui<Button>(header, "Logo").onClick.AddListener(ui.Find("Login").GetComponent<OpenCloseLogin>().ShowHide);
+            var logo = Ui<Button>(header, "Logo");
+            logo.onClick.AddListener(ui.Find("Login").GetComponent<OpenCloseLogin>().ShowHide);
+            var glow = logo.gameObject.AddComponent<ButtonExtended>();
+            (glow.targetImage, glow.speed) = (Ui<Image>(logo.transform, "Highlight"), 4);
             var rec = Ui<RectTransform>(header, "RecIndicator").gameObject;
             Ui<Text>(rec.transform, "Text").text = "REC";
             var recVisibility = header.gameObject.AddComponent<ObjectsVisibilityByBool>();
@@ -104,6 +114,8 @@ namespace Jalvorix.Smartsuit.Studio
         static void CreateTutorial(Transform ui, Transform header)
         {
             var tutorial = Ui<TutorialPanel>(ui, "TutorialPanel");
+            tutorial.gameObject.AddComponent<NoTip>();
+            tutorial.gameObject.AddComponent<AnimateCanvasGroupAlpha>().duration = 0.3f;
             tutorial.panelContainer = Ui<RectTransform>(tutorial.transform, "Panels");
             tutorial.dotsContainer = Ui<RectTransform>(tutorial.transform, "Dots");
             tutorial.title = Ui<Text>(tutorial.transform, "Title");
