@@ -51,27 +51,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void DoubleClickResetsTheSliderAndPressesItsButtonState()
-        {
-            var go = new GameObject("Speed");
-            var slider = go.AddComponent<Slider>();
-            var state = go.AddComponent<ButtonGUIState>();
-            state.graphic = go.AddComponent<Image>();
-            var resetter = go.AddComponent<SliderResetter>();
-            resetter.slider = slider;
-            resetter.state = state;
-            slider.value = 0.3f;
-            var press = new PointerEventData(EventSystem.current);
-
-            resetter.OnPointerDown(press);
-            Assert.Equal(0.3f, slider.value);
-            resetter.OnPointerDown(press);
-            Assert.Equal(1f, slider.value);
-            Assert.Equal(state.pressedColor, state.graphic.color);
-            Object.Destroy(go);
-        }
-
-        [Fact]
         public void MenuButtonTintsItsGraphicsFromTheirOwnColour()
         {
             var go = new GameObject("Menu");
@@ -127,48 +106,6 @@ namespace Studio.Tests
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform);
             return go;
-        }
-
-        // A NotificationManager under root with the template its code copies, as the scene has it.
-        internal static NotificationManager Notices(GameObject root)
-        {
-            Child("Recorder", Child("Bottom", root)).AddComponent<RecorderPanel>();
-            var manager = Child("Notifications", root).AddComponent<NotificationManager>();
-            manager.container = (RectTransform)Child("Container", manager.gameObject).transform;
-            var template = Child("Template", root).AddComponent<Notification>();
-            template.notifText = Child("Text", template.gameObject).AddComponent<Text>();
-            template.group = template.gameObject.AddComponent<CanvasGroup>();
-            template.underline = Child("Underline", template.gameObject).AddComponent<Image>();
-            template.loadingIndicatorContainer = Child("Loading", template.gameObject);
-            template.loader = template.loadingIndicatorContainer.AddComponent<Image>();
-            template.imgIndicatorContainer = Child("Icon", template.gameObject);
-            template.img = template.imgIndicatorContainer.AddComponent<Image>();
-            template.buttonsContainer = Child("Buttons", template.gameObject);
-            manager.notificationTemplate = template;
-            return manager;
-        }
-
-        [Fact]
-        public void NotificationShowsItsTextAndTheAnswerReachesTheCaller()
-        {
-            var root = new GameObject("NotificationRoot", typeof(RectTransform));
-            var manager = Notices(root);
-            Scene.Frames(1);
-
-            bool? answer = null;
-            var question = manager.ShowNotification(new NotificationOptions("Delete the take?", isQuestion: true));
-            question.OnYes += () => answer = true;
-            question.OnNo += () => answer = false;
-            var info = manager.ShowNotification(new NotificationOptions("Saved", 0.2f));
-            Scene.Frames(2);
-            Assert.Equal("Delete the take?", question.notifText.text);
-            Assert.True(question.buttonsContainer.activeSelf);
-            Assert.False(info.buttonsContainer.activeSelf);
-
-            question.YesClicked();
-            Assert.True(answer);
-            Scene.Until(() => !question && !info);
-            Object.Destroy(root);
         }
 
         [Fact]

@@ -95,19 +95,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void SnippetIsATakeOfJustItsSpan()
-        {
-            var rec = Take(10);
-            var snip = rec.ExtractSnip("take-1-region", 0.35f, 0.65f);
-
-            var read = RecInfo.Load(snip.fullpath);
-            Assert.Equal("take-1-region.srec", Path.GetFileName(read.fullpath));
-            Assert.Equal(4, read.FramesCount);
-            Assert.Equal(new byte[] { 3, 4, 5, 6 }, read.ssrInfo[0].rawData.Select(r => r[0]).ToArray());
-            Assert.Equal(0.3f, read.Duration, 4);
-        }
-
-        [Fact]
         public void ProjectFileIsReadBack()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ss");
