@@ -117,6 +117,16 @@ namespace Studio.Tests
             Console("click Studio/Canvas/ExplorerMenu/Load");
             Assert.Equal(Demo("scene-1", "demo-take.srec"), RawPlayback.currentRecording.fullpath);
             Assert.True(RawPlayback.hasData);
+            Scene.Frames(2);
+            Assert.Equal("P_S01", RawPlayback.playbacks.Single(p => p.GetComponent<SmartsuitStudioActor>().actorAlive).name);
+
+            // A truncated take is refused with a message, and the one loaded is let go.
+            var bytes = File.ReadAllBytes(Demo("scene-1", "demo-take.srec"));
+            File.WriteAllBytes(Demo("scene-1", "demo-take.srec"), bytes.Take(bytes.Length / 2).ToArray());
+            Console("click " + Row("demo-take") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/Load");
+            Assert.Contains("Text = \"The recording can't be parsed.\"", Console("ls Studio/Canvas/Notifications/Container"));
+            Assert.Null(RawPlayback.currentRecording);
         }
 
         [Fact]
