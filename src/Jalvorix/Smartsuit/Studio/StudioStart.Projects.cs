@@ -15,14 +15,6 @@ namespace Jalvorix.Smartsuit.Studio
         static ProjectFileReference CurrentProjectFile() { return Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile); }
         static GameObject Holder(Transform parent, string name) { return Ui<RectTransform>(parent, name).gameObject; }
 
-        // An input field's end of edit wired to its own prefab's method, as a scene's persistent call is.
-        class EndEditCall : MonoBehaviour
-        {
-            public Component target;
-            public string method;
-            void Awake() { GetComponent<InputField>().onEndEdit.AddListener(_ => target.SendMessage(method)); }
-        }
-
         // A listener of the project opened (SolutionManager's OnSelectSolution), on that object.
         static void OnSolutionSelected(Component listener, UnityEngine.Events.UnityAction<Solution> response)
         {
@@ -115,8 +107,7 @@ namespace Jalvorix.Smartsuit.Studio
             r.infoTxt = Ui<Text>(r.expandContainer, "Info");
             r.renameField = Ui<InputField>(r.expandContainer, "Rename");
             r.renameField.gameObject.SetActive(false);
-            var rename = r.renameField.gameObject.AddComponent<EndEditCall>();
-            (rename.target, rename.method) = (r, "FinishRename");
+            Listen(r.renameField, "onEndEdit", r, "FinishRename");
             r.sameNameErrorOutline = r.renameField.gameObject.AddComponent<Outline>();
             r.sameNameErrorPanel = Holder(r.transform, "SameNameError");
             r.sameNameErrorMessage = Ui<Text>(r.sameNameErrorPanel.transform, "Text");
