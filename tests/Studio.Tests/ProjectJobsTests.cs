@@ -108,6 +108,25 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void TheExplorersLockIsASettingReadBackAfterARestart()
+        {
+            var studio = Start();
+            try
+            {
+                Console("click Studio/Canvas/Explorer/Lock");
+                Assert.False(SolutionSettingsManager.GetBool(SolutionSettingsManager.Setting.browser_lock));
+                UnityEngine.Object.Destroy(studio);
+                Scene.Frames(1);
+                ProjectsTests.ReloadPlayerPrefs();
+
+                StudioStart.CreateScene();
+                Scene.Frames(2);
+                Assert.Equal(1, GameObject.Find("Studio").transform.Find("Canvas/Explorer/Lock").GetComponent<ToggleButton>().State);
+            }
+            finally { SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, true); }
+        }
+
+        [Fact]
         public void ExplorerLoadsATake()
         {
             Start();

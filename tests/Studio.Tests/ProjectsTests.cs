@@ -17,7 +17,7 @@ namespace Studio.Tests
     public class ProjectsTests
     {
         // As after a restart: PlayerPrefs are read again from their file.
-        static void ReloadPlayerPrefs()
+        internal static void ReloadPlayerPrefs()
         {
             typeof(PlayerPrefs).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
