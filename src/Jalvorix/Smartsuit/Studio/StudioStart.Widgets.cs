@@ -8,8 +8,8 @@ namespace Jalvorix.Smartsuit.Studio
     /// <summary>
     /// The remaining widgets: the quality settings panel and the header's menu button that opens it, the
     /// tutorial with its steps, mask and targets, the scene loader, the version panel
-    /// the logo opens (its highlight fades in on hover), the header's state-driven widgets, the remembered
-    /// login name and the local settings' declination link.
+    /// the logo opens (its highlight fades in on hover), the header's state-driven widgets and the remembered
+    /// login name.
     /// </summary>
     public static partial class StudioStart
     {
@@ -22,7 +22,6 @@ namespace Jalvorix.Smartsuit.Studio
 
             var firstTime = ui.Find("FirstTimeLocalSettingsPanel");
             Ui<Tooltip>(firstTime, "CityInfo").gameObject.AddComponent<CityInfoTip>();
-            Ui<Button>(firstTime, "Declination").gameObject.AddComponent<GoToURL>().url = "http://www.magnetic-declination.com/";
             var username = ui.Find("Login/LoginPanel/Username").GetComponent<InputField>();
             var remember = username.gameObject.AddComponent<RememberInputValue>();
             (remember.inputfield, remember.stringname, remember.initialvalue) = (username, "username", "");
