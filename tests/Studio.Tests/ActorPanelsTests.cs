@@ -14,15 +14,7 @@ namespace Studio.Tests
     {
         const string Card = "Studio/Canvas/Diagnostics/DiagnosticsCard(Clone)";
 
-        static string Console(string line)
-        {
-            var output = new StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(output);
-            try { EngineLoop.Command(line); Scene.Frames(1); }
-            finally { System.Console.SetOut(console); }
-            return output.ToString();
-        }
+        static string Console(string line) => PanelJobsTests.Console(line);
 
         // The start's scene with the suit stand-in streaming to it; the job runs once the live actor has frames.
         static void WithSuit(Action<CommandSender> job, params string[] suitArgs) { WithSuit((sender, suit) => job(sender), suitArgs); }

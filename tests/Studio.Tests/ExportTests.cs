@@ -291,16 +291,21 @@ namespace Studio.Tests
             Assert.Equal(new[] { 0.0, 0, 100, 200, 200 }, times.Select(t => Math.Round(t, 2)));
         }
 
+        // Export clicked, the FBX written by the end of the take's loop.
+        static string ExportedFbx(string folder)
+        {
+            Console("click " + Panel + "Export");
+            var fbx = Path.Combine(folder, "scene-1", "take-1_S01.fbx");
+            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(fbx));
+            return System.IO.File.ReadAllText(fbx);
+        }
+
         [Fact]
         public void HumanBonesOnlyLeavesTheOtherNodesOutOfTheFbx()
         {
             var folder = PanelWithTake(10);
             Console("click " + Panel + "HumanBonesOnly");
-            Console("click " + Panel + "Export");
-            var fbx = Path.Combine(folder, "scene-1", "take-1_S01.fbx");
-            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(fbx));
-
-            var text = System.IO.File.ReadAllText(fbx);
+            var text = ExportedFbx(folder);
             Assert.Contains("\"Model::Hips\"", text);
             Assert.Contains("\"Model::LeftToes\"", text);
             Assert.DoesNotContain("\"Model::Body\"", text);
@@ -313,11 +318,7 @@ namespace Studio.Tests
             var folder = PanelWithTake(10);
             Console("click " + Panel + "Target");
             Console("click \"" + Panel + "Target/Dropdown List/Item 1: MAX_BVHBIPED\"");
-            Console("click " + Panel + "Export");
-            var fbx = Path.Combine(folder, "scene-1", "take-1_S01.fbx");
-            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(fbx));
-
-            var text = System.IO.File.ReadAllText(fbx);
+            var text = ExportedFbx(folder);
             // The skeleton's rig, without the actor's own children (its sensors' view).
             Assert.Contains("\"Model::LeftHeel\"", text);
             Assert.DoesNotContain("\"Model::InspectSensors\"", text);

@@ -250,15 +250,7 @@ namespace Studio.Tests
             Scene.Frames(2);
         }
 
-        static string Console(string line)
-        {
-            var output = new System.IO.StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(output);
-            try { EngineLoop.Command(line); Scene.Frames(1); }
-            finally { System.Console.SetOut(console); }
-            return output.ToString();
-        }
+        static string Console(string line) => PanelJobsTests.Console(line);
 
         static FilteredActor Actor { get { return ActorsManager.I.GetPlaybackByName("S01").GetComponent<FilteredActor>(); } }
 

@@ -155,16 +155,23 @@ namespace Studio.Tests
             return root;
         }
 
+        // A receiver listening on port and a command sender to the suit's ports, on one "Studio" object.
+        internal static CommandSender SuitLink(int port, int suitPort, int replyPort)
+        {
+            var studio = new GameObject("Studio");
+            studio.AddComponent<SmartsuitReceiver>().RestartListening(port, port);
+            var sender = studio.AddComponent<CommandSender>();
+            sender.smartsuitPort = suitPort;
+            sender.commandPort = replyPort;
+            return sender;
+        }
+
         [Fact]
         public void SuitStandInPosesTheLiveActorAndAnswersARestart()
         {
             int port = FreePort(), suitPort = FreePort(), replyPort = FreePort();
-            var studio = new GameObject("Studio");
-            var receiver = studio.AddComponent<SmartsuitReceiver>();
-            var sender = studio.AddComponent<CommandSender>();
-            sender.smartsuitPort = suitPort;
-            sender.commandPort = replyPort;
-            receiver.RestartListening(port, port);
+            var sender = SuitLink(port, suitPort, replyPort);
+            var studio = sender.gameObject;
             var actor = Rig().AddComponent<SmartsuitActor>();
             Scene.Frames(1);
             Transform arm = actor.Bone(HumanBodyBones.LeftUpperArm), otherArm = actor.Bone(HumanBodyBones.RightUpperArm);

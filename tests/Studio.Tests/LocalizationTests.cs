@@ -63,12 +63,7 @@ namespace Studio.Tests
         {
             var manager = Sources();
             int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
-            var studio = new GameObject("Studio");
-            var receiver = studio.AddComponent<SmartsuitReceiver>();
-            var sender = studio.AddComponent<CommandSender>();
-            sender.smartsuitPort = suitPort;
-            sender.commandPort = replyPort;
-            receiver.RestartListening(port, port);
+            var studio = LiveSuitTests.SuitLink(port, suitPort, replyPort).gameObject;
             var actor = LiveSuitTests.Rig().AddComponent<SmartsuitStudioActor>();
             var localizer = actor.gameObject.AddComponent<SmartsuitLocalization>();
             Scene.Frames(1);

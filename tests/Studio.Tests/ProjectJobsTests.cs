@@ -15,15 +15,7 @@ namespace Studio.Tests
     {
         static T SO<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
 
-        internal static string Console(string line)
-        {
-            var output = new StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(output);
-            try { EngineLoop.Command(line); Scene.Frames(1); }
-            finally { System.Console.SetOut(console); }
-            return output.ToString();
-        }
+        internal static string Console(string line) => PanelJobsTests.Console(line);
 
         // The start as after the first run's questions, in a home of its own: the demo project and profile are made.
         internal static GameObject Start()
