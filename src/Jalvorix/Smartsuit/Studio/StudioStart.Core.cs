@@ -40,6 +40,10 @@ namespace Jalvorix.Smartsuit.Studio
             return new R { useConstant = false, variable = variable };
         }
 
+        // References to the open project and its project file, as the scene's fields hold them.
+        static SolutionReference CurrentSolution() { return Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution); }
+        static ProjectFileReference CurrentProjectFile() { return Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile); }
+
         // A private [SerializeField] field, as the scene fills it.
         static void Assign(object component, string field, object value)
         {
@@ -135,8 +139,8 @@ namespace Jalvorix.Smartsuit.Studio
         {
             Add<SolutionManager>("Projects", m =>
             {
-                m.selectedSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
-                Assign(m, "currentProjectFile", Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile));
+                m.selectedSolution = CurrentSolution();
+                Assign(m, "currentProjectFile", CurrentProjectFile());
                 Assign(m, "studioSettings", studioSettings);
                 Assign(m, "wifiPresets", wifiPresets);
                 Assign(m, "selectedDirectory", selectedDirectory);
@@ -155,8 +159,8 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 var init = d.GetComponent<ProjectInitializer>();
                 d.databaseHelper = init.databaseHelper = db;
-                d.solution = init.solution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
-                d.projectFile = init.project = Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile);
+                d.solution = init.solution = CurrentSolution();
+                d.projectFile = init.project = CurrentProjectFile();
             });
         }
 
@@ -213,8 +217,8 @@ namespace Jalvorix.Smartsuit.Studio
             root.AddComponent<SmartsuitScale>();
             root.AddComponent<ScaleAvatar>();
             var clone = root.AddComponent<CloneActor>();
-            clone.currentSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
-            clone.currentProjectFile = Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile);
+            clone.currentSolution = CurrentSolution();
+            clone.currentProjectFile = CurrentProjectFile();
             var osc = root.AddComponent<SmartSuitOscForward>();
             osc.oscforward = root.GetComponent<OSCForward>();
             osc.oscforward.oscOutAddress = "/jalvorix-udoo1/sensor";

@@ -141,6 +141,14 @@ namespace Jalvorix.Smartsuit.Studio
             return button;
         }
 
+        // A button of the scene's generic call of T's method.
+        static ButtonGeneric Generic<T>(Button button, string method)
+        {
+            var generic = button.gameObject.AddComponent<ButtonGeneric>();
+            generic.action = new GenericAction { component = typeof(T).FullName, method = method };
+            return generic;
+        }
+
         static Notification NotificationTemplate(Transform parent)
         {
             var n = Ui<Notification>(parent, "NotificationTemplate");

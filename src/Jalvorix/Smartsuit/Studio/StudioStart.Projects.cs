@@ -11,8 +11,6 @@ namespace Jalvorix.Smartsuit.Studio
     /// </summary>
     public static partial class StudioStart
     {
-        static SolutionReference CurrentSolution() { return Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution); }
-        static ProjectFileReference CurrentProjectFile() { return Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile); }
         static GameObject Holder(Transform parent, string name) { return Ui<RectTransform>(parent, name).gameObject; }
 
         // A listener of the project opened (SolutionManager's OnSelectSolution), on that object.

@@ -70,7 +70,7 @@ namespace Jalvorix.Smartsuit.Studio
             var showAdvanced = Ui<Toggle>(recorder, "Advanced");
             showAdvanced.onValueChanged.AddListener(on => SolutionSettingsManager.SetBool(Setting.studio_advanced_playback, on));
             // Advanced playback is off when the studio starts and when a project opens.
-            OnSelectSolution(recorder.gameObject, recorder.gameObject.AddComponent<ResetAdvancedPlaybackToHide>().ResetAdvancedPlayback);
+            OnSolutionSelected(recorder, recorder.gameObject.AddComponent<ResetAdvancedPlaybackToHide>().ResetAdvancedPlayback);
             recorder.GetComponent<StudioEventListenerSolution>().Response.AddListener(_ => showAdvanced.isOn = false);
 
             CreateExport(ui, recorder);
@@ -92,8 +92,7 @@ namespace Jalvorix.Smartsuit.Studio
         // A button of the scene's generic call of T's method, clickable while its state S passes.
         static S Transport<T, S>(Transform parent, string name, string method) where S : CompareState
         {
-            var button = Ui<Button>(parent, name).gameObject.AddComponent<ButtonGeneric>();
-            button.action = new GenericAction { component = typeof(T).FullName, method = method };
+            var button = Generic<T>(Ui<Button>(parent, name), method);
             button.settings = new ButtonGenericSettings { updateButtonState = true, state = button.gameObject.AddComponent<S>() };
             return (S)button.settings.state;
         }
@@ -171,8 +170,7 @@ namespace Jalvorix.Smartsuit.Studio
             panel.cgroup = panel.gameObject.AddComponent<CanvasGroup>();
             Call(p, "Select", panel, "SelectRegion");
             panel.nameField = Ui<InputField>(p, "Name");
-            var rename = panel.nameField.gameObject.AddComponent<PersistentEndEdit>();
-            (rename.target, rename.method) = (panel, "Rename");
+            Listen(panel.nameField, "onEndEdit", panel, "Rename");
             var hover = Ui<RectTransform>(p, "Frames");
             panel.activeOnHover = new List<GameObject> { hover.gameObject };
             panel.startFrameTxt = Ui<Text>(hover, "StartFrame");
@@ -193,14 +191,6 @@ namespace Jalvorix.Smartsuit.Studio
             (panel.leftHandle, panel.rightHandle) = (Handle(panel, "Left"), Handle(panel, "Right"));
         }
 
-        // The region panel's name field, wired to its own prefab's method as a scene's persistent call.
-        class PersistentEndEdit : MonoBehaviour
-        {
-            public Component target;
-            public string method;
-            void Awake() { GetComponent<InputField>().onEndEdit.AddListener(_ => target.SendMessage(method)); }
-        }
-
         static RegionPanelHandle Handle(RegionPanel panel, string name)
         {
             var handle = Ui<RegionPanelHandle>(panel.transform, name);
@@ -213,7 +203,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         static void CreateExport(Transform ui, Transform recorder)
         {
-            var options = Add<CloneExportOptions>("Export", o => o.currentProjectFile = Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile));
+            var options = Add<CloneExportOptions>("Export", o => o.currentProjectFile = CurrentProjectFile());
             Add<FilteredActorPreprocessor>("Preprocessor", f => f.playbacks = Shared<DataSourcePlaybackActors>("playbacks"));
             var exportBtn = Ui<ExportBtn>(recorder, "ExportBtn");
             exportBtn.btn = exportBtn.gameObject.AddComponent<Button>();
@@ -224,11 +214,11 @@ namespace Jalvorix.Smartsuit.Studio
             var p = panel.transform;
             panel.distancer = panel.gameObject.AddComponent<UI_MaintainDistance>();
             panel.gameObject.AddComponent<ExportRecordingDropable>().bckgndImage = panel.gameObject.AddComponent<Image>();
-            OnSelectSolution(panel.gameObject, panel.OnSelectSolution);
-            OnSelectSolution(options.gameObject, options.OnSelectSolution);
+            OnSolutionSelected(panel, panel.OnSelectSolution);
+            OnSolutionSelected(options, options.OnSelectSolution);
             panel.container = Ui<RectTransform>(p, "Files");
             var row = Ui<ExportRecOption>(p, "FileRow");
-            row.currentSolution = Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution);
+            row.currentSolution = CurrentSolution();
             row.toggle = row.gameObject.AddComponent<Toggle>();
             row.toggle.isOn = true;
             row.fileTxt = Ui<Text>(row.transform, "File");
@@ -248,7 +238,7 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<ExporterExtension>(p, "Extension").gameObject.AddComponent<Text>();
             var fileName = Ui<CsvFileName>(p, "Folder");
             fileName.field = fileName.gameObject.AddComponent<InputField>();
-            (fileName.currentSolution, fileName.currentProjectFile) = (Ref<SolutionReference, Solution, SolutionVariable>(selectedSolution), Ref<ProjectFileReference, ProjectFile, ProjectFileVariable>(currentProjectFile));
+            (fileName.currentSolution, fileName.currentProjectFile) = (CurrentSolution(), CurrentProjectFile());
             Ui<Button>(fileName.transform, "Browse").onClick.AddListener(fileName.ChangeFileName);
 
             var version = Dropdown(p, "FbxVersion", System.Enum.GetNames(typeof(CloneExporter.FBXFileVersion))).gameObject.AddComponent<ExportVersionBtn>();
@@ -290,13 +280,6 @@ namespace Jalvorix.Smartsuit.Studio
             Ui<Button>(indicator.transform, "Cancel").onClick.AddListener(indicator.CancelExport);
         }
 
-        static void OnSelectSolution(GameObject go, UnityEngine.Events.UnityAction<Solution> response)
-        {
-            var listener = go.AddComponent<StudioEventListenerSolution>();
-            listener.Event = Shared<StudioEventSolution>("OnSelectSolution");
-            listener.Response.AddListener(response);
-        }
-
         // An option's button, clickable for the formats it applies to; its image shows whether it is on.
         static Image OptionButton(Transform parent, string name, UnityEngine.Events.UnityAction click, List<ExportPanel.ExportFormat> formats)
         {
@@ -306,12 +289,10 @@ namespace Jalvorix.Smartsuit.Studio
             return button.gameObject.AddComponent<Image>();
         }
 
-        // A dropdown with its list's template (an item toggle with its label), as Unity's dropdown is made.
+        // A dropdown with its list's template and these options.
         static StudioDropdown Dropdown(Transform parent, string name, string[] options)
         {
-            var dropdown = Ui<StudioDropdown>(parent, name);
-            var item = Ui<Toggle>(Ui<RectTransform>(dropdown.transform, "Template"), "Item");
-            Ui<Text>(item.transform, "Label");
+            var dropdown = Choice(parent, name);
             dropdown.AddOptions(System.Array.ConvertAll(options, o => new Dropdown.OptionData(o)).ToList());
             return dropdown;
         }

@@ -132,17 +132,12 @@ namespace Jalvorix.Smartsuit.Studio
                 var target = ui.Find(steps[i].target).gameObject.AddComponent<TutorialTarget>();
                 target.tutorialStep = i;
             }
-            Generic(Ui<Button>(tutorial.transform, "Previous"), "PreviousStep");
-            Generic(Ui<Button>(tutorial.transform, "Next"), "NextStep");
-            Generic(Ui<Button>(tutorial.transform, "Close"), "HideWizard");
-            Generic(Ui<Button>(header, "TutorialBtn"), "StartWizard");
+            Generic<TutorialPanel>(Ui<Button>(tutorial.transform, "Previous"), "PreviousStep");
+            Generic<TutorialPanel>(Ui<Button>(tutorial.transform, "Next"), "NextStep");
+            Generic<TutorialPanel>(Ui<Button>(tutorial.transform, "Close"), "HideWizard");
+            Generic<TutorialPanel>(Ui<Button>(header, "TutorialBtn"), "StartWizard");
             var mask = Ui<TutorialMask>(ui, "TutorialMask");
             mask.GetComponent<RawImage>().material = new Material(Shader.Find("UI/Default"));
-        }
-
-        static void Generic(Button button, string method)
-        {
-            button.gameObject.AddComponent<ButtonGeneric>().action = new GenericAction { component = typeof(TutorialPanel).FullName, method = method };
         }
     }
 }
