@@ -52,7 +52,8 @@ namespace Studio.Tests
         {
             WithSuit(sender =>
             {
-                Scene.Frames(3, 10);
+                // The card's fps counts over its first frames: wait for a full count.
+                Scene.Until(() => System.Text.RegularExpressions.Regex.IsMatch(Console("ls " + Card), "FPS = \"[1-9][0-9]+\""));
                 string card = Console("ls " + Card);
                 Assert.Contains("Name = \"SIM\"", card);
                 Assert.Matches("FPS = \"[1-9][0-9]+\"", card);
