@@ -17,8 +17,11 @@ namespace Studio.Tests
         // The suit stand-in, streaming as "SIM" to the port and answering commands on suitPort.
         internal static Process Simulator(int port, int suitPort, int replyPort, params string[] more)
         {
-            return Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
+            var suit = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
                 "127.0.0.1", port, "SIM", suitPort, replyPort, string.Join(" ", more))) { RedirectStandardOutput = true });
+            // Its log is drained, so a full pipe never stops it answering commands.
+            suit.BeginOutputReadLine();
+            return suit;
         }
 
         internal static int FreePort()
