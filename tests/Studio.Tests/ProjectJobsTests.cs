@@ -43,9 +43,9 @@ namespace Studio.Tests
         static string Demo(params string[] parts) => Path.Combine(new[] { SolutionUtils.defaultProjectPath, "SmartsuitDemo" }.Concat(parts).ToArray());
 
         [Fact]
-        public void NewProjectJoinsTheRecentListAndAnotherOpensFromIt()
+        public void NewProjectJoinsTheRecentListIsSelectedFromItAfterARestartAndAnotherOpensFromIt()
         {
-            Start();
+            var studio = Start();
             var list = Console("ls Studio/Canvas/Projects/Recent/List");
             Assert.Contains("Name = \"SmartsuitDemo\"", list);
             Assert.Contains("Takes = \"Takes: 1\"", list);
@@ -58,9 +58,20 @@ namespace Studio.Tests
             Assert.Equal(dance, StudioStart.selectedSolution.Value.path);
             Assert.False(ProjectView.I.ActivePanel);
 
-            Console("click Studio/Canvas/Header/ProjectsBtn");
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+            ProjectsTests.ReloadPlayerPrefs();
+            StudioStart.CreateScene();
+            Scene.Frames(2);
             list = Console("ls Studio/Canvas/Projects/Recent/List");
             Assert.InRange(list.IndexOf("\"Dance\""), 0, list.IndexOf("\"SmartsuitDemo\""));
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[0]");
+            Scene.Frames(1);
+            Assert.Equal("Dance", ProjectRow.selectedRow.pathTxt.text);
+            Assert.Equal(Jalvorix.Colors.Green, ProjectRow.selectedRow.GetComponent<UnityEngine.UI.Outline>().effectColor);
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[0]");
+            Assert.Equal(dance, StudioStart.selectedSolution.Value.path);
+            Console("click Studio/Canvas/Header/ProjectsBtn");
             Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[1]/Open");
             Assert.Equal(Demo(), StudioStart.selectedSolution.Value.path);
             Assert.Contains("Name = \"scene-1\"", Console("ls " + Explorer));

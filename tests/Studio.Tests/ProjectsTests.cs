@@ -42,11 +42,11 @@ namespace Studio.Tests
         [Fact]
         public void WiFiPresetIsKeptEncryptedAndComesBack()
         {
-            Scene.Frames(0);
-            var persistor = ScriptableObject.CreateInstance<SourcePersistorWiFiPresetsJSon>();
-            var saved = ScriptableObject.CreateInstance<WifiPresets>();
+            ProjectJobsTests.Start();
+            var store = StoreWarehouse.Get<StoreWiFiPresets>();
+            var saved = StudioStart.wifiPresets;
             saved.wifiConfigurations.Add(new WifiConfiguration { friendlyName = "Studio", ssid = "home-net", password = "hunter22", serverPort = 14041 });
-            Assert.True(persistor.Save(saved));
+            Assert.True(store.Save(saved));
 
             var stored = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("STUDIO_DATA_PATH"), "PlayerPrefs.json"));
             Assert.Contains("wifipresets", stored);
@@ -55,7 +55,7 @@ namespace Studio.Tests
 
             ReloadPlayerPrefs();
             var loaded = ScriptableObject.CreateInstance<WifiPresets>();
-            persistor.Load(loaded);
+            store.Load(loaded);
             var preset = Assert.Single(loaded.wifiConfigurations);
             Assert.Equal(("Studio", "home-net", "hunter22", 14041), (preset.friendlyName, preset.ssid, preset.password, preset.serverPort));
         }
