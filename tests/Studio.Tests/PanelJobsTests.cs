@@ -60,7 +60,7 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void TabMovesTheSelectionThroughTheLoginPanel()
+        public void TabAndShiftTabLoopTheSelectionThroughTheLoginPanelAndLoginIsGreyedWhileOpen()
         {
             var studio = StudioStart.CreateScene();
             Scene.Frames(1);
@@ -68,10 +68,15 @@ namespace Studio.Tests
             Console("click Studio/Canvas/Header/LoginBtn");
             Scene.Frames(1);
             Assert.Equal("Username", EventSystem.current.currentSelectedGameObject.name);
+            Console("key LeftShift Tab");
+            Assert.Equal("Login", EventSystem.current.currentSelectedGameObject.name);
+            Console("key Tab");
+            Assert.Equal("Username", EventSystem.current.currentSelectedGameObject.name);
             Console("key Tab");
             Assert.Equal("Password", EventSystem.current.currentSelectedGameObject.name);
             Console("key Tab");
             Assert.Equal("Login", EventSystem.current.currentSelectedGameObject.name);
+            Assert.False(studio.transform.Find("Canvas/Header/LoginBtn").GetComponent<Button>().interactable);
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
         }
@@ -169,22 +174,6 @@ namespace Studio.Tests
             Console("click Studio/Canvas/TutorialPanel/Close");
             Assert.False(tutorial.gameObject.activeSelf);
             Assert.Equal(-100000f, mask.position.x);
-            UnityEngine.Object.Destroy(studio);
-            Scene.Frames(1);
-        }
-
-        [Fact]
-        public void ShiftTabMovesTheLoginSelectionBackAndLoginIsGreyedWhileOpen()
-        {
-            var studio = StudioStart.CreateScene();
-            Scene.Frames(1);
-
-            Console("click Studio/Canvas/Header/LoginBtn");
-            Scene.Frames(1);
-            Assert.Equal("Username", EventSystem.current.currentSelectedGameObject.name);
-            Console("key LeftShift Tab");
-            Assert.Equal("Login", EventSystem.current.currentSelectedGameObject.name);
-            Assert.False(studio.transform.Find("Canvas/Header/LoginBtn").GetComponent<Button>().interactable);
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
         }

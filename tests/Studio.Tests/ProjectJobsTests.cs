@@ -29,6 +29,16 @@ namespace Studio.Tests
             return studio;
         }
 
+        // As after a restart: the scene is gone, PlayerPrefs are read again and the start runs again.
+        static void Restart(GameObject studio)
+        {
+            UnityEngine.Object.Destroy(studio);
+            Scene.Frames(1);
+            ProjectsTests.ReloadPlayerPrefs();
+            StudioStart.CreateScene();
+            Scene.Frames(2);
+        }
+
         const string Explorer = "Studio/Canvas/Explorer/Scroller/Content/", Body = "Studio/Canvas/BodyDimensions/";
 
         // The console path of the explorer's row showing that name.
@@ -58,11 +68,7 @@ namespace Studio.Tests
             Assert.Equal(dance, StudioStart.selectedSolution.Value.path);
             Assert.False(ProjectView.I.ActivePanel);
 
-            UnityEngine.Object.Destroy(studio);
-            Scene.Frames(1);
-            ProjectsTests.ReloadPlayerPrefs();
-            StudioStart.CreateScene();
-            Scene.Frames(2);
+            Restart(studio);
             list = Console("ls Studio/Canvas/Projects/Recent/List");
             Assert.InRange(list.IndexOf("\"Dance\""), 0, list.IndexOf("\"SmartsuitDemo\""));
             Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[0]");
@@ -118,12 +124,7 @@ namespace Studio.Tests
             {
                 Console("click Studio/Canvas/Explorer/Lock");
                 Assert.False(SolutionSettingsManager.GetBool(SolutionSettingsManager.Setting.browser_lock));
-                UnityEngine.Object.Destroy(studio);
-                Scene.Frames(1);
-                ProjectsTests.ReloadPlayerPrefs();
-
-                StudioStart.CreateScene();
-                Scene.Frames(2);
+                Restart(studio);
                 Assert.Equal(1, GameObject.Find("Studio").transform.Find("Canvas/Explorer/Lock").GetComponent<ToggleButton>().State);
             }
             finally { SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.browser_lock, true); }
