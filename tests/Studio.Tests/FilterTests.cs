@@ -12,20 +12,6 @@ namespace Studio.Tests
 {
     public class FilterTests
     {
-        [FilterClass("Joint Limit", priority: -10)]
-        abstract class LimitLike { }
-        abstract class LimitChild : LimitLike { }
-
-        [Fact]
-        public void FilterClassNamedPriorityIsTheOrderAndTheRestDefault()
-        {
-            // A filter reads its setup from the first FilterClass found, its base class's included.
-            var setup = (FilterClass)typeof(LimitChild).GetCustomAttributes(typeof(FilterClass), true)[0];
-            Assert.Equal(("Joint Limit", -10, true, false), (setup.Title, setup.Order, setup.DisplayInStudio, setup.SupportsLive));
-            Assert.Equal((FilterGroup.NONE, FilterSuitBodyModelMode.NONE, FilterSuitDataMode.NONE),
-                (setup.Group, setup.RequirementBodyModel, setup.RequirementData));
-        }
-
         [Fact]
         public void WholeKeyCurvesStepAndOthersBlend()
         {

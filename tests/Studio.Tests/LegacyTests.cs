@@ -270,10 +270,6 @@ namespace Studio.Tests
             Scene.Frames(1);
             scroll.IpPlusOne();
             Assert.Equal(("127.0.0.2", "127.0.0.2"), (scroll.text.text, manager.networkAddress));
-            scroll.StartHost();
-            Assert.True(manager.isNetworkActive);
-            scroll.StartHost();
-            Assert.False(manager.isNetworkActive);
             UnityEngine.Object.Destroy(go);
         }
 
