@@ -108,7 +108,7 @@ namespace Studio.Tests
                 Console("click " + Card + "/SensorStatus");
                 Assert.True(actor.GetComponent<SensorDiagnostics>().enabled);
                 foreach (var tool in new[] { "RawDiagnostics", "SensorPositions", "FootLocking" })
-                    Assert.All(Console("click " + Card + "/" + tool).Split('\n').Where(l => l.Contains(" at Jalvorix")), l => Assert.Contains("DiagnosticsPanel.LateUpdate", l));
+                    Assert.DoesNotContain(" at Jalvorix", Console("click " + Card + "/" + tool));
                 Assert.True(actor.GetComponent<Jalvorix.Smartsuit.Extra.SmartsuitDiagnostics>().enabled && actor.GetComponent<SensorPositions>().enabled && actor.GetComponent<FootLockingShow>().enabled);
                 Console("click " + Card + "/InspectSensors");
                 Scene.Frames(2, 10);
