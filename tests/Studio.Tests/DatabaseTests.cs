@@ -19,6 +19,7 @@ namespace Studio.Tests
                 var project = new ProjectFile { numOfRecordings = 1, exportFolder = "Export" };
                 db.InsertProject(project, solution);
                 Assert.Equal(project.Guid, db.ReadProjectGuid("/projects/Dance"));
+                Assert.Equal(Guid.Empty, db.ReadProjectGuid("/projects/Other"));
 
                 var hash = new byte[] { 1, 2, 3 };
                 var take = new RecInfo { basename = "take1", fullpath = "/projects/Dance/take1.srec" };

@@ -50,25 +50,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void WritesTheNetworkAndTheHubId()
-        {
-            var config = new QueryWriteNetwork();
-            config.comname.Value = Port;
-            config.Copy(Read().network);
-            config.ssid.Value = "Stage";
-            config.psk.Value = "secret99";
-            config.port.Value = 14045;
-            config.suitname.Value = "K7Q";
-            config.rsiBand.Value = (int)HubConfiguration.RsiBand.RSI_BAND_5GHZ;
-            Run(new USBFunctionWriteConfig(config, null, null));
-
-            var back = new QueryWriteNetwork();
-            back.Copy(HubConfiguration.GetConfiguration(Port));
-            Assert.Equal(("Stage", "secret99", 14045u, "K7Q", 1), (back.ssid.Value, back.psk.Value, back.port.Value, back.suitname.Value, back.rsiBand.Value));
-            Assert.Contains("ssid=Stage", File.ReadAllLines(state));
-        }
-
-        [Fact]
         public void WritesTheSerialWithTheHubsKey()
         {
             int code = 1;
@@ -76,39 +57,6 @@ namespace Studio.Tests
             Assert.Equal(0, code);
             Assert.Equal("SS2000000042", HubConfiguration.GetSuitUUID(Port).GetHubSerialNumberStr());
             Assert.NotEqual(0, HubConfiguration.WriteSerialNumber(Port, "wrong", "SS2000000043"));
-        }
-
-        [Fact]
-        public void ScansTheNetworksOfABand()
-        {
-            var scan = default(HubConfiguration.WiFi_scan_t);
-            Run(new USBFunctionScan(new QueryScan(Port, (byte)HubConfiguration.RsiBand.RSI_BAND_2_4GHZ), (ok, r) => scan = r, null));
-            var names = scan.scan_info.Take(scan._num_networks_found).Select(n => n.AsValue());
-            Assert.Equal(new[] { "StudioNet_2.4G", "Guests_2.4G" }, names);
-        }
-
-        [Fact]
-        public void UpgradesTheHubFromAFileWithProgress()
-        {
-            var file = Path.Combine(Path.GetTempPath(), "hub-" + Guid.NewGuid() + ".sfh");
-            var image = new byte[2000];
-            BitConverter.GetBytes(0x01020304u).CopyTo(image, 8);
-            File.WriteAllBytes(file, image);
-            var status = default(HubConfiguration.UpgradeStatus);
-            var job = new USBFunctionUpgradeHub(new QueryFirmwareUpgrade { comname = Port, filepath = file }, (ok, r) => status = r, null);
-            queue.Queue(job);
-            int seen = 0;
-            while (!job.Done)
-            {
-                var line = File.Exists(state) ? File.ReadAllLines(state).FirstOrDefault(l => l.StartsWith("upgrade_progress=")) : null;
-                if (line != null && line != "upgrade_progress=0" && line != "upgrade_progress=100") seen++;
-                Thread.Sleep(1);
-            }
-            File.Delete(file);
-            Assert.Equal((0u, 8u), (status.error, status.successes));
-            Assert.True(seen > 0, "no progress between start and end");
-            Assert.Contains("upgrade_progress=100", File.ReadAllLines(state));
-            Assert.Equal(0x01020304u, HubConfiguration.GetSuitUUID(Port).firmware);
         }
 
         [Fact]

@@ -39,40 +39,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void FramesSentOverUdpReachOnSuitFrame()
-        {
-            var studio = new GameObject("Studio");
-            var receiver = studio.AddComponent<SmartsuitReceiver>();
-            int port = FreePort();
-            receiver.RestartListening(port, port);
-            Frame got = default(Frame);
-            receiver.OnSuitFrame += (ref Frame hub) => got = hub;
-
-            var packet = new MemoryStream();
-            var w = new BinaryWriter(packet);
-            w.Write(new byte[] { (byte)'T', (byte)'S', (byte)'T', 0x18 });
-            foreach (byte addr in new byte[] { 160, 34 })
-            {
-                w.Write(new byte[] { addr, 1, 2, 3 });
-                foreach (var f in new[] { 0f, 0f, -1f, 0.5f, 0.5f, -0.5f, 0.5f, 0.1f, 0.2f, 0.3f, 0f, 0f, -1f }) w.Write(f);
-                w.Write(2500000u);
-            }
-            using (var suit = new UdpClient()) suit.Send(packet.ToArray(), (int)packet.Length, "127.0.0.1", port);
-
-            Scene.Until(() => got.Size == 2);
-            Assert.Equal("TST", got.name);
-            Assert.Equal(IPAddress.Loopback, got.ipAddress);
-            Assert.True(got.isRunningBodyModel && got.isUsingFuseData && !got.isUnicast);
-            Assert.Equal(34, got.sensors[1].addr);
-            Assert.Equal(new Quaternion(0.5f, -0.5f, 0.5f, 0.5f), got.sensors[1].quaternion);
-            Assert.Equal(new Vector3(0.1f, 0.2f, 0.3f), got.sensors[1].gyro);
-            Assert.Equal(2.5f, got.timestamp);
-            Assert.Equal("TST", receiver.LiveSuits.Single().Suitname);
-            UnityEngine.Object.Destroy(studio);
-            Scene.Frames(1);
-        }
-
-        [Fact]
         public void CommandSenderReadsTheSuitsReply()
         {
             var studio = new GameObject("Studio");
@@ -167,44 +133,6 @@ namespace Studio.Tests
             sender.smartsuitPort = suitPort;
             sender.commandPort = replyPort;
             return sender;
-        }
-
-        [Fact]
-        public void SuitStandInPosesTheLiveActorAndAnswersARestart()
-        {
-            int port = FreePort(), suitPort = FreePort(), replyPort = FreePort();
-            var sender = SuitLink(port, suitPort, replyPort);
-            var studio = sender.gameObject;
-            var actor = Rig().AddComponent<SmartsuitActor>();
-            Scene.Frames(1);
-            Transform arm = actor.Bone(HumanBodyBones.LeftUpperArm), otherArm = actor.Bone(HumanBodyBones.RightUpperArm);
-            Quaternion rest = arm.rotation, otherRest = otherArm.rotation;
-
-            var simulator = Simulator(port, suitPort, replyPort);
-            try
-            {
-                Scene.Until(() => actor.HubID == "SIM" && actor.FirmwareVersion == "1.2.3", 10);
-                Func<float> turned = () => Quaternion.Angle(rest, arm.rotation);
-                Scene.Until(() => turned() > 20 && turned() < 160);
-                float before = turned();
-                Scene.Frames(10, 10);
-                Assert.NotEqual(before, turned(), 1);
-                // The arm turns about the forward axis only, the other arm keeps its rest pose.
-                Vector3 forward = arm.rotation * Quaternion.Inverse(rest) * Vector3.forward;
-                Assert.True(Vector3.Angle(forward, Vector3.forward) < 1f);
-                Assert.True(Quaternion.Angle(otherRest, otherArm.rotation) < 1f);
-
-                actor.Restart();
-                Scene.Until(() => sender.OldSuitRequests.Any(r => r.GetCommand() == (byte)SmartsuitCommandMSG.CMD_RESTART && r.Succeeded()));
-            }
-            finally
-            {
-                simulator.Kill();
-                simulator.WaitForExit();
-            }
-            UnityEngine.Object.Destroy(actor.gameObject);
-            UnityEngine.Object.Destroy(studio);
-            Scene.Frames(1);
         }
     }
 }

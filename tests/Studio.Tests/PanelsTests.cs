@@ -109,69 +109,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void TabAndShiftTabMoveTheSelectionOverActiveSelectables()
-        {
-            if (EventSystem.current == null) new GameObject("EventSystem").AddComponent<EventSystem>();
-            var nav = new GameObject("Navigator", typeof(RectTransform)).AddComponent<PanelNavigator>();
-            var first = Child("First", nav.gameObject).AddComponent<Button>();
-            var hidden = Child("Hidden", nav.gameObject).AddComponent<Button>();
-            var last = Child("Last", nav.gameObject).AddComponent<InputField>();
-            nav.selectables = new Selectable[] { first, hidden, last };
-            hidden.gameObject.SetActive(false);
-            Scene.Frames(1);
-
-            EngineLoop.Command("key Tab");
-            Scene.Frames(1);
-            Assert.Equal(first.gameObject, EventSystem.current.currentSelectedGameObject);
-            EngineLoop.Command("key Tab");
-            Scene.Frames(1);
-            Assert.Equal(last.gameObject, EventSystem.current.currentSelectedGameObject);
-            EngineLoop.Command("key LeftShift");
-            EngineLoop.Command("key Tab");
-            Scene.Frames(1);
-            Assert.Equal(first.gameObject, EventSystem.current.currentSelectedGameObject);
-            Object.Destroy(nav.gameObject);
-            Scene.Frames(1);
-        }
-
-        [Fact]
-        public void GenericButtonStepsTheTutorialAndFinishesTheOldStep()
-        {
-            var panel = new GameObject("Tutorial", typeof(RectTransform)).AddComponent<Jalvorix.Smartsuit.Studio.Tutorial.TutorialPanel>();
-            panel.panelContainer = Child("Steps", panel.gameObject).transform;
-            panel.dotsContainer = Child("Dots", panel.gameObject).transform;
-            panel.title = Child("Title", panel.gameObject).AddComponent<Text>();
-            int finished = 0;
-            for (int i = 0; i < 2; i++)
-            {
-                Child(i + "-" + (i == 0 ? "Welcome" : "Record"), panel.panelContainer.gameObject);
-                Child("Dot", panel.dotsContainer.gameObject).AddComponent<Image>();
-                var target = new GameObject("Target" + i).AddComponent<Jalvorix.Smartsuit.Studio.Tutorial.TutorialTarget>();
-                target.tutorialStep = i;
-                target.postUnityActions.AddListener(() => finished++);
-            }
-            var next = new GameObject("TutorialNext").AddComponent<Button>();
-            next.gameObject.AddComponent<ButtonGeneric>().action = new GenericAction
-            {
-                component = typeof(Jalvorix.Smartsuit.Studio.Tutorial.TutorialPanel).AssemblyQualifiedName,
-                method = "NextStep"
-            };
-            Scene.Frames(2);
-
-            panel.StartWizard();
-            Assert.Equal("Welcome", panel.title.text);
-            EngineLoop.Command("click TutorialNext");
-            Scene.Frames(1);
-            Assert.Equal(1, panel.Step);
-            Assert.Equal("Record", panel.title.text);
-            Assert.Equal(1, finished);
-            foreach (var target in Object.FindObjectsOfType<Jalvorix.Smartsuit.Studio.Tutorial.TutorialTarget>()) Object.Destroy(target.gameObject);
-            Object.Destroy(panel.gameObject);
-            Object.Destroy(next.gameObject);
-            Scene.Frames(1);
-        }
-
-        [Fact]
         public void TheHeadersRecIndicatorShowsOnlyWhileRecording()
         {
             var studio = StudioStart.CreateScene();

@@ -59,25 +59,5 @@ namespace Studio.Tests
             var preset = Assert.Single(loaded.wifiConfigurations);
             Assert.Equal(("Studio", "home-net", "hunter22", 14041), (preset.friendlyName, preset.ssid, preset.password, preset.serverPort));
         }
-
-        [Fact]
-        public void ProjectDatabaseKeepsTheProjectAfterReopening()
-        {
-            Scene.Frames(0);
-            File.Delete(Path.Combine(Application.persistentDataPath, "projects-test.db"));
-            var solution = new Solution { path = Path.Combine(Application.persistentDataPath, "Dance"), creationDate = new DateTime(2026, 1, 2) };
-            var project = new ProjectFile { projectName = "Dance", exportFolder = "/Export", defaultProfileNames = new List<string> { "a" }, openHierarchy = new List<string>() };
-            var db = ScriptableObject.CreateInstance<SQLiteHelper>();
-            db.Init("projects-test.db");
-            db.InsertProject(project, solution);
-            db.Close();
-
-            var reopened = ScriptableObject.CreateInstance<SQLiteHelper>();
-            reopened.Init("projects-test.db");
-            Assert.NotEqual(Guid.Empty, project.Guid);
-            Assert.Equal(project.Guid, reopened.ReadProjectGuid(solution.path));
-            Assert.Equal(Guid.Empty, reopened.ReadProjectGuid(solution.path + "2"));
-            reopened.Close();
-        }
     }
 }

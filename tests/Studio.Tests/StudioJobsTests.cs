@@ -82,9 +82,13 @@ namespace Studio.Tests
             var suit = StartWithSuit();
             var actor = ActorsManager.I.GetLiveByName("SIM");
             Assert.Equal("L_SIM", actor.name);
-            Quaternion before = Arm(actor).rotation;
+            Transform otherArm = actor.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightUpperArm);
+            Quaternion before = Arm(actor).rotation, otherBefore = otherArm.rotation;
             Scene.Frames(10, 10);
             Assert.True(Quaternion.Angle(before, Arm(actor).rotation) > 1);
+            // The arm turns about the forward axis only, the other arm keeps its pose.
+            Assert.True(Vector3.Angle(Arm(actor).rotation * Quaternion.Inverse(before) * Vector3.forward, Vector3.forward) < 1f);
+            Assert.True(Quaternion.Angle(otherBefore, otherArm.rotation) < 1f);
             Stop(suit);
         }
 
@@ -151,7 +155,9 @@ namespace Studio.Tests
                     Scene.Until(() => sent.IsCompleted);
                     return sent.Result;
                 };
-                Assert.False(post("wrong/recording/start").IsSuccessStatusCode);
+                var wrong = post("wrong/recording/start");
+                Assert.Equal(HttpStatusCode.NotFound, wrong.StatusCode);
+                Assert.Contains("INVALID_REQUEST", wrong.Content.ReadAsStringAsync().Result);
                 Assert.True(post(key + "/recording/start").IsSuccessStatusCode);
                 Scene.Frames(30, 10);
                 Assert.True(post(key + "/recording/stop").IsSuccessStatusCode);
