@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Filters;
 using Jalvorix.Studio;
 using UnityEngine;
 using Xunit;
@@ -99,6 +100,27 @@ namespace Studio.Tests
             var take = RecInfo.Load(path);
             Assert.Equal("SIM", take.ssrInfo.Single().suitname);
             Assert.InRange(take.FramesCount, 3, 100 * take.Duration + 2);
+            Stop(suit);
+        }
+
+        [Fact]
+        public void ADroppedTakeLeavesNoFileAndTheNextTakeIsClean()
+        {
+            var suit = StartWithSuit();
+            var folder = SelectProject();
+            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(StraightFilter));
+            string live = "\"Studio/Canvas/LiveFilters/Dropdown List/Item " + index + ": Soft Straight/Switch\"";
+            PanelJobsTests.Console("click Studio/Canvas/LiveFilters");
+            PanelJobsTests.Console("click " + live);
+            // Stopped in the frame it started, the take has no frames: it is dropped.
+            SuitDataRecorder.I.ToggleRecording();
+            SuitDataRecorder.I.ToggleRecording();
+            Scene.Frames(1);
+            Assert.Empty(Directory.GetFiles(folder));
+            var path = Record(SuitDataRecorder.I.ToggleRecording);
+            PanelJobsTests.Console("click " + live);
+            Assert.Equal(Path.Combine(folder, "take-1.srec"), path);
+            Assert.IsType<StraightFilter>(Assert.Single(StoreWarehouse.Get<StoreRecMetaFile>().Load(path + ".meta").filters));
             Stop(suit);
         }
 

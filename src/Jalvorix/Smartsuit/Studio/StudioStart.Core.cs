@@ -255,12 +255,12 @@ namespace Jalvorix.Smartsuit.Studio
         static void CreateActors()
         {
             var manager = Add<ActorsManager>("Actors", m => m.actorPrefab = ActorTemplate());
-            // The prefab's listener: a new take gets the live actor's filters in its .meta.
+            // The prefab's listener: a take written to its file (not one dropped) gets the live actor's filters in its .meta.
             foreach (var actor in manager.livePool)
             {
-                var listener = actor.gameObject.AddComponent<StudioEventListener>();
-                listener.Event = recordingFinished;
-                listener.Response.AddListener(actor.GetComponent<FilteredActor>().SaveLiveMetaFile);
+                var listener = actor.gameObject.AddComponent<StudioEventListenerRecording>();
+                listener.Event = onFlush;
+                listener.Response.AddListener(take => actor.GetComponent<FilteredActor>().SaveLiveMetaFile());
             }
         }
 
