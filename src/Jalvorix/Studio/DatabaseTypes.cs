@@ -73,7 +73,7 @@ namespace Jalvorix.Studio
         { }
         
         public RecordingDbType(RecInfo recording, string parentFolder, Guid projectGuid, byte[] hash)
-        : base(recording.basename, recording.Version)
+        : base(CrossPlatform.Purename(recording.fullpath), recording.Version)
         {
             ProjectGuid = projectGuid;
             // For example, parentFolder "/p" and fullpath "/p/a/x.srec" store "/a/x.srec".
