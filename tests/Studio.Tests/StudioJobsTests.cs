@@ -157,27 +157,32 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void RestApiRecordsATakeAndRefusesAWrongKey()
+        public void RestApiClientPageRecordsATakeAndAWrongKeyIsRefused()
         {
             var suit = StartWithSuit();
             var folder = SelectProject();
             SolutionSettingsManager.SetInt(Setting.studio_int_web_command_server_port, FreeTcp());
-            SolutionSettingsManager.SetBool(Setting.studio_bool_web_command_server, true);
+            PanelJobsTests.Console("call Studio RemoteControl SetSetting studio_bool_web_command_server true");
             var root = "http://localhost:" + SolutionSettingsManager.GetInt(Setting.studio_int_web_command_server_port) + "/v1/";
             string key = SolutionSettingsManager.GetString(Setting.studio_string_rest_service_api_key);
             using (var http = new HttpClient())
             {
                 Func<string, HttpResponseMessage> post = route =>
                 {
-                    var sent = http.PostAsync(root + route, new StringContent(""));
+                    var sent = http.PostAsync(new Uri(new Uri(root + key + "/client"), route), new FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>()));
                     Scene.Until(() => sent.IsCompleted);
                     return sent.Result;
                 };
-                Assert.False(post("wrong/recording/start").IsSuccessStatusCode);
-                Assert.True(post(key + "/recording/start").IsSuccessStatusCode);
+                var page = http.GetStringAsync(root + key + "/client");
+                Scene.Until(() => page.IsCompleted);
+                // The page's buttons are forms posting to the routes beside it, under its key.
+                var buttons = System.Text.RegularExpressions.Regex.Matches(page.Result, "action=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray();
+                Assert.Equal(new[] { "recording/start", "recording/stop", "calibrate" }, buttons);
+                Assert.False(post("/v1/wrong/recording/start").IsSuccessStatusCode);
+                Assert.True(post(buttons[0]).IsSuccessStatusCode);
                 Scene.Frames(30, 10);
-                Assert.True(post(key + "/recording/stop").IsSuccessStatusCode);
-                Assert.True(post(key + "/calibrate").IsSuccessStatusCode);
+                Assert.True(post(buttons[1]).IsSuccessStatusCode);
+                Assert.True(post(buttons[2]).IsSuccessStatusCode);
                 Scene.Until(() => ActorTPoser.I.countingDown);
             }
             SolutionSettingsManager.SetBool(Setting.studio_bool_web_command_server, false);
