@@ -191,7 +191,9 @@ namespace UnityEngine
                 ?? throw new ArgumentException(go.name + " has no " + component);
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var type = target.GetType(); type != null; type = type.BaseType)
-                foreach (var m in type.GetMethods(all).Where(m => m.Name == method && m.GetParameters().Length == args.Length))
+                // Overloads with typed parameters are tried before those taking strings, which any word converts to.
+                foreach (var m in type.GetMethods(all).Where(m => m.Name == method && m.GetParameters().Length == args.Length)
+                    .OrderBy(m => m.GetParameters().Count(p => p.ParameterType == typeof(string))))
                 {
                     object[] values;
                     try { values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray(); }
