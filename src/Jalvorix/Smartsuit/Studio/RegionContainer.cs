@@ -259,11 +259,13 @@ namespace Jalvorix.Smartsuit.Studio
             }
         }
 
+        // The panels go at once: one left to the frame's end would still update, against a take
+        // already unloaded.
         private void Clean()
         {
             foreach (GameObject t in regionPanels)
             {
-                Destroy(t);
+                DestroyImmediate(t);
             }
             regionPanels.Clear();
         }
