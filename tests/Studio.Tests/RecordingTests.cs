@@ -260,5 +260,27 @@ namespace Studio.Tests
             Console("key LeftControl LeftShift Z");
             Assert.Empty(saved());
         }
+
+        [Fact]
+        public void DraggingARegionsHandleResizesItCtrlZUndoesItAndUnloadingRemovesIt()
+        {
+            LoadedTake();
+            var path = RawPlayback.currentRecording.fullpath;
+            Func<float[]> saved = () => StoreWarehouse.Get<StoreRecMetaFile>().Load(path + ".meta").regions.Select(r => (float)Math.Round(r.StartTime, 4)).ToArray();
+            Console("drag " + Timeline + "Regions/Tick2 " + Timeline + "Regions/Tick6");
+            const string region = Timeline + "Regions/Container/RegionPanel(Clone)/";
+            // The handle's drag goes to the handle (the strip under it would start a new region).
+            Console("drag " + region + "Left " + Timeline + "Regions/Tick1");
+            Scene.Frames(1);
+            Assert.Equal(new[] { 0.09f }, saved());
+            Assert.Contains("Length = \"0.45\"", Console("ls " + region));
+            Console("key LeftControl Z");
+            Assert.Equal(new[] { 0.18f }, saved());
+
+            RawPlayback.UnloadPlayback();
+            var shown = Console("ls " + Timeline + "Regions/Container");
+            Assert.DoesNotContain("RegionPanel(Clone)", shown);
+            Assert.DoesNotContain("Exception", shown);
+        }
     }
 }

@@ -140,18 +140,28 @@ namespace UnityEngine
             handled |= ExecuteEvents.Execute<IPointerClickHandler>(Handler<IPointerClickHandler>(go), data, (h, d) => h.OnPointerClick((PointerEventData)d));
             if (!handled) Console.WriteLine("nothing handles a click on " + go.name);
         }
-        // A drag of FROM dropped on TO: begin drag and drag on FROM, drop on TO, then end drag on FROM; the pointer
-        // moves from FROM to TO.
+        // A drag of FROM dropped on TO, as the input module does: begin drag, drag and end drag go to the nearest
+        // object up the tree from FROM that handles the drag itself (IDragHandler), drop to the one from TO that
+        // takes it; the pointer moves from FROM to TO. As a drag spans frames, the release (drop, end drag) comes
+        // after this frame's Update.
         static void Drag(GameObject from, GameObject to)
         {
             var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = to.transform.position };
-            var source = Handler<IBeginDragHandler>(from);
+            var source = Handler<IDragHandler>(from);
+            if (!source) Console.WriteLine("nothing drags " + from.name);
             Input.mousePosition = from.transform.position;
-            if (!ExecuteEvents.Execute<IBeginDragHandler>(source, data, (h, d) => h.OnBeginDrag((PointerEventData)d))) Console.WriteLine("nothing drags " + from.name);
+            ExecuteEvents.Execute<IBeginDragHandler>(source, data, (h, d) => h.OnBeginDrag((PointerEventData)d));
             Input.mousePosition = to.transform.position;
             ExecuteEvents.Execute<IDragHandler>(source, data, (h, d) => h.OnDrag((PointerEventData)d));
-            if (!ExecuteEvents.Execute<IDropHandler>(Handler<IDropHandler>(to), data, (h, d) => h.OnDrop((PointerEventData)d))) Console.WriteLine("nothing takes a drop on " + to.name);
-            ExecuteEvents.Execute<IEndDragHandler>(source, data, (h, d) => h.OnEndDrag((PointerEventData)d));
+            Engine.Later(0, () =>
+            {
+                try
+                {
+                    if (!ExecuteEvents.Execute<IDropHandler>(Handler<IDropHandler>(to), data, (h, d) => h.OnDrop((PointerEventData)d))) Console.WriteLine("nothing takes a drop on " + to.name);
+                    ExecuteEvents.Execute<IEndDragHandler>(source, data, (h, d) => h.OnEndDrag((PointerEventData)d));
+                }
+                catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+            });
         }
         static GameObject Handler<T>(GameObject go)
         {

@@ -157,7 +157,7 @@ namespace Jalvorix.Smartsuit.Studio
             (rect.pivot, rect.sizeDelta) = (new Vector2(0, 0.5f), new Vector2(1000, 40));
             regions.container = Ui<RectTransform>(regions.transform, "Container");
             regions.container.anchorMin = Vector2.zero;
-            (regions.container.anchorMax, regions.container.pivot, regions.container.sizeDelta) = (Vector2.one, new Vector2(0, 0.5f), Vector2.zero);
+            (regions.container.anchorMax, regions.container.pivot, regions.container.sizeDelta, regions.container.anchoredPosition) = (Vector2.one, new Vector2(0, 0.5f), Vector2.zero, Vector2.zero);
             (regions.timeline, regions.front, regions.back) = (recorder, Ui<RectTransform>(regions.transform, "Front"), Ui<RectTransform>(regions.transform, "Back"));
             Ruler(rect);
             regions.gameObject.AddComponent<TipTimeline>().tooltip = regions.gameObject.AddComponent<Tooltip>();
