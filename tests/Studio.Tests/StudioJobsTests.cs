@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using Jalvorix.Smartsuit.Studio;
+using Jalvorix.Smartsuit.Studio.Filters;
 using Jalvorix.Studio;
 using UnityEngine;
 using Xunit;
@@ -107,6 +108,27 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ADroppedTakeLeavesNoFileAndTheNextTakeIsClean()
+        {
+            var suit = StartWithSuit();
+            var folder = SelectProject();
+            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(StraightFilter));
+            string live = "\"Studio/Canvas/LiveFilters/Dropdown List/Item " + index + ": Soft Straight/Switch\"";
+            PanelJobsTests.Console("click Studio/Canvas/LiveFilters");
+            PanelJobsTests.Console("click " + live);
+            // Stopped in the frame it started, the take has no frames: it is dropped.
+            SuitDataRecorder.I.ToggleRecording();
+            SuitDataRecorder.I.ToggleRecording();
+            Scene.Frames(1);
+            Assert.Empty(Directory.GetFiles(folder));
+            var path = Record(SuitDataRecorder.I.ToggleRecording);
+            PanelJobsTests.Console("click " + live);
+            Assert.Equal(Path.Combine(folder, "take-1.srec"), path);
+            Assert.IsType<StraightFilter>(Assert.Single(StoreWarehouse.Get<StoreRecMetaFile>().Load(path + ".meta").filters));
+            Stop(suit);
+        }
+
+        [Fact]
         public void TheRecordButtonRecordsATakeShowingItsDuration()
         {
             var suit = StartWithSuit();
@@ -139,29 +161,34 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void RestApiRecordsATakeAndRefusesAWrongKey()
+        public void RestApiClientPageRecordsATakeAndAWrongKeyIsRefused()
         {
             var suit = StartWithSuit();
             var folder = SelectProject();
             SolutionSettingsManager.SetInt(Setting.studio_int_web_command_server_port, FreeTcp());
-            SolutionSettingsManager.SetBool(Setting.studio_bool_web_command_server, true);
+            PanelJobsTests.Console("call Studio RemoteControl SetSetting studio_bool_web_command_server true");
             var root = "http://localhost:" + SolutionSettingsManager.GetInt(Setting.studio_int_web_command_server_port) + "/v1/";
             string key = SolutionSettingsManager.GetString(Setting.studio_string_rest_service_api_key);
             using (var http = new HttpClient())
             {
                 Func<string, HttpResponseMessage> post = route =>
                 {
-                    var sent = http.PostAsync(root + route, new StringContent(""));
+                    var sent = http.PostAsync(new Uri(new Uri(root + key + "/client"), route), new FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>()));
                     Scene.Until(() => sent.IsCompleted);
                     return sent.Result;
                 };
-                var wrong = post("wrong/recording/start");
+                var page = http.GetStringAsync(root + key + "/client");
+                Scene.Until(() => page.IsCompleted);
+                // The page's buttons are forms posting to the routes beside it, under its key.
+                var buttons = System.Text.RegularExpressions.Regex.Matches(page.Result, "action=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray();
+                Assert.Equal(new[] { "recording/start", "recording/stop", "calibrate" }, buttons);
+                var wrong = post("/v1/wrong/recording/start");
                 Assert.Equal(HttpStatusCode.NotFound, wrong.StatusCode);
                 Assert.Contains("INVALID_REQUEST", wrong.Content.ReadAsStringAsync().Result);
-                Assert.True(post(key + "/recording/start").IsSuccessStatusCode);
+                Assert.True(post(buttons[0]).IsSuccessStatusCode);
                 Scene.Frames(30, 10);
-                Assert.True(post(key + "/recording/stop").IsSuccessStatusCode);
-                Assert.True(post(key + "/calibrate").IsSuccessStatusCode);
+                Assert.True(post(buttons[1]).IsSuccessStatusCode);
+                Assert.True(post(buttons[2]).IsSuccessStatusCode);
                 Scene.Until(() => ActorTPoser.I.countingDown);
             }
             SolutionSettingsManager.SetBool(Setting.studio_bool_web_command_server, false);
