@@ -88,7 +88,8 @@ static class SuitSimulator
             if (data.Length < 4) continue;
             byte cmd = data[0];
             byte[] reply = Reply(cmd, data);
-            Console.WriteLine("command 0x" + cmd.ToString("X2") + " from " + from.Address + (reply == null ? "" : ", answered"));
+            Console.WriteLine("command 0x" + cmd.ToString("X2") + " from " + from.Address + (reply == null ? "" : ", answered")
+                + (cmd == 0x58 ? ", body dimensions of " + BodyText(body) : ""));
             if (reply != null)
                 replies.Send(reply, reply.Length, new IPEndPoint(from.Address, replyPort));
         }
@@ -128,6 +129,14 @@ static class SuitSimulator
             case 0x40: case 0x68: lock (clock) turnStart = clock.ElapsedTicks; break;  // restart
         }
         return payload.ToArray();
+    }
+
+    // A body as the studio sets it: the profile name, then the 16 lengths in metres.
+    static string BodyText(byte[] b)
+    {
+        var text = Encoding.ASCII.GetString(b, 64, 29).TrimEnd('\0') + ":";
+        for (int i = 0; i < 16; i++) text += " " + BitConverter.ToSingle(b, i * 4).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture);
+        return text;
     }
 
     static byte[] Tail(byte[] data, int length)

@@ -735,7 +735,7 @@ namespace Jalvorix.Smartsuit.Studio
             });
         }
 
-        public ProfileSelectorView profileSelectorView;
+        public ProfileSelect profileSelectorView;
         public GameObject profilePrefab;
 
 

@@ -52,7 +52,8 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         /// <summary>
-        /// An empty entry only closes the field, and the profile keeps its previous name.
+        /// An empty entry only closes the field, and the profile keeps its previous name. The new name is
+        /// stored (its file renamed).
         /// </summary>
         public void FinishRename()
         {
@@ -64,6 +65,7 @@ namespace Jalvorix.Smartsuit.Studio
             }
             profile.name = text;
             nameTxt.text = text;
+            StoreWarehouse.Get<StoreBodyModel>().Store(profile);
         }
 
         /// <summary>

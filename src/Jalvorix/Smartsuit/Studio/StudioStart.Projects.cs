@@ -6,8 +6,8 @@ namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
     /// The projects' panels: the dashboard (new project, recent projects, profiles), the take explorer
-    /// with its right-click menu, and the body profile panels (dimensions, profile selector, default
-    /// profile prompt). The row and head templates are kept under an inactive holder, as prefabs are.
+    /// with its right-click menu, and the body profile panels (dimensions with its profile list and colour
+    /// picker, profile selector, default profile prompt). The row and head templates are kept under an inactive holder, as prefabs are.
     /// </summary>
     public static partial class StudioStart
     {
@@ -173,9 +173,11 @@ namespace Jalvorix.Smartsuit.Studio
                 f.check = Ui<Image>(f.transform, "Check");
             }
             InputField Field(BodyModel.Dimension d) { return fields[(int)d].input; }
+            var color = Ui<Image>(t, "Color");
+            color.gameObject.AddComponent<Button>().onClick.AddListener(body.ChangeProfileColor);
             body.localInput = new BodyDimensionsPanel.BodyInput
             {
-                _fields = fields, colorImg = Ui<Image>(t, "Color"),
+                _fields = fields, colorImg = color,
                 _totalHeight = Field(BodyModel.Dimension.TotalHeight), _shoulderHeight = Field(BodyModel.Dimension.ShoulderHeight),
                 _hipHeight = Field(BodyModel.Dimension.HipHeight), _hipWidth = Field(BodyModel.Dimension.HipWidth),
                 _shoulderWidth = Field(BodyModel.Dimension.ShoulderWidth), _armSpan = Field(BodyModel.Dimension.ArmSpan),
@@ -204,9 +206,8 @@ namespace Jalvorix.Smartsuit.Studio
             body.SaveAsButton = Ui<Button>(t, "SaveAs");
             body.SaveAsButton.onClick.AddListener(body.SaveBufferedProfileAsNew);
             Ui<Button>(t, "Close").onClick.AddListener(() => body.HidePanel(false));
-            body.profileSelector = Holder(t, "ProfileOptions");
-            body.profileSelectorView = body.profileSelector.AddComponent<ProfileSelectorView>();
-            Ui<Button>(t, "ShowProfiles").onClick.AddListener(body.ShowProfileOption);
+            ProfileList(body);
+            Ui<Button>(t, "ShowProfiles").onClick.AddListener(body.profileSelectorView.ToggleProfileOptions);
             var confirm = body.confirmClosePop = Ui<ConfirmPanel>(t, "ConfirmClose");
             confirm.apply = Ui<Button>(confirm.transform, "Save");
             confirm.apply.onClick.AddListener(body.SaveBufferedProfile);
@@ -215,6 +216,8 @@ namespace Jalvorix.Smartsuit.Studio
             confirm.cancel = Ui<Button>(confirm.transform, "Cancel");
             confirm.cancel.onClick.AddListener(() => confirm.HidePanel(true));
 
+            CreateColorPicker(ui);
+
             // The profiles of a live suit (opened from its diagnostics card): pick one, then apply or edit it.
             var selector = Ui<PanelProfileSelector>(ui, "ProfileSelector");
             selector.profileview = selector.gameObject.AddComponent<ProfileView>();
@@ -222,6 +225,7 @@ namespace Jalvorix.Smartsuit.Studio
             selector.profileview.draggable = false;
             selector.profileview.container = Ui<RectTransform>(selector.transform, "Profiles");
             selector.longPressContainer = Ui<StudioPanel>(selector.transform, "Options");
+            selector.longPressContainer.settings.IgnoreBlocking = true;   // opens over its open selector
             Ui<Button>(selector.longPressContainer.transform, "Apply").onClick.AddListener(selector.ApplyToSuit);
             Ui<Button>(selector.longPressContainer.transform, "Edit").onClick.AddListener(selector.OpenBodyDimensionsPanel);
             selector.longPressContainer.gameObject.SetActive(false);
@@ -239,6 +243,51 @@ namespace Jalvorix.Smartsuit.Studio
             prompt.otherProfile = Ui<Text>(other.transform, "Text");
             Ui<Button>(prompt.transform, "Skip").onClick.AddListener(prompt.SkipActor);
             OnSolutionSelected(prompt, prompt.OnSelectSolution);
+        }
+
+        // The body panel's list of the stored profiles (closed at start): a row each, picked by a click, with
+        // Rename and Delete; New adds a profile and opens its row for renaming. The row template sits in the list.
+        static void ProfileList(BodyDimensionsPanel body)
+        {
+            var select = body.profileSelectorView = Ui<ProfileSelect>(body.transform, "ProfileOptions");
+            body.profileSelector = select.options = select.gameObject;
+            select.scroller = Ui<ScrollRect>(select.transform, "Scroller");
+            select.container = Ui<RectTransform>(select.scroller.transform, "Content");
+            var row = select.rowPrefab = Ui<ProfileOption>(select.container, "ProfileOption");
+            row.gameObject.AddComponent<Button>();
+            var pick = row.gameObject.AddComponent<PersistentCall>();
+            (pick.target, pick.method) = (row, "SelectProfile");
+            row.nameTxt = Ui<Text>(row.transform, "Name");
+            row.renameField = Ui<InputField>(row.transform, "NewName");
+            row.renameField.gameObject.SetActive(false);
+            Listen(row.renameField, "onEndEdit", row, "FinishRename");
+            Call(row.transform, "Rename", row, "Rename");
+            Call(row.transform, "Delete", row, "Delete");
+            var add = Ui<Button>(select.transform, "New");
+            add.onClick.AddListener(select.CreateProfile);
+            add.onClick.AddListener(select.ResetOptions);
+            var added = select.gameObject.AddComponent<StudioEventListenerBodyModel>();
+            added.Event = Shared<StudioEventBodyModel>("OnNewProfile");
+            added.Response.AddListener(select.OnNewProfile);
+            select.gameObject.SetActive(false);
+        }
+
+        // The colour picker (ColorPicker.I) a profile's Color opens: a button per preset colour.
+        static void CreateColorPicker(Transform ui)
+        {
+            var picker = Ui<Jalvorix.Studio.ColorPicker>(ui, "ColorPicker");
+            picker.settings.IgnoreBlocking = true;   // opens over the body panel
+            picker.rawImg = Ui<Image>(picker.transform, "Palette");
+            picker.picker = Ui<Image>(picker.rawImg.transform, "Picker").rectTransform;
+            var presets = new[] { Jalvorix.Colors.Red, Jalvorix.Colors.Green, Jalvorix.Colors.Yellow, Jalvorix.Colors.Orange, Jalvorix.Colors.LightGrey };
+            picker.colorOptions = new ColorOption[presets.Length];
+            for (int i = 0; i < presets.Length; i++)
+            {
+                var button = Ui<Button>(picker.transform, "Color" + i);
+                int index = i;
+                button.onClick.AddListener(() => picker.SelectColor(index));
+                picker.colorOptions[i] = new ColorOption { img = button.GetComponent<Image>() ?? button.gameObject.AddComponent<Image>(), color = presets[i] };
+            }
         }
     }
 }
