@@ -85,6 +85,26 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void AProfileSelectedOnTheCardIsAppliedToTheSuit()
+        {
+            WithSuit((sender, suit) =>
+            {
+                var log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+                suit.OutputDataReceived += (o, line) => log.Enqueue(line.Data);
+                var store = StoreWarehouse.Get<StoreBodyModel>();
+                var ben = new Jalvorix.Smartsuit.BodyModel { name = "Ben", TotalHeight = 1.9f };
+                store.Add(ben);
+                Console("click " + Card + "/SelectProfile");
+                Console("click \"Studio/Canvas/ProfileSelector/Profiles/ProfileHead(Clone)[" + System.Array.IndexOf(store.profiles.Data, ben) + "]\"");
+                Console("click Studio/Canvas/ProfileSelector/Options/Apply");
+                Scene.Until(() => Console("ls " + Card + "/Profile").Contains("Profile = \"Ben\""));
+                var lengths = typeof(Jalvorix.Smartsuit.Body).GetFields().Where(f => f.FieldType == typeof(float))
+                    .Select(f => ((float)f.GetValue(ben.body)).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
+                Assert.Contains(log, line => line != null && line.EndsWith("body dimensions of Ben: " + string.Join(" ", lengths)));
+            });
+        }
+
+        [Fact]
         public void PoorDataWarningShowsWhileSensorsReportInterference()
         {
             WithSuit(sender =>

@@ -228,6 +228,45 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ShowProfilesListsTheStoredProfilesToRenameDeleteAndAdd()
+        {
+            Start();
+            var store = StoreWarehouse.Get<StoreBodyModel>();
+            foreach (var name in new[] { "Cy", "Dee" }) store.Add(new BodyModel { name = name });
+            Console("click Studio/Canvas/Projects/Profiles/AddProfile");
+            Console("click " + Body + "ShowProfiles");
+            string list = Console("ls " + Body + "ProfileOptions/Scroller/Content");
+            var names = store.profiles.Data.Select(p => p.name).ToList();
+            Assert.All(names, name => Assert.Contains("Name = \"" + name + "\"", list));
+            string Option(string name) => Body + "ProfileOptions/Scroller/Content/ProfileOption(Clone)[" + System.Array.FindIndex(store.profiles.Data, p => p.name == name) + "]/";
+
+            Console("click " + Option("Cy") + "Rename");
+            Console("type " + Option("Cy") + "NewName Cyd");
+            Console("click " + Option("Dee") + "Delete");
+            bool Saved(string name) => File.Exists(Path.Combine(Jalvorix.CrossPlatform.PathPersistentData("profiles"), name + ".ssprof"));
+            Assert.True(Saved("Cyd"));
+            Assert.False(Saved("Cy") || Saved("Dee"));
+            Assert.DoesNotContain("\"Dee\"", Console("ls " + Body + "ProfileOptions/Scroller/Content"));
+
+            Console("click " + Body + "ProfileOptions/New");
+            Assert.Contains("NewName = \"New Profile\"", Console("ls " + Option("New Profile")));
+        }
+
+        [Fact]
+        public void AColourPickedForAProfileIsInItsFileAfterARestart()
+        {
+            var studio = Start();
+            Console("click Studio/Canvas/Projects/Profiles/AddProfile");
+            Console("type " + Body + "Name Eve");
+            Console("type " + Body + "Dimensions/TotalHeight/Input 170");
+            Console("click " + Body + "Color");
+            Console("click Studio/Canvas/ColorPicker/Color0");
+            Console("click " + Body + "Save");
+            Restart(studio);
+            Assert.Equal((Color32)Jalvorix.Colors.Red, (Color32)StoreWarehouse.Get<StoreBodyModel>().profiles.GetProfileByName("Eve")._Color);
+        }
+
+        [Fact]
         public void OpeningAProjectFillsTheDatabaseWithItsTakes()
         {
             Start();
