@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Networking;
 using Jalvorix.Smartsuit.Studio;
@@ -56,6 +57,47 @@ namespace Studio.Tests
             // In g: WGS84 gravity is less nearer the equator.
             Assert.Equal(1f, home.gravity, 3);
             Assert.Equal(0.998f, sydney.gravity, 3);
+        }
+
+        // The first-run panel's country and city: the city's tip, the live suit's geo info, and the next start.
+        [Fact]
+        public void CountryAndCityChosenOnTheLocalSettingsPanelMoveTheTipAndTheLiveSuitAndAreKept()
+        {
+            const string panel = "Studio/Canvas/FirstTimeLocalSettingsPanel/";
+            int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
+            SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_first_time_local_settings, false);
+            var studio = StudioStart.CreateScene();
+            var sender = studio.GetComponent<CommandSender>();
+            (sender.smartsuitPort, sender.commandPort) = (suitPort, replyPort);
+            Scene.Frames(1);
+            SmartsuitReceiver.I.RestartListening(port, port);
+            var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort);
+            try
+            {
+                Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.GotGeoInfo), 20);
+                PanelJobsTests.Console("click " + panel + "Country");
+                PanelJobsTests.Console("click \"" + panel + "Country/Dropdown List/Item 23: Australia\"");
+                PanelJobsTests.Console("click " + panel + "City");
+                PanelJobsTests.Console("click \"" + panel + "City/Dropdown List/Item 1: Sydney\"");
+                Assert.StartsWith("Location information for Sydney, Australia", studio.transform.Find("Canvas/FirstTimeLocalSettingsPanel/CityInfo").GetComponent<Tooltip>().tip);
+                // What the suit holds, read back once the studio has set it.
+                Scene.Until(() => sender.OldSuitRequests.Any(r => r.GetCommand() == (byte)Jalvorix.Smartsuit.Commands.SmartsuitCommandMSG.GEO_INFO_COMMAND));
+                var actor = ActorsManager.I.liveActors[0];
+                actor.GetGeoInfo(info => { }, () => { });
+                Scene.Until(() => actor.geoInfo.latitude == -33.8688f && actor.geoInfo.longitude == 151.2093f);
+            }
+            finally
+            {
+                simulator.Kill();
+                simulator.WaitForExit();
+            }
+            ProjectJobsTests.Restart(studio);
+            var shown = PanelJobsTests.Console("ls " + panel);
+            Assert.Contains("Country = \"Australia\"", shown);
+            Assert.Contains("City = \"Sydney\"", shown);
+            PanelJobsTests.Console("click " + panel + "Ok");
+            SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_country, "Denmark");
+            SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_city, "København");
         }
 
         [Fact]

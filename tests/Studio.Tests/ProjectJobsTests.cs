@@ -30,7 +30,7 @@ namespace Studio.Tests
         }
 
         // As after a restart: the scene is gone, PlayerPrefs are read again and the start runs again.
-        static void Restart(GameObject studio)
+        internal static void Restart(GameObject studio)
         {
             UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Studio;
+using Jalvorix.Smartsuit.Studio.Data.UI;
 
 namespace Jalvorix.Smartsuit.Studio
 {
@@ -9,7 +10,8 @@ namespace Jalvorix.Smartsuit.Studio
     /// The scene's panels: one Canvas with the notifications, panels, tooltips and the actor's tools. The
     /// canvas is filled while inactive and then woken, so each Awake sees its fields as the scene gives them.
     /// ActorTPoser (ActorsManager.I) and the settings panels
-    /// (SolutionSettingsManager) find the core's objects at run time.
+    /// (SolutionSettingsManager) find the core's objects at run time; the first-run local settings
+    /// panel chooses the studio's country and city.
     /// </summary>
     public static partial class StudioStart
     {
@@ -82,6 +84,11 @@ namespace Jalvorix.Smartsuit.Studio
 
             var firstTime = Ui<FirstTimeLocalSettingsPanel>(ui, "FirstTimeLocalSettingsPanel");
             Ui<Button>(firstTime.transform, "Ok").onClick.AddListener(firstTime.Ok);
+            // The studio's country and city; the cities follow the chosen country.
+            var country = Choice(firstTime.transform, "Country").gameObject.AddComponent<DropdownDataSetting>();
+            (country.data, country.setting) = (DataSourceManager.I.sources.countries, SolutionSettingsManager.Setting.studio_country);
+            var city = Choice(firstTime.transform, "City").gameObject.AddComponent<DropdownDataSetting>();
+            (city.data, city.setting) = (DataSourceManager.I.sources.cities, SolutionSettingsManager.Setting.studio_city);
 
             var poser = new GameObject("ActorTPoser");
             poser.transform.SetParent(studio.transform, false);
