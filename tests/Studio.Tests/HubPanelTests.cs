@@ -69,9 +69,9 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void HubPanelWritesTheScannedNetworkPasswordAndPortToTheHub()
+        public void HubPanelWritesTheScannedNetworkToTheHubAndKeepsItAsAPresetForTheNextStart()
         {
-            ProjectJobsTests.Start();
+            var studio = ProjectJobsTests.Start();
             Connect();
             Assert.Contains("ServerIP = \"127.0.0.1\"", Console("ls " + Usb));
 
@@ -86,6 +86,22 @@ namespace Studio.Tests
             Scene.Until(() => State("ssid") == "StudioNet_2.4G" && !HubInterface.I.processingVar.Value);
             Assert.Equal(("secret99", "14045"), (State("psk"), State("server_port")));
             Assert.Contains("SSID = \"StudioNet_2.4G\"", Console("ls " + Usb));
+
+            // Kept encrypted; after a restart, with the hub reset, picking the preset fills the fields again.
+            Func<string> prefs = () => File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("STUDIO_DATA_PATH"), "PlayerPrefs.json"));
+            Scene.Until(() => prefs().Contains("\"wifipresets\""));
+            Assert.DoesNotContain("secret99", prefs());
+            Assert.DoesNotContain("StudioNet", prefs());
+            File.Delete(state);
+            ProjectJobsTests.Restart(studio);
+            Connect();
+            Assert.Contains("Password = \"\"", Console("ls " + Usb));
+            Console("click " + Usb + "Presets");
+            Console("click \"" + Usb + "Presets/Dropdown List/Item 1: StudioNet_2.4G\"");
+            var fields = Console("ls " + Usb);
+            Assert.Contains("SSID = \"StudioNet_2.4G\"", fields);
+            Assert.Contains("Password = \"secret99\"", fields);
+            Assert.Contains("Port = \"14045\"", fields);
         }
 
         [Fact]

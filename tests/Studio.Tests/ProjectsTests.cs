@@ -5,7 +5,6 @@ using System.Reflection;
 using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Studio;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -37,27 +36,6 @@ namespace Studio.Tests
             Assert.Equal("Aarhus", SolutionSettingsManager.GetString(Setting.studio_city));
             Assert.False(SolutionSettingsManager.GetBool(Setting.studio_bool_audio));
             Assert.Equal(new List<(Setting, object)> { (Setting.studio_city, "Aarhus"), (Setting.studio_bool_audio, 0) }, raised);
-        }
-
-        [Fact]
-        public void WiFiPresetIsKeptEncryptedAndComesBack()
-        {
-            ProjectJobsTests.Start();
-            var store = StoreWarehouse.Get<StoreWiFiPresets>();
-            var saved = StudioStart.wifiPresets;
-            saved.wifiConfigurations.Add(new WifiConfiguration { friendlyName = "Studio", ssid = "home-net", password = "hunter22", serverPort = 14041 });
-            Assert.True(store.Save(saved));
-
-            var stored = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("STUDIO_DATA_PATH"), "PlayerPrefs.json"));
-            Assert.Contains("wifipresets", stored);
-            Assert.DoesNotContain("hunter22", stored);
-            Assert.DoesNotContain("home-net", stored);
-
-            ReloadPlayerPrefs();
-            var loaded = ScriptableObject.CreateInstance<WifiPresets>();
-            store.Load(loaded);
-            var preset = Assert.Single(loaded.wifiConfigurations);
-            Assert.Equal(("Studio", "home-net", "hunter22", 14041), (preset.friendlyName, preset.ssid, preset.password, preset.serverPort));
         }
 
         [Fact]

@@ -11,7 +11,8 @@ using Jalvorix.Smartsuit.Networking;
 namespace Jalvorix.Studio {
 	/// <summary>
 	/// Scene component that owns the selected solution, keeps its project file and export folder in
-	/// step, starts the suit listener and seeds the demo project and profile on first run.
+	/// step, loads the WiFi presets, starts the suit listener and seeds the demo project and profile on
+	/// first run.
 	/// </summary>
 	public class SolutionManager : MonoBehaviour {
 		#region IEventHandle
@@ -132,6 +133,7 @@ namespace Jalvorix.Studio {
 			// load solutions of Jalvorix Studio
 			StoreWarehouse.Get<StoreSolution>().Load();
 			StoreWarehouse.Get<StoreBodyModel>().LoadProfiles();
+			StoreWarehouse.Get<StoreWiFiPresets>().Load(wifiPresets);
 			StartCoroutine(WaitAndStartSocket());
 			// The stored level counts from 1 and QualitySettings counts from 0, so the default 3
 			// selects index 2.

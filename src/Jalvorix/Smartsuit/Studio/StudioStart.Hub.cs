@@ -3,13 +3,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalvorix.Smartsuit.Usb;
 using Jalvorix.Smartsuit.Studio.UI;
+using Jalvorix.Smartsuit.Studio.Data.UI;
 
 namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
     /// The hub's panels: the header's commands dropdown that opens them, the hub configuration panel (port,
     /// the network fields bound to the hub's variables, IP fields that take only an address, WiFi scan, write once
-    /// the hub is read, a note while no hub is plugged), the firmware upgrade window and the hub's notices. Also the explorer's recording listeners and the new take's notice.
+    /// the hub is read, the WiFi presets, a note while no hub is plugged), the firmware upgrade window and the hub's notices. Also the explorer's recording listeners and the new take's notice.
     /// </summary>
     public static partial class StudioStart
     {
@@ -83,9 +84,33 @@ namespace Jalvorix.Smartsuit.Studio
             noHub.text = "No hub plugged in";
             var noHubVisibility = p.gameObject.AddComponent<ObjectsVisibilityByDataSource>();
             (noHubVisibility.source, noHubVisibility.objects) = (hub.coms, new System.Collections.Generic.List<GameObject> { noHub.gameObject });
+            // The kept WiFi presets by their friendly name (the network's name), listed once the hub is read, after the
+            // list's "Choose preset ..." entry; picking one fills the network fields.
+            var presets = Asset<StudioStringData>("presets");
+            var presetList = Choice(p, "Presets");
+            presetList.gameObject.AddComponent<DropdownDataBasic>().data = presets;
+            void List() { presets.ResetRange(new[] { "Choose preset ..." }.Concat(wifiPresets.wifiConfigurations.Select(c => c.friendlyName)).Select(n => new StringValuable { value = n })); }
+            hub.connectedVar.OnChange.AddListener(read => List());
+            presetList.onValueChanged.AddListener(i =>
+            {
+                if (i == 0) return;
+                var c = wifiPresets.wifiConfigurations[i - 1];
+                (net.ssid.Value, net.psk.Value, net.channel.Value, net.serverIp.Value, net.deviceIp.Value, net.gateway.Value) = (c.ssid, c.password, (uint)c.channelNo, c.serverIp, c.deviceIp, c.gateway);
+                (net.port.Value, net.dhcpMode.Value, net.securityType.Value, net.rsiBand.Value) = ((uint)c.serverPort, (int)c.dhcpMode, (int)c.securityType, (int)c.rsiBand);
+            });
+            // What Write writes to the hub is kept as a preset (in place of one of the same name), stored encrypted.
+            void Keep()
+            {
+                var kept = new WifiConfiguration { friendlyName = net.ssid.Value, ssid = net.ssid.Value, password = net.psk.Value, channelNo = (int)net.channel.Value, serverIp = net.serverIp.Value, deviceIp = net.deviceIp.Value,
+                    gateway = net.gateway.Value, serverPort = (int)net.port.Value, dhcpMode = (HubConfiguration.DhcpMode)net.dhcpMode.Value, securityType = (HubConfiguration.SecurityType)net.securityType.Value, rsiBand = (HubConfiguration.RsiBand)net.rsiBand.Value };
+                wifiPresets.wifiConfigurations.RemoveAll(c => c.friendlyName == kept.friendlyName);
+                wifiPresets.wifiConfigurations.Add(kept);
+                StoreWarehouse.Get<StoreWiFiPresets>().Save(wifiPresets);
+                List();
+            }
             // Writing is possible once the hub's configuration was read.
             var write = Ui<Button>(p, "Write");
-            write.onClick.AddListener(() => hub.TryWrite(ok => hub.TryGet()));
+            write.onClick.AddListener(() => hub.TryWrite(ok => { Keep(); hub.TryGet(); }));
             write.gameObject.AddComponent<InteractableOrBoolVariable>().variablesState = new[] { new VariableState { variable = hub.connectedVar, activeOnTrue = true } };
             Ui<Button>(p, "Close").onClick.AddListener(usb.HidePanel);
 
