@@ -143,7 +143,8 @@ static int bvh_order(Animator *a, int i, int *order, int count)
     return count;
 }
 
-/* Writes the tree under the hips sampled every spf seconds from the first key to the last; 1 if written. */
+/* Writes the tree under the hips sampled every spf seconds from the first key, the last frame at the last key (so
+   the file ends on the take's last pose, also when the span is not a whole number of frames); 1 if written. */
 int CloneAnimator_ExportBVH(Animator *a, const char *hip, double spf, const char *filename)
 {
     int h = find(a, hip);
@@ -164,7 +165,7 @@ int CloneAnimator_ExportBVH(Animator *a, const char *hip, double spf, const char
         bvh_joint(f, a, h, 0);
         fprintf(f, "MOTION\nFrames: %d\nFrame Time: %.6f\n", frames, spf);
         for (int i = 0; i < frames; i++) {
-            double time = start + i * spf * 1000, v[3];
+            double time = i + 1 < frames ? start + i * spf * 1000 : end, v[3];
             for (int j = 0; j < joints; j++) {
                 Node *n = &a->nodes[order[j]];
                 if (j == 0) { sample(&curves[T], n->rest[T], time, v); fprintf(f, "%.6f %.6f %.6f ", v[0], v[1], v[2]); }

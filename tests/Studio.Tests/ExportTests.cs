@@ -37,7 +37,7 @@ namespace Studio.Tests
             Directory.Delete(dir, true);
         }
 
-        // Plays the take through the chain; the rows the playback posed: (ms, hips x, spine x degrees).
+        // Plays the take through the chain; the frames the playback posed while cloning: (ms, hips x, spine x degrees).
         List<(float, float, float)> Export(CloneActor.ExportType type, int frames = 10)
         {
             var studio = new GameObject("Studio");
@@ -64,7 +64,7 @@ namespace Studio.Tests
             {
                 hips.localPosition = hub.state.hipPos;
                 spine.localRotation = Quaternion.Euler(3 * hub.state.currentFrame, 0, 0);
-                posed.Add((hub.state.playbackTime * 1000, hips.localPosition.x, 3 * hub.state.currentFrame));
+                if (CloneExportOptions._Cloning) posed.Add((hub.state.playbackTime * 1000, hips.localPosition.x, 3 * hub.state.currentFrame));
             };
             void Resurrect() => actor.actorAlive = true;   // what the actors manager does for the loaded take's suit
             var playback = rig.AddComponent<RawPlayback>();
@@ -134,15 +134,15 @@ namespace Studio.Tests
             var lines = System.IO.File.ReadAllLines(File(".csv"));
             Assert.StartsWith("Timestamp,JalvorixGuy_root_P_x,", lines[0]);
             var hipsColumn = Array.IndexOf(lines[0].Split(','), "Hips_P_x");
-            // Every frame played is a row: the first frame twice (the rewind, then play), the ten frames, and the
-            // rewind at the end, keyed after the last frame so time never goes back.
-            Assert.Equal(12, posed.Count);
+            // A row a frame, each once: the rewinds before and after the pass are not keyed.
+            Assert.Equal(10, posed.Count);
             Assert.Equal(posed.Count, lines.Length - 1);
             var rows = lines.Skip(1).Select(Numbers).ToArray();
             Assert.All(rows, row => Assert.Equal(1 + 7 * 22, row.Length));
             for (int i = 0; i < posed.Count; i++) Assert.Equal(posed[i].Item2, rows[i][hipsColumn], 5);
-            for (int i = 0; i < posed.Count - 1; i++) Assert.Equal(posed[i].Item1, rows[i][0], 2);
-            Assert.Equal(900, rows[11][0], 2);
+            for (int i = 0; i < posed.Count; i++) Assert.Equal(posed[i].Item1, rows[i][0], 2);
+            // The last row is the take's last frame: at 900 ms, the hips at 9 cm.
+            Assert.Equal(new[] { 900, 0.09 }, new[] { rows[9][0], rows[9][hipsColumn] }.Select(v => Math.Round(v, 5)));
         }
 
         [Fact]
@@ -168,6 +168,8 @@ namespace Studio.Tests
             Assert.Equal(-3, frames[11][0], 3);
             Assert.Equal(100, frames[11][1], 3);
             Assert.Equal(9, frames[11][7], 3);
+            // The last frame (1000 ms) is the take's last: hips at -9 cm, the spine 27 degrees.
+            Assert.Equal(new[] { -9.0, 27 }, new[] { frames[25][0], frames[25][7] }.Select(v => Math.Round(v, 3)));
         }
 
         [Fact]
@@ -190,9 +192,10 @@ namespace Studio.Tests
                 double[] Keys(string key) => Numbers(Regex.Match(body, key + ": \\*\\d+ \\{\\s*a: ([^\n]*)").Groups[1].Value);
                 return (Keys("KeyTime"), Keys("KeyValueFloat"));
             }
-            // The T-pose at 0, then a key a frame played, 100 ms after its playback time; the rewind at the end is
-            // keyed after the last frame.
-            var times = new[] { 0.0 }.Concat(posed.Take(11).Select(p => Math.Round(p.Item1 + 100.0))).Append(1000);
+            // The T-pose at 0, then a key a frame played, 100 ms after its playback time; the last is the take's
+            // last frame (the spine at 27 degrees).
+            Assert.Equal((10, 27f), (posed.Count, posed[9].Item3));
+            var times = new[] { 0.0 }.Concat(posed.Select(p => Math.Round(p.Item1 + 100.0)));
             var spine = Curve("Spine", "Lcl Rotation", "X");
             Assert.Equal(times.Select(t => t * 46186158), spine.times.Select(t => Math.Round(t / 46186158) * 46186158));
             Assert.Equal(new[] { 0.0 }.Concat(posed.Select(p => (double)p.Item3)), spine.values.Select(v => Math.Round(v, 3)));
@@ -286,9 +289,8 @@ namespace Studio.Tests
             Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(csv));
 
             var times = System.IO.File.ReadAllLines(csv).Skip(1).Select(l => Numbers(l)[0]).ToArray();
-            // The frames from 0.2 s to the last before 0.5 s, timed from the region's start (the first and the last
-            // twice: the rewind, then play, and the rewind at the end).
-            Assert.Equal(new[] { 0.0, 0, 100, 200, 200 }, times.Select(t => Math.Round(t, 2)));
+            // The frames from 0.2 s to the last before 0.5 s, timed from the region's start.
+            Assert.Equal(new[] { 0.0, 100, 200 }, times.Select(t => Math.Round(t, 2)));
         }
 
         // Export clicked, the FBX written by the end of the take's loop.

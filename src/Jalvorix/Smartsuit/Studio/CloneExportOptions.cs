@@ -65,9 +65,6 @@ namespace Jalvorix.Smartsuit.Studio
             startTimestamp = -10;
             timestampOffset = 0;
             previousTime = 0;
-            // Set before playback starts so the finish-loop handler treats the next loop end as
-            // the end of this export.
-            _Cloning = true;
             foreach (RawPlayback rawPlayback in RawPlayback.playbacks)
             {
                 rawPlayback.Stop();
@@ -75,6 +72,10 @@ namespace Jalvorix.Smartsuit.Studio
                 rawPlayback.playbackSpeed.Value = 10; // We want to play as quickly as possible, we'll control grabbing information via timestamps instead
                 rawPlayback.Play(SkeletonTarget.DEFAULT);
             }
+            // Set after the rewinds (Stop pushes the first frame at once, and the first Update pushes it
+            // again) and before playback starts, so the first frame is keyed once and the finish-loop
+            // handler treats the next loop end as the end of this export.
+            _Cloning = true;
             if (OnStartExport != null)
             {
                 OnStartExport();

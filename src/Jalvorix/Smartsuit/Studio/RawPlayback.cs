@@ -584,8 +584,10 @@ namespace Jalvorix.Smartsuit.Studio
                                 parsingFrame++;
                             }
 
-                            Stop();
+                            // The pass ends before Stop rewinds, so the first frame that the
+                            // rewind pushes is not taken as the last.
                             TriggerFinishLoop();
+                            Stop();
                             return;
                         }
                     }
