@@ -262,6 +262,38 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void AFolderOutsideTheProjectIsTheOneUsedAfterTheProjectIsReopenedWithARowAFrame()
+        {
+            PanelWithTake(10, fromTimeline: true);
+            var folder = Directory.CreateDirectory(Path.Combine(dir, "outside")).FullName;
+            Console("click " + Panel + "Folder/Browse");
+            Console("call NativeFileBrowser NativeFileBrowser Answer " + folder);
+            // Another project opened from the dashboard, then this one again: its project file is read again.
+            var name = StudioStart.currentProjectFile.Value.projectName;
+            Console("click Studio/Canvas/Header/ProjectsBtn");
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[1]/Open");
+            Console("click Studio/Canvas/Header/ProjectsBtn");
+            var recent = GameObject.Find("Studio").transform.Find("Canvas/Projects/Recent/List").Cast<Transform>().ToList();
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[" + recent.FindIndex(r => r.GetComponent<ProjectRow>().pathTxt.text == name) + "]/Open");
+            Assert.Equal(folder, CloneExportOptions.filename);
+            Console("click " + ProjectJobsTests.Row("take-1") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/Export");
+            Console("click " + Panel + "CSV");
+            Console("click " + Panel + "Export");
+            var csv = Path.Combine(folder, "scene-1", "take-1_S01.csv");
+            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(csv));
+
+            var lines = System.IO.File.ReadAllLines(csv);
+            Assert.Equal(10, lines.Length - 1);
+            // The last row holds the hips where the timeline's end shows them.
+            Console("click Studio/Canvas/Timeline/RecorderPanel/Advanced");
+            Console("click Studio/Canvas/Timeline/RecorderPanel/AdvancedPlayback/End");
+            var hips = ActorsManager.I.GetPlaybackByName("S01").Bone(HumanBodyBones.Hips).position;
+            var column = Array.IndexOf(lines[0].Split(','), "Hips_P_x");
+            Assert.Equal(new double[] { hips.x, hips.y, hips.z }, Numbers(lines[10]).Skip(column).Take(3));
+        }
+
+        [Fact]
         public void ACancelledExportWritesNothingAndSaysSo()
         {
             var folder = PanelWithTake(300, fromTimeline: true);
