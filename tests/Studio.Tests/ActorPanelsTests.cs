@@ -102,16 +102,29 @@ namespace Studio.Tests
         [Fact]
         public void TheCardOpensTheSensorViewsOfItsActor()
         {
-            WithSuit(sender =>
+            WithSuit((sender, suit) =>
             {
                 var actor = ActorsManager.I.GetLiveByName("SIM");
+                var log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+                suit.OutputDataReceived += (s, e) => log.Enqueue(e.Data);
                 Console("click " + Card + "/SensorStatus");
-                Assert.True(actor.GetComponent<SensorDiagnostics>().enabled);
+                Scene.Until(() => Console("gui L_SIM").Contains("SensorDiagnostics:\n  box \"\"\n  \"Hub firmware:1.2.3\" [Show Raw Data]\n  \"#\" \"serial number\""));
                 foreach (var tool in new[] { "RawDiagnostics", "SensorPositions", "FootLocking" })
                     Assert.All(Console("click " + Card + "/" + tool).Split('\n').Where(l => l.Contains(" at Jalvorix")), l => Assert.Contains("DiagnosticsPanel.LateUpdate", l));
-                Assert.True(actor.GetComponent<Jalvorix.Smartsuit.Extra.SmartsuitDiagnostics>().enabled && actor.GetComponent<SensorPositions>().enabled && actor.GetComponent<FootLockingShow>().enabled);
+                Assert.True(actor.GetComponent<SensorPositions>().enabled && actor.GetComponent<FootLockingShow>().enabled);
+                // The raw view's row of the left upper arm follows the frames; its Reset restarts the suit.
+                string Arm() => Console("gui L_SIM").Split('\n').FirstOrDefault(l => l.StartsWith("  \"22\" \"01\""));
+                Scene.Until(() => Arm() != null);
+                string arm = Arm();
+                Scene.Frames(5, 10);
+                Assert.NotEqual(arm, Arm());
+                Console("press L_SIM Reset");
+                Scene.Until(() => log.Contains("command 0x40 from 127.0.0.1, answered"));
                 Console("click " + Card + "/InspectSensors");
                 Scene.Frames(2, 10);
+                string drawn = Console("gui L_SIM");
+                Assert.Contains("inspectSensorsLinked:\n  \"\\nHips\"\n  \"A0\\n", drawn);
+                Assert.Contains("[Zero]", drawn);
                 Assert.True(actor.GetComponent<RawSensorDisplay>().Inclination < 85f);   // the hips sensor's field lies along gravity
                 string view = Console("ls L_SIM/InspectSensors");
                 Assert.DoesNotContain("Camera (inactive)", view);

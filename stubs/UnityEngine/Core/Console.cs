@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's screen, mouse and keyboard: the console commands ls, show, click, drag, hover, type, key and call.
+// Stand-in for the Unity engine's screen, mouse and keyboard: the console commands ls, show, click, drag, hover, type, key and call (gui and press: Misc/GUI.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,6 +28,8 @@ namespace UnityEngine
                 case "drag": Drag(Find(At(1)), Find(At(2))); break;
                 case "type": Type(Find(At(1)), args.Count > 2 ? Unquote(line.Substring(ends[1]).Trim()) : ""); break;
                 case "hover": Hover(args.Count > 1 ? Find(args[1]) : null); break;
+                case "gui": Gui(args.Count > 1 ? Find(args[1]) : null); break;
+                case "press": Press(Find(At(1)), Unquote(line.Substring(ends[1]).Trim())); break;
                 case "key": At(1); foreach (var k in args.Skip(1)) Input.Press(Enum.TryParse<KeyCode>(k, true, out var key) ? key.ToString() : k); break;
                 case "call": Call(Find(At(1)), At(2), At(3), args.Skip(4).ToArray()); break;
                 default: handled = false; break;

@@ -92,6 +92,7 @@ namespace UnityEngine
             foreach (var timer in timers.Where(t => t.time <= Time.time).ToList()) { timers.Remove(timer); timer.action(); }
             Resume(Ready);
             Each("LateUpdate");
+            GUIPass.Run(Running().Where(b => started.Contains(b)));
             Resume(w => w is WaitForEndOfFrame);
             foreach (var o in pendingDestroy.ToList()) { pendingDestroy.Remove(o); if (o) o.DestroyNow(); }
         }

@@ -194,6 +194,7 @@ namespace Jalvorix.Smartsuit.Studio
             root.AddComponent<RawSensorDisplay>();
             var inspect = root.AddComponent<inspectSensorsLinked>();
             inspect.enabled = false;
+            inspect.SendMessage("setSensorMapDefault");   // the sensor map its context menu fills in the editor
             var view = Child<Transform>(root.transform, "InspectSensors");
             inspect.myCamera = Child<Camera>(view, "Camera");
             inspect.myCamera.orthographic = true;
