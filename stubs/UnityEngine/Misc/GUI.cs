@@ -74,7 +74,7 @@ namespace UnityEngine
             var pass = new Dictionary<MonoBehaviour, List<string>>();
             foreach (var b in behaviours)
             {
-                if (!b || !b.isActiveAndEnabled || Lifecycle.Find(b.GetType(), "OnGUI", 0) == null) continue;
+                if (Lifecycle.Find(b.GetType(), "OnGUI", 0) == null || !b || !b.isActiveAndEnabled) continue;
                 (current, lines, row, open) = (b, new List<string>(), 0, false);
                 Lifecycle.Call(b, "OnGUI");
                 if (lines.Count > 0) pass[b] = lines;
