@@ -45,7 +45,8 @@ static class SuitSimulator
         for (long frame = 1; ; frame++)
         {
             var packet = Frame();
-            lock (clock) stream.Send(packet, packet.Length, host, port);
+            // A host this machine has no route to loses the frame, as on a network; the suit streams on.
+            lock (clock) try { stream.Send(packet, packet.Length, host, port); } catch (SocketException) { }
             long wait = frame * 10 - clock.ElapsedMilliseconds;   // 100 frames a second
             if (wait > 0) Thread.Sleep((int)wait);
         }

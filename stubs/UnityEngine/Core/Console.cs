@@ -140,15 +140,17 @@ namespace UnityEngine
             handled |= ExecuteEvents.Execute<IPointerClickHandler>(Handler<IPointerClickHandler>(go), data, (h, d) => h.OnPointerClick((PointerEventData)d));
             if (!handled) Console.WriteLine("nothing handles a click on " + go.name);
         }
-        // A drag of FROM dropped on TO: begin drag and drag on FROM, drop on TO, then end drag on FROM; the pointer
-        // moves from FROM to TO.
+        // A drag of FROM dropped on TO: begin drag and drag on FROM (the nearest object up the tree that handles a
+        // drag, as the input module picks it), drop on TO, then end drag on FROM; the pointer moves from FROM to TO.
         static void Drag(GameObject from, GameObject to)
         {
             var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = to.transform.position };
-            var source = Handler<IBeginDragHandler>(from);
+            var source = Handler<IDragHandler>(from);
             Input.mousePosition = from.transform.position;
-            if (!ExecuteEvents.Execute<IBeginDragHandler>(source, data, (h, d) => h.OnBeginDrag((PointerEventData)d))) Console.WriteLine("nothing drags " + from.name);
+            if (!source) Console.WriteLine("nothing drags " + from.name);
+            ExecuteEvents.Execute<IBeginDragHandler>(source, data, (h, d) => h.OnBeginDrag((PointerEventData)d));
             Input.mousePosition = to.transform.position;
+            data.delta = to.transform.position - from.transform.position;
             ExecuteEvents.Execute<IDragHandler>(source, data, (h, d) => h.OnDrag((PointerEventData)d));
             if (!ExecuteEvents.Execute<IDropHandler>(Handler<IDropHandler>(to), data, (h, d) => h.OnDrop((PointerEventData)d))) Console.WriteLine("nothing takes a drop on " + to.name);
             ExecuteEvents.Execute<IEndDragHandler>(source, data, (h, d) => h.OnEndDrag((PointerEventData)d));
