@@ -16,10 +16,10 @@ namespace Studio.Tests
 
         static string Console(string line) => PanelJobsTests.Console(line);
 
-        // The start's scene with the suit stand-in streaming to it; the job runs once the live actor has frames.
-        static void WithSuit(Action<CommandSender> job, params string[] suitArgs) { WithSuit((sender, suit) => job(sender), suitArgs); }
+        // The start's scene with the suit stand-in streaming to it (or to host); the job runs once the live actor has frames.
+        static void WithSuit(Action<CommandSender> job, string magnetic = "0", string host = "127.0.0.1") { WithSuit((sender, suit) => job(sender), magnetic, host); }
 
-        static void WithSuit(Action<CommandSender, System.Diagnostics.Process> job, params string[] suitArgs)
+        static void WithSuit(Action<CommandSender, System.Diagnostics.Process> job, string magnetic = "0", string host = "127.0.0.1")
         {
             int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
             // A returning user: the first run's settings panel and walkthrough would block the other panels.
@@ -31,10 +31,10 @@ namespace Studio.Tests
             sender.commandPort = replyPort;
             Scene.Frames(1);
             SmartsuitReceiver.I.RestartListening(port, port);
-            var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort, suitArgs);
+            var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort, magnetic, host);
             try
             {
-                Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.FPS > 0 && a.FirmwareVersion == "1.2.3"), 10);
+                if (host == "127.0.0.1") Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.FPS > 0 && a.FirmwareVersion == "1.2.3"), 10);
                 job(sender, simulator);
             }
             finally { simulator.Kill(); simulator.WaitForExit(); }
@@ -82,6 +82,18 @@ namespace Studio.Tests
                 Console("click " + Card + "/Unfocus");
                 Assert.Null(JalvorixEditor.CameraNavigation.I.focusedActor);
             });
+        }
+
+        [Fact]
+        public void TheHeadersCallTakesOverASuitStreamingElsewhereAndItsCardAppears()
+        {
+            WithSuit(sender =>
+            {
+                Scene.Frames(20, 10);
+                Assert.DoesNotContain("DiagnosticsCard(Clone)", Console("ls Studio/Canvas/Diagnostics"));
+                Console("click Studio/Canvas/Header/HijackBtn");
+                Scene.Until(() => Console("ls Studio/Canvas/Diagnostics").Contains("Name = \"SIM\""), 10);
+            }, host: "198.51.100.1");   // an address for documentation, reached by no route here
         }
 
         [Fact]

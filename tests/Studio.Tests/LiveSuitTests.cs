@@ -14,11 +14,11 @@ namespace Studio.Tests
 {
     public class LiveSuitTests
     {
-        // The suit stand-in, streaming as "SIM" to the port and answering commands on suitPort.
-        internal static Process Simulator(int port, int suitPort, int replyPort, params string[] more)
+        // The suit stand-in, streaming as "SIM" to the port (of host) and answering commands on suitPort.
+        internal static Process Simulator(int port, int suitPort, int replyPort, string magnetic = "0", string host = "127.0.0.1")
         {
             var suit = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
-                "127.0.0.1", port, "SIM", suitPort, replyPort, string.Join(" ", more))) { RedirectStandardOutput = true });
+                host, port, "SIM", suitPort, replyPort, magnetic)) { RedirectStandardOutput = true });
             // Its log is drained, so a full pipe never stops it answering commands.
             suit.BeginOutputReadLine();
             return suit;

@@ -142,6 +142,10 @@ namespace Studio.Tests
             Assert.True(RawPlayback.hasData);
             Scene.Frames(2);
             Assert.Equal("P_S01", RawPlayback.playbacks.Single(p => p.GetComponent<SmartsuitStudioActor>().actorAlive).name);
+            // Its actor's card says it is playback.
+            var card = Console("ls Studio/Canvas/Diagnostics/DiagnosticsCard(Clone)");
+            Assert.Contains("Name = \"S01\"", card);
+            Assert.Contains("PlaybackIndicator\n    Text = \"Playback\"", card);
 
             // A truncated take is refused with a message, and the one loaded is let go.
             var bytes = File.ReadAllBytes(Demo("scene-1", "demo-take.srec"));
@@ -150,6 +154,7 @@ namespace Studio.Tests
             Console("click Studio/Canvas/ExplorerMenu/Load");
             Assert.Contains("Text = \"The recording can't be parsed.\"", Console("ls Studio/Canvas/Notifications/Container"));
             Assert.Null(RawPlayback.currentRecording);
+            Assert.DoesNotContain("DiagnosticsCard(Clone)", Console("ls Studio/Canvas/Diagnostics"));
         }
 
         [Fact]

@@ -7,8 +7,8 @@ using Jalvorix.Smartsuit.Studio.Research;
 namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
-    /// The actor's tools: a diagnostics card for each live actor (copied from one card when the actor
-    /// comes alive, removed when it dies), the debug recorder, the ML capture, the poor-data warning,
+    /// The actor's tools: a diagnostics card for each live or playback actor (copied from one card when the actor
+    /// comes alive, removed when it dies), the header's button that calls the suits, the debug recorder, the ML capture, the poor-data warning,
     /// and on the actor prefab its characters, ghost materials and the views the card switches on.
     /// </summary>
     public static partial class StudioStart
@@ -34,6 +34,9 @@ namespace Jalvorix.Smartsuit.Studio
             var openDebugRec = Ui<Button>(ui.Find("Header"), "DebugRecorderBtn");
             openDebugRec.gameObject.AddComponent<OpenPanelGeneric>().panelName = typeof(DebugRecorderPanel).FullName;
             openDebugRec.gameObject.AddComponent<Tooltip>().tip = "Debug recording";
+            var hijack = Ui<Button>(ui.Find("Header"), "HijackBtn");
+            hijack.gameObject.AddComponent<BtnHijack>();
+            hijack.gameObject.AddComponent<Tooltip>().tip = "Call the suits on this network to this computer";
 
             var ml = Ui<MachineLearningPanel>(ui, "MachineLearningPanel");
             ml.suitname = Ui<Text>(ml.transform, "SuitName");
@@ -57,16 +60,18 @@ namespace Jalvorix.Smartsuit.Studio
             diagnostics.gameObject.AddComponent<ContentSizeFitter>();
             diagnostics.gameObject.AddComponent<ContentSizeFitterForced>();   // as high as its cards
             var card = DiagnosticsCard(diagnostics);
-            foreach (var actor in ActorsManager.I.livePool)
+            foreach (var actor in ActorsManager.I.livePool.Concat(ActorsManager.I.playbackPool))
             {
+                DiagnosticsPanel copy = null;
                 actor.OnReserect += () =>
                 {
-                    var copy = Object.Instantiate(card, diagnostics);
+                    copy = Object.Instantiate(card, diagnostics);
                     copy.Init(actor);
                     copy.broadcastToggle.OnChange.AddListener(copy.ToggleBroadcast);
                     copy.gameObject.SetActive(true);
                 };
-                actor.OnDeath += () => Object.Destroy(DiagnosticsPanel.GetLivePanel(actor).gameObject);
+                // A take's unload kills every pooled playback actor, those without a card too.
+                actor.OnDeath += () => { if (copy) Object.Destroy(copy.gameObject); };
             }
         }
 
@@ -85,6 +90,7 @@ namespace Jalvorix.Smartsuit.Studio
             d.initializingIndicator = Ui<Text>(d.transform, "Initializing");
             d.predictionText = Ui<Text>(d.transform, "Prediction");
             d.recIndicator = Ui<RectTransform>(d.transform, "PlaybackIndicator").gameObject;
+            Ui<Text>(d.recIndicator.transform, "Text").text = "Playback";
             d.doingRecordingIndicator = Ui<RectTransform>(d.transform, "RecordingIndicator").gameObject;
             d.sensorAverage = Ui<Image>(d.transform, "SensorAverage");
             d.sensorAverage.material = new Material(Shader.Find("UI/Default"));
