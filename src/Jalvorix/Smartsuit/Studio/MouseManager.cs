@@ -15,7 +15,7 @@ namespace Jalvorix.Smartsuit.Studio
         public Texture2D horizontalGrab;
         public Vector2 horizontalGrabHotspot;
 
-        private Texture2D current;
+        [System.NonSerialized] public Texture2D current;   // the cursor set, null for the default
         private int requestFrame = -1;
 
         void Awake()

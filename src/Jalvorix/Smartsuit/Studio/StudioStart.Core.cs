@@ -96,11 +96,18 @@ namespace Jalvorix.Smartsuit.Studio
             Add<LiveFiltersManager>("LiveFilters", m => m.filterSource = filters);
             CreateDataSources(filters);
             studio.AddComponent<WiFiLocalizationNotification>();
+            // The camera's rig follows the actors' centre along the floor while T is on; the camera in it
+            // mirrors the view (Backspace) and pulls the fog to the actors.
+            var rig = Child("CameraRig");
+            rig.AddComponent<CameraFollow>().toFollow = Child("ActorsCenter").AddComponent<FollowActorsCenter>().transform;
             var camera = Child("Main Camera");
+            camera.transform.SetParent(rig.transform);
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0, 1.2f, -4f);
             camera.AddComponent<Camera>();
             camera.AddComponent<JalvorixEditor.CameraNavigation>();
+            camera.AddComponent<fogPull>();
+            camera.AddComponent<mirrorToggle>();
             CreateRecorder();
             CreateActors();
             CreateHub();

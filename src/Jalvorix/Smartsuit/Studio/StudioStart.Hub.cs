@@ -79,6 +79,7 @@ namespace Jalvorix.Smartsuit.Studio
                 wifis.ResetRange(new[] { new HubConfiguration.USB_scan_info_t { ssid = "Choose network ..." } }.Concat(found.scan_info.Take(found._num_networks_found)))));
             foreach (var ip in new[] { "ServerIP", "DeviceIP", "Gateway" })
                 p.Find(ip).gameObject.AddComponent<ValidateInputIP>().mainInputField = p.Find(ip).GetComponent<InputField>();
+            IpFields(p);
             var noHub = Ui<Text>(p, "NoHub");
             noHub.text = "No hub plugged in";
             var noHubVisibility = p.gameObject.AddComponent<ObjectsVisibilityByDataSource>();

@@ -9,7 +9,8 @@ namespace Jalvorix.Smartsuit.Studio
     /// The remaining widgets: the quality settings panel and the header's menu button that opens it, the
     /// tutorial with its steps, mask and targets, the scene loader, the version panel
     /// the logo opens (its highlight fades in on hover), the header's state-driven widgets and the remembered
-    /// login name.
+    /// login name; the cursors, the view's mirror button, the avatar's drag, the take's duration and the
+    /// last take's button, and the hub panel's IP and port checks.
     /// </summary>
     public static partial class StudioStart
     {
@@ -43,6 +44,48 @@ namespace Jalvorix.Smartsuit.Studio
             var loginOpen = Shared<BoolVariable>("loginOpen");
             ui.Find("Login/LoginPanel").gameObject.AddComponent<SyncBoolVariableWithEnableDisable>().variable = loginOpen;
             header.Find("LoginBtn").gameObject.AddComponent<InteractableByBoolVariable>().variable = loginOpen;
+
+            // The cursors the pointer takes over links and key handles: blank placeholder images.
+            var mouse = Child<MouseManager>(ui.parent, "MouseManager");
+            (mouse.pointer, mouse.horizontalGrab) = (new Texture2D(32, 32) { name = "Pointer" }, new Texture2D(32, 32) { name = "HorizontalGrab" });
+            var mirror = Ui<Button>(header, "MirrorBtn");
+            mirror.gameObject.AddComponent<BtnMirrorToggle>();
+            mirror.gameObject.AddComponent<Tooltip>().tip = "Mirror the view (Backspace)";
+            // Dragging on the body dimensions panel's avatar turns it (e.g. from one of its marks to another).
+            var body = ui.Find("BodyDimensions").GetComponent<BodyDimensionsPanel>();
+            var avatar = Ui<RawImage>(body.transform, "Avatar");
+            avatar.gameObject.AddComponent<DragHelper>().panel = body;
+            avatar.rectTransform.sizeDelta = new Vector2(400, 400);
+            Ruler(avatar.rectTransform);
+            // The timeline shows the loaded take's duration, and loads and plays the take last recorded.
+            var recorder = ui.Find("Timeline/RecorderPanel");
+            var fileTime = Ui<Filetime>(recorder, "FileTime");
+            fileTime.filetimeTxt = fileTime.gameObject.AddComponent<Text>();
+            var lastTake = Ui<PreloadRecording>(recorder, "PlayLastTake");
+            lastTake.activeRecording = Ref<RecInfoReference, RecInfo, RecInfoVariable>(activeRecording);
+            lastTake.gameObject.AddComponent<Button>().onClick.AddListener(lastTake.LoadLastRecordedFile);
+        }
+
+        // The hub panel's IP and port fields: the server IP moves the device IP and gateway to its subnet, and is
+        // coloured by how it matches this computer's networks; a note shows while the port is one the studio
+        // does not listen on.
+        static void IpFields(Transform panel)
+        {
+            var net = networkConfig.Value;
+            panel.Find("ServerIP").gameObject.AddComponent<IPMatchSubnet>().slaves = new[] { net.deviceIp.variable, net.gateway.variable };
+            var shown = Ui<TextFromString>(panel.Find("ServerIP"), "Text");
+            shown.reference = net.serverIp;
+            var colour = shown.gameObject.AddComponent<TextColorIP>();
+            colour.availableNetworks = Asset<StudioStringData>("availableNetworks");
+            colour.availableNetworks.ResetRange(System.Array.ConvertAll(Networking.NetworkUtilities.GetIPaddresses(), ip => new StringValuable { value = ip.ToString() }));
+            colour.targetGraphic = Ui<Image>(panel.Find("ServerIP"), "ReceiverType");
+            (colour.RecieverTypeUnicast, colour.RecieverTypeBroadcast, colour.RecieverTypeError) = (new Sprite { name = "Unicast" }, new Sprite { name = "Broadcast" }, new Sprite { name = "Error" });
+            var note = Ui<Text>(panel, "PortNotListened");
+            note.text = "The studio does not listen on this port";
+            var visibility = note.gameObject.AddComponent<StudioObjectVisibility>();
+            (visibility.memorySettings, visibility.persistentSettings) = (new StudioObjectVisibility.MemoryVisibilitySetting[0], new StudioObjectVisibility.PersistentVisibilitySetting[0]);
+            var outside = note.gameObject.AddComponent<CompareStateIntInListenPorts>();
+            (outside.reference, outside.inverseLogic, visibility.visibleState) = (net.port, true, outside);
         }
 
         static void CreateQualitySettings(Transform ui, Transform header)
