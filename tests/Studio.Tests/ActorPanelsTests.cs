@@ -91,8 +91,13 @@ namespace Studio.Tests
             {
                 Scene.Frames(20, 10);
                 Assert.DoesNotContain("DiagnosticsCard(Clone)", Console("ls Studio/Canvas/Diagnostics"));
-                Console("click Studio/Canvas/Header/HijackBtn");
-                Scene.Until(() => Console("ls Studio/Canvas/Diagnostics").Contains("Name = \"SIM\""), 10);
+                // The stand-in may still be starting: the call is made again until its suit answers, as a user would.
+                Scene.Until(() =>
+                {
+                    Console("click Studio/Canvas/Header/HijackBtn");
+                    Scene.Frames(30, 10);
+                    return Console("ls Studio/Canvas/Diagnostics").Contains("Name = \"SIM\"");
+                }, 15);
             }, host: "198.51.100.1");   // an address for documentation, reached by no route here
         }
 

@@ -93,7 +93,8 @@ namespace UnityEngine
             Resume(Ready);
             Each("LateUpdate");
             // Each enabled camera renders (nothing is drawn): the scripts on its object get OnPreRender first.
-            foreach (var b in Running()) if (b && b.isActiveAndEnabled && b.GetComponent<Camera>() is Camera c && c.enabled) Lifecycle.Call(b, "OnPreRender");
+            foreach (var b in Running())
+                if (b && b.isActiveAndEnabled && Lifecycle.Find(b.GetType(), "OnPreRender", 0) != null && b.GetComponent<Camera>() is Camera c && c.enabled) Lifecycle.Call(b, "OnPreRender");
             Resume(w => w is WaitForEndOfFrame);
             foreach (var o in pendingDestroy.ToList()) { pendingDestroy.Remove(o); if (o) o.DestroyNow(); }
         }
