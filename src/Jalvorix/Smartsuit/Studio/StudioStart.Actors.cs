@@ -7,9 +7,10 @@ using Jalvorix.Smartsuit.Studio.Research;
 namespace Jalvorix.Smartsuit.Studio
 {
     /// <summary>
-    /// The actor's tools: a diagnostics card for each live or playback actor (copied from one card when the actor
-    /// comes alive, removed when it dies), the header's button that calls the suits, the debug recorder, the ML capture, the poor-data warning,
-    /// and on the actor prefab its characters, ghost materials and the views the card switches on.
+    /// The actor's tools: a diagnostics card for each live or playback actor (copied from one card when the
+    /// actor comes alive, removed when it dies), the header's button that calls the suits, the debug recorder,
+    /// the ML capture, the poor-data warning, and on the actor prefab its characters, ghost materials and the
+    /// views the card switches on.
     /// </summary>
     public static partial class StudioStart
     {

@@ -45,7 +45,7 @@ namespace Jalvorix.Smartsuit.Studio
             ui.Find("Login/LoginPanel").gameObject.AddComponent<SyncBoolVariableWithEnableDisable>().variable = loginOpen;
             header.Find("LoginBtn").gameObject.AddComponent<InteractableByBoolVariable>().variable = loginOpen;
 
-            // The cursors the pointer takes over links and key handles: blank placeholder images.
+            // The cursors over a link and a key's handle: blank placeholder images.
             var mouse = Child<MouseManager>(ui.parent, "MouseManager");
             (mouse.pointer, mouse.horizontalGrab) = (new Texture2D(32, 32) { name = "Pointer" }, new Texture2D(32, 32) { name = "HorizontalGrab" });
             var mirror = Ui<Button>(header, "MirrorBtn");
