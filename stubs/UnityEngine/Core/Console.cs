@@ -154,6 +154,7 @@ namespace UnityEngine
             Input.mousePosition = from.transform.position;
             ExecuteEvents.Execute<IBeginDragHandler>(source, data, (h, d) => h.OnBeginDrag((PointerEventData)d));
             Input.mousePosition = to.transform.position;
+            data.delta = to.transform.position - from.transform.position;
             ExecuteEvents.Execute<IDragHandler>(source, data, (h, d) => h.OnDrag((PointerEventData)d));
             Engine.Later(0, () =>
             {
