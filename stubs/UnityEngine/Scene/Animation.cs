@@ -18,7 +18,8 @@ namespace UnityEngine
         UpperChest, LastBone
     }
 
-    // A humanoid avatar stands for a model whose bones carry the HumanBodyBones names.
+    // A humanoid avatar stands for a model whose bones carry the HumanBodyBones names (after the model's
+    // prefix, if any: "JalvorixGuy_Hips" is the hips).
     public class Avatar : Object
     {
         internal readonly float[] muscles = new float[HumanTrait.MuscleName.Length];
@@ -54,7 +55,7 @@ namespace UnityEngine
         Transform Find(HumanBodyBones bone)
         {
             var name = bone.ToString();
-            return transform.Walk().Skip(1).FirstOrDefault(t => t.name == name);
+            return transform.Walk().Skip(1).FirstOrDefault(t => t.name == name || t.name.EndsWith("_" + name));
         }
     }
 

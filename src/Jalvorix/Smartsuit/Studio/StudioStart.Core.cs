@@ -226,28 +226,36 @@ namespace Jalvorix.Smartsuit.Studio
             return root;
         }
 
-        // The rig: an Animator, a skinned body and the bones.
-        static GameObject Rig(string name, Transform parent)
+        // The rig: an Animator, a skinned body and the bones. The hips carry the model's prefix, as the filters
+        // find them (JalvorixGuy_Hips); the head, hands and toes end in an end bone; a foot is turned as the
+        // suit's T-pose has it (its -y forward to the toes, -z up, as the foot filters read it) and has the
+        // collider that they read.
+        internal static GameObject Rig(string name, Transform parent)
         {
             var root = new GameObject(name);
             root.transform.SetParent(parent);
             root.AddComponent<Animator>();
             new GameObject("Body", typeof(SkinnedMeshRenderer)).transform.SetParent(root.transform);
             var bones = new List<(string name, string parent, Vector3 at)> {
-                ("Hips", null, new Vector3(0, 1f, 0)), ("Spine", "Hips", new Vector3(0, 0.1f, 0)), ("Chest", "Spine", new Vector3(0, 0.2f, 0)),
-                ("Neck", "Chest", new Vector3(0, 0.25f, 0)), ("Head", "Neck", new Vector3(0, 0.1f, 0)) };
+                ("JalvorixGuy_Hips", null, new Vector3(0, 1f, 0)), ("Spine", "JalvorixGuy_Hips", new Vector3(0, 0.1f, 0)), ("Chest", "Spine", new Vector3(0, 0.2f, 0)),
+                ("Neck", "Chest", new Vector3(0, 0.25f, 0)), ("Head", "Neck", new Vector3(0, 0.1f, 0)), ("HeadEnd", "Head", new Vector3(0, 0.2f, 0)) };
             foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
                 bones.AddRange(new[] {
                     (side + "Shoulder", "Chest", new Vector3(x * 0.05f, 0.2f, 0)), (side + "UpperArm", side + "Shoulder", new Vector3(x * 0.12f, 0, 0)),
                     (side + "LowerArm", side + "UpperArm", new Vector3(x * 0.28f, 0, 0)), (side + "Hand", side + "LowerArm", new Vector3(x * 0.25f, 0, 0)),
-                    (side + "UpperLeg", "Hips", new Vector3(x * 0.1f, 0, 0)), (side + "LowerLeg", side + "UpperLeg", new Vector3(0, -0.45f, 0)),
-                    (side + "Foot", side + "LowerLeg", new Vector3(0, -0.45f, 0)), (side + "Toes", side + "Foot", new Vector3(0, -0.08f, 0.15f)),
-                    (side + "Heel", side + "Foot", new Vector3(0, -0.09f, -0.05f)) });
+                    (side + "HandEnd", side + "Hand", new Vector3(x * 0.18f, 0, 0)),
+                    (side + "UpperLeg", "JalvorixGuy_Hips", new Vector3(x * 0.1f, 0, 0)), (side + "LowerLeg", side + "UpperLeg", new Vector3(0, -0.45f, 0)),
+                    (side + "Foot", side + "LowerLeg", new Vector3(0, -0.45f, 0)), (side + "Toes", side + "Foot", new Vector3(0, -0.15f, 0.08f)),
+                    (side + "ToesEnd", side + "Toes", new Vector3(0, -0.05f, 0)), (side + "Heel", side + "Foot", new Vector3(0, 0.05f, 0.09f)) });
             foreach (var bone in bones)
             {
                 var t = new GameObject(bone.name).transform;
                 t.SetParent(bone.parent == null ? root.transform : System.Array.Find(root.GetComponentsInChildren<Transform>(true), b => b.name == bone.parent));
                 t.localPosition = bone.at;
+                if (!bone.name.EndsWith("Foot")) continue;
+                t.localRotation = Quaternion.Euler(90, 180, 0);
+                var sole = t.gameObject.AddComponent<BoxCollider>();
+                (sole.center, sole.size) = (new Vector3(0, -0.05f, 0.05f), new Vector3(0.1f, 0.3f, 0.1f));
             }
             return root;
         }
