@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -7,6 +8,7 @@ using UnityEngine.UI;
 using Jalvorix.Smartsuit.Studio.Data.UI;
 using Jalvorix.Smartsuit.Studio.Drawing;
 using Jalvorix.Smartsuit.Studio.UI;
+using Jalvorix.Smartsuit.Studio.Widgets;
 using Object = UnityEngine.Object;
 
 namespace Jalvorix.Smartsuit.Studio
@@ -15,7 +17,7 @@ namespace Jalvorix.Smartsuit.Studio
     /// The filters' panels: the live filters list (a switch and the settings of each), the playback filter rack
     /// (FilterMasterPanel, shown with the advanced playback setting) with a dropdown whose switches add and remove
     /// filters on the playback actor, a row per filter with a timeline per curve (its key frames, and a settings
-    /// panel built from the filter's parameters), and the undo history (Ctrl+Z, Ctrl+Shift+Z).
+    /// panel built from the filter's parameters), the undo history (Ctrl+Z, Ctrl+Shift+Z), and the filters' gizmos.
     /// </summary>
     public static partial class StudioStart
     {
@@ -54,6 +56,25 @@ namespace Jalvorix.Smartsuit.Studio
             row.bubble.bubble = Ui<Text>(row.bubble.transform, "Text");
             row.bubble.gameObject.SetActive(false);
             row.timelinePrefab = FilterTimelineTemplate(row, paint);
+            FilterGizmos();
+        }
+
+        // What a filter's Gizmo switch shows in the 3D view (blank placeholder art): the lines (DriftFix's floor
+        // line, Locomotion's trajectory), Locomotion's foot gizmos, and the position widget template that a
+        // filter's widget fields copy, with its axis handles named as the widget reads them.
+        static void FilterGizmos()
+        {
+            var lines = Child("Lines").AddComponent<LineDrawer>();
+            (lines.defaultLine, lines.FloorLine, lines.trajectoryLine) = (lines.GetComponent<LineRenderer>(), Child<LineRenderer>(lines.transform, "Floor"), Child<LineRenderer>(lines.transform, "Trajectory"));
+            Add<GizmoDrawer>("Gizmos", g =>
+            {
+                (g.Cube, g.Sphere) = (new Mesh(), new Mesh());
+                g.gizmos = new List<GizmoDrawer.StudioGizmo>(new[] { "LeftFoot", "RightFoot" }.Select(foot =>
+                    new GizmoDrawer.StudioGizmo { name = foot, mesh = g.Cube, material = new Material(Shader.Find("Standard")) }));
+            });
+            var widget = Child("PositionWidget").AddComponent<PositionWidget>();
+            widget.title = Child<TMPro.TextMeshPro>(widget.transform, "Title");
+            foreach (var axis in new[] { "X", "Y", "Z", "XY", "XZ", "YZ" }) Child<BoxCollider>(widget.transform, axis);
         }
 
         // The list's item: the filter's name and the switch that adds or removes it.
