@@ -306,7 +306,7 @@ namespace Studio.Tests
             var folder = PanelWithTake(10);
             Console("click " + Panel + "HumanBonesOnly");
             var text = ExportedFbx(folder);
-            Assert.Contains("\"Model::Hips\"", text);
+            Assert.Contains("\"Model::JalvorixGuy_Hips\"", text);
             Assert.Contains("\"Model::LeftToes\"", text);
             Assert.DoesNotContain("\"Model::Body\"", text);
             Assert.DoesNotContain("\"Model::LeftHeel\"", text);

@@ -58,33 +58,9 @@ namespace Studio.Tests
 
         static FilteredActor LiveActor()
         {
-            var rig = LiveSuitTests.Rig();
+            var rig = StudioStart.Rig("Actor", null);
             rig.AddComponent<SmartsuitStudioActor>();
             var actor = rig.AddComponent<FilteredActor>();
-            Scene.Frames(1);
-            return actor;
-        }
-
-        // A playback actor for the take's suit S01.
-        static FilteredActor PlaybackActor()
-        {
-            var rig = LiveSuitTests.Rig();
-            rig.SetActive(false);
-            var suit = rig.AddComponent<SmartsuitStudioActor>();
-            suit.isPlayback = true;
-            suit.autoSelect = false;
-            suit.HubID = "S01";
-            suit.isRecording = new BoolReference();
-            var playback = rig.AddComponent<RawPlayback>();
-            playback.isRecording = new BoolReference();
-            playback.activeRecording = new RecInfoReference();
-            playback.playbackSpeed = new FloatReference { constantValue = 1 };
-            var actor = rig.AddComponent<FilteredActor>();
-            actor.playbackSpeed = playback.playbackSpeed;
-            actor.activeRecording = playback.activeRecording;
-            actor.OnPrepareForPreprocess = ScriptableObject.CreateInstance<StudioEvent>();
-            actor.OnPreprocessDone = ScriptableObject.CreateInstance<StudioEvent>();
-            rig.SetActive(true);
             Scene.Frames(1);
             return actor;
         }
@@ -125,26 +101,21 @@ namespace Studio.Tests
             return RecInfo.Load(take.fullpath);
         }
 
-        // Loads the take the way the studio does: its playback actor takes the filters from the .meta and the preprocessor runs them.
-        static FilteredActor LoadAndPreprocess(RecInfo take, Action<FilteredActor> pose = null)
+        // Loads the take as the studio does, from its start: the playback actor takes the filters from the .meta (the
+        // pose hook changes it first) and the preprocessor runs them.
+        FilteredActor LoadAndPreprocess(RecInfo take, Action<FilteredActor> pose = null)
         {
-            var actor = PlaybackActor();
-            pose?.Invoke(actor);
-            var actors = new GameObject("Actors");
-            actors.SetActive(false);
-            ActorsManager.I = actors.AddComponent<ActorsManager>();
-            ActorsManager.I.playbackActors.Add(actor.Actor);
-            var preprocessor = new GameObject("Preprocessor").AddComponent<FilteredActorPreprocessor>();
-            preprocessor.playbacks = ScriptableObject.CreateInstance<DataSourceActors>();
-            preprocessor.playbacks.Add(new SmartsuitStudioActorValuable { hubID = "S01" });
+            UnityEngine.Object.Destroy(studio);
             Scene.Frames(1);
+            StudioStart.CreateScene();
+            Scene.Frames(1);
+            var actor = ActorsManager.I.playbackPool[0].GetComponent<FilteredActor>();
+            pose?.Invoke(actor);
             Assert.True(RawPlayback.LoadPlayback(take));
-            Assert.True(preprocessor.Preprocessing);
-            Scene.Until(() => !preprocessor.Preprocessing, 20);
+            Assert.True(FilteredActorPreprocessor.I.Preprocessing);
+            Scene.Until(() => !FilteredActorPreprocessor.I.Preprocessing, 20);
             Assert.True(RawPlayback.PlayingS);
             RawPlayback.PauseS();
-            UnityEngine.Object.Destroy(preprocessor.gameObject);
-            UnityEngine.Object.Destroy(actors);
             return actor;
         }
 
@@ -185,38 +156,6 @@ namespace Studio.Tests
         {
             frame.timestamp = timestamp;
             typeof(FilteredActor).GetMethod("FrameReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(actor, new object[] { frame });
-        }
-
-        [Fact]
-        public void LiveFilterPosesTheLiveActorAndStaysEnabledAfterARestart()
-        {
-            int treadmill = Array.FindIndex(manager.FilterStructs, s => s.type == typeof(TreadmillFilter));
-            var actor = LiveActor();
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            hips.name = "JalvorixGuy_Hips";
-            manager.EnableFilter(treadmill);
-            Scene.Frames(1);
-            hips.position = new Vector3(0.5f, 1.2f, 0.3f);
-            Feed(actor, 0.01f);
-            Assert.Equal(new Vector3(0, 1.2f, 0), hips.position);
-            UnityEngine.Object.Destroy(actor.gameObject);
-            UnityEngine.Object.Destroy(studio);
-            Scene.Frames(1);
-
-            typeof(PlayerPrefs).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Studio();
-            Assert.True(manager.IsFilterEnabled(treadmill));
-            actor = LiveActor();
-            hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            hips.name = "JalvorixGuy_Hips";
-            hips.position = new Vector3(-0.4f, 1.1f, 0.2f);
-            Feed(actor, 0.01f);
-            Assert.Equal(new Vector3(0, 1.1f, 0), hips.position);
-            manager.DisableFilter(treadmill);
-            hips.position = new Vector3(-0.4f, 1.1f, 0.2f);
-            Feed(actor, 0.02f);
-            Assert.Equal(new Vector3(-0.4f, 1.1f, 0.2f), hips.position);
-            UnityEngine.Object.Destroy(actor.gameObject);
         }
     }
 
@@ -301,28 +240,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void ALiveFilterSwitchedOnInTheListIsSetThereAndStaysOnAfterARestart()
-        {
-            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(TreadmillFilter));
-            string item = "Studio/Canvas/LiveFilters/Dropdown List/Item " + index + ": Treadmill";
-            Console("click Studio/Canvas/LiveFilters");
-            Assert.DoesNotContain("Joint Limit", Console("ls Studio/Canvas/LiveFilters").Split('\n').Where(l => !l.Contains("(inactive)")));
-            Console("click \"" + item + "/Switch\"");
-            Assert.True(LiveFiltersManager.I.IsFilterEnabled(index));
-            Console("click \"" + item + "/Settings\"");
-            Console("click \"" + item + "/SettingsPanel/FilterPanel/Fields/Bool(Clone)/Toggle\"");
-            Assert.True(((TreadmillFilter)LiveFiltersManager.I.GetDummy(index)).LockVertical);
-
-            Scene.Clear();
-            StudioStart.CreateScene();
-            Scene.Frames(1);
-            Console("click Studio/Canvas/LiveFilters");
-            Assert.Contains("Switch = on", Console("ls \"" + item + "\""));
-            Console("click \"" + item + "/Switch\"");
-            Assert.False(LiveFiltersManager.I.IsFilterEnabled(index));
-        }
-
-        [Fact]
         public void UndoOfACurveKeyRestoresTheCurveAndRedoKeysItAgain()
         {
             var limit = AddJointLimit();
@@ -335,6 +252,109 @@ namespace Studio.Tests
             Console("key LeftControl LeftShift Z");
             Console("key LeftControl LeftShift Z");
             Assert.Equal(0f, limit.Weight(0.5f), 3);
+        }
+    }
+
+    // The filters' jobs from the start, through the console: the live list with the suit stand-in streaming, and
+    // the filters saved with a take, loaded from the explorer.
+    public class FilterStartJobsTests
+    {
+        static string Console(string line) => PanelJobsTests.Console(line);
+
+        // The console path of a part of the live list's item of that filter (the list opened).
+        static string Item<T>(string part) where T : Filter
+        {
+            int index = Array.FindIndex(LiveFiltersManager.I.FilterStructs, s => s.type == typeof(T));
+            return "\"Studio/Canvas/LiveFilters/Dropdown List/Item " + index + ": " + LiveFiltersManager.I.FilterStructs[index].Title + part + "\"";
+        }
+
+        // As after a restart: the scene is gone, PlayerPrefs are read again and the start runs again.
+        static void Restart()
+        {
+            Scene.Clear();
+            ProjectsTests.ReloadPlayerPrefs();
+            StudioStart.CreateScene();
+            Scene.Frames(2);
+        }
+
+        // Whether the live actor's hips are there once it stands 0.5 m aside and 0.2 m up and the suit has posed it.
+        static bool HipsAt(Vector3 at)
+        {
+            var actor = ActorsManager.I.GetLiveByName("SIM");
+            if (actor == null) return false;
+            actor.transform.position = new Vector3(0.5f, 0.2f, 0);
+            return actor.Bone(HumanBodyBones.Hips).position == at;
+        }
+
+        [Fact]
+        public void ALiveFilterSwitchedOnInTheListPosesTheLiveActorAndStaysOnAfterARestart()
+        {
+            var suit = StudioJobsTests.StartWithSuit();
+            try
+            {
+                Console("click Studio/Canvas/LiveFilters");
+                Assert.DoesNotContain("Joint Limit", Console("ls Studio/Canvas/LiveFilters").Split('\n').Where(l => !l.Contains("(inactive)")));
+                Console("click " + Item<TreadmillFilter>("/Switch"));
+                Console("click " + Item<TreadmillFilter>("/Settings"));
+                Console("click " + Item<TreadmillFilter>("/SettingsPanel/FilterPanel/Fields/Bool(Clone)/Toggle"));
+                Scene.Until(() => HipsAt(new Vector3(0, 1, 0)));   // over the treadmill's anchor, locked vertically too
+
+                Restart();
+                Console("click Studio/Canvas/LiveFilters");
+                Assert.Contains("Switch = on", Console("ls " + Item<TreadmillFilter>("")));
+                Scene.Until(() => HipsAt(new Vector3(0, 1.2f, 0)), 10);   // its live settings are not kept
+                Console("click " + Item<TreadmillFilter>("/Switch"));
+                Scene.Until(() => HipsAt(new Vector3(0.5f, 1.2f, 0)));
+            }
+            finally { suit.Kill(); suit.WaitForExit(); }
+        }
+
+        [Fact]
+        public void EachLiveFilterSwitchesOnAndOffWithNoErrorAndStaysOffAfterARestart()
+        {
+            var suit = StudioJobsTests.StartWithSuit();
+            try
+            {
+                var actor = ActorsManager.I.GetLiveByName("SIM");
+                actor.RequestNoBodyData();   // the suit's own rotations, which Soft Straight works on
+                Scene.Until(() => !actor.CurrentState.isRunningBodyModel);
+                Console("click Studio/Canvas/LiveFilters");
+                string log = "";
+                foreach (var line in Console("ls \"Studio/Canvas/LiveFilters/Dropdown List\"").Split('\n').Where(l => l.StartsWith("  Item ") && !l.Contains("(inactive)")))
+                {
+                    string item = "\"Studio/Canvas/LiveFilters/Dropdown List/" + line.Trim().Split(" = ")[0] + "/Switch\"";
+                    log += Console("click " + item);
+                    for (int i = 0; i < 10; i++) { System.Threading.Thread.Sleep(10); log += Console("ls " + item); }   // it starts, and runs on the suit's frames
+                    log += Console("click " + item);
+                }
+                Assert.Contains("Switch = on", log);
+                Assert.DoesNotMatch("Exception|error:|Failed", log);
+
+                Restart();
+                Assert.Equal(0, LiveFiltersManager.I.ActiveFiltersCount);
+            }
+            finally { suit.Kill(); suit.WaitForExit(); }
+        }
+
+        [Fact]
+        public void ATakesSavedFiltersAreInTheRackAndPoseItWhenTheExplorerLoadsItAfterARestart()
+        {
+            ProjectJobsTests.Start();
+            var take = FilterJobsTests.Take(20, i => 0.05f * i, new TreadmillFilter());
+            string scene = System.IO.Path.Combine(SolutionUtils.defaultProjectPath, "SmartsuitDemo", "scene-1");
+            foreach (var file in new[] { take.fullpath, take.MetafilePath }) System.IO.File.Move(file, System.IO.Path.Combine(scene, System.IO.Path.GetFileName(file)));
+
+            Restart();
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+            Console("click Studio/Canvas/Timeline/RecorderPanel/Advanced");
+            Console("click " + ProjectJobsTests.Row("scene-1") + "/Expand/Folder/OpenFolder");
+            Console("click " + ProjectJobsTests.Row("walk") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/Load");
+            Scene.Frames(2);
+            Assert.Contains("Title = \"Treadmill\"", Console("ls Studio/Canvas/Filters/Rows"));
+            RawPlayback.GoToS(1);   // frame 10: the take's hips have walked 0.5 m
+            Assert.Equal(0f, ActorsManager.I.GetPlaybackByName("S01").Bone(HumanBodyBones.Hips).position.x, 3);
+            RawPlayback.UnloadPlayback();
         }
     }
 }

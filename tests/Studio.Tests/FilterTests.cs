@@ -175,7 +175,6 @@ namespace Studio.Tests
         public void SoftStraightReadsTheResetPostureAsTheTPose()
         {
             var actor = LiveActor();
-            foreach (var leaf in actor.GetComponentsInChildren<Transform>().Where(t => t.childCount == 0).ToList()) new GameObject(leaf.name + "_End").transform.SetParent(leaf, false);
             Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
             Quaternion rest = hips.rotation;
             var straight = Add<StraightFilter>(actor);
@@ -236,8 +235,8 @@ namespace Studio.Tests
         void LockedFootStaysPlanted<T>() where T : Filter
         {
             var actor = LiveActor();
+            actor.Actor.Bone(HumanBodyBones.Hips).position += Vector3.up;   // both feet in the air, the right one higher
             actor.Actor.Bone(HumanBodyBones.RightFoot).localPosition += new Vector3(0, 0.15f, 0);
-            foreach (var name in new[] { "LeftFoot", "RightFoot" }) actor.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject.AddComponent<SphereCollider>().radius = 0.05f;
             Transform foot = actor.Actor.Bone(HumanBodyBones.LeftFoot);
             var walk = Add<T>(actor);
             walk.curves[1].Clear();
@@ -298,29 +297,12 @@ namespace Studio.Tests
             var actor = LiveActor();
             Transform left = actor.Actor.Bone(HumanBodyBones.LeftToes), right = actor.Actor.Bone(HumanBodyBones.RightToes);
             foreach (var (toe, height) in new[] { (left, 0.02f), (right, 0.1f) })
-            {
-                toe.SetPositionAndRotation(new Vector3(toe.position.x, height, 0.1f), Quaternion.Euler(-30, 0, 0));   // tip 5 cm forward and down
-                new GameObject("Tip").transform.SetParent(toe, false);
-                toe.GetChild(0).localPosition = new Vector3(0, -0.05f, 0);
-            }
+                toe.SetPositionAndRotation(new Vector3(toe.position.x, height, 0.1f), Quaternion.Euler(-30, 0, 0));   // its end 5 cm forward and down
             var toes = Add<ToeFilter>(actor);
             Run(toes);
             Vector3 tip = left.GetChild(0).position - left.position;
             Assert.True(Vector3.Angle(new Vector3(0, -0.02f, 0.05f * 0.5f), tip) < 0.1f, tip.ToString("F4"));   // toward the floor under the tip
             Assert.True(Quaternion.Angle(Quaternion.Euler(-30, 0, 0), right.rotation) < 0.1f, right.rotation.eulerAngles.ToString());
-            UnityEngine.Object.Destroy(actor.gameObject);
-        }
-
-        [Fact]
-        public void TreadmillPinsTheHipsOverTheAnchor()
-        {
-            var actor = LiveActor();
-            Transform hips = actor.Actor.Bone(HumanBodyBones.Hips);
-            hips.name = "JalvorixGuy_Hips";
-            var treadmill = Add<TreadmillFilter>(actor);
-            hips.position = new Vector3(0.5f, 1.2f, 0.3f);
-            Run(treadmill);
-            Assert.Equal(new Vector3(0, 1.2f, 0), hips.position);
             UnityEngine.Object.Destroy(actor.gameObject);
         }
     }

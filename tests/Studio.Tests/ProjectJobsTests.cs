@@ -206,7 +206,7 @@ namespace Studio.Tests
             var saved = store.profiles.GetProfileByName("Tall Anna");
             Assert.Equal((1.92f, 1.61f, 1.02f, 0.08f, 1.95f, 0.42f, 0.19f, 0.28f, 0.06f), (saved.TotalHeight, saved.ShoulderHeight, saved.HipHeight,
                 saved.AnkleHeight, saved.ArmSpan, saved.ShoulderWidth, saved.HipWidth, saved.FootLength, saved.HeelOffset));
-            var hips = studio.transform.Find("ProfileAvatar/Hips");
+            var hips = studio.transform.Find("ProfileAvatar/JalvorixGuy_Hips");
             Transform upper = hips.Find("LeftUpperLeg"), lower = upper.Find("LeftLowerLeg"), foot = lower.Find("LeftFoot");
             // The avatar's legs reach from the hip height down to the ankle height.
             Assert.Equal(1.02f - 0.08f, Vector3.Distance(upper.position, lower.position) + Vector3.Distance(lower.position, foot.position), 3);
