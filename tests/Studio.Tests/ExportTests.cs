@@ -289,7 +289,7 @@ namespace Studio.Tests
             Console("click Studio/Canvas/Timeline/RecorderPanel/Advanced");
             Console("click Studio/Canvas/Timeline/RecorderPanel/AdvancedPlayback/End");
             var hips = ActorsManager.I.GetPlaybackByName("S01").Bone(HumanBodyBones.Hips).position;
-            var column = Array.IndexOf(lines[0].Split(','), "Hips_P_x");
+            var column = Array.IndexOf(lines[0].Split(','), "JalvorixGuy_Hips_P_x");
             Assert.Equal(new double[] { hips.x, hips.y, hips.z }, Numbers(lines[10]).Skip(column).Take(3));
         }
 
