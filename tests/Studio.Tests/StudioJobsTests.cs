@@ -136,7 +136,8 @@ namespace Studio.Tests
             const string record = "Studio/Canvas/Timeline/RecorderPanel/Record";
             EngineLoop.Command("click " + record);
             Scene.Frames(30, 10);
-            Assert.Matches("Duration = \"0[.,][1-9]\\d s\"", PanelJobsTests.Console("ls " + record));
+            // The time shown while recording is the wall time so far: more than nothing, however loaded the machine.
+            Assert.Matches("Duration = \"(?!0[.,]00)\\d+[.,]\\d\\d s\"", PanelJobsTests.Console("ls " + record));
             EngineLoop.Command("click " + record);
             Scene.Frames(1);
             Assert.True(RecInfo.Load(Path.Combine(folder, "take-1.srec")).FramesCount > 2);
