@@ -187,10 +187,12 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken;
         [NonSerialized] internal bool onEnabled;
 
-        // Awake once, then OnEnable, when the component's object is active.
+        // Awake once, then OnEnable, when the component's object is active. It takes its place in the frame's
+        // order (and so its Start comes) before what its Awake makes, as a scene's objects come before those
+        // they instantiate.
         internal virtual void Activate()
         {
-            if (!awoken) { awoken = true; Lifecycle.Call(this, "Awake"); if (destroyed) return; }
+            if (!awoken) { awoken = true; if (IsEnabled) Engine.Register(this); Lifecycle.Call(this, "Awake"); if (destroyed) return; }
             if (!onEnabled && IsEnabled) { onEnabled = true; Engine.Register(this); Lifecycle.Call(this, "OnEnable"); }
         }
         internal void Deactivate()

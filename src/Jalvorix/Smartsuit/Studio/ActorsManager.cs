@@ -75,10 +75,6 @@ namespace Jalvorix.Smartsuit.Studio {
             // them in their own Start (ActorTPoser reads livePoolSize and liveActors) then see
             // them filled.
             I = this;
-            // The file events are taken before the pool's actors exist: on a load the actors are
-            // resurrected (named after their suits) before their filters are bound by that name.
-            RawPlayback.OnFileUnload += I_OnFileUnload;
-            RawPlayback.OnFileLoaded += I_OnFileLoaded;
 
             for (int A=0;A<livePoolSize;A++) {
                 livePool.Add(GenerateActor("LiveInPool", false));
@@ -94,6 +90,8 @@ namespace Jalvorix.Smartsuit.Studio {
         void Start() {
             // Subscribing in Start rather than Awake lets other singletons' Awake run first.
             SmartsuitReceiver.I.OnSuitFrame += I_OnSuitFrame;
+            RawPlayback.OnFileUnload += I_OnFileUnload;
+            RawPlayback.OnFileLoaded += I_OnFileLoaded;
         }
 
         /// <summary>
