@@ -50,6 +50,8 @@ namespace Studio.Tests
         [Fact]
         public void TheLiveActorsCardShowsItsSensorsAndCommandsTheSuit()
         {
+            var bubbles = Jalvorix.Studio.SolutionSettingsManager.Setting.studio_magnetic_bubbles;
+            Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, false);
             WithSuit(sender =>
             {
                 // The card's fps counts over its first frames: wait for a full count.
@@ -60,6 +62,12 @@ namespace Studio.Tests
                 var panel = DiagnosticsPanel.GetLivePanel(ActorsManager.I.GetLiveByName("SIM"));
                 Assert.Equal(panel.SensorColorActive, panel.sensorIcons.Single(i => i.sensor == "UpperArmLeft").icon.color);
                 Assert.Equal(panel.SensorColorOff, panel.sensorIcons.Single(i => i.sensor == "ToesLeft").icon.color);
+                // Its magnetic radar shows with the magnetic bubbles setting.
+                Assert.Contains("MagRadar (inactive)", card);
+                Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, true);
+                Assert.DoesNotContain("MagRadar (inactive)", Console("ls " + Card));
+                Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, false);
+                Assert.Contains("MagRadar (inactive)", Console("ls " + Card));
 
                 Console("hover " + Card);
                 Assert.Contains("NameBubble(Clone)\n  Text = \"SIM\"", Console("ls"));
@@ -109,6 +117,8 @@ namespace Studio.Tests
         {
             WithSuit((sender, suit) =>
             {
+                var log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+                suit.OutputDataReceived += (o, line) => log.Enqueue(line.Data);
                 Scene.Frames(20, 10);
                 Assert.DoesNotContain("DiagnosticsCard(Clone)", Console("ls Studio/Canvas/Diagnostics"));
                 // The stand-in may still be starting: the call is made again until its suit answers, as a user would.
@@ -118,6 +128,8 @@ namespace Studio.Tests
                     Scene.Frames(30, 10);
                     return Console("ls Studio/Canvas/Diagnostics").Contains("Name = \"SIM\"");
                 }, 15);
+                // It was the suits' call (0xAE), which names this machine's address for the suit to stream to.
+                Assert.Contains(log, line => line != null && line.StartsWith("command 0xAE from "));
             }, host: "198.51.100.1");   // an address for documentation, reached by no route here
         }
 
@@ -146,6 +158,8 @@ namespace Studio.Tests
                 suit.OutputDataReceived += (s, e) => log.Enqueue(e.Data);
                 Console("click " + Card + "/SensorStatus");
                 Scene.Until(() => Console("gui L_SIM").Contains("SensorDiagnostics:\n  box \"\"\n  \"Hub firmware:1.2.3\" [Show Raw Data]\n  \"#\" \"serial number\""));
+                // The hub info's reply also gave its WiFi API (2.1.0), and its request succeeded.
+                Assert.True(actor.SuitIds.WiFiAPI.SupportsNoBodymodel && Acknowledged(sender, SmartsuitCommandMSG.READ_HUB_INFO));
                 foreach (var tool in new[] { "RawDiagnostics", "SensorPositions", "FootLocking" })
                     Assert.DoesNotContain(" at Jalvorix", Console("click " + Card + "/" + tool));
                 Assert.True(actor.GetComponent<SensorPositions>().enabled && actor.GetComponent<FootLockingShow>().enabled);

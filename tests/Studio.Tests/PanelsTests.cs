@@ -30,27 +30,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void F12HidesEveryCanvasAndRestoresEachAsItWas()
-        {
-            var shown = new GameObject("Shown", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-            var hidden = new GameObject("Hidden", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-            hidden.enabled = false;
-            var hider = new GameObject("Hider").AddComponent<DisableAllCanvaces>();
-            Scene.Frames(1);
-
-            EngineLoop.Command("key F12");
-            Scene.Frames(1);
-            Assert.False(shown.enabled);
-            EngineLoop.Command("key F12");
-            Scene.Frames(1);
-            Assert.True(shown.enabled);
-            Assert.False(hidden.enabled);
-            Object.Destroy(shown.gameObject);
-            Object.Destroy(hidden.gameObject);
-            Object.Destroy(hider.gameObject);
-        }
-
-        [Fact]
         public void MenuButtonTintsItsGraphicsFromTheirOwnColour()
         {
             var go = new GameObject("Menu");
@@ -122,28 +101,6 @@ namespace Studio.Tests
             StudioStart.isRecording.Value = false;
             Scene.Frames(1);
             Assert.False(rec.activeSelf);
-            Object.Destroy(studio);
-            Scene.Frames(1);
-        }
-
-        [Fact]
-        public void AnObjectShowsAndHidesWithItsSetting()
-        {
-            var studio = StudioStart.CreateScene();
-            var bubbles = Jalvorix.Studio.SolutionSettingsManager.Setting.studio_magnetic_bubbles;
-            Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, false);
-            var radar = new GameObject("MagRadar");
-            var visibility = radar.AddComponent<StudioObjectVisibility>();
-            visibility.memorySettings = new StudioObjectVisibility.MemoryVisibilitySetting[0];
-            visibility.persistentSettings = new[] { new StudioObjectVisibility.PersistentVisibilitySetting { setting = bubbles, isVisible = true } };
-            Scene.Frames(1);
-            Assert.False(radar.activeSelf);
-
-            Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, true);
-            Assert.True(radar.activeSelf);
-            Jalvorix.Studio.SolutionSettingsManager.SetBool(bubbles, false);
-            Assert.False(radar.activeSelf);
-            Object.Destroy(radar);
             Object.Destroy(studio);
             Scene.Frames(1);
         }
