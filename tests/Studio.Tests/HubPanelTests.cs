@@ -50,7 +50,7 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void NoticeTellsWhenTheHubIsPluggedAndUnpluggedAndOpensItsPanel()
+        public void NoticeTellsWhenTheHubIsPluggedAndUnpluggedAndOpensItsPanelWhichReadsAndForgetsIt()
         {
             setenv("TELRIDEX_HUB_ABSENT", "1", 1);
             ProjectJobsTests.Start();
@@ -66,6 +66,17 @@ namespace Studio.Tests
             Scene.Until(() => Shown().Length == 1 && Shown()[0].EndsWith("Click here to set it up."));
             Console("click " + Notices + "/NotificationTemplate(Clone)");
             Assert.True(UsbInterfacePanel.I.gameObject.activeSelf);
+
+            Console("click " + Usb + "Connect");
+            Scene.Until(() => Console("ls " + Usb + "Status").Contains("\"Hub read\""));
+            var hub = HubInterface.I;
+            var config = hub.networkConfig.Value;
+            Assert.Equal(("HUB", "127.0.0.1", 14041u), (config.suitname.Value, config.serverIp.Value, config.port.Value));
+            Assert.Equal(("1.1.0", "1A2B3C4D-5E6F7081-92A3B4C5-D6E7F809", "000000000000"), (hub.FirmwareVersionStr, hub.serialNumber, hub._HUB_SERIAL_NUMBER));
+            // Unplugged, the hub is forgotten.
+            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
+            Scene.Until(() => hub.coms.Count == 0 && !hub.connectedVar.Value);
+            Assert.Equal("", config.comname.Value);
         }
 
         [Fact]

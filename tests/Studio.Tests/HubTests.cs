@@ -103,20 +103,6 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void StudioListsReadsAndForgetsTheHub()
-        {
-            var hub = Hub();
-            Connect(hub);
-            var config = hub.networkConfig.Value;
-            Assert.Equal(("HUB", "127.0.0.1", 14041u), (config.suitname.Value, config.serverIp.Value, config.port.Value));
-            Assert.Equal(("1.1.0", "1A2B3C4D-5E6F7081-92A3B4C5-D6E7F809", "000000000000"), (hub.FirmwareVersionStr, hub.serialNumber, hub._HUB_SERIAL_NUMBER));
-            setenv("TELRIDEX_HUB_ABSENT", "1", 1);
-            Scene.Until(() => hub.coms.Count == 0 && !hub.connectedVar.Value);
-            Assert.Equal("", hub.networkConfig.Value.comname.Value);
-            UnityEngine.Object.Destroy(hub.gameObject);
-        }
-
-        [Fact]
         public void HubIdPanelWritesANewIdAndReadsItBack()
         {
             var suitname = Asset<StringVariable>();
