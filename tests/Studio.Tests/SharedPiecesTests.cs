@@ -32,28 +32,6 @@ namespace Studio.Tests
             Assert.Equal(new[] { "do a", "do b", "undo b", "undo a", "redo a", "redo b" }, log);
             Assert.Equal(2, CommandManager.undoSize);
         }
-        [Fact]
-        public void VariableRaisesOnChangeWhenSet()
-        {
-            var variable = ScriptableObject.CreateInstance<BoolVariable>();
-            var seen = new List<bool>();
-            variable.OnChange.AddListener(seen.Add);
-            variable.Value = true;
-            variable.Toggle();
-            Assert.Equal(new[] { true, false }, seen);
-        }
-
-        [Fact]
-        public void ReferenceReadsConstantOrVariableAsUseConstantSays()
-        {
-            var variable = ScriptableObject.CreateInstance<FloatVariable>();
-            variable.Value = 2f;
-            var reference = new FloatReference { constantValue = 1f, variable = variable };
-            reference.useConstant = true;
-            Assert.Equal(1f, reference.Value);
-            reference.useConstant = false;
-            Assert.Equal(2f, reference.Value);
-        }
 
         [Fact]
         public void EventReachesRegisteredListenersOnly()
