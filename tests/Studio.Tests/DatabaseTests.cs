@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Studio;
 using UnityEngine;
@@ -8,37 +10,32 @@ namespace Studio.Tests
 {
     public class DatabaseTests
     {
+        // The demo project opened from the start's dashboard for the first time is read into projects.db: its take
+        // named by its file, with its SHA1; the database then keeps the take's regions.
         [Fact]
-        public void DatabaseKeepsAProjectsRecordingsAndRegions()
+        public void OpeningAProjectFillsTheDatabaseWithItsTakesNamedByTheirFiles()
         {
-            var db = ScriptableObject.CreateInstance<SQLiteHelper>();
-            db.Init("studio-" + Guid.NewGuid().ToString("N") + ".db");
-            try
-            {
-                var solution = new Solution { path = "/projects/Dance", creationDate = new DateTime(2020, 1, 2) };
-                var project = new ProjectFile { numOfRecordings = 1, exportFolder = "Export" };
-                db.InsertProject(project, solution);
-                Assert.Equal(project.Guid, db.ReadProjectGuid("/projects/Dance"));
-                Assert.Equal(Guid.Empty, db.ReadProjectGuid("/projects/Other"));
+            ProjectJobsTests.Start();
+            ProjectJobsTests.Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[0]/Open");
+            Scene.Frames(2);
 
-                var hash = new byte[] { 1, 2, 3 };
-                var take = new RecInfo { basename = "take1", fullpath = "/projects/Dance/take1.srec" };
-                db.InsertRecording(take, solution.path, project.Guid, hash);
-                Assert.Equal(take.Guid, db.ReadRecordingGuid(null, hash));
-                Assert.Equal("/projects/Dance/take1.srec", Assert.Single(db.ReadRecordings(project.Guid)).fullpath);
+            string demo = ProjectJobsTests.Demo(), file = ProjectJobsTests.Demo("scene-1", "demo-take.srec");
+            var db = Resources.FindObjectsOfTypeAll<SQLiteHelper>().Last();
+            var guid = db.ReadProjectGuid(demo);
+            Assert.Equal(StudioStart.currentProjectFile.Value.Guid, guid);
+            Assert.Equal(Guid.Empty, db.ReadProjectGuid(demo + "-other"));
+            var take = Assert.Single(db.ReadRecordings(guid, demo));
+            Assert.Equal(("demo-take", file), (take.basename, take.fullpath));
+            Assert.Equal(System.Security.Cryptography.SHA1.HashData(File.ReadAllBytes(file)), db.ReadRecordingHash(take.Guid));
+            Assert.Equal(take.Guid, db.ReadRecordingGuid(file));
 
-                db.InsertRegion(new RecRegion { name = "jump", StartTime = 1f, EndTime = 2f }, take.Guid);
-                var region = Assert.Single(db.ReadRegions(take.Guid));
-                region.EndTime = 3f;
-                Assert.Equal(1, db.UpdateRegion(region, take.Guid));
-                Assert.Equal(3f, db.ReadRegion(region.Guid).EndTime);
-                Assert.Equal(1, db.Delete<RegionDbType>(region.Guid));
-                Assert.Null(db.ReadRegion(region.Guid));
-            }
-            finally
-            {
-                db.Close();
-            }
+            db.InsertRegion(new RecRegion { name = "jump", StartTime = 1f, EndTime = 2f }, take.Guid);
+            var region = Assert.Single(db.ReadRegions(take.Guid));
+            region.EndTime = 3f;
+            Assert.Equal(1, db.UpdateRegion(region, take.Guid));
+            Assert.Equal(3f, db.ReadRegion(region.Guid).EndTime);
+            Assert.Equal(1, db.Delete<RegionDbType>(region.Guid));
+            Assert.Null(db.ReadRegion(region.Guid));
         }
     }
 }

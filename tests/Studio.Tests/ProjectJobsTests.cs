@@ -50,7 +50,7 @@ namespace Studio.Tests
             throw new ArgumentException("no row " + shown);
         }
 
-        static string Demo(params string[] parts) => Path.Combine(new[] { SolutionUtils.defaultProjectPath, "SmartsuitDemo" }.Concat(parts).ToArray());
+        internal static string Demo(params string[] parts) => Path.Combine(new[] { SolutionUtils.defaultProjectPath, "SmartsuitDemo" }.Concat(parts).ToArray());
 
         [Fact]
         public void NewProjectJoinsTheRecentListIsSelectedFromItAfterARestartAndAnotherOpensFromIt()
@@ -269,20 +269,6 @@ namespace Studio.Tests
             Console("click " + Body + "Save");
             Restart(studio);
             Assert.Equal((Color32)Jalvorix.Colors.Red, (Color32)StoreWarehouse.Get<StoreBodyModel>().profiles.GetProfileByName("Eve")._Color);
-        }
-
-        [Fact]
-        public void OpeningAProjectFillsTheDatabaseWithItsTakes()
-        {
-            Start();
-            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)[0]/Open");
-            Scene.Frames(2);
-
-            var db = Resources.FindObjectsOfTypeAll<SQLiteHelper>().Last();
-            var guid = db.ReadProjectGuid(Demo());
-            Assert.Equal(StudioStart.currentProjectFile.Value.Guid, guid);
-            var recorded = Assert.Single(db.ReadRecordings(guid, Demo()));
-            Assert.Equal(System.Security.Cryptography.SHA1.HashData(File.ReadAllBytes(Demo("scene-1", "demo-take.srec"))), db.ReadRecordingHash(recorded.Guid));
         }
     }
 }
