@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using Jalvorix.Smartsuit;
 using Jalvorix.Smartsuit.Studio;
-using Jalvorix.Smartsuit.Studio.Data.Persisted;
 using Jalvorix.Smartsuit.Studio.Filters;
 using Jalvorix.Studio;
 using UnityEngine;
@@ -23,28 +22,12 @@ namespace Studio.Tests
             Studio();
         }
 
-        // The studio's stores (default live filters in PlayerPrefs, take .meta files) and its live filters manager.
+        // The start's scene: its stores (default live filters in PlayerPrefs, take .meta files) and its live filters manager.
         void Studio()
         {
-            studio = new GameObject("Studio");
-            studio.SetActive(false);
-            var live = ScriptableObject.CreateInstance<StoreDefaultLiveFilters>();
-            live.persistor = ScriptableObject.CreateInstance<SourcePersistorDefaultFiltersJSon>();
-            live.defaultLiveFilters = ScriptableObject.CreateInstance<FiltersStaticList>();
-            var meta = ScriptableObject.CreateInstance<StoreRecMetaFile>();
-            meta.persistor = ScriptableObject.CreateInstance<SourcePersistorMetaFileBinary>();
-            studio.AddComponent<Jalvorix.Smartsuit.Networking.Studio.SmartsuitStudioReceiver>();
-            new GameObject("Camera", typeof(Camera), typeof(JalvorixEditor.CameraNavigation)).transform.SetParent(studio.transform);
-            studio.AddComponent<StudioEngine>();
-            studio.AddComponent<IOWarehouseSetup>();
-            var warehouse = studio.AddComponent<StoreWarehouse>();
-            typeof(StoreWarehouse).GetField("stores", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(warehouse, new SourceStore[] { live, meta });
-            studio.AddComponent<Jalvorix.Arrow>();
-            manager = studio.AddComponent<LiveFiltersManager>();
-            manager.filterSource = ScriptableObject.CreateInstance<FilterData>();
-            foreach (var s in manager.filterSource.Data.Where(s => !typeof(Filter).IsAssignableFrom(s.type))) manager.filterSource.Remove(s);
-            studio.SetActive(true);
+            studio = StudioStart.CreateScene();
             Scene.Frames(1);
+            manager = LiveFiltersManager.I;
         }
 
         public void Dispose()
@@ -101,14 +84,10 @@ namespace Studio.Tests
             return RecInfo.Load(take.fullpath);
         }
 
-        // Loads the take as the studio does, from its start: the playback actor takes the filters from the .meta (the
-        // pose hook changes it first) and the preprocessor runs them.
+        // Loads the take as the studio does: the start's playback actor takes the filters from the .meta (the pose hook
+        // changes it first) and the preprocessor runs them.
         FilteredActor LoadAndPreprocess(RecInfo take, Action<FilteredActor> pose = null)
         {
-            UnityEngine.Object.Destroy(studio);
-            Scene.Frames(1);
-            StudioStart.CreateScene();
-            Scene.Frames(1);
             var actor = ActorsManager.I.playbackPool[0].GetComponent<FilteredActor>();
             pose?.Invoke(actor);
             Assert.True(RawPlayback.LoadPlayback(take));
