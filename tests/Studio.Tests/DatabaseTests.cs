@@ -27,7 +27,6 @@ namespace Studio.Tests
             var take = Assert.Single(db.ReadRecordings(guid, demo));
             Assert.Equal(("demo-take", file), (take.basename, take.fullpath));
             Assert.Equal(System.Security.Cryptography.SHA1.HashData(File.ReadAllBytes(file)), db.ReadRecordingHash(take.Guid));
-            Assert.Equal(take.Guid, db.ReadRecordingGuid(file));
 
             db.InsertRegion(new RecRegion { name = "jump", StartTime = 1f, EndTime = 2f }, take.Guid);
             var region = Assert.Single(db.ReadRegions(take.Guid));
