@@ -40,6 +40,13 @@ namespace Jalvorix.Smartsuit.Studio
 			}
 		}
 
+		// The data outlives the dropdown (an asset), so a destroyed dropdown no longer applies its changes.
+		new protected void OnDestroy()
+		{
+			base.OnDestroy();
+			data.OnDataChange -= Data_OnDataChange;
+		}
+
 		void Data_OnDataChange()
 		{
 			field.ClearOptions();
@@ -53,11 +60,14 @@ namespace Jalvorix.Smartsuit.Studio
 
 			field.AddOptions(items);
 
-			// Setting field.value fires onValueChanged when the index changes, so ApplySetting can
-			// run from a data change.
+			// ClearOptions set the index to 0 with no event, so onValueChanged is raised here and
+			// ApplySetting runs from a data change (not in Start, before the listener is added).
 			if (resetOnDataChange)
 			{
-				field.value = 0;
+				if (items.Count > 0)
+				{
+					field.onValueChanged.Invoke(0);
+				}
 			}
 			else
 			{

@@ -76,6 +76,7 @@ namespace Jalvorix.Smartsuit.Studio
             var networks = Choice(p, "Networks").gameObject.AddComponent<DropdownDataStringVariable>();
             networks.data = wifis;
             networks.setting = net.ssid.variable;
+            networks.resetOnDataChange = false;   // a scan lists the networks and leaves the SSID as typed
             Ui<Button>(p, "Scan").onClick.AddListener(() => hub.TryScanForWifi((byte)net.rsiBand.Value, (ok, found) =>
                 wifis.ResetRange(new[] { new HubConfiguration.USB_scan_info_t { ssid = "Choose network ..." } }.Concat(found.scan_info.Take(found._num_networks_found)))));
             foreach (var ip in new[] { "ServerIP", "DeviceIP", "Gateway" })
