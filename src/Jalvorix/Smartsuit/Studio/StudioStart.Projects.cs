@@ -57,6 +57,13 @@ namespace Jalvorix.Smartsuit.Studio
             profiles.headPrefab = head;
             profiles.container = Ui<RectTransform>(profiles.transform, "List");
             Ui<Button>(profiles.transform, "AddProfile").gameObject.AddComponent<BtnAddBodyProfile>();
+            // A profile stored (renamed), deleted or added in the body panel's list shows here at once.
+            foreach (var stored in new[] { "OnStoreProfile", "OnDeleteProfile", "OnNewProfile" })
+            {
+                var changed = profiles.gameObject.AddComponent<StudioEventListenerBodyModel>();
+                changed.Event = Shared<StudioEventBodyModel>(stored);
+                changed.Response.AddListener(_ => profiles.Refresh());
+            }
             Ui<Button>(ui.Find("Header"), "ProjectsBtn").onClick.AddListener(dashboard.ShowPanel);
 
             CreateExplorer(ui, prefabs);
@@ -209,6 +216,7 @@ namespace Jalvorix.Smartsuit.Studio
             ProfileList(body);
             Ui<Button>(t, "ShowProfiles").onClick.AddListener(body.profileSelectorView.ToggleProfileOptions);
             var confirm = body.confirmClosePop = Ui<ConfirmPanel>(t, "ConfirmClose");
+            confirm.settings.IgnoreBlocking = true;   // opens over the body panel
             confirm.apply = Ui<Button>(confirm.transform, "Save");
             confirm.apply.onClick.AddListener(body.SaveBufferedProfile);
             confirm.close = Ui<Button>(confirm.transform, "Discard");
