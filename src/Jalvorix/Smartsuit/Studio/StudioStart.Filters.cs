@@ -60,12 +60,14 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         // What a filter's Gizmo switch shows in the 3D view (blank placeholder art): the lines (DriftFix's floor
-        // line, Locomotion's trajectory), Locomotion's foot gizmos, and the position widget template that a
-        // filter's widget fields copy, with its axis handles named as the widget reads them.
+        // line, Locomotion's trajectory), the arrows (Arrow.I: Walk, InspectSensors' raw view), Locomotion's foot
+        // gizmos, and the position widget template that a filter's widget fields copy, with its axis handles named as
+        // the widget reads them.
         static void FilterGizmos()
         {
             var lines = Child("Lines").AddComponent<LineDrawer>();
             (lines.defaultLine, lines.FloorLine, lines.trajectoryLine) = (lines.GetComponent<LineRenderer>(), Child<LineRenderer>(lines.transform, "Floor"), Child<LineRenderer>(lines.transform, "Trajectory"));
+            Add<Arrow>("Arrow", a => a._arrow = new Arrow.meshGroup { mesh = new Mesh(), material = new Material(Shader.Find("Standard")) });
             Add<GizmoDrawer>("Gizmos", g =>
             {
                 (g.Cube, g.Sphere) = (new Mesh(), new Mesh());
