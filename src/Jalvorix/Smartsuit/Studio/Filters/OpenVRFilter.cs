@@ -238,7 +238,8 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
 			Debug.DrawLine(leftHandPos, rightwrist, Color.cyan);
 
 			// The hips are placed where each hand lands on its controller, weighted by the wrist
-			// curves. With both weights at 0 (a recording with no keys), this divides by zero.
+			// curves. With both weights at 0 (a recording with no keys) this divides by zero, and
+			// the Wrists check below leaves the hips where they are.
 			averagehips = ((headpos * LeftWrist) + (leftHandPos * RightWrist)) / Wrists;
 
 			if(!Preprocessing) {
