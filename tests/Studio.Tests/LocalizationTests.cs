@@ -1,9 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Linq;
 using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Networking;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Studio;
 using UnityEngine;
@@ -13,30 +9,14 @@ namespace Studio.Tests
 {
     public class LocalizationTests
     {
-        // The geo data sources as the start makes them, from the files in StreamingAssets/Studio/Geo.
-        static DataSourceManager Sources()
-        {
-            string dir = Path.Combine(Application.streamingAssetsPath, "Studio", "Geo");
-            var csv = new TextAsset(File.ReadAllText(Path.Combine(dir, "cities.csv")));
-            var countries = ScriptableObject.CreateInstance<StudioGeoCountriesData>(c => { c.rawDataCSV = csv; c.Init(); });
-            var manager = new GameObject("Sources").AddComponent<DataSourceManager>();
-            manager.sources = new DataSource
-            {
-                countries = countries,
-                cities = ScriptableObject.CreateInstance<StudioGeoCitiesData>(c => { c.countries = countries; c.rawDataCSV = csv; c.Init(); }),
-                mags = ScriptableObject.CreateInstance<StudioMagsData>(m => { m.rawData = new TextAsset(File.ReadAllText(Path.Combine(dir, "mags.txt"))); m.Init(); }),
-                filters = ScriptableObject.CreateInstance<FilterData>(),
-            };
-            Scene.Frames(1);
-            return manager;
-        }
-
         [Fact]
         public void ChoosingACityGivesItsMagneticFieldAndGravity()
         {
             SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_country, "Denmark");
             SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_city, "København");
-            var manager = Sources();
+            StudioStart.CreateScene();
+            Scene.Frames(1);
+            var manager = DataSourceManager.I;
             Assert.Equal("København", manager.selectedCity.name);
             var home = manager.sources.mags.GetGeoInfo(manager.selectedCity.latitude, manager.selectedCity.longitude, 2);
 
@@ -45,8 +25,6 @@ namespace Studio.Tests
             var sydney = manager.sources.mags.GetGeoInfo(manager.selectedCity.latitude, manager.selectedCity.longitude, 2);
             SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_country, "Denmark");
             SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_city, "København");
-            UnityEngine.Object.Destroy(manager.gameObject);
-            Scene.Frames(1);
 
             Assert.Equal(-33.8688f, sydney.latitude);
             // The field points north everywhere, down in the north and up in the south, in gauss.
@@ -59,32 +37,41 @@ namespace Studio.Tests
             Assert.Equal(0.998f, sydney.gravity, 3);
         }
 
-        // The first-run panel's country and city: the city's tip, the live suit's geo info, and the next start.
+        // The first-run panel's country and city: the city's tip, the live suit's geo info (the city's field and gravity,
+        // read back from the suit), and the next start. Japan's list shows Tokyo first: it is the city set, and
+        // choosing it changes nothing more.
         [Fact]
         public void CountryAndCityChosenOnTheLocalSettingsPanelMoveTheTipAndTheLiveSuitAndAreKept()
         {
             const string panel = "Studio/Canvas/FirstTimeLocalSettingsPanel/";
-            int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
+            GameObject studio = null;
+            Func<string> tip = () => studio.transform.Find("Canvas/FirstTimeLocalSettingsPanel/CityInfo").GetComponent<Tooltip>().tip;
+            void Choose(string list, string item)
+            {
+                PanelJobsTests.Console("click " + panel + list);
+                PanelJobsTests.Console("click \"" + panel + list + "/Dropdown List/" + item + "\"");
+            }
             SolutionSettingsManager.SetBool(SolutionSettingsManager.Setting.studio_first_time_local_settings, false);
-            var studio = StudioStart.CreateScene();
-            var sender = studio.GetComponent<CommandSender>();
-            (sender.smartsuitPort, sender.commandPort) = (suitPort, replyPort);
-            Scene.Frames(1);
-            SmartsuitReceiver.I.RestartListening(port, port);
-            var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort);
+            var simulator = StudioJobsTests.StartWithSuit(() => studio = StudioStart.CreateScene());
             try
             {
-                Scene.Until(() => ActorsManager.I.liveActors.Exists(a => a.GotGeoInfo), 20);
-                PanelJobsTests.Console("click " + panel + "Country");
-                PanelJobsTests.Console("click \"" + panel + "Country/Dropdown List/Item 23: Australia\"");
-                PanelJobsTests.Console("click " + panel + "City");
-                PanelJobsTests.Console("click \"" + panel + "City/Dropdown List/Item 1: Sydney\"");
-                Assert.StartsWith("Location information for Sydney, Australia", studio.transform.Find("Canvas/FirstTimeLocalSettingsPanel/CityInfo").GetComponent<Tooltip>().tip);
-                // What the suit holds, read back once the studio has set it.
-                Scene.Until(() => sender.OldSuitRequests.Any(r => r.GetCommand() == (byte)Jalvorix.Smartsuit.Commands.SmartsuitCommandMSG.GEO_INFO_COMMAND));
-                var actor = ActorsManager.I.liveActors[0];
-                actor.GetGeoInfo(info => { }, () => { });
-                Scene.Until(() => actor.geoInfo.latitude == -33.8688f && actor.geoInfo.longitude == 151.2093f);
+                var actor = ActorsManager.I.GetLiveByName("SIM");
+                Scene.Until(() => actor.GotGeoInfo, 20);
+                Choose("Country", "Item 23: Australia");
+                Choose("City", "Item 1: Sydney");
+                Assert.StartsWith("Location information for Sydney, Australia", tip());
+                Choose("Country", "Item 21: Japan");
+                Choose("City", "Item 0: Tokyo");
+                Assert.StartsWith("Location information for Tokyo, Japan", tip());
+                // What the suit holds, read back until the studio has set it.
+                Scene.Until(() =>
+                {
+                    actor.GetGeoInfo(info => { }, () => { });
+                    Scene.Frames(20, 5);
+                    return actor.geoInfo.latitude == 35.6762f && actor.geoInfo.longitude == 139.6503f;
+                }, 10);
+                var sent = DataSourceManager.I.sources.mags.GetGeoInfo(35.6762f, 139.6503f, 2);
+                Assert.Equal((sent.earthMagFieldX, sent.earthMagFieldZ, sent.gravity), (actor.geoInfo.earthMagFieldX, actor.geoInfo.earthMagFieldZ, actor.geoInfo.gravity));
             }
             finally
             {
@@ -93,47 +80,11 @@ namespace Studio.Tests
             }
             ProjectJobsTests.Restart(studio);
             var shown = PanelJobsTests.Console("ls " + panel);
-            Assert.Contains("Country = \"Australia\"", shown);
-            Assert.Contains("City = \"Sydney\"", shown);
+            Assert.Contains("Country = \"Japan\"", shown);
+            Assert.Contains("City = \"Tokyo\"", shown);
             PanelJobsTests.Console("click " + panel + "Ok");
             SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_country, "Denmark");
             SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_city, "København");
-        }
-
-        [Fact]
-        public void LocalizationWritesTheCitysGeoInfoToTheSuit()
-        {
-            var manager = Sources();
-            int port = LiveSuitTests.FreePort(), suitPort = LiveSuitTests.FreePort(), replyPort = LiveSuitTests.FreePort();
-            var studio = LiveSuitTests.SuitLink(port, suitPort, replyPort).gameObject;
-            var actor = LiveSuitTests.Rig().AddComponent<SmartsuitStudioActor>();
-            var localizer = actor.gameObject.AddComponent<SmartsuitLocalization>();
-            Scene.Frames(1);
-            actor.Reserect();
-
-            var simulator = LiveSuitTests.Simulator(port, suitPort, replyPort);
-            try
-            {
-                Scene.Until(() => actor.GotGeoInfo, 10);
-                Assert.Equal(0f, actor.geoInfo.latitude);
-                localizer.ApplyChangesIfNeeded();
-                var city = manager.selectedCity;
-                Scene.Until(() => actor.geoInfo.latitude == city.latitude);
-                var sent = manager.sources.mags.GetGeoInfo(city.latitude, city.longitude, 2);
-                Assert.Equal(city.longitude, actor.geoInfo.longitude);
-                Assert.Equal(sent.earthMagFieldX, actor.geoInfo.earthMagFieldX);
-                Assert.Equal(sent.earthMagFieldZ, actor.geoInfo.earthMagFieldZ);
-                Assert.Equal(sent.gravity, actor.geoInfo.gravity);
-            }
-            finally
-            {
-                simulator.Kill();
-                simulator.WaitForExit();
-            }
-            UnityEngine.Object.Destroy(actor.gameObject);
-            UnityEngine.Object.Destroy(studio);
-            UnityEngine.Object.Destroy(manager.gameObject);
-            Scene.Frames(1);
         }
     }
 }
