@@ -584,10 +584,11 @@ namespace Jalvorix.Smartsuit.Studio
                                 parsingFrame++;
                             }
 
-                            // The pass ends before Stop rewinds, so the first frame that the
-                            // rewind pushes is not taken as the last.
+                            // The pass ends before the rewind, and a playback that ends while
+                            // others still play holds its last frame until the last one rewinds
+                            // them all, so no rewound first frame is taken into a running pass.
                             TriggerFinishLoop();
-                            Stop();
+                            if (finishedLoop) playing = false; else StopS();
                             return;
                         }
                     }
