@@ -143,8 +143,8 @@ static int bvh_order(Animator *a, int i, int *order, int count)
     return count;
 }
 
-/* Writes the tree under the hips sampled every spf seconds from the first key, the last frame at the last key (so
-   the file ends on the take's last pose, also when the span is not a whole number of frames); 1 if written. */
+/* Writes the tree under the hips sampled every spf seconds from the first key, with enough frames that the last one
+   reaches the last key (a time past it holds the last key's value, so the file ends on the take's last pose); 1 if written. */
 int CloneAnimator_ExportBVH(Animator *a, const char *hip, double spf, const char *filename)
 {
     int h = find(a, hip);
@@ -160,12 +160,13 @@ int CloneAnimator_ExportBVH(Animator *a, const char *hip, double spf, const char
         }
     FILE *f = start <= end ? fopen(filename, "w") : NULL;
     if (f) {
-        int frames = (int)floor((end - start) / (spf * 1000) + 1e-6) + 1;
+        int frames = 1;
+        while (start + (frames - 1) * spf * 1000 < end) frames++;
         fprintf(f, "HIERARCHY\n");
         bvh_joint(f, a, h, 0);
         fprintf(f, "MOTION\nFrames: %d\nFrame Time: %.6f\n", frames, spf);
         for (int i = 0; i < frames; i++) {
-            double time = i + 1 < frames ? start + i * spf * 1000 : end, v[3];
+            double time = start + i * spf * 1000, v[3];
             for (int j = 0; j < joints; j++) {
                 Node *n = &a->nodes[order[j]];
                 if (j == 0) { sample(&curves[T], n->rest[T], time, v); fprintf(f, "%.6f %.6f %.6f ", v[0], v[1], v[2]); }
