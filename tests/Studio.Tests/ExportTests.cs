@@ -1,13 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
-using Jalvorix.Smartsuit;
-using Jalvorix.Smartsuit.Networking.Studio;
+using Jalvorix.Smartsuit.Networking;
 using Jalvorix.Smartsuit.Studio;
 using Jalvorix.Studio;
 using UnityEngine;
@@ -15,15 +11,12 @@ using Xunit;
 
 namespace Studio.Tests
 {
-    // A take exported through the chain: CloneExportOptions.StartCloning plays it at speed, CloneActor keys each
-    // frame into the chosen exporter and writes the file at the end; the export panel's row (ExportRecOption)
-    // loads the take first. The take: ten frames of suit S01, 100 ms apart, the hips recorded at x = 1 cm a frame; the frame's hips and a 3 degree spine bend a frame pose the
-    // placeholder humanoid (the pose filters are not in this scene).
+    // The export panel from the start's scene: the take's row loads it, CloneExportOptions.StartCloning plays it at
+    // speed, and each playback actor's CloneActor keys its frames into the chosen exporter and writes its file at the
+    // end of the pass.
     public class ExportTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid());
-        readonly List<GameObject> scene = new List<GameObject>();
-        Transform hips, spine;
 
         public ExportTests() { Directory.CreateDirectory(dir); }
         public void Dispose()
@@ -32,189 +25,117 @@ namespace Studio.Tests
             (CloneExportOptions.bvhFps, CloneExportOptions.fps, CloneExportOptions.hierarchy, CloneExportOptions.onlyBones) = (30, 30, true, false);
             CloneExportOptions.skeletonTarget = SkeletonTarget.DEFAULT;
             CloneExportOptions._Cloning = false;
-            scene.ForEach(UnityEngine.Object.Destroy);
-            Scene.Frames(1);
             Directory.Delete(dir, true);
         }
-
-        // Plays the take through the chain; the frames the playback posed while cloning: (ms, hips x, spine x degrees).
-        List<(float, float, float)> Export(CloneActor.ExportType type, int frames = 10)
-        {
-            var studio = new GameObject("Studio");
-            scene.Add(studio);
-            studio.SetActive(false);
-            studio.AddComponent<IOWarehouseSetup>();
-            var stores = new SourceStore[] { ScriptableObject.CreateInstance<StoreRecMetaFile>() };
-            typeof(StoreWarehouse).GetField("stores", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(studio.AddComponent<StoreWarehouse>(), stores);
-            studio.AddComponent<SmartsuitStudioReceiver>();
-            studio.AddComponent<Camera>().gameObject.AddComponent<JalvorixEditor.CameraNavigation>();
-            studio.AddComponent<CloneExportOptions>();
-            studio.SetActive(true);
-            var rig = LiveSuitTests.Rig();
-            scene.Add(rig);
-            hips = rig.transform.Find("Hips");
-            spine = hips.Find("Spine");
-            var actor = rig.AddComponent<SmartsuitStudioActor>();
-            actor.isPlayback = true;
-            actor.actorAlive = false;   // as the actors manager leaves a playback actor until a take for it is loaded
-            actor.isRecording = new BoolReference();
-            actor.SetHubId("S01");
-            var posed = new List<(float, float, float)>();
-            actor.OnAfterFilters += (ref Frame hub) =>
-            {
-                hips.localPosition = hub.state.hipPos;
-                spine.localRotation = Quaternion.Euler(3 * hub.state.currentFrame, 0, 0);
-                if (CloneExportOptions._Cloning) posed.Add((hub.state.playbackTime * 1000, hips.localPosition.x, 3 * hub.state.currentFrame));
-            };
-            void Resurrect() => actor.actorAlive = true;   // what the actors manager does for the loaded take's suit
-            var playback = rig.AddComponent<RawPlayback>();
-            playback.playbackSpeed = new FloatReference();
-            playback.isRecording = new BoolReference();
-            playback.activeRecording = new RecInfoReference();
-            var personality = rig.AddComponent<Personality>();
-            personality.actor = actor;
-            personality.geometry = new GameObject("Geometry");
-            scene.Add(personality.geometry);
-            personality.ignoreBones = new List<Transform>();
-            rig.AddComponent<ScaleAvatar>();
-            var clone = rig.AddComponent<CloneActor>();
-            clone.currentSolution = new SolutionReference() { constantValue = new Solution() { path = dir } };
-            clone.currentProjectFile = new ProjectFileReference() { constantValue = new ProjectFile() { projectName = "Dance" } };
-            Scene.Frames(1);
-
-            var rec = RecInfo.Create(dir, "take-1");
-            var suit = new SSRInfo() { suitname = "S01", bodyModel = BodyModel.Default() };
-            for (int i = 0; i < frames; i++)
-            {
-                suit.AddRaw(Encoding.ASCII.GetBytes("S01").Concat(new byte[1 + 60 * 19]).ToArray());
-                suit.AddS(i * 0.1f);
-                suit.AddHipPosition(new Vector3(0.01f * i, 1, 0));
-                suit.AddVRs(new SSRInfo.VRTransform());
-            }
-            suit.AddT(0);
-            rec.AddInfo(suit);
-            CloneExportOptions.filename = Path.Combine(dir, "export");
-            RecRegion region = null;
-            if (frames > 0)
-            {
-                // The export panel's row: it loads the take, then the export starts.
-                StudioSerializer_v1_2.WriteRecording(rec, rec.fullpath);
-                var rows = new GameObject("Rows");
-                scene.Add(rows);
-                rows.SetActive(false);
-                var row = rows.AddComponent<ExplorerRow>();
-                (row.fullpath, row.path, row.currentSolution) = (rec.fullpath, "take-1.srec", clone.currentSolution);
-                var option = rows.AddComponent<ExportRecOption>();
-                option.Init(row, null);
-                RawPlayback.OnFileLoaded += Resurrect;
-                option.Export();
-                RawPlayback.OnFileLoaded -= Resurrect;
-                Assert.Equal(rec.fullpath, RawPlayback.currentRecording.fullpath);
-                region = option.region;
-            }
-            posed.Clear();
-            CloneExportOptions.StartCloning(type, region);
-            Scene.Until(() => !CloneExportOptions._Cloning);
-            return posed;
-        }
-
-        string File(string extension) => Path.Combine(dir, "export", "take-1_S01" + extension);
 
         static double[] Numbers(string line) =>
             line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
 
-        [Fact]
-        public void CsvHasAHeaderAndARowAFrameAsPlayed()
+        // Two suit stand-ins streaming to the start's scene (SIM and S02), a take recorded with the record hotkey in a
+        // project of its own, then exported in each format from its row's menu; the take as written.
+        static RecInfo Export(params string[] formats)
         {
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma-decimal locale
-            var posed = Export(CloneActor.ExportType.ET_CSV);
-            CultureInfo.CurrentCulture = culture;
-
-            var lines = System.IO.File.ReadAllLines(File(".csv"));
-            Assert.StartsWith("Timestamp,JalvorixGuy_root_P_x,", lines[0]);
-            var hipsColumn = Array.IndexOf(lines[0].Split(','), "Hips_P_x");
-            // A row a frame, each once: the rewinds before and after the pass are not keyed.
-            Assert.Equal(10, posed.Count);
-            Assert.Equal(posed.Count, lines.Length - 1);
-            var rows = lines.Skip(1).Select(Numbers).ToArray();
-            Assert.All(rows, row => Assert.Equal(1 + 7 * 22, row.Length));
-            for (int i = 0; i < posed.Count; i++) Assert.Equal(posed[i].Item2, rows[i][hipsColumn], 5);
-            for (int i = 0; i < posed.Count; i++) Assert.Equal(posed[i].Item1, rows[i][0], 2);
-            // The last row is the take's last frame: at 900 ms, the hips at 9 cm.
-            Assert.Equal(new[] { 900, 0.09 }, new[] { rows[9][0], rows[9][hipsColumn] }.Select(v => Math.Round(v, 5)));
-        }
-
-        [Fact]
-        public void BvhHoldsTheRigsJointsAndAFrameEveryStepAtTheChosenFps()
-        {
-            CloneExportOptions.bvhFps = 25;
-            Export(CloneActor.ExportType.ET_BVH);
-
-            var lines = System.IO.File.ReadAllLines(File(".bvh"));
-            Assert.Equal(hips.GetComponentsInChildren<Transform>().Select(t => t.name),
-                lines.Select(l => l.Trim()).Where(l => l.StartsWith("ROOT") || l.StartsWith("JOINT")).Select(l => l.Split(' ')[1]));
-            // Offsets in cm: the spine sits 10 cm above the hips.
-            Assert.Equal(new[] { 0.0, 10, 0 }, Numbers(lines[Array.FindIndex(lines, l => l.Trim() == "JOINT Spine") + 2].Trim().Substring(7)));
-            int motion = Array.IndexOf(lines, "MOTION");
-            // Keys from 0 (the T-pose) to 1000 ms, every 40 ms.
-            Assert.Equal("Frames: 26", lines[motion + 1]);
-            Assert.Equal(0.04, Numbers(lines[motion + 2].Substring("Frame Time:".Length))[0], 6);
-            var frames = lines.Skip(motion + 3).Select(Numbers).ToArray();
-            Assert.Equal(26, frames.Length);
-            Assert.All(frames, f => Assert.Equal(6 + 3 * 20, f.Length));
-            // At 440 ms the key held (constant keys) is the take's fourth frame, keyed at 400 ms (100 ms after its
-            // playback time): hips at x -3 cm (x is flipped), 1 m up, the spine's x rotation (its second channel) 9 degrees.
-            Assert.Equal(-3, frames[11][0], 3);
-            Assert.Equal(100, frames[11][1], 3);
-            Assert.Equal(9, frames[11][7], 3);
-            // The last frame (1000 ms) is the take's last: hips at -9 cm, the spine 27 degrees.
-            Assert.Equal(new[] { -9.0, 27 }, new[] { frames[25][0], frames[25][7] }.Select(v => Math.Round(v, 3)));
-        }
-
-        [Fact]
-        public void FbxHoldsTheSameNodesAndKeys()
-        {
-            var posed = Export(CloneActor.ExportType.ET_FBX);
-
-            var text = System.IO.File.ReadAllText(File(".fbx"));
-            Assert.StartsWith("; FBX 7.5.0 project file", text);
-            var models = Regex.Matches(text, "Model: (\\d+), \"Model::([^\"]+)\"").ToDictionary(m => m.Groups[2].Value, m => m.Groups[1].Value);
-            Assert.Equal(new[] { "JalvorixGuy_root" }.Concat(hips.GetComponentsInChildren<Transform>().Select(t => t.name)), models.Keys);
-            Assert.Contains($"C: \"OO\",{models["Spine"]},{models["Hips"]}", text);
-
-            // The keys of one curve: the curve node on the model's property, then its curve for the axis.
-            (double[] times, double[] values) Curve(string node, string property, string axis)
+            var suits = new[] { StudioJobsTests.StartWithSuit(), null };
+            try
             {
-                var curveNode = Regex.Match(text, $"C: \"OP\",(\\d+),{models[node]}, \"{property}\"").Groups[1].Value;
-                var curve = Regex.Match(text, $"C: \"OP\",(\\d+),{curveNode}, \"d\\|{axis}\"").Groups[1].Value;
-                var body = Regex.Match(text, $"AnimationCurve: {curve},.*?\n\t}}", RegexOptions.Singleline).Value;
-                double[] Keys(string key) => Numbers(Regex.Match(body, key + ": \\*\\d+ \\{\\s*a: ([^\n]*)").Groups[1].Value);
-                return (Keys("KeyTime"), Keys("KeyValueFloat"));
+                int port = int.Parse(SolutionSettingsManager.GetString(SolutionSettingsManager.Setting.studio_port_range));
+                suits[1] = LiveSuitTests.Simulator(port, LiveSuitTests.FreePort(), CommandSender.I.commandPort, name: "S02");
+                Scene.Until(() => ActorsManager.I.GetLiveByName("S02") != null && ActorsManager.I.GetLiveByName("S02").Recordable, 10);
+                StudioJobsTests.SelectProject();
+                Console("key R");
+                Scene.Frames(30, 10);
+                Console("key R");
+                Console("click " + ProjectJobsTests.Row("take-1") + " right");
+                Console("click Studio/Canvas/ExplorerMenu/Export");
+                foreach (var format in formats)
+                {
+                    Console("click " + Panel + format);
+                    Console("click " + Panel + "Export");
+                    Scene.Until(() => !CloneExportOptions._Cloning && File.Exists(Path.Combine(CloneExportOptions.filename, "scene-1", "take-1_S02." + format.ToLower())));
+                }
             }
-            // The T-pose at 0, then a key a frame played, 100 ms after its playback time; the last is the take's
-            // last frame (the spine at 27 degrees).
-            Assert.Equal((10, 27f), (posed.Count, posed[9].Item3));
-            var times = new[] { 0.0 }.Concat(posed.Select(p => Math.Round(p.Item1 + 100.0)));
-            var spine = Curve("Spine", "Lcl Rotation", "X");
-            Assert.Equal(times.Select(t => t * 46186158), spine.times.Select(t => Math.Round(t / 46186158) * 46186158));
-            Assert.Equal(new[] { 0.0 }.Concat(posed.Select(p => (double)p.Item3)), spine.values.Select(v => Math.Round(v, 3)));
-            var hipsX = Curve("Hips", "Lcl Translation", "X");
-            Assert.Equal(posed.Select(p => Math.Round(-100.0 * p.Item2, 3) + 0.0), hipsX.values.Skip(1).Select(v => Math.Round(v, 3) + 0.0));
-            Assert.Single(Curve("Spine", "Lcl Translation", "X").times);
+            finally { foreach (var suit in suits) if (suit != null) { suit.Kill(); suit.WaitForExit(); } }
+            return RecInfo.Load(StudioStart.activeRecording.Value.fullpath);
+        }
+
+        // Two angles apart, modulo whole turns.
+        static double Turn(double a, double b) => Math.Abs(Math.IEEERemainder(a - b, 360));
+
+        [Fact]
+        public void EachSuitOfATwoSuitTakeIsARowAKeyAndAFrameEndingOnItsLastPoseInCsvFbxAndBvh()
+        {
+            var take = Export("CSV", "FBX", "BVH");
+            Assert.Equal(new[] { "S02", "SIM" }, take.ssrInfo.Select(s => s.suitname).OrderBy(n => n, StringComparer.Ordinal));
+            // Each suit's last pose as the timeline's end shows it.
+            Console("click Studio/Canvas/Timeline/RecorderPanel/Advanced");
+            Console("click Studio/Canvas/Timeline/RecorderPanel/AdvancedPlayback/End");
+            foreach (var suit in take.ssrInfo)
+            {
+                var file = Path.Combine(CloneExportOptions.filename, "scene-1", "take-1_" + suit.suitname);
+                var actor = ActorsManager.I.GetPlaybackByName(suit.suitname);
+                var arm = actor.Bone(HumanBodyBones.LeftUpperArm);
+
+                // CSV: a row a frame, the last with the arm's last (world) rotation.
+                var lines = File.ReadAllLines(file + ".csv");
+                Assert.Equal(suit.FramesCount, lines.Length - 1);
+                var q = Numbers(lines.Last()).Skip(Array.IndexOf(lines[0].Split(','), "LeftUpperArm_Q_x")).Select(v => (float)v).ToArray();
+                Assert.True(Quaternion.Angle(arm.rotation, new Quaternion(q[0], q[1], q[2], q[3])) < 0.1f);
+
+                // FBX: the rig's nodes; the T-pose key at 0, then a key a frame, the last with the arm's last local
+                // rotation (mirrored across x, as Euler angles); translation keyed on the hips only.
+                var text = File.ReadAllText(file + ".fbx");
+                Assert.StartsWith("; FBX 7.5.0 project file", text);
+                var models = Regex.Matches(text, "Model: (\\d+), \"Model::([^\"]+)\"").ToDictionary(m => m.Groups[2].Value, m => m.Groups[1].Value);
+                Assert.Subset(models.Keys.ToHashSet(), actor.Bone(HumanBodyBones.Hips).GetComponentsInChildren<Transform>().Select(t => t.name).Append("JalvorixGuy_root").ToHashSet());
+                Assert.Contains($"C: \"OO\",{models["Spine"]},{models["JalvorixGuy_Hips"]}", text);
+                double[] Keys(string node, string property, string axis, string key)
+                {
+                    var curveNode = Regex.Match(text, $"C: \"OP\",(\\d+),{models[node]}, \"{property}\"").Groups[1].Value;
+                    var curve = Regex.Match(text, $"C: \"OP\",(\\d+),{curveNode}, \"d\\|{axis}\"").Groups[1].Value;
+                    var body = Regex.Match(text, $"AnimationCurve: {curve},.*?\n\t}}", RegexOptions.Singleline).Value;
+                    return Numbers(Regex.Match(body, key + ": \\*\\d+ \\{\\s*a: ([^\n]*)").Groups[1].Value);
+                }
+                var times = Keys("LeftUpperArm", "Lcl Rotation", "X", "KeyTime").Select(t => t / 46186158).ToArray();
+                var euler = new[] { "X", "Y", "Z" }.Select(axis => Keys("LeftUpperArm", "Lcl Rotation", axis, "KeyValueFloat")).ToArray();
+                Assert.Equal(suit.FramesCount + 1, times.Length);
+                Assert.Equal(0.0, times[0]);
+                var local = arm.localRotation;
+                Assert.True(Quaternion.Angle(new Quaternion(-local.x, local.y, local.z, -local.w), Quaternion.Euler((float)euler[0].Last(), (float)euler[1].Last(), (float)euler[2].Last())) < 0.1f);
+                Assert.Single(Keys("Spine", "Lcl Translation", "X", "KeyTime"));
+
+                // BVH: frame i at i / fps from the T-pose key holds the key then in force, enough frames that the last
+                // reaches the last key (its channels: the hips' position, then Y, X, Z rotations a joint).
+                var bvh = File.ReadAllLines(file + ".bvh");
+                int motion = Array.IndexOf(bvh, "MOTION");
+                var frames = bvh.Skip(motion + 3).Select(Numbers).ToArray();
+                double step = 1000 * (double)(1 / CloneExportOptions.bvhFps);
+                Assert.Equal(("Frames: " + frames.Length, "Frame Time: 0.033333"), (bvh[motion + 1], bvh[motion + 2]));
+                Assert.True((frames.Length - 2) * step < times.Last() && times.Last() <= (frames.Length - 1) * step);
+                int c = 3 + 3 * bvh.Select(l => l.Trim()).Where(l => l.StartsWith("ROOT") || l.StartsWith("JOINT")).ToList().IndexOf("JOINT LeftUpperArm");
+                for (int i = 0; i < frames.Length; i++)
+                {
+                    int k = Array.FindLastIndex(times, t => t <= i * step);
+                    Assert.True(Turn(frames[i][c + 1], euler[0][k]) < 1e-3 && Turn(frames[i][c], euler[1][k]) < 1e-3 && Turn(frames[i][c + 2], euler[2][k]) < 1e-3, "frame " + i);
+                }
+            }
         }
 
         [Fact]
         public void AnExportWithNothingLoadedWritesNothingAndSaysSo()
         {
+            // The take's file is damaged once the panel lists it: its row can't load it, and nothing is loaded.
+            var folder = PanelWithTake(10);
+            var take = RawPlayback.currentRecording.fullpath;
+            File.WriteAllBytes(take, File.ReadAllBytes(take).Take(30).ToArray());
+            Console("click " + Panel + "CSV");
             var console = System.Console.Out;
             var log = new StringWriter();
             System.Console.SetOut(log);
-            try { Export(CloneActor.ExportType.ET_CSV, 0); }
+            try { EngineLoop.Command("click " + Panel + "Export"); Scene.Frames(3); }
             finally { System.Console.SetOut(console); }
 
             Assert.False(CloneExportOptions._Cloning);
-            Assert.False(Directory.Exists(Path.Combine(dir, "export")));
+            Assert.Empty(Directory.GetFiles(folder, "*", SearchOption.AllDirectories));
             Assert.Contains("Nothing to export.", log.ToString());
         }
 
@@ -258,7 +179,19 @@ namespace Studio.Tests
             Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(bvh));
 
             var lines = System.IO.File.ReadAllLines(bvh);
-            Assert.Equal("Frame Time: 0.040000", lines[Array.IndexOf(lines, "MOTION") + 2]);
+            int motion = Array.IndexOf(lines, "MOTION");
+            Assert.Equal("Frame Time: 0.040000", lines[motion + 2]);
+            // The playback actor's joints from the hips, each offset from its parent in cm (the spine 10 cm above the
+            // hips, as the rig is scaled); as many frames as the header says, each with the hips' position and every
+            // joint's rotation.
+            var hips = ActorsManager.I.GetPlaybackByName("S01").Bone(HumanBodyBones.Hips);
+            var joints = hips.GetComponentsInChildren<Transform>().Select(t => t.name).ToArray();
+            Assert.Equal(joints, lines.Select(l => l.Trim()).Where(l => l.StartsWith("ROOT") || l.StartsWith("JOINT")).Select(l => l.Split(' ')[1]));
+            var spine = Numbers(lines[Array.FindIndex(lines, l => l.Trim() == "JOINT Spine") + 2].Trim().Substring(7));
+            Assert.Equal((0.0, Math.Round(10 * hips.lossyScale.y, 4), 0.0), (spine[0], Math.Round(spine[1], 4), spine[2]));
+            var frames = lines.Skip(motion + 3).Select(Numbers).ToArray();
+            Assert.Equal("Frames: " + frames.Length, lines[motion + 1]);
+            Assert.All(frames, f => Assert.Equal(3 + 3 * joints.Length, f.Length));
         }
 
         [Fact]
@@ -279,12 +212,18 @@ namespace Studio.Tests
             Console("click " + ProjectJobsTests.Row("take-1") + " right");
             Console("click Studio/Canvas/ExplorerMenu/Export");
             Console("click " + Panel + "CSV");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma-decimal locale
             Console("click " + Panel + "Export");
             var csv = Path.Combine(folder, "scene-1", "take-1_S01.csv");
-            Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(csv));
+            try { Scene.Until(() => !CloneExportOptions._Cloning && System.IO.File.Exists(csv)); }
+            finally { CultureInfo.CurrentCulture = culture; }
 
             var lines = System.IO.File.ReadAllLines(csv);
-            Assert.Equal(10, lines.Length - 1);
+            Assert.StartsWith("Timestamp,JalvorixGuy_root_P_x,", lines[0]);
+            // A row a frame, each once at its time as played (ms), as many numbers as the header has columns.
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => 100.0 * i), lines.Skip(1).Select(l => Math.Round(Numbers(l)[0], 2)));
+            Assert.All(lines.Skip(1), l => Assert.Equal(lines[0].Split(',').Length, Numbers(l).Length));
             // The last row holds the hips where the timeline's end shows them.
             Console("click Studio/Canvas/Timeline/RecorderPanel/Advanced");
             Console("click Studio/Canvas/Timeline/RecorderPanel/AdvancedPlayback/End");

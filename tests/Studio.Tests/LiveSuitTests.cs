@@ -14,11 +14,11 @@ namespace Studio.Tests
 {
     public class LiveSuitTests
     {
-        // The suit stand-in, streaming as "SIM" to the port (of host) and answering commands on suitPort.
-        internal static Process Simulator(int port, int suitPort, int replyPort, string magnetic = "0", string host = "127.0.0.1")
+        // The suit stand-in, streaming as name (SIM) to the port (of host) and answering commands on suitPort.
+        internal static Process Simulator(int port, int suitPort, int replyPort, string magnetic = "0", string host = "127.0.0.1", string name = "SIM")
         {
             var suit = Process.Start(new ProcessStartInfo("dotnet", string.Join(" ", Path.Combine(AppContext.BaseDirectory, "SuitSimulator.dll"),
-                host, port, "SIM", suitPort, replyPort, magnetic)) { RedirectStandardOutput = true });
+                host, port, name, suitPort, replyPort, magnetic)) { RedirectStandardOutput = true });
             // Its log is drained, so a full pipe never stops it answering commands.
             suit.BeginOutputReadLine();
             return suit;
