@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using Jalvorix.Smartsuit.Networking;
 using UnityEngine;
 
 namespace Studio.Tests
@@ -53,17 +52,6 @@ namespace Studio.Tests
                 }
             }
             return root;
-        }
-
-        // A receiver listening on port and a command sender to the suit's ports, on one "Studio" object.
-        internal static CommandSender SuitLink(int port, int suitPort, int replyPort)
-        {
-            var studio = new GameObject("Studio");
-            studio.AddComponent<SmartsuitReceiver>().RestartListening(port, port);
-            var sender = studio.AddComponent<CommandSender>();
-            sender.smartsuitPort = suitPort;
-            sender.commandPort = replyPort;
-            return sender;
         }
     }
 }
