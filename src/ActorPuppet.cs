@@ -449,9 +449,9 @@ public partial class ActorPuppet : MonoPuppet
 			{
 				Debug.DrawLine(_bones[0].position,foot, Color.blue);
                 if (correctOrientation) {
-                    // Clamp01 means the heading correction only ever turns one way, by at most 1
-                    // degree per frame.
-                    SpaceRoll.y+=Mathf.Clamp01(kne*Time.deltaTime*correctionSpeed);
+                    // The clamp limits the heading correction to at most 1 degree per frame, in
+                    // either direction.
+                    SpaceRoll.y+=Mathf.Clamp(kne*Time.deltaTime*correctionSpeed, -1f, 1f);
                 }
 			}
 		}
