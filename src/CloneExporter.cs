@@ -113,8 +113,9 @@ public class CloneExporter
       CloneAnimator_SetNode(instance, new StringBuilder(""), new StringBuilder(obj.name), LclTranslation(lct[obj.name]), LclRotation(lcr[obj.name]), LclScale(lcs[obj.name]));
     }
     else if (isBone[obj.name] || !onlyBones) CloneAnimator_SetNode(instance, new StringBuilder(obj.parent.name), new StringBuilder(obj.name), LclTranslation(lct[obj.name]), LclRotation(lcr[obj.name]), LclScale(lcs[obj.name]));
-    // Children of skipped non-bones are still visited, so their bones are declared under a parent
-    // name that may never have been set.
+    else return;
+    // Children of skipped non-bones are not visited, as in AddKeys, so no node is declared under an
+    // unset parent name.
     for (int i = 0; i < obj.childCount; i++)
     {
       Clone(obj.GetChild(i), ignoreList, lcr, lct, lcs ,isBone , onlyBones, false);
