@@ -25,6 +25,7 @@ public class ColorButton : Colorpalette
 			// first frame after.
 			_buttonPressed = !_buttondown;
 			_buttondown = true;
+			_buttonReleased = false;
 		} else
 		{
 			_buttonReleased = _buttondown;
