@@ -13,6 +13,8 @@ public partial class ColorZone : MonoBehaviour
     [Range(0, 5)] public float dettachDistance;
 
     private ColorHand[] pickers;
+
+    private bool[] attachedHere;
     public Color zoneColor;
 
     // Use this for initialization
@@ -27,6 +29,7 @@ public partial class ColorZone : MonoBehaviour
 
         // Hands are gathered once; hands spawned later are not tracked.
         pickers = FindObjectsOfType<ColorHand>();
+        attachedHere = new bool[pickers.Length];
         // Zone color is forced opaque so setColor sees it as an attach request above 0.1 alpha.
         zoneColor.a = 1;
     }
@@ -44,12 +47,16 @@ public partial class ColorZone : MonoBehaviour
             {
                 // Using a larger detach than attach distance keeps a hand at the border from
                 // flickering.
-                if (distance > dettachDistance)
+                if (attachedHere[i] && distance > dettachDistance)
+                {
                     pickers[i].setColor(Color.white * 0);
+                    attachedHere[i] = false;
+                }
             }
             else
             {
-                if (distance < attachDistance)
+                attachedHere[i] = distance < attachDistance;
+                if (attachedHere[i])
                     pickers[i].setColor(zoneColor);
             }
         }
