@@ -40,6 +40,11 @@ public class ExpandToFitChildIfBool : MonoBehaviour
         Layout.minHeight = 0;
     }
 
+    void OnDestroy ()
+    {
+        expanded.OnChange.RemoveListener(OnStateChange);
+    }
+
     /// <summary>
     /// Stops any running tween by its per-object name first, so two animations never fight over
     /// minHeight.
