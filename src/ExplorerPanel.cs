@@ -454,6 +454,8 @@ public class ExplorerPanel : StudioBehavior
             {
 
                 ExplorerRow fileRow = ExplorerRow.GetRow(f.FullName);
+                if (!fileRow)
+                    continue;
                 fileRow.isFolder = false;
                 fileRow.Init(row, f.Name, row != null ? (row.level + 1) : 0, f.FullName);
                 fileRow.Reset(false);
