@@ -81,9 +81,9 @@ public partial class FlatBoneReference
 		{
 			if (transform)
 			{
-				return transform.forward;
+				return transform.up;
 			}
-			// The fallback roll axis is up, while a present transform gives its forward.
+			// The fallback roll axis is up, as a present transform gives its up.
 			return Vector3.up;
 		}
 	}
