@@ -36,13 +36,13 @@ public class GridFit : MonoBehaviour
         float gridheight = gridSizeReference.rect.height;
 
         // Width left over after fitting whole cells. Example: width 900, spacing 22, cell 200
-        // gives 922 % 222 - 22 = 12.
-        float remainder = (gridwidth + horizontalpadding) % (minimumCell.x + horizontalpadding) - horizontalpadding;
-        // Number of whole cells that fit; zero when the reference is narrower than one cell, which
-        // makes increase infinite.
+        // gives 922 % 222 = 34.
+        float remainder = (gridwidth + horizontalpadding) % (minimumCell.x + horizontalpadding);
+        // Number of whole cells that fit; zero when the reference is narrower than one cell, in
+        // which case the minimum cell width is used.
         float add = Mathf.Floor((gridwidth + horizontalpadding) / (minimumCell.x + horizontalpadding));
-        // Shares the leftover among the cells: 200 + 12/4 = 203 in the example above.
-        float increase = minimumCell.x + remainder / add;
+        // Shares the leftover among the cells: 200 + 34/4 = 208.5 in the example above.
+        float increase = add > 0 ? minimumCell.x + remainder / add : minimumCell.x;
 
         float cellheight = minimumCell.y;
         if(keepAspect)
