@@ -20,13 +20,13 @@ public class HubReceivedInfo : IComparable<HubReceivedInfo>, IEquatable<HubRecei
         if (other.isPlayback != isPlayback) {
             return isPlayback.CompareTo(other.isPlayback);
         }
-        return name.CompareTo(other.name);
+        return string.Compare(name, other.name);
     }
 
     public bool Equals(HubReceivedInfo other) {
         if (other.isPlayback != isPlayback) {
             return false;
         }
-        return name.Equals(other.name);
+        return string.Equals(name, other.name);
     }
 }
