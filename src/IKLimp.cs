@@ -198,7 +198,7 @@ public partial class IKLimp {
             angleA = Vector3.Angle (rotAim, ikPosition);
             diffQ = Quaternion.AngleAxis(angleA, normalA);
             Vector3 rotHinge = Root.rotation * _inithinge;
-            upnodeDirection = ((diffQ * Quaternion.AngleAxis(rollAngle, ikPosition) * rotHinge));
+            upnodeDirection = ((Quaternion.AngleAxis(rollAngle, ikPosition) * diffQ * rotHinge));
         }
 
         // roll Axis is normal to both Arm and Pole vector, ensures arm exactly on PoleVector
