@@ -233,7 +233,7 @@ public class IKPuppet : MonoPuppet {
 				{
 					speed = 0;
 				}
-			} else
+			} else if (tmp > target)
 			{
 				tmp -= Time.deltaTime * speed;
 				if (tmp < target)
