@@ -40,6 +40,7 @@ namespace Jalvorix.Smartsuit
             // Collider set is fixed here; colliders added later need Init again.
             colliders = root.GetComponentsInChildren<Collider>();
             collidersets = new Physics.ColliderandPoint[colliders.Length];
+            monkeyIndex = 0;
             for (int i = 0; i < colliders.Length; i++)
             {
                 collidersets[i].collider = colliders[i];
