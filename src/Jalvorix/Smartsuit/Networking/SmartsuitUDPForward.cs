@@ -89,9 +89,8 @@ namespace Jalvorix.Smartsuit.Networking
                 Frame frame = Actor2HubFrame.FromActor(actor, false);
                 byte[] bytes = PackFrame(frame);
 
-                // IPAddress.Parse accepts only numeric addresses. A host name throws
-                // FormatException.
-                client.Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Parse(ip), port));
+                // The target may be a numeric address or a host name, which is resolved on send.
+                client.Send(bytes, bytes.Length, ip, port);
 
             }
         }
