@@ -192,9 +192,11 @@ namespace Jalvorix.Smartsuit
 
 			GetHubIds(msg =>
 			{
-				// Any reply sets the flag to true. The version is not compared with
+				// The major part of the reported WiFi API version must match
 				// SUPPORTED_WIFI_API_MAJOR.
-				supportsWiFiAPI = true;
+				int wifiApiMajor;
+				supportsWiFiAPI = int.TryParse(msg.WiFiAPI.ToString().Split('.')[0], out wifiApiMajor)
+					&& wifiApiMajor == SUPPORTED_WIFI_API_MAJOR;
 				initializationState.initializingHub = false;
 				initializationState.initializedHubSuccess = supportsWiFiAPI;
 				initializationState.timestamp = Time.time;
