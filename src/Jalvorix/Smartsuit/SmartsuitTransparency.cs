@@ -8,7 +8,7 @@ namespace Jalvorix.Smartsuit
     public class SmartsuitTransparency : MonoBehaviour
     {
         public Studio.SmartsuitStudioActor actor;
-        private bool ghostsetting = true;
+        private bool ghostsetting = false;
 
         public bool setOpacity = true;
 
