@@ -104,6 +104,8 @@ namespace Jalvorix.Smartsuit.Studio {
             foreach (SSRInfo info in RawPlayback.currentRecording.ssrInfo)
             {
                 var actor = ReserectPlayback(info.suitname);
+                if (actor == null)
+                    break;
 
                 // "v0.1" recordings skip body and sensor setup. For later versions a body model in
                 // the meta file takes precedence over the one stored with the suit.
