@@ -42,7 +42,7 @@ namespace Jalvorix.Smartsuit.Studio.Data.Persisted
 
             foreach (var s in settings.solutions)
             {
-                s.path = s.path.TrimEnd();
+                s.path = s.path?.TrimEnd();
             }
 
             foreach (var s in settings.solutions)
