@@ -132,8 +132,9 @@ namespace Jalvorix.Smartsuit.Studio {
             BodyModel bodyE = new BodyModel();
             bodyE.body = body;
             
-            ActorInNeed.GetComponent<ScaleAvatar>().AvatarBodyModel.body = body;
-            ActorInNeed.GetComponent<ScaleAvatar>().Refresh();
+            var scaleAvatar = ActorInNeed.GetComponent<ScaleAvatar>();
+            scaleAvatar.AvatarBodyModel.body = body;
+            scaleAvatar.Refresh();
         }
         
         void Update()
@@ -200,7 +201,11 @@ namespace Jalvorix.Smartsuit.Studio {
         {
             var actor = ActorInNeed;
             
-            DiagnosticsPanel.GetLivePanel(actor).ShowProfileSelector();
+            var livePanel = DiagnosticsPanel.GetLivePanel(actor);
+            if (livePanel)
+            {
+                livePanel.ShowProfileSelector();
+            }
             skippedActors.Add(ActorInNeed);
         }
         List<SmartsuitStudioActor> skippedActors = new List<SmartsuitStudioActor>();
