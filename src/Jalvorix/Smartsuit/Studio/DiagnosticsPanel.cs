@@ -435,9 +435,12 @@ namespace Jalvorix.Smartsuit.Studio
                     }
                 }
                 // When no frame sensor matches a known icon, howMany is 0 and the divisions give
-                // NaN or infinite vectors; likewise magPos when no sensor is flagged.
+                // NaN or infinite vectors; magPos is only averaged when a sensor is flagged.
                 averagePos /= howMany;
-                magPos /= howManyMags;
+                if (howManyMags > 0)
+                {
+                    magPos /= howManyMags;
+                }
 
 
                 magPos -= averagePos;
