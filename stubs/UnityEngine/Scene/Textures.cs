@@ -214,6 +214,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public bool enableRandomWrite { get; set; }
         public bool Create() { return true; }
+        public void Release() { }
     }
 
     // A video texture: nothing decodes video.

@@ -105,6 +105,11 @@ namespace Jalvorix.Smartsuit.Studio.Drawing
             base.OnDestroy();
             if (pool)
                 pool.Dispose();
+            if (texture != null)
+            {
+                texture.Release();
+                Destroy(texture);
+            }
             isAlive = false;
         }
 
@@ -123,6 +128,11 @@ namespace Jalvorix.Smartsuit.Studio.Drawing
         {
             // Recreates the render texture at the rect's absolute pixel size. It has random write
             // enabled so the compute painter can write columns into it.
+            if (texture != null)
+            {
+                texture.Release();
+                Destroy(texture);
+            }
             texture = new RenderTexture((int) Mathf.Abs(currentSize.width), (int) Mathf.Abs(currentSize.height), 1);
             texture.filterMode = FilterMode.Point;
             texture.enableRandomWrite = true;
