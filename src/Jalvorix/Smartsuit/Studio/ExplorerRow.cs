@@ -1068,9 +1068,10 @@ namespace Jalvorix.Smartsuit.Studio
                         System.IO.FileInfo fi = new System.IO.FileInfo(iPath.fullpath);
 
 
-                        // Assumes the file name ends in ".srec" and strips it before making the
-                        // name unique in the target.
-                        iPath.path = CrossPlatform.MakeUniqueFileName(iPath.path.Substring(0, iPath.path.Length - ".srec".Length), ".srec", target.fullpath);
+                        // Strips the file's own extension before making the name unique in the
+                        // target, then appends it again.
+                        string ext = System.IO.Path.GetExtension(iPath.path);
+                        iPath.path = CrossPlatform.MakeUniqueFileName(iPath.path.Substring(0, iPath.path.Length - ext.Length), ext, target.fullpath);
                         iPath.fullpath = CrossPlatform.Path(target.fullpath, iPath.path);
 
                         fi.MoveTo(iPath.fullpath);
