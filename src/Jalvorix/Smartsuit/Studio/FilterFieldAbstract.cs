@@ -71,5 +71,12 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         protected abstract void UpdateValue();
+
+		protected new void OnDestroy()
+		{
+			base.OnDestroy();
+			if (filter != null)
+				filter.OnChange -= Filter_OnChange;
+		}
     }
 }
