@@ -23,8 +23,9 @@ namespace Jalvorix.Smartsuit.Studio
         {
             // Shown with two decimals, while the command carries the full parsed value, so the
             // display and the stored value can differ.
-            input.text = GetParsableValue().ToString("0.00");
-            CommandManager.Execute(new CommandFilterField(filter, field, GetParsableValue()));
+            float value = GetParsableValue();
+            input.text = value.ToString("0.00");
+            CommandManager.Execute(new CommandFilterField(filter, field, value));
         }
 
         protected override float GetParsableValue()
