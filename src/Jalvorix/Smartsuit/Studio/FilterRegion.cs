@@ -210,8 +210,12 @@ namespace Jalvorix.Smartsuit.Studio
         void FilterRegion_OnResize(Rect prevSize, Rect currSize)
         {
             currentSize = currSize;
-            // Abs guards against a negative rect size. The previous texture is replaced, not
-            // released.
+            // Abs guards against a negative rect size. The previous texture is released before
+            // it is replaced.
+            if (texture != null)
+            {
+                texture.Release();
+            }
             texture = new RenderTexture((int)(Mathf.Abs(currentSize.width)), (int)(Mathf.Abs(currentSize.height)), 1);
             texture.filterMode = FilterMode.Point;
             texture.enableRandomWrite = true;
@@ -322,6 +326,8 @@ namespace Jalvorix.Smartsuit.Studio
             int textureWidth = texture.width;
             int textureHeight = texture.height;
             int preCheck = Curve.keys.Count;
+            lock (Curve.keys)
+            {
             Curve.Clear();
             int counter = -1;
             StudioKeyFrame dragging = null;
@@ -350,6 +356,7 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 Curve.Add(new Keyframe(1, Curve.keys[Curve.length - 1].value));
             }
+            }
             List<BezierFrame> keys = Curve.keys;
 
             // The key rebuild above still runs, so Evaluate stays current during zoom even when
@@ -372,14 +379,18 @@ namespace Jalvorix.Smartsuit.Studio
                     float end = zoomedEnd * textureWidth;
                     float dif = 1 / (zoomedEnd - zoomedStart);
 
+                    var paintCurve = Curve;
+                    lock (paintCurve.keys)
+                    {
                     for (int x = 0; x < textureWidth; x++)
                     {
                         float tempX = x * 1f / textureWidth;
                         // Maps a column to curve time inside the zoom window, for example a zoom
                         // of 0.2..0.6 at 100 px puts column 50 at t = 0.4.
                         float t = zoomedStart + tempX * (zoomedEnd - zoomedStart);
-                        colors[x] = Curve.color;
-                        heights[x] = Curve.Evaluate(t);
+                        colors[x] = paintCurve.color;
+                        heights[x] = paintCurve.Evaluate(t);
+                    }
                     }
                 };
 
