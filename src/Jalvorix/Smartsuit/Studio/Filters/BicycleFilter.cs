@@ -167,7 +167,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
             // clears the keys when a pass starts at time 0.
             if (Preprocessing)
             {
-                if (normalizedTime == 0f) ClearKeys(0f, 0f, 0);
+                if (normalizedTime == 0f) { ClearKeys(0f, 0f, 0); nextStep = 0f; }
 
                 if (normalizedTime >= nextStep)
                 {
