@@ -35,9 +35,11 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
         /// duplicate key.
         /// </summary>
         static Dictionary<Filter, List<PositionWidget>> filterToWidget = new Dictionary<Filter, List<PositionWidget>>();
+        static Dictionary<Filter, List<System.Action>> filterToUnsubscribe = new Dictionary<Filter, List<System.Action>>();
 
         public static void InstantiateWidgetsForFilter(Filter filter) {
             filterToWidget.Add(filter, new List<PositionWidget>());
+            filterToUnsubscribe[filter] = new List<System.Action>();
             foreach (FilterField field in filter.Fields) {
                 if (SupportsPositionWidget(field)) {
                     PositionWidget widget = PositionWidget.CreateWidget<PositionWidget>(field.attr.Title, (Vector3) field.info.GetValue(filter));
@@ -56,9 +58,11 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
                         CommandManager.Execute(new CommandFilterField(filter, field, widget.Value, oldValue));
                     };
                     // The widget follows changes to the filter made elsewhere, such as undo.
-                    filter.OnChange += () => {
+                    void SyncWidget() {
                         widget.Value = (Vector3) field.info.GetValue(filter);
-                    };
+                    }
+                    filter.OnChange += SyncWidget;
+                    filterToUnsubscribe[filter].Add(() => filter.OnChange -= SyncWidget);
                     filterToWidget[filter].Add(widget);
                 }
             }
@@ -72,6 +76,13 @@ namespace Jalvorix.Smartsuit.Studio.Filters {
             if (filterToWidget.ContainsKey(filter)) {
                 foreach (PositionWidget widget in filterToWidget[filter]) {
                     widget.DestroyWidget();
+                }
+
+                if (filterToUnsubscribe.ContainsKey(filter)) {
+                    foreach (System.Action unsubscribe in filterToUnsubscribe[filter]) {
+                        unsubscribe();
+                    }
+                    filterToUnsubscribe.Remove(filter);
                 }
 
                 filterToWidget.Remove(filter);
