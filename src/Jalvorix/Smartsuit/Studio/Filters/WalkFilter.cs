@@ -69,6 +69,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		private float n;
 		private bool readfirmware;
 		private bool fwfoot;
+		private bool fwkeyed;
 		private int cooldown;
 
 		public override int CurveCount
@@ -134,6 +135,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 		public void ReadFirmwareLocks()
 		{
 			readfirmware = true;
+			fwkeyed = false;
 			ClearKeys(1,0,0);
 			ClearKeys(1, 0, 1);
 			RawPlayback.GoToS(0);
@@ -176,7 +178,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 				// A foot switch is keyed only when the cooldown has run out, which ignores flicker
 				// for _cooldown frames after each switch. Keys are written without notifying, and
 				// one notification is sent when reading finishes.
-				if (cooldown <= 0 && fwfoot != right)
+				if (!fwkeyed || (cooldown <= 0 && fwfoot != right))
 				{
 					if (right)
 					{
@@ -191,6 +193,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
 
 					cooldown = _cooldown;
 					fwfoot = right;
+					fwkeyed = true;
 				}
 				if (cooldown > 0)
 					cooldown--;
