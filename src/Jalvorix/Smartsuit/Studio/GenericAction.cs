@@ -22,7 +22,7 @@ namespace Jalvorix.Smartsuit.Studio
             if (string.IsNullOrEmpty(component)) { return; }
 
             var mInfo = GetMethod();
-            var mComp = GetComponent();
+            var mComp = mInfo != null ? GetComponent() : null;
 
             if (mInfo != null && mComp != null)
             {
@@ -37,7 +37,7 @@ namespace Jalvorix.Smartsuit.Studio
             // Type.GetType needs an assembly-qualified name unless the type lives in the calling
             // assembly.
             var componentType = System.Type.GetType(component);
-            return componentType.GetMethod(method);
+            return componentType?.GetMethod(method);
         }
         public Component GetComponent()
         {
