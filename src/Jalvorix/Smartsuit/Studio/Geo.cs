@@ -136,10 +136,10 @@ namespace Jalvorix.Smartsuit.Studio {
                     Debug.Log(declDegree+", "+declMin+" : "+inclDegree+", "+inclMin+" : "+magStrength);
                     
                     // Minutes become fractional degrees. For example, 2° 30' gives 2 + 30/60 =
-                    // 2.5. With a negative degree part the minutes are still added, so -2° 30'
-                    // gives -1.5.
-                    mag.declination = declDegree + (declMin / 60);
-                    mag.inclination = inclDegree + (inclMin / 60);
+                    // 2.5. With a negative degree part the minutes are subtracted, so -2° 30'
+                    // gives -2.5.
+                    mag.declination = declinationText.StartsWith("-") ? declDegree - (declMin / 60) : declDegree + (declMin / 60);
+                    mag.inclination = inclinationText.StartsWith("-") ? inclDegree - (inclMin / 60) : inclDegree + (inclMin / 60);
                     mag.fieldStrength = magStrength;
 
                     mags.Add(mag);
