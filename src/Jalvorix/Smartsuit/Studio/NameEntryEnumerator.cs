@@ -39,7 +39,7 @@ namespace Jalvorix.Smartsuit.Studio
                     // culture-aware String.CompareTo.
                     if (c1.elements[i].isNumber && c2.elements[i].isNumber)
                     {
-                        ev = c1.elements[i].NumericalValue.CompareTo(c2.elements[i].NumericalValue);
+                        ev = CompareDigitRuns(c1.elements[i].value, c2.elements[i].value);
                     }
                     else
                     {
@@ -94,6 +94,17 @@ namespace Jalvorix.Smartsuit.Studio
 
         }
         
+        private static int CompareDigitRuns(string a, string b)
+        {
+            string ta = a.TrimStart('0');
+            string tb = b.TrimStart('0');
+            if (ta.Length != tb.Length)
+            {
+                return ta.Length.CompareTo(tb.Length);
+            }
+            return string.CompareOrdinal(ta, tb);
+        }
+
         private NameInfo BreakDownName(T fileinfo)
         {
             NameInfo info;
