@@ -194,7 +194,9 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 // When the time was clamped to a region, the handle snaps back to the playback
                 // progress.
-                slider.value = RawPlayback.S_CurrentTimeProgress;
+                float zoomStart = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_START, 0f);
+                float zoomEnd = MemoryBehavior.GetMemorySetting(MemoryBehavior.StudioMemorySetting.ZOOM_END, 1f);
+                slider.value = (RawPlayback.S_CurrentTimeProgress - zoomStart) / (zoomEnd - zoomStart);
             }
         }
 
