@@ -1,6 +1,7 @@
  using System.Collections.Generic;
  using Jalvorix.Studio;
  using System.Text;
+using System.Globalization;
 using UnityEngine.UI;
 using System.IO;
 using UnityEngine;
@@ -134,33 +135,33 @@ namespace Jalvorix.Smartsuit.Studio.Research
                     stringBuilder.Append(19).Append(",");
                     foreach (var position in singleData.positions)
                     {
-                        // Numbers are appended with the current culture, so locales with a decimal
-                        // comma would add extra columns.
-                        stringBuilder.Append(position.x).Append(",");
-                        stringBuilder.Append(position.y).Append(",");
-                        stringBuilder.Append(position.z).Append(",");
+                        // Numbers are appended with the invariant culture, so the decimal separator
+                        // never adds extra columns.
+                        stringBuilder.Append(position.x.ToString(CultureInfo.InvariantCulture)).Append(",");
+                        stringBuilder.Append(position.y.ToString(CultureInfo.InvariantCulture)).Append(",");
+                        stringBuilder.Append(position.z.ToString(CultureInfo.InvariantCulture)).Append(",");
                     }
                     foreach (var data in singleData.forward)
                     {
-                        stringBuilder.Append(data.x).Append(",");
-                        stringBuilder.Append(data.y).Append(",");
-                        stringBuilder.Append(data.z).Append(",");
+                        stringBuilder.Append(data.x.ToString(CultureInfo.InvariantCulture)).Append(",");
+                        stringBuilder.Append(data.y.ToString(CultureInfo.InvariantCulture)).Append(",");
+                        stringBuilder.Append(data.z.ToString(CultureInfo.InvariantCulture)).Append(",");
                     }
                     foreach (var data in singleData.up)
                     {
-                        stringBuilder.Append(data.x).Append(",");
-                        stringBuilder.Append(data.y).Append(",");
-                        stringBuilder.Append(data.z).Append(",");
+                        stringBuilder.Append(data.x.ToString(CultureInfo.InvariantCulture)).Append(",");
+                        stringBuilder.Append(data.y.ToString(CultureInfo.InvariantCulture)).Append(",");
+                        stringBuilder.Append(data.z.ToString(CultureInfo.InvariantCulture)).Append(",");
                     }
                     foreach (var data in singleData.angles)
                     {
-                        stringBuilder.Append(data).Append(",");
+                        stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}", data).Append(",");
                     }
                     
                     // Each row puts positions, forward, up and angles in that order, followed by
                     // the timestamp with four decimals. The header lists only the labels, so
                     // column alignment depends on the labels matching this order.
-                    stringBuilder.Append(singleData.timestamp.ToString("0.0000"));
+                    stringBuilder.Append(singleData.timestamp.ToString("0.0000", CultureInfo.InvariantCulture));
                     stringBuilder.Append("\n");
                     
                     index++;
@@ -220,9 +221,10 @@ namespace Jalvorix.Smartsuit.Studio.Research
                     // StoreFrame always has a source.
                     mlRecorder = actor.gameObject.AddComponent<MachineRecorder>();
                 }
-                actor.OnNewFrame += Actor_OnNewFrame;
                 frames.text = "Frames : " + (mlData.Count);
             }
+            actor.OnNewFrame -= Actor_OnNewFrame;
+            actor.OnNewFrame += Actor_OnNewFrame;
             suitname.text = actor.HubID;
                 
             gameObject.SetActive(true);
@@ -234,7 +236,6 @@ namespace Jalvorix.Smartsuit.Studio.Research
             {
                 actor.OnNewFrame -= Actor_OnNewFrame;
             }
-            actor = null;
             gameObject.SetActive(false);
         }
     }
