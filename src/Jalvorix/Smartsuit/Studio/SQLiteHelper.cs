@@ -69,8 +69,9 @@ namespace Jalvorix.Smartsuit.Studio
 
         public override int UpdateProject(ProjectFile project, Solution solution)
         {
-            // Here a fresh Guid is made, so Update matches no row and returns 0.
+            // The existing primary key is kept, so Update hits the stored row.
             ProjectDbType projectDbType = new ProjectDbType(project, solution);
+            projectDbType.Guid = project.Guid;
             return connection.Update(projectDbType);
         }
 
