@@ -134,7 +134,8 @@ namespace Jalvorix.Smartsuit.Studio
                 // draw average length
                 mergSum /= (float)currentState.Size;
                 avrgSum /= j;
-                var wholepos = mergSum + avrgSum;
+                var wholepos = Camera.main.WorldToScreenPoint(mergSum + avrgSum);
+                wholepos.y = Screen.height - wholepos.y;
                 GUI.Label(new Rect(wholepos.x - 10, wholepos.y - 10, 200, 20), avrgSum.sqrMagnitude.ToString("0.00"));
 
             }
