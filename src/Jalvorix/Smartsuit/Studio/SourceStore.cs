@@ -192,7 +192,7 @@ namespace Jalvorix.Smartsuit.Studio
 		/// </summary>
 		public void Add(string filter)
 		{
-			Init();
+			Get();
 
 			if (!currentDefaults.defaultFilters.Contains(filter))
 			{
@@ -202,7 +202,7 @@ namespace Jalvorix.Smartsuit.Studio
 		}
 		public void Remove(string filter)
 		{
-			Init();
+			Get();
 			if (currentDefaults.defaultFilters.Contains(filter))
 			{
 				currentDefaults.defaultFilters.Remove(filter);
