@@ -67,8 +67,8 @@ namespace Jalvorix.Smartsuit.Studio
 
 		/// <summary>
 		/// Must check the same conditions as Start so each subscription is removed exactly once;
-		/// the base OnDestroy is hidden and not called here, so global bindings made in
-		/// StudioBehavior.Start are not removed for this type.
+		/// the base OnDestroy is hidden and called last here, so global bindings made in
+		/// StudioBehavior.Start are removed as well.
 		/// </summary>
 		protected new void OnDestroy()
 		{
@@ -86,6 +86,8 @@ namespace Jalvorix.Smartsuit.Studio
 			{
 				actor.OnDeath -= new Smartsuit.ActorEvent(OnDeath);
 			}
+
+			base.OnDestroy();
 		}
 
 		protected virtual void FrameReceived(ref Frame hub)
