@@ -109,8 +109,8 @@ namespace Jalvorix.Smartsuit.Studio
 						country = newSplit[5].Trim(),
 						iso2Country = newSplit[6].ToLowerInvariant(),
 						name = newSplit[0],
-						latitude = float.Parse(newSplit[2]),
-						longitude = float.Parse(newSplit[3]),
+						latitude = float.Parse(newSplit[2], System.Globalization.CultureInfo.InvariantCulture),
+						longitude = float.Parse(newSplit[3], System.Globalization.CultureInfo.InvariantCulture),
 					});
 				}
 				catch (System.Exception exp)
