@@ -78,7 +78,7 @@ namespace Jalvorix.Smartsuit.Studio {
                         stringBuilder.Append("struct:").Append(field.Name).Append("\n");
                         stringBuilder.Append(ToJson(field.GetValue(obj)));
                         stringBuilder.Append("endstruct\n");
-                    } else if ( field.FieldType.IsPrimitive || field.FieldType == typeof(string)) {
+                    } else if ( field.FieldType.IsPrimitive || field.FieldType == typeof(string) || field.FieldType.IsEnum) {
                         stringBuilder.Append("field:").Append(field.Name).Append(":").Append(field.GetValue(obj)).Append("\n");
                     }else if (field.FieldType.IsClass) {
                         stringBuilder.Append("struct:").Append(field.Name).Append("\n");
@@ -121,10 +121,9 @@ namespace Jalvorix.Smartsuit.Studio {
                     arrayIndexCounter = 0;
                     FieldInfo field = result.GetType().GetField(splitLine[1], BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
                     int count = int.Parse(splitLine[2]);
-                    currentArray = Array.CreateInstance(field.FieldType.GetElementType(), count);
+                    currentArray = field != null ? Array.CreateInstance(field.FieldType.GetElementType(), count) : null;
                     
-                    // The element type is read from field before this null check, so a missing
-                    // field fails earlier.
+                    // A missing field leaves no array to fill, so its elements are skipped.
                     if (field != null) {
                         field.SetValue(result, currentArray);
                     }
@@ -133,7 +132,7 @@ namespace Jalvorix.Smartsuit.Studio {
                     currentArray = null;                    
                 } else if (lines[j].StartsWith("list:")) {
                     FieldInfo field = result.GetType().GetField(splitLine[1], BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
-                    currentList = (IList) Activator.CreateInstance(field.FieldType);
+                    currentList = field != null ? (IList) Activator.CreateInstance(field.FieldType) : null;
                     if (field != null) {
                         field.SetValue(result, currentList);
                     }
@@ -149,7 +148,7 @@ namespace Jalvorix.Smartsuit.Studio {
                         if (field != null) {
                             // A value that cannot be converted is logged and the field keeps its
                             // default.
-                            field.SetValue(result, Convert.ChangeType(splitLine[2], field.FieldType));
+                            field.SetValue(result, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, splitLine[2]) : Convert.ChangeType(splitLine[2], field.FieldType));
                         }                        
                     }catch (Exception e ) {
                         Debug.LogError("Failed to parse: " + lines[j] + "\n" + e.Message + "\n" + e.StackTrace);
