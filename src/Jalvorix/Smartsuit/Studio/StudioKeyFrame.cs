@@ -170,7 +170,7 @@ namespace Jalvorix.Smartsuit.Studio
 
 		public void HorizontalHandle_OnPointerDownHandler(PointerEventData eventData)
 		{
-			SelectFilter(true);
+			selected = this;
 		}
 
 		void SelectFilter(bool wasClick)
@@ -337,7 +337,7 @@ namespace Jalvorix.Smartsuit.Studio
 
 		public void OnPointerDown(PointerEventData eventData)
 		{
-			SelectFilter(true);
+			selected = this;
 		}
 
 		public void OnEndDrag(PointerEventData eventData)
