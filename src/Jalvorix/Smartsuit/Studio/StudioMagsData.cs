@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -31,12 +32,12 @@ namespace Jalvorix.Smartsuit.Studio
 				var values = lines[idx].Split(new string[] {" "}, System.StringSplitOptions.RemoveEmptyEntries);
 				this._data.Add(new GeoMagInfo
 				{
-					latitude = float.Parse(values[3]),
-					longitude = float.Parse(values[4]),
+					latitude = float.Parse(values[3], CultureInfo.InvariantCulture),
+					longitude = float.Parse(values[4], CultureInfo.InvariantCulture),
 
-					x = float.Parse(values[10]),
-					y = float.Parse(values[11]),
-					z = float.Parse(values[12]),
+					x = float.Parse(values[10], CultureInfo.InvariantCulture),
+					y = float.Parse(values[11], CultureInfo.InvariantCulture),
+					z = float.Parse(values[12], CultureInfo.InvariantCulture),
 				});
 			}
 		}
