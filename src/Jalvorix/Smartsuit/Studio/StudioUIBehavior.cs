@@ -67,12 +67,14 @@ namespace Jalvorix.Smartsuit.Studio
                 var prevSize = currentSize;
                 currentSize = myRectTransform.rect;
                 // Order per change is the subclass hook, then external OnResize subscribers, then
-                // the late subclass hook.
+                // the late subclass hook, then OnLateResize subscribers.
                 OnResizeMyTransform(prevSize, currentSize);
 
                 if (onResize != null) onResize(prevSize, myRectTransform.rect);
 
                 OnLateResizeMyTransform(prevSize, currentSize);
+
+                if (onLateResize != null) onLateResize(prevSize, currentSize);
             }
         }
 
@@ -86,7 +88,7 @@ namespace Jalvorix.Smartsuit.Studio
         }
 
         /// <summary>
-        /// OnLateResize subscribers are stored but never invoked here; only onResize is raised.
+        /// OnLateResize subscribers are invoked after the late subclass hook on each size change.
         /// </summary>
         public event OnStudioUIBehaviorSizeEvent OnLateResize
         {
