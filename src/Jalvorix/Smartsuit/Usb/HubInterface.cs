@@ -174,7 +174,7 @@ namespace Jalvorix.Smartsuit.Usb
             QueryFirmwareUpgrade query = new QueryFirmwareUpgrade();
             query.comname = networkConfig.Value.comname.Value;
             query.filepath = filepath;
-            // A failure leaves onDone uncalled, so callers get no completion.
+            // A failure calls onDone with false and the error code in the status.
             queryQueue.Queue(new USBFunctionUpgradeHub(query,
                 (success, result) =>
                 {
@@ -182,6 +182,7 @@ namespace Jalvorix.Smartsuit.Usb
                 },
                 (error) =>
                 {
+                    ExecuteInMainThread(onDone, false, new UpgradeStatus { error = (uint)error });
                 }));
         }
 
@@ -197,6 +198,7 @@ namespace Jalvorix.Smartsuit.Usb
                 },
                 (error) =>
                 {
+                    ExecuteInMainThread(onDone, false, new UpgradeStatus { error = (uint)error });
                 }));
         }
 
