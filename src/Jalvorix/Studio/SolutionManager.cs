@@ -44,7 +44,7 @@ namespace Jalvorix.Studio {
 			bool isNewSolution = false;
 			// On a switch, the file and folder picks belong to the old solution, so they are
 			// cleared and any playback is unloaded before the new one loads.
-			if (_selectedSolution == null || _selectedSolution.path != selectedSolution.Value.path) {
+			if (_selectedSolution == null || selectedSolution.Value == null || _selectedSolution.path != selectedSolution.Value.path) {
 				selectedFile.Value = string.Empty;
 				selectedDirectory.Value = string.Empty;
 
