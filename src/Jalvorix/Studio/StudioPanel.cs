@@ -35,6 +35,7 @@ namespace Jalvorix.Studio
 
 		public static bool AllowedToOpenPanel ()
 		{
+			Panels.RemoveAll (p => p == null);
 			foreach (var panel in Panels) {
 				// Any active panel without NoBlocking stops others from opening and is buzzed to
 				// show why.
