@@ -508,7 +508,7 @@ namespace Jalvorix.Studio
 						var byteName = new byte[32];
 
 						var dataName = System.Text.Encoding.ASCII.GetBytes(profile.name);
-						System.Buffer.BlockCopy(dataName, 0, byteName, 0, dataName.Length);
+						System.Buffer.BlockCopy(dataName, 0, byteName, 0, Math.Min(dataName.Length, 32));
 
 						w.Write(byteName, 0, 32);
 						w.Write(profile.color);
@@ -528,8 +528,8 @@ namespace Jalvorix.Studio
 				 
 				var candidate = ReadBodyModel(path);
 
-				// Only name and ArmSpan are compared. A name longer than 32 ASCII bytes throws at
-				// BlockCopy above, and non-ASCII names read back differently, so they never
+				// Only name and ArmSpan are compared. A name longer than 32 ASCII bytes is cut to
+				// fit above, and non-ASCII names read back differently, so they never
 				// verify.
 				wroteSafely = candidate.name == profile.name && candidate.ArmSpan == profile.ArmSpan;
 
