@@ -35,6 +35,8 @@ namespace Jalvorix.Studio
                     File.Move(path, path + ".backup");
                 }
 
+                try
+                {
                 using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     using (BinaryWriter writer = new BinaryWriter(fs))
@@ -63,6 +65,13 @@ namespace Jalvorix.Studio
                         writer.Write(profile.AnkleHeight);
                         writer.Write(profile.HeelOffset);
                     }
+                }
+                }
+                catch
+                {
+                    if (File.Exists(path)) File.Delete(path);
+                    if (File.Exists(path + ".backup")) File.Move(path + ".backup", path);
+                    throw;
                 }
 
                 {
