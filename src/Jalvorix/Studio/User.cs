@@ -38,16 +38,15 @@ namespace Jalvorix.Studio {
 		public bool loggedIn { get { return (!string.IsNullOrEmpty(current.token) && (current.expireDate - DateTime.Now).TotalSeconds > 0); } }
 
 		void Awake() {
-			// Awake replaces any cached instance with this component.
+			// Awake replaces any cached instance with this component and loads its saved token
+			// and version.
 			usr = this;
-		}
-
-		void Start() {
-			LoadUser();
+			token = PlayerPrefs.GetString("token", string.Empty);
+			version = PlayerPrefs.GetInt("version", 1);
 		}
 
 		private static User LoadUser() {
-			User userInfo = new User();
+			User userInfo = new GameObject("User").AddComponent<User>();
 			userInfo.token = PlayerPrefs.GetString("token", string.Empty);
 			userInfo.expireDate = DateTime.Now;
 			userInfo.version = PlayerPrefs.GetInt("version", 1);
