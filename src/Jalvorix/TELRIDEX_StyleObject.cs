@@ -113,8 +113,8 @@ namespace Jalvorix
             }
 
             // When nothing matches, the out value is element 0 and the method returns false. An
-            // empty attributes array would throw here.
-            attribute = style.attributes[Mathf.Max(index, 0)];
+            // empty attributes array gives the default value instead.
+            attribute = style.attributes.Length > 0 ? style.attributes[Mathf.Max(index, 0)] : default(TELRIDEX_Attribute);
             return index >= 0;
         }
     }
