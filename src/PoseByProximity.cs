@@ -10,7 +10,7 @@ public partial class PoseByProximity : PoseBase
 	[Range(0,2)]
 	public float max = 0.25f;
 
-    private void Start() {
+    private void Awake() {
         if(origin==null) origin = transform;
     }
     
