@@ -167,7 +167,7 @@ public class SimplePuppet : MonoPuppet
 		if (classicMonkey)
 		{
 			monkeyPosition = _puppet.Bones[monkeybone].position;
-		} else
+		} else if (MonkeyPoints.Length > 0)
 		{
 			monkeyPosition = MonkeyPoints[monkeypoint].position;
 		}
