@@ -58,7 +58,7 @@ public partial class SoftBone : MonoBehaviour
         // Capping the lag to the aiming-axis length keeps the aim point on a sphere around the
         // bone, so the rotation stays bounded.
         Vector3 current = rotationSpring.MoveTowards(translateTarget+target,rotationAimingAxis.magnitude); //capped to how far it can go
-        Quaternion r = Quaternion.FromToRotation(current - transform.position, target - transform.position);
+        Quaternion r = Quaternion.FromToRotation(target, current - transform.position);
         Debug.DrawLine(transform.position,current,Color.cyan);
         transform.rotation = r * transform.rotation;
     }
