@@ -28,7 +28,7 @@ public class SpringBoneKlok : MonoBehaviour
         // not from last frame.
         transform.localRotation = storedRotation;
         Vector3 parentUp = transform.up;
-        Vector3 TargetPos = transform.position + Axis * Length;
+        Vector3 TargetPos = transform.TransformPoint(Axis * Length);
         // The tip may trail the target by at most Length, which keeps dir from collapsing to zero.
         Vector3 pos = spring.MoveTowards(TargetPos, Length);
         Vector3 dir = transform.parent.InverseTransformVector(pos-transform.position);
