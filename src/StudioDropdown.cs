@@ -30,6 +30,7 @@ public class StudioDropdown: Dropdown
     /// </summary>
     new public void Show()
     {
+        base.Show();
         isFocused = true;
         Debug.LogError("show:Found rect? " + (GetComponentInChildren<ScrollRect>() != null));
     }
