@@ -110,7 +110,7 @@ public class YoutubeBrowser : MonoBehaviour
         {
             if (i.StartsWith("title"))
             {
-                return i.Split('=')[1].Replace('+', ' ');
+                return WWW.UnEscapeURL(i.Split('=')[1].Replace('+', ' '));
             }
             else if (i.StartsWith("reason"))
             {

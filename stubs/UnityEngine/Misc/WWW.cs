@@ -32,6 +32,7 @@ namespace UnityEngine
         internal byte[] data { get { return request.Result.data; } }
         public string error { get { return request.Result.error; } }
         public string text { get { return Encoding.UTF8.GetString(data); } }
+        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
     }
 
     public class WWWForm
