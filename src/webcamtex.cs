@@ -86,7 +86,7 @@ public partial class webcamtex : MonoBehaviour {
 		float depth = 1f;
 
 
-		if (!Filter.mesh) {
+		if (!Filter.sharedMesh) {
 			mesh.name = "webcam";
 			mesh.vertices = new[]
 			{
