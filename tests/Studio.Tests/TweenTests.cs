@@ -28,6 +28,8 @@ namespace Studio.Tests
             Scene.Until(() => layout.minHeight == 0f);
             Object.Destroy(panel);
             Scene.Frames(1);
+            expanded.Value = true; // a destroyed panel no longer listens
+            Scene.Frames(1);
         }
     }
 }
