@@ -80,6 +80,22 @@ namespace Studio.Tests
             Object.Destroy(block.gameObject);
         }
 
+        [Fact]
+        public void GridFitSharesTheLeftoverWidthAmongItsCells()
+        {
+            var grid = new GameObject("Grid", typeof(RectTransform), typeof(GridLayoutGroup));
+            var reference = (RectTransform)Child("Reference", grid).transform;
+            reference.sizeDelta = new Vector2(900, 500);
+            grid.AddComponent<GridFit>().gridSizeReference = reference;
+            Scene.Frames(2);
+            // Four 200 cells and three 22 spacings leave 34, a quarter to each cell.
+            Assert.Equal(208f, grid.GetComponent<GridLayoutGroup>().cellSize.x);
+            reference.sizeDelta = new Vector2(100, 500);
+            Scene.Frames(1);
+            Assert.Equal(200f, grid.GetComponent<GridLayoutGroup>().cellSize.x);
+            Object.Destroy(grid);
+        }
+
         static GameObject Child(string name, GameObject parent)
         {
             var go = new GameObject(name, typeof(RectTransform));
