@@ -18,6 +18,11 @@ public partial class RotateAnimationBool : MonoBehaviour
 		variable.Value = false;
 		variable.OnChange.AddListener(OnStateChange);
     }
+
+    void OnDestroy ()
+    {
+        variable.OnChange.RemoveListener(OnStateChange);
+    }
 		
     void OnStateChange (bool value)
     {
