@@ -31,6 +31,11 @@ namespace Jalvorix.Smartsuit.Studio{
 				tooltip = GetComponent<Tooltip>();
 			}
 		}
+
+		void OnDestroy()
+		{
+			variable.OnChange.RemoveListener (OnVariableChange);
+		}
 		
 		void OnVariableChange(bool val)
 		{
