@@ -219,6 +219,25 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void OneClickOnAKeyOfAnOnOffCurveSelectsItAndADoubleClickFlipsIt()
+        {
+            int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(AutoWalkFilter));
+            Console("click " + Rack + "/Add");
+            Console("click \"" + Rack + "/Add/Dropdown List/Item " + index + ": Locomotion/Switch\"");
+            Scene.Frames(2);
+            Scene.Until(() => !Filter.CurrentlyPreprocessing);   // the curve is made
+            var curve = Actor.GetFilterAtIndex(0).curves[0];
+            string key = "\"" + Curve + "/Time/Curve/KeyFrame(Clone)[2]", keys = string.Join(",", curve.keys.ConvertAll(k => k.value));
+            Console("click " + key + "\"");
+            Assert.Equal(keys, string.Join(",", curve.keys.ConvertAll(k => k.value)));
+            Scene.Frames(2, 200);
+            Console("click " + key + "/HorizontalHandle\"");
+            Assert.Equal(keys, string.Join(",", curve.keys.ConvertAll(k => k.value)));
+            Console("click " + key + "/HorizontalHandle\"");   // a second click at once is a double click
+            Assert.NotEqual(keys, string.Join(",", curve.keys.ConvertAll(k => k.value)));
+        }
+
+        [Fact]
         public void UndoOfACurveKeyRestoresTheCurveAndRedoKeysItAgain()
         {
             var limit = AddJointLimit();
