@@ -213,6 +213,25 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void AHandleDraggedPastTheSelectedRegionInAZoomedTimelineStopsAtTheRegionsEnd()
+        {
+            LoadedTake();
+            Console("drag " + Timeline + "Regions/Tick2 " + Timeline + "Regions/Tick6");
+            Scene.Frames(1);
+            Console("click " + Timeline + "Regions/Container/RegionPanel(Clone)/Actions/Play");   // 0.18 s to 0.54 s
+            Console("click " + Timeline + "Pause");
+            Console("click " + Timeline + "Advanced");
+            Console("call " + Timeline + "AdvancedPlayback/Zoom ZoomRegion ScrollZoom -1 0");
+            Console("call " + Timeline + "AdvancedPlayback/Zoom ZoomRegion ScrollZoom -1 0");   // 0 s to 0.72 s shown
+            Console("click " + Timeline + "Scrubber/Tick4");
+            // Pressed within the region, the handle is dragged to the end of the scrubber.
+            Console("call " + Timeline + "Scrubber RecordingSlider Down");
+            Console("call " + Timeline + "Scrubber Slider set_value 1");
+            Assert.Equal((0.54f, 0.75f), ((float)Math.Round(RawPlayback.S_CurrentTime, 4), (float)Math.Round(RecordingSlider.I.slider.value, 4)));
+            Console("click " + Timeline + "Advanced");
+        }
+
+        [Fact]
         public void SeekingShowsThatTimesFrameOnThePlaybackActor()
         {
             var shown = LoadedTake();
