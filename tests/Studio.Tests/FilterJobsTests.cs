@@ -219,6 +219,15 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ASettingTypedWithThreeDecimalsIsKeptWhole()
+        {
+            var limit = AddJointLimit();
+            Console("click " + Curve + "/Left/Settings");
+            Console("type \"" + Speed + "\" 2.125");
+            Assert.Equal(2.125f, limit.adaptSpeed);
+        }
+
+        [Fact]
         public void OneClickOnAKeyOfAnOnOffCurveSelectsItAndADoubleClickFlipsIt()
         {
             int index = Array.FindIndex(DataSourceManager.I.sources.filters.Data, s => s.type == typeof(AutoWalkFilter));
