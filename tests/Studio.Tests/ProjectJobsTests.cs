@@ -117,6 +117,33 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ExplorerListsTakesNamedWithADateAndTime()
+        {
+            Start();
+            foreach (var take in new[] { "take-20240131123045", "take-20240131124500" })
+                File.Copy(Demo("scene-1", "demo-take.srec"), Demo("scene-1", take + ".srec"));
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+            Console("click " + Row("scene-1") + "/Expand/Folder/OpenFolder");
+            var list = Console("ls " + Explorer);
+            Assert.InRange(list.IndexOf("\"take-20240131123045\""), 0, list.IndexOf("\"take-20240131124500\""));
+        }
+
+        [Fact]
+        public void ExplorerKeepsItsRowsWhenATakeWasAddedOutsideTheStudio()
+        {
+            Start();
+            Console("click Studio/Canvas/Projects/Recent/List/ProjectRow(Clone)/Open");
+            Console("click " + Row("scene-1") + "/Expand/Folder/OpenFolder");
+            File.Copy(Demo("scene-1", "demo-take.srec"), Demo("scene-1", "copied.srec"));
+            Console("click " + Row("demo-take") + " right");
+            Console("click Studio/Canvas/ExplorerMenu/Rename");
+            Console("type " + Row("demo-take") + "/Expand/Rename run");
+            var list = Console("ls " + Explorer);
+            Assert.Contains("Name = \"scene-1\"", list);
+            Assert.Contains("Name = \"run\"", list);
+        }
+
+        [Fact]
         public void TheExplorersLockIsASettingReadBackAfterARestart()
         {
             var studio = Start();
