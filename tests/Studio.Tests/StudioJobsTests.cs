@@ -218,6 +218,25 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void UdpForwardSendsToAHostName()
+        {
+            using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                SolutionSettingsManager.SetInt(Setting.studio_forward_port, ((IPEndPoint)listener.Client.LocalEndPoint).Port);
+                SolutionSettingsManager.SetString(Setting.studio_forward_ip, "localhost");
+                SolutionSettingsManager.SetInt(Setting.studio_forward, 1);
+                var suit = StartWithSuit();
+                try { Scene.Until(() => listener.Available > 0); }
+                finally
+                {
+                    SolutionSettingsManager.SetInt(Setting.studio_forward, 0);
+                    SolutionSettingsManager.SetString(Setting.studio_forward_ip, "127.0.0.1");
+                    Stop(suit);
+                }
+            }
+        }
+
+        [Fact]
         public void OscForwardSendsTheLiveSensors()
         {
             using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
