@@ -37,6 +37,21 @@ namespace Studio.Tests
             Assert.Equal(0.998f, sydney.gravity, 3);
         }
 
+        // The cities' file writes decimals with a point, whatever the machine's locale.
+        [Fact]
+        public void ACommaDecimalMachineReadsTheCitysPlace()
+        {
+            SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_country, "Denmark");
+            SolutionSettingsManager.SetString(SolutionSettingsManager.Setting.studio_city, "København");
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { StudioStart.CreateScene(); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Scene.Frames(1);
+            Assert.Equal(55.6761f, DataSourceManager.I.selectedCity.latitude);
+            Assert.Equal(12.5683f, DataSourceManager.I.selectedCity.longitude);
+        }
+
         // The first-run panel's country and city: the city's tip, the live suit's geo info (the city's field and gravity,
         // read back from the suit), and the next start. Japan's list shows Tokyo first: it is the city set, and
         // choosing it changes nothing more.
