@@ -228,6 +228,32 @@ namespace Studio.Tests
             });
         }
 
+        // Closed and opened again for the same suit, the panel keeps its frames; a comma-decimal locale adds no columns.
+        [Fact]
+        public void TheMachineLearningPanelKeepsItsFramesAndItsColumns()
+        {
+            WithSuit(sender =>
+            {
+                Console("click " + Card + "/MachineLearning");
+                var ml = Jalvorix.Smartsuit.Studio.Research.MachineLearningPanel.I;
+                (ml.delay, ml.recordTime) = (0.2f, 0.5f);
+                Console("click Studio/Canvas/MachineLearningPanel/Grab");
+                Scene.Until(() => Console("ls Studio/Canvas/MachineLearningPanel").Contains("doing nothing"));
+                Console("click Studio/Canvas/MachineLearningPanel/Close");
+                Console("click " + Card + "/MachineLearning");
+                string csv = Path.Combine(Application.dataPath, "export_ML.csv");
+                File.Delete(csv);
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { Console("click Studio/Canvas/MachineLearningPanel/Export"); }
+                finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+                Assert.True(File.Exists(csv));
+                var lines = File.ReadAllLines(csv);
+                File.Delete(csv);
+                Assert.Equal(lines[0].Split(',').Length, lines[1].Split(',').Length);
+            });
+        }
+
         [Fact]
         public void TheDebugRecorderRecordsThreeTakesInTheirModes()
         {
