@@ -153,6 +153,24 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void HandCloseToItsTargetTakesTheProximityPose()
+        {
+            var hand = new GameObject("Hand");
+            var finger = new GameObject("Index").transform;
+            finger.parent = hand.transform;
+            hand.AddComponent<PoseManager>();
+            var pose = ScriptableObject.CreateInstance<PoseAsset>();
+            pose.Bones = new[] { new PoseAsset.rotatable { name = "Index", rotation = Quaternion.Euler(0, 0, 90) } };
+            var poser = hand.AddComponent<PoseByProximity>();
+            poser.pose = pose;
+            poser.target = new GameObject("Cup").transform; // at the hand: within min, full blend
+            Scene.Frames(2);
+            Assert.Equal(90f, finger.localEulerAngles.z, 1);
+            UnityEngine.Object.Destroy(hand);
+            UnityEngine.Object.Destroy(poser.target.gameObject);
+        }
+
+        [Fact]
         public void NetworkStatesAreInterpolatedAtTheRenderTime()
         {
             var buffer = new StateBuffer();
@@ -354,6 +372,34 @@ namespace Studio.Tests
             Assert.True(bone.position.x < 1f);
             Scene.Frames(300, 1);
             Assert.Equal(1f, bone.position.x, 2);
+            UnityEngine.Object.Destroy(root.gameObject);
+        }
+
+        [Fact]
+        public void SoftBoneAwayFromTheOriginKeepsItsRestRotation()
+        {
+            var root = new GameObject("Root").transform;
+            root.position = new Vector3(3, 0, 0);
+            var bone = new GameObject("Bone").transform;
+            bone.parent = root;
+            bone.localPosition = new Vector3(0, 1, 0);
+            bone.gameObject.AddComponent<SoftBone>();
+            Scene.Frames(5);
+            Assert.Equal(0f, Quaternion.Angle(bone.rotation, Quaternion.identity), 1);
+            UnityEngine.Object.Destroy(root.gameObject);
+        }
+
+        [Fact]
+        public void TurnedSpringBoneStaysAtRest()
+        {
+            var root = new GameObject("Root").transform;
+            root.rotation = Quaternion.Euler(0, 90, 0);
+            var bone = new GameObject("Bone").transform;
+            bone.parent = root;
+            bone.localRotation = Quaternion.identity;
+            bone.gameObject.AddComponent<SpringBoneKlok>();
+            Scene.Frames(5);
+            Assert.Equal(0f, Quaternion.Angle(bone.localRotation, Quaternion.identity), 1);
             UnityEngine.Object.Destroy(root.gameObject);
         }
     }
