@@ -254,7 +254,7 @@ namespace Jalvorix.Studio
                             // reverse of the profile file order.
                             float anklehgeight = reader.ReadSingle();
                             float footlonght = reader.ReadSingle();
-                            float reelofasafd = reader.ReadSingle();
+                            float heeloffset = reader.ReadSingle();
                             byte[] color = reader.ReadBytes(3);
                             byte nsensors = reader.ReadByte();
                             ssr.sensorInfo = new SmartsuitSensorsInfo();
@@ -300,7 +300,7 @@ namespace Jalvorix.Studio
                             ssr.bodyModel.ArmSpan = armspan;
                             ssr.bodyModel.AnkleHeight = anklehgeight;
                             ssr.bodyModel.FootLength = footlonght;
-                            ssr.bodyModel.HeelOffset = reelofasafd;
+                            ssr.bodyModel.HeelOffset = heeloffset;
 
                             int headers = reader.ReadInt32();
                             // Each stamp is 4 bytes. The cast to long keeps a large count from
