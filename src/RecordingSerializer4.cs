@@ -44,7 +44,7 @@ public class RecordingSerializer4
 
                     // Gives the number of suit blocks that follow; the writer stores ssrInfo.Count
                     // as one byte here.
-                    byte henesys = reader.ReadByte();
+                    byte numOfSuits = reader.ReadByte();
 
                     reader.ReadByte(); // os version;
                     reader.ReadByte(); // settings
@@ -54,7 +54,7 @@ public class RecordingSerializer4
                     // before the version bytes.
                     int studioVersionLength = reader.ReadInt32();
                     string studioVersion = System.Text.Encoding.ASCII.GetString(reader.ReadBytes(studioVersionLength));
-                    for (int k = 0; k < henesys; k++)
+                    for (int k = 0; k < numOfSuits; k++)
                     {
 
                         SSRInfo ssri = new SSRInfo();
