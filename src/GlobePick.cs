@@ -194,11 +194,11 @@ public partial class GlobePick : MonoBehaviour
                     Vector3 tworotationAxis = Vector3.Cross(Vector3.up, oldlocalpos);
                     Vector3 projectedvectornew = Vector3.ProjectOnPlane(newlocalpos, tworotationAxis);
 
-                    Quaternion aroutunddenpol = Quaternion.FromToRotation(oldlocalpos, projectedvectornew);
+                    Quaternion tilt = Quaternion.FromToRotation(oldlocalpos, projectedvectornew);
 
                     // The yaw about world up comes first in the product and is applied after the
                     // tilt, so dragging sideways never rolls the globe.
-                    handle.rotation = turnTable * aroutunddenpol * handle.rotation;
+                    handle.rotation = turnTable * tilt * handle.rotation;
                 }
                 else
                 {
