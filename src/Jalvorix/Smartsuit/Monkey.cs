@@ -267,10 +267,10 @@ namespace Jalvorix.Smartsuit
         public Vector3 HipPositionWithMask( string[] locked, bool storepoint = false )
         {
             // Averages the hip offset that each named collider implies if it had stayed put.
-            Vector3 masseduction = Vector3.zero;
+            Vector3 hipOffsetSum = Vector3.zero;
             if(collidersets.Length ==0 || locked.Length ==0)
             {
-                return masseduction;
+                return hipOffsetSum;
             }
             Vector3 originalHip = hip.position;
             for (int i=0;i<locked.Length;i++)
@@ -291,7 +291,7 @@ namespace Jalvorix.Smartsuit
 
                 Vector3 heightOnly = new Vector3(0, post.y- pre.y, 0);
                 Vector3 hipgoal = (pre-previousPoint)+heightOnly;
-                masseduction += hipgoal;
+                hipOffsetSum += hipgoal;
 
                 if(storepoint)
                 {
@@ -303,7 +303,7 @@ namespace Jalvorix.Smartsuit
                 }
             }
             // Dividing by the count averages the offsets; empty input already returned zero.
-            return masseduction / locked.Length;
+            return hipOffsetSum / locked.Length;
         }
 
         public Vector3 LowestContactPointContaining(string search )
