@@ -697,7 +697,7 @@ namespace Jalvorix.Smartsuit.Studio
             if(RawPlayback.currentRecording!=null)
             {
                 List<ExplorerRow> files = new List<ExplorerRow>();
-                FindImagineDown(this, files);
+                FindFilesDown(this, files);
 
                 var rowToPlay = GetRow(RawPlayback.currentRecording.fullpath);
 
@@ -835,7 +835,7 @@ namespace Jalvorix.Smartsuit.Studio
                 List<ExplorerRow> all = new List<ExplorerRow>();
                 foreach(var r in roots)
                 {
-                    FindImagineDown(r, all);
+                    FindFilesDown(r, all);
                 }
 
                 ExportPanel.I.ShowPanel(all, 3);
@@ -843,7 +843,7 @@ namespace Jalvorix.Smartsuit.Studio
             else
             {
                 List<ExplorerRow> files = new List<ExplorerRow>();
-                FindImagineDown(this, files);
+                FindFilesDown(this, files);
 
                 ExportPanel.I.ShowPanel(files, 3);
             }
@@ -853,7 +853,7 @@ namespace Jalvorix.Smartsuit.Studio
         /// <summary>
         /// UTILITY METHODS
         /// </summary>
-        public void FindImagineDown(ExplorerRow parent, List<ExplorerRow> files)
+        public void FindFilesDown(ExplorerRow parent, List<ExplorerRow> files)
         {
             if (parent.IsFile)
             {
@@ -862,7 +862,7 @@ namespace Jalvorix.Smartsuit.Studio
 
             foreach (var item in parent.children)
             {
-                FindImagineDown(item, files);
+                FindFilesDown(item, files);
             }
         }
 

@@ -22,7 +22,7 @@ namespace Jalvorix.Smartsuit.Studio
 					foreach(ExplorerRow er in ExplorerRow.possessed)
 					{
 						List<ExplorerRow> thisArmy = new List<ExplorerRow>();
-						er.FindImagineDown(er, thisArmy);
+						er.FindFilesDown(er, thisArmy);
 
 						foreach(ExplorerRow thisChild in thisArmy) if(!allDropables.Contains(thisChild)) allDropables.Add(thisChild);
 					}
@@ -31,7 +31,7 @@ namespace Jalvorix.Smartsuit.Studio
 				else
 				{
 					List<ExplorerRow> listDragged = new List<ExplorerRow>();
-					ExplorerRow.dragged.FindImagineDown(ExplorerRow.dragged,listDragged);
+					ExplorerRow.dragged.FindFilesDown(ExplorerRow.dragged,listDragged);
 					ExportPanel.I.AddExtra(listDragged);
 				}
 			}
