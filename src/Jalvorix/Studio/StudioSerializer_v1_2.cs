@@ -123,7 +123,7 @@ namespace Jalvorix.Studio
             {
                 case 1:
                     return StudioSerializer_v1_1.ReadBodyModel(path); 
-                case 2:
+                case currentProfileFileVersion:
                     return ReadBodyModel_v1_2(path);
                 default:
                     return BodyModel.Default();
@@ -356,7 +356,7 @@ namespace Jalvorix.Studio
             int recversion = ReadRecordingFileVersion(path);
             switch (recversion)
             {
-                case 3:
+                case file_version:
                     byte[] data = File.ReadAllBytes(path);
 
                     byte numOfSuits = RecordingsNumber(ref data);

@@ -36,7 +36,7 @@ namespace Jalvorix.Smartsuit.Studio.Filters
                 nextPoint.y += sharpVelocity.y;
                 nextPoint.z += sharpVelocity.z;
 
-                acceleration = new Vector3(0, -0.0005f, 0);
+                acceleration = new Vector3(0, -gravityconstant, 0);
                 if (sharpVelocity.y < 0)
                     acceleration.y *= 1.5f;
 
