@@ -145,7 +145,7 @@ public partial class Notification : MonoBehaviour, IPointerClickHandler {
 
 		iTween.ValueTo(gameObject, iTween.Hash("from", 0f,
 			"to", 1f,
-			"time", (float)showTime,
+			"time", showTime,
 			"onupdatetarget", gameObject,
 			"onupdate", "tweenOnUpdateCallBack",
 			"easetype", showEase));
@@ -166,7 +166,7 @@ public partial class Notification : MonoBehaviour, IPointerClickHandler {
 			iTween.ValueTo(gameObject, iTween.Hash("name", "notif_" + gameObject.GetInstanceID(),
 				"from", 1f,
 				"to", 0f,
-				"time", (float)showTime,
+				"time", showTime,
 				"onupdatetarget", gameObject,
 				"onupdate", "tweenOnUpdateCallBack",
 				"easetype", showEase));
@@ -180,7 +180,7 @@ public partial class Notification : MonoBehaviour, IPointerClickHandler {
 		iTween.ValueTo(gameObject, iTween.Hash("name", "notif_" + gameObject.GetInstanceID(),
 			"from", transform.GetComponent<RectTransform>().rect.height,
 			"to", 0f,
-			"time", (float)minimizeTime,
+			"time", minimizeTime,
 			"onupdatetarget", gameObject,
 			"onupdate", "tweenOnMinimizeCallBack",
 			"easetype", minimizeEase));

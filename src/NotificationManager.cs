@@ -44,13 +44,13 @@ public class NotificationManager : MonoBehaviour, IPointerEnterHandler, IPointer
 	}
 
 	public Notification ShowNotification(NotificationOptions options) {
-		Notification notif = Instantiate(notificationTemplate) as Notification;
+		Notification notif = Instantiate(notificationTemplate);
 
 		notif.Init(options);
 
 		notif.gameObject.SetActive(true);
 
-		notif.transform.SetParent(container as Transform);
+		notif.transform.SetParent(container);
 		// First sibling puts the newest notice first in the container order.
 		notif.transform.SetAsFirstSibling();
 

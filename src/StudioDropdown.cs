@@ -76,12 +76,12 @@ public class StudioDropdown: Dropdown
             // where 1 is the top of the list.
             if (value > options.Count / 2)
             {
-                scroller.verticalNormalizedPosition= 1f - (int)(value + 3) * 1.0f / options.Count;
+                scroller.verticalNormalizedPosition= 1f - (value + 3) * 1.0f / options.Count;
                 
             }
             else
             {
-                scroller.verticalNormalizedPosition = 1f - (int)value *1.0f / options.Count;
+                scroller.verticalNormalizedPosition = 1f - value *1.0f / options.Count;
             }
         }
     }

@@ -89,7 +89,7 @@ public partial class read_Arucoboard : MonoBehaviour
         Transform[] newObjectMarkers = new Transform[len];
         for (int i = 0; i < len; i++)
         {
-            GameObject go = new GameObject("Marker:" + Markers[i].id) as GameObject;
+            GameObject go = new GameObject("Marker:" + Markers[i].id);
             go.transform.parent = this.transform;
             // The object sits at corner 0 and its vertices are relative to it, so each marker can
             // be moved on its own. writeBoard maps them back through the transform.

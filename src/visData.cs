@@ -52,7 +52,7 @@ public partial class visData : MonoBehaviour {
 	private frame parse(string line) {
 		float[] vals = fromstring(line);
 		frame frame = default(frame);
-		frame.index = (int)Mathf.RoundToInt(vals[0]);
+		frame.index = Mathf.RoundToInt(vals[0]);
 		frame.sensors = new sensor[Mathf.RoundToInt(vals[1])];
 		for(int i=0; i<frame.sensors.Length; i++) {
 			// Layout is index, count, all rotations (4 each), all positions (3 each), then

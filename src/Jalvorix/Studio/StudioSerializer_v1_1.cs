@@ -202,7 +202,7 @@ namespace Jalvorix.Studio
 					// Each frame's raw block is a 4-byte head plus 60 bytes per sensor; 5 sensors
 					// give 4 + 300 = 304 bytes per frame. The reader uses the same formula, so
 					// both must change together.
-					curr += (int)nFrames * (int)(Doctor_v1_1.RAW_BLOCK_HEAD + Doctor_v1_1.RAW_BLOCK_SIZE * nSensors);
+					curr += nFrames * (int)(Doctor_v1_1.RAW_BLOCK_HEAD + Doctor_v1_1.RAW_BLOCK_SIZE * nSensors);
 
 
 				}

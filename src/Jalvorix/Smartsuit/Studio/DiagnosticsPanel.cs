@@ -340,7 +340,7 @@ namespace Jalvorix.Smartsuit.Studio
             {
                 lastaddr = lastFrame.sensors[0].addr;
             }
-            var v2mode = (int)lastaddr >= 160;
+            var v2mode = lastaddr >= 160;
             if (this.bodymodelmode != v2mode)
             {
                 this.bodymodelmode = v2mode;

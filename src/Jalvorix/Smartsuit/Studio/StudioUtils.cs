@@ -24,7 +24,7 @@ namespace Jalvorix.Smartsuit.Studio
             string playbackTail = Encoding.ASCII.GetString(data, 0, position - 1);
             // Trailing bytes that do not make a whole sensor are ignored, e.g. a 124-byte packet
             // gives 2 sensors.
-            int numSensors = (int)((data.Length - position) / 60);
+            int numSensors = (data.Length - position) / 60;
             // Flag bits 7 to 3 of byte 3 map to the frame states; bits 2 to 0 are not read.
             bool isRunningNobody = (data[3] & 1 << 7) != 0;
             bool isUsingLightData = (data[3] & 1 << 6) != 0;

@@ -32,7 +32,7 @@ namespace Jalvorix.Smartsuit.Studio
                 index = 0;
                 for (int i = 0; i < MaximumOccurancies; i++)
                 {
-                    GameObject go = Instantiate(gameObject, _Transform.parent) as GameObject;
+                    GameObject go = Instantiate(gameObject, _Transform.parent);
                     go.GetComponent<TimeSlice>().master = false;
                     go.GetComponent<TimeSlice>().index = i + 1;
                 }

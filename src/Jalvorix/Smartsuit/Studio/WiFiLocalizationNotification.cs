@@ -19,7 +19,7 @@ namespace Jalvorix.Smartsuit.Studio {
                 string city = value.ToString();
                 // Looks up the selected city name in Sources.cities. The cast expects that entry
                 // to be a GeoCity.
-                int index = (int)Sources.cities.GetIndex(city);
+                int index = Sources.cities.GetIndex(city);
                 var city2 = Sources.cities[index] as GeoCity;
                 Debug.Log("City selected: " + city2);
 

@@ -196,7 +196,7 @@ namespace Jalvorix.Smartsuit.Studio
 			for (int k = 0; k < Objects.Length; k++)
 			{
 				Vector3 vector = Vector3.zero;
-				GameObject gameObject = UnityEngine.Object.Instantiate(prefab, vector, Quaternion.identity) as GameObject;
+				GameObject gameObject = UnityEngine.Object.Instantiate(prefab, vector, Quaternion.identity);
 				Objects[k] = gameObject.transform;
 				Objects[k].parent = myCamera.transform.parent;
 				Objects[k].localPosition = vector + Vector3.left * k;
