@@ -525,8 +525,7 @@ public partial class ActorPuppet : MonoPuppet
 
 	Vector3 lowPointOfBox(Transform bone)
 	{
-		Vector3 ret = bone.position;
-		return ret;
+		return bone.position;
 	}
 
     protected Vector3 hipVelocity;

@@ -182,8 +182,7 @@ public class CloneExporter
   {
     // Converts to centimetres and flips x for a right-handed target. For example, (1, 2, 0.5) m
     // becomes (-100, 200, 50).
-    var p = new double[] { -pos.x * 100d, pos.y * 100d, pos.z * 100d };
-    return p;
+    return new double[] { -pos.x * 100d, pos.y * 100d, pos.z * 100d };
   }
 
   public void AddKeys(Transform obj , List<Transform> ignoreList, Dictionary<string, Quaternion> lcr, Dictionary<string, Vector3> lct, Dictionary<string, Vector3> lcs , Dictionary<string, bool> isBone , bool onlyBones, float time, int interpolationType, bool first = true)
@@ -234,8 +233,7 @@ public class CloneExporter
     rot.x = -rot.x;
     rot.w = -rot.w;
     var r = rot.eulerAngles;
-    var p = new double[] { (double)r.x, (double)r.y, (double)r.z };
-    return p;
+    return new double[] { (double)r.x, (double)r.y, (double)r.z };
   }
 
   double[] LclScale(Transform obj)

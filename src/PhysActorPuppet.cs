@@ -481,8 +481,7 @@ public class PhysActorPuppet : ActorPuppet {
     {
         float vec_1 = Vector3.Angle(Vector3.down, vec1);
         float vec_2 = Vector3.Angle(Vector3.down, vec2);
-        float vert = Mathf.Abs(vec_1 - vec_2);
-        return vert;
+        return Mathf.Abs(vec_1 - vec_2);
     }
     private void DrawAxisOnTransform(Transform trans, Color color,float duration)
     {

@@ -27,8 +27,7 @@ namespace Jalvorix {
 			}
 
 			public Vector3 GetLowestPoint () {
-				var worldspace = LowestPointOnCollider( collider );
-				return worldspace;
+				return LowestPointOnCollider( collider );
 			}
 			/// <summary>
 			/// Refreshes the lowest point first, so previousPoint holds the current lowest point in

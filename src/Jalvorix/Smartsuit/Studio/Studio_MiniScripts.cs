@@ -498,8 +498,7 @@ namespace Jalvorix.Smartsuit.Studio
 
         public float GetNormalizedTime(Vector3 position)
         {
-            float sliderpos = GetLocalPoint(position).x * 1f / parentTrans.rect.width;
-            return sliderpos;
+            return GetLocalPoint(position).x / parentTrans.rect.width;
         }
 
         public void SelectRegion()

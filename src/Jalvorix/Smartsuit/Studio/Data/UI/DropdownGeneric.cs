@@ -17,8 +17,7 @@ namespace Jalvorix.Smartsuit.Studio.Data.UI
         /// </summary>
         protected override DropdownItem CreateItem(DropdownItem itemTemplate)
         {
-            DropdownItem item = base.CreateItem(itemTemplate);
-            return item;
+            return base.CreateItem(itemTemplate);
         }
 
         void Start()
