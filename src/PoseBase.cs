@@ -67,8 +67,8 @@ public class PoseBase : MonoBehaviour, Ipose
     }
 
     /// <summary>
-    /// A change of order does not re-sort a poser that is already listed, because the manager only
-    /// sorts when it adds a new entry.
+    /// A change of order also re-sorts a poser that is already listed, as the manager sorts on
+    /// every call.
     /// </summary>
     public void setOrder(int neworder)
     {
