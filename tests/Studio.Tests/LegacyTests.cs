@@ -122,19 +122,31 @@ namespace Studio.Tests
             foreach (var go in new[] { green.gameObject, red.gameObject, handGo, zone.gameObject }) UnityEngine.Object.Destroy(go);
         }
 
+        // A hand with a pose manager and one finger, and a pose that turns that finger.
+        static GameObject Hand(out Transform finger)
+        {
+            var hand = new GameObject("Hand");
+            finger = new GameObject("Index").transform;
+            finger.parent = hand.transform;
+            hand.AddComponent<PoseManager>();
+            return hand;
+        }
+
+        static PoseAsset FingerPose(float angle)
+        {
+            var pose = ScriptableObject.CreateInstance<PoseAsset>();
+            pose.Bones = new[] { new PoseAsset.rotatable { name = "Index", rotation = Quaternion.Euler(0, 0, angle) } };
+            return pose;
+        }
+
         [Fact]
         public void HandPosesBlendAndTheLastInOrderWins()
         {
-            var hand = new GameObject("Hand");
-            var finger = new GameObject("Index").transform;
-            finger.parent = hand.transform;
-            hand.AddComponent<PoseManager>();
+            var hand = Hand(out var finger);
             PoseAnimate Poser(float angle, float weight)
             {
-                var pose = ScriptableObject.CreateInstance<PoseAsset>();
-                pose.Bones = new[] { new PoseAsset.rotatable { name = "Index", rotation = Quaternion.Euler(0, 0, angle) } };
                 var poser = hand.AddComponent<PoseAnimate>();
-                poser.pose = pose;
+                poser.pose = FingerPose(angle);
                 poser.Weight = weight;
                 return poser;
             }
@@ -155,14 +167,9 @@ namespace Studio.Tests
         [Fact]
         public void HandCloseToItsTargetTakesTheProximityPose()
         {
-            var hand = new GameObject("Hand");
-            var finger = new GameObject("Index").transform;
-            finger.parent = hand.transform;
-            hand.AddComponent<PoseManager>();
-            var pose = ScriptableObject.CreateInstance<PoseAsset>();
-            pose.Bones = new[] { new PoseAsset.rotatable { name = "Index", rotation = Quaternion.Euler(0, 0, 90) } };
+            var hand = Hand(out var finger);
             var poser = hand.AddComponent<PoseByProximity>();
-            poser.pose = pose;
+            poser.pose = FingerPose(90);
             poser.target = new GameObject("Cup").transform; // at the hand: within min, full blend
             Scene.Frames(2);
             Assert.Equal(90f, finger.localEulerAngles.z, 1);
