@@ -205,34 +205,17 @@ namespace Studio.Tests
             {
                 listener.Client.ReceiveTimeout = 5000;
                 SolutionSettingsManager.SetInt(Setting.studio_forward_port, ((IPEndPoint)listener.Client.LocalEndPoint).Port);
+                SolutionSettingsManager.SetString(Setting.studio_forward_ip, "localhost");   // a host name is resolved on send
                 SolutionSettingsManager.SetInt(Setting.studio_forward, 1);
                 var suit = StartWithSuit();
                 Scene.Until(() => listener.Available > 0);
                 var from = new IPEndPoint(IPAddress.Any, 0);
                 var packet = listener.Receive(ref from);
                 SolutionSettingsManager.SetInt(Setting.studio_forward, 0);
+                SolutionSettingsManager.SetString(Setting.studio_forward_ip, "127.0.0.1");
                 Assert.Equal("SIM", Encoding.ASCII.GetString(packet, 0, 3));
                 Assert.Equal(0, (packet.Length - 4) % 60);
                 Stop(suit);
-            }
-        }
-
-        [Fact]
-        public void UdpForwardSendsToAHostName()
-        {
-            using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                SolutionSettingsManager.SetInt(Setting.studio_forward_port, ((IPEndPoint)listener.Client.LocalEndPoint).Port);
-                SolutionSettingsManager.SetString(Setting.studio_forward_ip, "localhost");
-                SolutionSettingsManager.SetInt(Setting.studio_forward, 1);
-                var suit = StartWithSuit();
-                try { Scene.Until(() => listener.Available > 0); }
-                finally
-                {
-                    SolutionSettingsManager.SetInt(Setting.studio_forward, 0);
-                    SolutionSettingsManager.SetString(Setting.studio_forward_ip, "127.0.0.1");
-                    Stop(suit);
-                }
             }
         }
 
