@@ -96,6 +96,24 @@ namespace Studio.Tests
             Object.Destroy(grid);
         }
 
+        [Fact]
+        public void AnchorTransformKeepsItsDistanceInsideTheTargetsSide()
+        {
+            var target = (RectTransform)new GameObject("AnchorTarget", typeof(RectTransform)).transform;
+            target.pivot = Vector2.zero;
+            target.sizeDelta = new Vector2(200, 100);
+            target.position = new Vector3(100, 50, 0);
+            var follower = new GameObject("Follower", typeof(RectTransform)).AddComponent<Jalvorix.UI.AnchorTransform>();
+            follower.anchor = new Jalvorix.UI.Anchor { targetName = "AnchorTarget", side = Jalvorix.UI.AnchorLock.BOTTOM, distance = 10 };
+            Scene.Frames(1);
+            Assert.Equal(60f, follower.transform.position.y);
+            follower.anchor.side = Jalvorix.UI.AnchorLock.TOP;
+            Scene.Frames(1);
+            Assert.Equal(140f, follower.transform.position.y);
+            Object.Destroy(follower.gameObject);
+            Object.Destroy(target.gameObject);
+        }
+
         static GameObject Child(string name, GameObject parent)
         {
             var go = new GameObject(name, typeof(RectTransform));

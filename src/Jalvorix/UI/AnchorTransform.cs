@@ -20,7 +20,7 @@ namespace Jalvorix.UI {
 			float yPos = transform.position.y;
 
 			// Only one axis follows the target; the other keeps its current value. RIGHT and
-			// BOTTOM measure the distance back from the far edge.
+			// TOP measure the distance back from the far edge, as y points up.
 			switch (anchor.side) {
 				case AnchorLock.LEFT:
 					xPos = anchor.Target.position.x + anchor.distance;
@@ -29,10 +29,10 @@ namespace Jalvorix.UI {
 					xPos = anchor.Target.position.x + anchor.Target.rect.width - anchor.distance;
 					break;
 				case AnchorLock.TOP:
-					yPos = anchor.Target.position.y + anchor.distance;
+					yPos = anchor.Target.position.y + anchor.Target.rect.height - anchor.distance;
 					break;
 				case AnchorLock.BOTTOM:
-					yPos = anchor.Target.position.y + anchor.Target.rect.height - anchor.distance;
+					yPos = anchor.Target.position.y + anchor.distance;
 					break;
 			}
 
