@@ -196,8 +196,9 @@ public partial class read_Arucoboard : MonoBehaviour
         {
             SaveBoard();
         }
-        // Loads the text and image from the last Write board, replacing the current markers.
-        if (GUILayout.Button("Apply board"))
+        // Loads the text and image from the last Write board, replacing the current markers;
+        // before any Write board there is nothing to load.
+        if (GUILayout.Button("Apply board") && outfile.Length > 0)
         {
             Board_img = outBoardImg;
             ReadBoard(outfile);
