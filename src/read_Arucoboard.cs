@@ -262,7 +262,7 @@ public partial class read_Arucoboard : MonoBehaviour
                             {
                                 float num;
                                 // A coordinate that fails to parse is logged and stays 0.
-                                if (float.TryParse(splitLine[i + 4], out num))
+                                if (float.TryParse(splitLine[i + 4], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num))
                                     nums[i] = num;
                                 else
                                     Debug.Log(splitLine[i + 4] + " does not float");
@@ -361,8 +361,9 @@ public partial class read_Arucoboard : MonoBehaviour
                 for (int j = 0; j < 3; j++)
                 {
                     float c = local[j];
-                    // This ToString and float.TryParse in ReadBoard both use the current culture.
-                    text += c.ToString();
+                    // This ToString and float.TryParse in ReadBoard both use the invariant culture,
+                    // as a decimal comma would split on markersplitter.
+                    text += c.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     if (j < 2) text += ", ";
                 }
                 text += " ]";
