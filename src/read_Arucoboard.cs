@@ -90,10 +90,11 @@ public partial class read_Arucoboard : MonoBehaviour
         for (int i = 0; i < len; i++)
         {
             GameObject go = new GameObject("Marker:" + Markers[i].id);
-            go.transform.parent = this.transform;
-            // The object sits at corner 0 and its vertices are relative to it, so each marker can
-            // be moved on its own. writeBoard maps them back through the transform.
-            go.transform.position = Markers[i].corners[0];
+            go.transform.SetParent(this.transform, false);
+            // The object sits at corner 0 in this object's frame and its vertices are relative to
+            // it, so each marker can be moved on its own. writeBoard maps them back through the
+            // transform.
+            go.transform.localPosition = Markers[i].corners[0];
             Mesh mesh = new Mesh();
             mesh.name = "marker:" + Markers[i].id;
             int[] newtriangles = new int[6];
