@@ -119,6 +119,21 @@ namespace Studio.Tests
             Assert.Equal(1.98f, HipsXAt(actor, 49), 3);
         }
 
+        [Fact]
+        public void AFilterSettingSavedUnderACommaLocaleLoadsUnderAnother()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var take = Take(2, i => 0, new JointLimitFilter() { adaptSpeed = 2.5f });
+                System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+                var read = StoreWarehouse.Get<StoreRecMetaFile>().Load(take.MetafilePath);
+                Assert.Equal(2.5f, ((JointLimitFilter)read.filters.Single()).adaptSpeed);
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        }
+
         // Live filters take their settings from the manager's dummy of their type, as the live panel edits it.
         T Add<T>(FilteredActor actor) where T : Filter
         {

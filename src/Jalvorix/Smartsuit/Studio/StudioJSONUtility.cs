@@ -2,6 +2,7 @@ using Jalvorix.Smartsuit.Studio.Filters;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -30,7 +31,7 @@ namespace Jalvorix.Smartsuit.Studio {
             // Primitives and strings are written as one self-describing line instead of an object
             // block.
             if (obj.GetType().IsPrimitive || obj.GetType() == typeof(string)) {
-                return "simplefield:" + obj.GetType().AssemblyQualifiedName + ":" + obj.ToString() + "\n";
+                return "simplefield:" + obj.GetType().AssemblyQualifiedName + ":" + Convert.ToString(obj, CultureInfo.InvariantCulture) + "\n";
             }
 
             stringBuilder.Append("object\n");
@@ -79,7 +80,7 @@ namespace Jalvorix.Smartsuit.Studio {
                         stringBuilder.Append(ToJson(field.GetValue(obj)));
                         stringBuilder.Append("endstruct\n");
                     } else if ( field.FieldType.IsPrimitive || field.FieldType == typeof(string) || field.FieldType.IsEnum) {
-                        stringBuilder.Append("field:").Append(field.Name).Append(":").Append(field.GetValue(obj)).Append("\n");
+                        stringBuilder.Append("field:").Append(field.Name).Append(":").Append(Convert.ToString(field.GetValue(obj), CultureInfo.InvariantCulture)).Append("\n");
                     }else if (field.FieldType.IsClass) {
                         stringBuilder.Append("struct:").Append(field.Name).Append("\n");
                         stringBuilder.Append(ToJson(field.GetValue(obj)));
@@ -148,7 +149,7 @@ namespace Jalvorix.Smartsuit.Studio {
                         if (field != null) {
                             // A value that cannot be converted is logged and the field keeps its
                             // default.
-                            field.SetValue(result, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, splitLine[2]) : Convert.ChangeType(splitLine[2], field.FieldType));
+                            field.SetValue(result, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, splitLine[2]) : Convert.ChangeType(splitLine[2], field.FieldType, CultureInfo.InvariantCulture));
                         }                        
                     }catch (Exception e ) {
                         Debug.LogError("Failed to parse: " + lines[j] + "\n" + e.Message + "\n" + e.StackTrace);
@@ -159,7 +160,7 @@ namespace Jalvorix.Smartsuit.Studio {
                         if (type == null || !(type.IsPrimitive || type == typeof(string))) {
                             throw new InvalidOperationException("Unexpected simple field type: " + splitLine[1]);
                         }
-                        System.Object outObject = Convert.ChangeType(splitLine[2], type);                                                                           
+                        System.Object outObject = Convert.ChangeType(splitLine[2], type, CultureInfo.InvariantCulture);                                                                           
                         if (currentList != null) {
                             currentList.Add(outObject);
                         }else if ( currentArray != null) {
