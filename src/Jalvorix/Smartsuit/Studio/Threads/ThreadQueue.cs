@@ -11,7 +11,7 @@ namespace Jalvorix.Smartsuit.Studio.Threads
     /// </summary>
     public class ThreadQueue : Threadable
     {
-        private bool currentlyProcessing;
+        private volatile bool currentlyProcessing;
 
         public IThreadOwner owner;
         public GameObject ownerComp;
@@ -91,8 +91,8 @@ namespace Jalvorix.Smartsuit.Studio.Threads
                     {
                         // Clearing here runs on every exit path, including the early return and
                         // exceptions.
-                        currentlyProcessing = false;
                         servedTasks.Clear();
+                        currentlyProcessing = false;
                     }
                 });
             }
