@@ -278,6 +278,10 @@ namespace Studio.Tests
             Assert.Equal("intro", saved().Single().name);
             Console("key LeftControl LeftShift Z");
             Assert.Empty(saved());
+            // A name with a colon is read back whole.
+            Console("key LeftControl Z");
+            Console("type " + region + "Name intro: jump");
+            Assert.Equal("intro: jump", saved().Single().name);
         }
 
         [Fact]

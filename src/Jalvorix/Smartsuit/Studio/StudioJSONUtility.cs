@@ -115,9 +115,9 @@ namespace Jalvorix.Smartsuit.Studio {
                     lines[j] = lines[j].Substring(0, lines[j].Length - 1);
                 }
                 Debug.Log(j +"/" + lines.Length + " -- " + lines[j]);
-                // Splitting on ':' means a value containing a colon is cut at its first colon, and
-                // the Fullname lines are not read through this split.
-                string[] splitLine = lines[j].Split(':');
+                // Split into at most three parts, so a value containing a colon stays whole in the
+                // last one; the Fullname lines are not read through this split.
+                string[] splitLine = lines[j].Split(new[] { ':' }, 3);
                 if ( lines[j].StartsWith( "array:")  ) {
                     arrayIndexCounter = 0;
                     FieldInfo field = result.GetType().GetField(splitLine[1], BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
