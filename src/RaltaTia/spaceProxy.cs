@@ -64,11 +64,11 @@ namespace RaltaTia {
 		/// it returns one minus the clamped wide offset.
 		/// </summary>
 		public static float RetargetSpace(ref SpaceSystem original, ref SpaceSystem target, bool useRotation = false) {
-            // Readiness is checked before init(), so DistanceRadius must already be positive;
-            // init() then refreshes both radii from the colliders and the moons.
-            if (!(original.ready && target.ready)) { return 0; }
+            // init() first refreshes both radii from the colliders and the moons, so a system
+            // whose DistanceRadius comes from its moon is ready once the moon is set.
             original.init();
             target.init();
+            if (!(original.ready && target.ready)) { return 0; }
 
             Vector4 satelliiteOriginalSphere = sphere(original.satellite);
             // The target satellite sphere is taken relative to its own pivot, so subtracting it

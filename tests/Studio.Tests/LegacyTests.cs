@@ -348,6 +348,17 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void SpaceProxyTakesItsDistanceFromTheMoonAndPlacesTheTargetSatellite()
+        {
+            Transform Sphere(Vector3 at) { var go = new GameObject("Sphere"); go.transform.position = at; go.AddComponent<SphereCollider>(); return go.transform; }
+            var original = new RaltaTia.spaceProxy.SpaceSystem { body = Sphere(Vector3.zero), satellite = Sphere(new Vector3(3, 0, 0)), moon = Sphere(new Vector3(5, 0, 0)) };
+            var target = new RaltaTia.spaceProxy.SpaceSystem { body = Sphere(new Vector3(0, 10, 0)), satellite = Sphere(Vector3.zero), moon = Sphere(new Vector3(0, 15, 0)) };
+            RaltaTia.spaceProxy.RetargetSpace(ref original, ref target);
+            Assert.Equal(5f, original.DistanceRadius);
+            Assert.Equal(new Vector3(3, 10, 0), target.satellite.position); // same radii, so the same offset from its body
+        }
+
+        [Fact]
         public void StyleAttributePrefersTheExactSelector()
         {
             TELRIDEX_Attribute Attr(TELRIDEX_selector selector, string text)
