@@ -1103,6 +1103,7 @@ public partial class Puppet
 
         foreach (Transform t in Bones)
         {
+            if (t == null) continue;
             Vector3 p = t.localPosition;
             Quaternion r = t.localRotation;
             // Swaps local Y and Z and negates X. That is a mirror plus a swap, not a pure

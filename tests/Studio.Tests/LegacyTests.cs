@@ -59,6 +59,24 @@ namespace Studio.Tests
             UnityEngine.Object.Destroy(slave.gameObject);
         }
 
+        static Puppet RigWithout(string bone)
+        {
+            var go = new GameObject("Rig");
+            Mocap_ActorSticks.CreatePuppet(go.transform, 1.8f);
+            go.GetComponentsInChildren<Transform>().First(t => t.name == bone).name = "Missing";
+            return new Puppet(go.transform);
+        }
+
+        [Fact]
+        public void PuppetWithoutToesSwapsItsAxes()
+        {
+            var rig = RigWithout("LeftToe");
+            var hand = rig.Bone(Puppet.Limp.RightHand).localPosition;
+            rig.swapXY(false);
+            Assert.Equal(new Vector3(-hand.x, hand.z, hand.y), rig.Bone(Puppet.Limp.RightHand).localPosition);
+            UnityEngine.Object.Destroy(rig.Bone(Puppet.Limp.Hip).root.gameObject);
+        }
+
         [Fact]
         public void PoseReceivedOverUdpMovesTheCamera()
         {
