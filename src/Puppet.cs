@@ -1015,12 +1015,13 @@ public partial class Puppet
 
 
             // The handles are snapped to the copied pose. The head handle then takes the source's
-            // local rotation, and the neck is set to the midpoint.
+            // local rotation, and the neck, if the rig has one, is set to the midpoint.
             dest.SnapControl();
             dest.Controllers[(int)Handle.Head].localRotation = orig.Controllers[(int)Handle.Head].localRotation;
 
 
-            dest.Bones[3].rotation = Quaternion.Lerp(dest.getRotation(Handle.Chest), dest.getRotation(Handle.Head), 0.5f);
+            if (dest.Bones[3])
+                dest.Bones[3].rotation = Quaternion.Lerp(dest.getRotation(Handle.Chest), dest.getRotation(Handle.Head), 0.5f);
             dest.Bone(Limp.Head).rotation = dest.Controllers[(int)Handle.Head].rotation;
 
 

@@ -78,6 +78,18 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void PuppetWithoutANeckTakesTheRetargetedHead()
+        {
+            var orig = Mocap_ActorSticks.CreatePuppet(new GameObject("Orig").transform, 1.8f);
+            var dest = RigWithout("Neck");
+            orig.Controllers[(int)Puppet.Handle.Head].localRotation = Quaternion.Euler(0, 40, 0);
+            Puppet.Retarget(ref dest, ref orig, true);
+            Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0, 40, 0), dest.Bone(Puppet.Limp.Head).rotation), 1);
+            UnityEngine.Object.Destroy(orig.Bone(Puppet.Limp.Hip).root.gameObject);
+            UnityEngine.Object.Destroy(dest.Bone(Puppet.Limp.Hip).root.gameObject);
+        }
+
+        [Fact]
         public void PoseReceivedOverUdpMovesTheCamera()
         {
             var tracker = new GameObject("Tracker");
