@@ -245,6 +245,19 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void AProfileWhoseNameDoesNotReadBackIsReportedUnsavedAndTheOldFileKept()
+        {
+            string path = Path.Combine(Application.persistentDataPath, Guid.NewGuid().ToString("N") + ".ssprof");
+            StudioSerializer_v1_2.WriteBodyModel(path, new BodyModel { name = "Zoe", uuid = "1" });
+            Assert.False(StudioSerializer_v1_2.WriteBodyModel(path, new BodyModel { name = "Zoë", uuid = "1" }));
+            Assert.False(StudioSerializer_v1_1.WriteBodyModel(path, new BodyModel { name = "Zoë" }));
+            Assert.Equal("Zoe", StudioSerializer_v1_2.ReadBodyModel(path).name);
+            File.Delete(path);
+            Start();
+            Assert.False(StoreWarehouse.Get<StoreBodyModel>().Store(new BodyModel { name = "Zoë", uuid = "1" }));
+        }
+
+        [Fact]
         public void ProfileIsRefusedOnATakenNameWithAMessageAndOnABadHeight()
         {
             Start();

@@ -479,12 +479,12 @@ namespace Jalvorix.Studio
 			Debug.LogWarning("Deprecated function, please use WriteBodyModel");
 		}
 
-		public static void WriteBodyModel(string path, BodyModel profile)
+		public static bool WriteBodyModel(string path, BodyModel profile)
 		{
 			bool wroteSafely = false;
 			int tries = 10;
 			// Each attempt moves the old file to .backup, writes, reads it back, and restores the
-			// backup on mismatch. Up to 10 attempts are made.
+			// backup on mismatch. Up to 10 attempts are made; false means none read back.
 			while (!wroteSafely && tries>0)
 			{
 				//delete directly to overwrite all content
@@ -561,7 +561,7 @@ namespace Jalvorix.Studio
 				}
 			}
 
-
+			return wroteSafely;
 		}
 
 		public static Smartsuit.BodyModel ReadBodyModel(string path)

@@ -18,9 +18,9 @@ namespace Jalvorix.Studio
         /// <summary>
         /// Writes the profile with up to 10 tries. Each try renames any existing file to ".backup"
         /// first, then reads the result back to check it. A bad write puts the backup back in
-        /// place.
+        /// place; false means no try read back.
         /// </summary>
-        public static void WriteBodyModel(string path, BodyModel profile)
+        public static bool WriteBodyModel(string path, BodyModel profile)
         {
             bool success = false;
             int trials = 10;
@@ -95,6 +95,7 @@ namespace Jalvorix.Studio
                     }
                 }
             }
+            return success;
         }
 
         public static List<BodyModel> ReadBodyModels(string folderPath, string extension)

@@ -47,8 +47,7 @@ namespace Jalvorix.Smartsuit.Studio.Data.Persisted
             var actualname = CrossPlatform.MakeUniqueFileName(profile.name, ".ssprof", CrossPlatform.PathPersistentData("profiles"));
             var full = CrossPlatform.PathPersistentData("profiles", actualname);
             profile.absolutePath = full;
-            StudioSerializer_v1_2.WriteBodyModel(full, profile);
-            return true;
+            return StudioSerializer_v1_2.WriteBodyModel(full, profile);
         }
 
         /// <summary>
