@@ -84,6 +84,16 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ProjectNamedWithAnAccentStaysInTheRecentListAfterARestart()
+        {
+            var studio = Start();
+            Console("type Studio/Canvas/Projects/Name Café");
+            Console("click Studio/Canvas/Projects/Create");
+            Restart(studio);
+            Assert.Contains("Name = \"Café\"", Console("ls Studio/Canvas/Projects/Recent/List"));
+        }
+
+        [Fact]
         public void ExplorerRenamesMovesAndDeletesTakesWithTheirMetaAndMakesFolders()
         {
             Start();

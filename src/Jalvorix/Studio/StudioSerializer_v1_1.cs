@@ -389,9 +389,9 @@ namespace Jalvorix.Studio
 					//Solutions
 					foreach (Solution s in settings.solutions)
 					{
-						// Paths are stored as length-prefixed ASCII, so non-ASCII characters
-						// become '?' and do not round-trip.
-						byte[] solution_path_raw = System.Text.Encoding.ASCII.GetBytes(s.path);
+						// Paths are stored as length-prefixed UTF-8 (plain ASCII for ASCII paths),
+						// so non-ASCII characters round-trip.
+						byte[] solution_path_raw = System.Text.Encoding.UTF8.GetBytes(s.path);
 						w.Write(solution_path_raw.Length);
 						w.Write(solution_path_raw);
 						// Dates are stored as a double Unix timestamp, and ReadSettingsInternal
@@ -457,7 +457,7 @@ namespace Jalvorix.Studio
 						{
 							Solution s = new Solution();
 							int pathLength = r.ReadInt32();
-							s.path = System.Text.Encoding.ASCII.GetString(r.ReadBytes(pathLength));
+							s.path = System.Text.Encoding.UTF8.GetString(r.ReadBytes(pathLength));
 							s.creationDate = UnixTimeStampToDateTime(r.ReadDouble());
 							settings.solutions.Add(s);
 						}
