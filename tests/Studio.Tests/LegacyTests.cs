@@ -266,6 +266,42 @@ namespace Studio.Tests
         }
 
         [Fact]
+        public void ArucoBoardWrittenAndAppliedKeepsItsMarkersWhereTheyWere()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            var board = new GameObject("Board");
+            try
+            {
+                board.SetActive(false);
+                board.transform.position = new Vector3(5, 3, 0);
+                board.transform.rotation = Quaternion.Euler(0, 0, 30);
+                board.AddComponent<MeshRenderer>();
+                new GameObject("Camera").AddComponent<Camera>().transform.SetParent(board.transform, false);
+                var reader = board.AddComponent<read_Arucoboard>();
+                var image = reader.Board_img = new Texture2D(4, 4);
+                reader.Board_yml = new TextAsset("%YAML:1.0\naruco_bc_nmarkers: 1\naruco_bc_mInfoType: 0\naruco_bc_markers:\n" +
+                    "   - { id:9, corners:[ [ 20.5, 0, 0 ], [ 30, 0, 0 ], [\n       30, 10, 0 ], [ 20.5, 10, 0 ] ] }\n");
+                board.SetActive(true);
+                Scene.Frames(1);
+                Assert.True(board.transform.TransformPoint(new Vector3(20.5f, 0, 0)) == board.transform.Find("Marker:9").position);
+
+                PanelJobsTests.Console("press Board \"Apply board\""); // no Write board yet: nothing to apply
+                Assert.Same(image, reader.Board_img);
+                PanelJobsTests.Console("press Board \"Write board\"");
+                Scene.Frames(2);
+                PanelJobsTests.Console("press Board \"Apply board\"");
+                Assert.Equal(9, Assert.Single(reader.Markers).id);
+                Assert.True(board.transform.TransformPoint(new Vector3(20.5f, 0, 0)) == board.transform.Find("Marker:9").position);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+                UnityEngine.Object.Destroy(board);
+            }
+        }
+
+        [Fact]
         public void SaltoSensorHeadingFollowsItsMagnetometer()
         {
             var down = new Vector3(0, 0, -1); // the accelerometer of a level sensor
